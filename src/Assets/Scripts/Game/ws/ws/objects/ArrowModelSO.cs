@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ArrowModelSO : ScriptableObject
+{
+    public ArrowModel model = new ArrowModel();
+}

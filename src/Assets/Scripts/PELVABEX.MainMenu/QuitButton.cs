@@ -1,0 +1,10 @@
+using UnityEngine;
+namespace PELSARA
+{
+	public class QuitButton : MonoBehaviour
+	{
+		private void Awake()
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GUIConnectionBattle : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

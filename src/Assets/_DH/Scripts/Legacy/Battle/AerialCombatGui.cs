@@ -1,0 +1,8 @@
+public class GUIBattleAerialDetails : GUIBattleDetails
+{
+    public override void AwakeGui()
+    {
+        base.AwakeGui();
+        pDomain = DomainType.Air;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GUIShotResult : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

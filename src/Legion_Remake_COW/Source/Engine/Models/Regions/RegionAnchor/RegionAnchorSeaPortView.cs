@@ -1,0 +1,6 @@
+public class RegionAnchorSeaPortView : RegionAnchorView
+{
+    #region Methods
+    
+    #endregion
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+public class RegionConnectionProperty
+{
+    #region Properties
+    #endregion
+
+    #region Accessors
+    #endregion
+
+    #region Methods
+    public RegionConnectionProperty ()
+    {
+    }
+    public Dictionary<String, object> toDictionary()
+    {
+        Dictionary<String, object> dict = new Dictionary<String, object>();
+        return dict;
+    }
+    public bool fromDictionary(Dictionary<String, object> parser)
+    {
+        return true;
+    }
+    public virtual string log(string infos = "")
+    {
+        StringBuilder str = new StringBuilder ();
+        return str.ToString ();
+    }
+    #endregion
+}

@@ -1,0 +1,8 @@
+public class GUIBattleNavalDetails : GUIBattleDetails
+{
+    public override void AwakeGui()
+    {
+        base.AwakeGui();
+        pDomain = DomainType.Sea;
+    }
+}

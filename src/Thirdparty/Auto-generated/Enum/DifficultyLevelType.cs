@@ -1,0 +1,7 @@
+public enum DifficultyLevelType
+{
+	Novice,
+	Basic,
+	Voluntary,
+	Expert
+}

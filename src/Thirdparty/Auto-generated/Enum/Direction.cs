@@ -1,0 +1,9 @@
+public enum Direction
+{
+	Undefined,
+	Up,
+	Down,
+	Left,
+	Right,
+	Stand
+}

@@ -1,0 +1,9 @@
+public enum DomainType
+{
+	None,
+	Land,
+	Sea,
+	Air,
+	Space,
+	All
+}

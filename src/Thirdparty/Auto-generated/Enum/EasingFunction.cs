@@ -1,0 +1,9 @@
+public enum EasingFunction
+{
+	Linear,
+	EaseInQuint,
+	EaseOutQuint,
+	EaseInQuad,
+	EaseOutQuad,
+	EaseInOutSine
+}

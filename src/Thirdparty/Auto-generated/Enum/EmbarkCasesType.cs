@@ -1,0 +1,8 @@
+public enum EmbarkCasesType
+{
+	Ok,
+	NoTransport,
+	NoTransportCapacity,
+	NotAuthorized,
+	NoValidConnection
+}

@@ -1,0 +1,6 @@
+public enum EnableAction
+{
+	None,
+	Enable,
+	Disable
+}

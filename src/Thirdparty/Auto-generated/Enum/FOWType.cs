@@ -1,0 +1,6 @@
+public enum FOWType
+{
+	None,
+	StacksStructuresRegions,
+	StacksStructures
+}

@@ -1,0 +1,7 @@
+public enum FileBrowserAction
+{
+	SelectFile,
+	SelectFolder,
+	SaveFile,
+	SaveFolder
+}

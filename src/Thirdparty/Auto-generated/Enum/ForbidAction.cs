@@ -1,0 +1,6 @@
+public enum ForbidAction
+{
+	None,
+	Forbid,
+	Allow
+}

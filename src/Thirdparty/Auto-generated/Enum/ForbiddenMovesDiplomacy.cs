@@ -1,0 +1,7 @@
+public enum ForbiddenMovesDiplomacy
+{
+	None,
+	ForeignRegions,
+	NotEmptyForeignRegions,
+	ForeignRegionsWithUnits
+}

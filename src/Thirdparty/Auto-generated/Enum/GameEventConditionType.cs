@@ -1,0 +1,22 @@
+public enum GameEventConditionType
+{
+	None,
+	BattleInZone,
+	BesiegedStructure,
+	MapControl,
+	NationsInBattle,
+	OccurredEvents,
+	OpponentIdentity,
+	PlayedCards,
+	PlayerRole,
+	Random,
+	ResourceLevel,
+	StructureExistence,
+	TensionIndex,
+	TurnList,
+	TurnNumber,
+	UnitExistence,
+	UnitInBattle,
+	VPLevel,
+	Victory
+}

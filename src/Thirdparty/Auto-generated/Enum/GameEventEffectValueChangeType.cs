@@ -1,0 +1,10 @@
+public enum GameEventEffectValueChangeType
+{
+	None,
+	Add,
+	AddPercentage,
+	SetTo,
+	RandomAdd,
+	RandomSetTo,
+	RandomAddPercentage
+}

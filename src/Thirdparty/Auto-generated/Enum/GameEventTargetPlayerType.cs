@@ -1,0 +1,6 @@
+public enum GameEventTargetPlayerType
+{
+	Both,
+	Human,
+	AI
+}

@@ -1,0 +1,6 @@
+public enum GameEventType
+{
+	None,
+	ScenarioEvent,
+	Card
+}

@@ -1,0 +1,8 @@
+public enum GameOutcomeType
+{
+	None,
+	AllPlayersLost,
+	Won,
+	WonLastSurvivor,
+	Draw
+}

@@ -1,0 +1,5 @@
+public enum GoalType
+{
+	Conquer,
+	Defend
+}

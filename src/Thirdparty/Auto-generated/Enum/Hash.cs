@@ -1,0 +1,4 @@
+public enum Hash
+{
+	Fnv1A
+}

@@ -1,0 +1,7 @@
+public enum HitDistributionStep
+{
+	Start,
+	First,
+	Last,
+	Normal
+}

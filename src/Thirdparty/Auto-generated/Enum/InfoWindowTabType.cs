@@ -1,0 +1,8 @@
+public enum InfoWindowTabType
+{
+	None,
+	Inspector,
+	RegionList,
+	StructureList,
+	UnitList
+}

@@ -1,0 +1,8 @@
+public enum LeaderRankType
+{
+	None,
+	Star_1,
+	Star_2,
+	Star_3,
+	Monarch
+}

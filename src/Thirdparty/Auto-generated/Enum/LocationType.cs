@@ -1,0 +1,7 @@
+public enum LocationType
+{
+	None,
+	Regions,
+	Structures,
+	Stacks
+}

@@ -1,0 +1,10 @@
+public enum LocomotionType
+{
+	None,
+	RailRoad,
+	Road,
+	Bridge,
+	RoadBridge,
+	RailRoadBridge,
+	Port
+}

@@ -1,0 +1,5 @@
+public enum LossDistribution
+{
+	Random,
+	LowestMorale
+}

@@ -1,0 +1,7 @@
+public enum MaintenanceModeType
+{
+	None,
+	Maintenance,
+	Disband,
+	Summary
+}

@@ -1,0 +1,5 @@
+public enum MapControl
+{
+	Controls,
+	DoesNotControl
+}

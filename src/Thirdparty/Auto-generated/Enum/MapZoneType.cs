@@ -1,0 +1,7 @@
+public enum MapZoneType
+{
+	Regions,
+	Areas,
+	Theatres,
+	Empty
+}

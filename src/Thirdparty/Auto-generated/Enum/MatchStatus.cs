@@ -1,0 +1,7 @@
+public enum MatchStatus
+{
+	None,
+	Over,
+	Playable,
+	WaitingForOpponent
+}

@@ -1,0 +1,6 @@
+public enum ModificatorDurationType
+{
+	Permanent,
+	NextPhase,
+	EndOfTurn
+}

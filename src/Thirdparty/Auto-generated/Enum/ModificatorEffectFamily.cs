@@ -1,0 +1,7 @@
+public enum ModificatorEffectFamily
+{
+	CombatFactor,
+	MoraleFactor,
+	MovementRange,
+	Other
+}

@@ -1,0 +1,7 @@
+public enum ModificatorType
+{
+	None,
+	Bonus,
+	Malus,
+	Alteration
+}

@@ -1,0 +1,8 @@
+public enum MovementType
+{
+	FirstMove,
+	LastMove,
+	SingleMove,
+	NormalMove,
+	FOWMove
+}

@@ -1,0 +1,5 @@
+public enum MsBoxButtonsType
+{
+	OK,
+	OK_CANCEL
+}

@@ -1,0 +1,8 @@
+public enum MsBoxType
+{
+	INFO,
+	WARNING,
+	ERROR,
+	QUESTION,
+	BLOCKING
+}

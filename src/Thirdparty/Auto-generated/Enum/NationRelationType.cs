@@ -1,0 +1,8 @@
+public enum NationRelationType
+{
+	Undefined,
+	Neutral,
+	Allied,
+	Enemy,
+	Self
+}

@@ -1,0 +1,12 @@
+public enum NaturalType
+{
+	None,
+	Aerial,
+	Beach,
+	MountainCrest,
+	MountainPass,
+	Strait,
+	LittleRiver,
+	BigRiver,
+	Sea
+}

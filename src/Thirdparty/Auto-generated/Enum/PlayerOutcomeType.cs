@@ -1,0 +1,6 @@
+public enum PlayerOutcomeType
+{
+	None,
+	Wins,
+	Loses
+}

@@ -1,0 +1,6 @@
+public enum PlayerType
+{
+	Computer,
+	Human,
+	Disabled
+}

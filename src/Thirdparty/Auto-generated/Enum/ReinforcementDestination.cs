@@ -1,0 +1,11 @@
+public enum ReinforcementDestination
+{
+	None,
+	OnBiggestStack,
+	OnFriendlyStack,
+	OnSpecifiedRegion,
+	OnSpecifiedStructure,
+	IntoSpecifiedUnit,
+	OnUserChoosenRegion,
+	InForcePool
+}

@@ -1,0 +1,5 @@
+public enum ResourceType
+{
+	Gold,
+	VictoryPoints
+}

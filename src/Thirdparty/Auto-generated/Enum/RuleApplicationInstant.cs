@@ -1,0 +1,6 @@
+public enum RuleApplicationInstant
+{
+	Instantly,
+	EndOfOwnTurn,
+	EndOfAnyTurn
+}

@@ -1,0 +1,7 @@
+public enum ScenarioEraType
+{
+	None,
+	Colonialism,
+	EmpireExtension,
+	Imperialism
+}

@@ -1,0 +1,7 @@
+public enum SeasonType
+{
+	Spring,
+	Summer,
+	Autumn,
+	Winter
+}

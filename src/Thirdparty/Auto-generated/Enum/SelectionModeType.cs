@@ -1,0 +1,7 @@
+public enum SelectionModeType
+{
+	Undefined,
+	Main,
+	Alternative,
+	SecondAlternative
+}

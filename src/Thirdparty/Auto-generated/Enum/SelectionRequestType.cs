@@ -1,0 +1,10 @@
+public enum SelectionRequestType
+{
+	Regions,
+	Units,
+	EngagedUnits,
+	Stacks,
+	Cards,
+	Structures,
+	None
+}

@@ -1,0 +1,5 @@
+public enum SetMembership
+{
+	IsElementOf,
+	IsNotElementOf
+}

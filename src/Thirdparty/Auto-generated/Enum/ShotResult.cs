@@ -1,0 +1,5 @@
+public enum ShotResult
+{
+	Success,
+	Failure
+}

@@ -1,0 +1,6 @@
+public enum SideResourcesTensionType
+{
+	None,
+	Structure,
+	Region
+}

@@ -1,0 +1,9 @@
+public enum SideValueComparison
+{
+	NoComparison,
+	MoreThanOtherSide,
+	MoreEqualOtherSide,
+	LessThanOtherSide,
+	LessEqualOtherSide,
+	EqualOtherSide
+}

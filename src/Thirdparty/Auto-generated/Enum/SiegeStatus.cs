@@ -1,0 +1,5 @@
+public enum SiegeStatus
+{
+	MustBeBesieged,
+	MustBeFree
+}

@@ -1,0 +1,6 @@
+public enum StartAction
+{
+	None,
+	Start,
+	Stop
+}

@@ -1,0 +1,6 @@
+public enum StoreProductDLState
+{
+	None,
+	DownloadQueued,
+	Downloading
+}

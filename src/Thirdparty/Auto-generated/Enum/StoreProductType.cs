@@ -1,0 +1,5 @@
+public enum StoreProductType
+{
+	Scenario,
+	Pack
+}

@@ -1,0 +1,11 @@
+public enum StoreSortType
+{
+	None,
+	Date,
+	Price,
+	Name,
+	Owned,
+	Installed,
+	UpdateAvailable,
+	New
+}

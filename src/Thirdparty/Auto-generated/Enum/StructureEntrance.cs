@@ -1,0 +1,10 @@
+public enum StructureEntrance
+{
+	Ok,
+	NotAirport,
+	NotPort,
+	Full,
+	WrongSide,
+	AlreadyInside,
+	AccessClosed
+}

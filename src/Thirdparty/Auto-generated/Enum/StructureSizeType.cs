@@ -1,0 +1,7 @@
+public enum StructureSizeType
+{
+	None,
+	Small,
+	Medium,
+	Big
+}

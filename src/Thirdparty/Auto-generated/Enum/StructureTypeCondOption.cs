@@ -1,0 +1,10 @@
+public enum StructureTypeCondOption
+{
+	None,
+	AnyStructure,
+	NoStructure,
+	Airport,
+	Port,
+	TradingPost,
+	Fortification
+}

@@ -1,0 +1,7 @@
+public enum TransportCasesType
+{
+	Ok,
+	NoTransport,
+	NoTransportCapacity,
+	NotAuthorized
+}

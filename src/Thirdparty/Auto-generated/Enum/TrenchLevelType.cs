@@ -1,0 +1,7 @@
+public enum TrenchLevelType
+{
+	None,
+	Low,
+	Medium,
+	High
+}

@@ -1,0 +1,6 @@
+public enum TriStateBool
+{
+	True,
+	False,
+	Maybe
+}

@@ -1,0 +1,6 @@
+public enum UIHighlightPathEndpoint
+{
+	RegionCenter,
+	FreeStackAnchor,
+	SpecifiedUnit
+}

@@ -1,0 +1,8 @@
+public enum UIHighlightableElement
+{
+	None,
+	CardBuyButton,
+	ReplacementBuyButton,
+	PurchasableUnit,
+	MobileUnit
+}

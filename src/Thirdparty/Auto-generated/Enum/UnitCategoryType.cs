@@ -1,0 +1,6 @@
+public enum UnitCategoryType
+{
+	Combat,
+	Leader,
+	Support
+}

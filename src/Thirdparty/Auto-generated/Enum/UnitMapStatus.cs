@@ -1,0 +1,6 @@
+public enum UnitMapStatus
+{
+	Any,
+	OnMap,
+	NotOnMap
+}

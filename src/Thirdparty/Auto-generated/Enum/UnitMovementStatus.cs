@@ -1,0 +1,6 @@
+public enum UnitMovementStatus
+{
+	None,
+	LockMovement,
+	UnlockMovement
+}

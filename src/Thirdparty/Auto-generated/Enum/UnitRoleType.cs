@@ -1,0 +1,10 @@
+public enum UnitRoleType
+{
+	None,
+	Cavalry,
+	StrategicBomber,
+	Artillery,
+	Fighter,
+	Raider,
+	Transport
+}

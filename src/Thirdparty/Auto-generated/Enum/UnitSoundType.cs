@@ -1,0 +1,9 @@
+public enum UnitSoundType
+{
+	None,
+	Move,
+	Fire,
+	Panic,
+	Death,
+	Wound
+}

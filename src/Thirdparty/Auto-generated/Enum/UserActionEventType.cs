@@ -1,0 +1,9 @@
+public enum UserActionEventType
+{
+	None,
+	UnitMoved,
+	UnitPurchased,
+	CardPurchased,
+	ReplacementPurchased,
+	CardPlayed
+}

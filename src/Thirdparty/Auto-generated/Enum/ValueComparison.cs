@@ -1,0 +1,9 @@
+public enum ValueComparison
+{
+	None,
+	GreaterThanOrEqual,
+	GreaterThan,
+	Equal,
+	LessThan,
+	LessThanOrEqual
+}

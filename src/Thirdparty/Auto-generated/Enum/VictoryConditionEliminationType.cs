@@ -1,0 +1,6 @@
+public enum VictoryConditionEliminationType
+{
+	None,
+	NationsElimination,
+	UnitsElimination
+}

@@ -1,0 +1,4 @@
+public interface IChecksum16
+{
+	ushort Compute(byte[] data);
+}

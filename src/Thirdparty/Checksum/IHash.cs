@@ -1,0 +1,4 @@
+public interface IHash
+{
+	uint Compute(byte[] data);
+}

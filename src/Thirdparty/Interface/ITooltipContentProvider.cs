@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface ITooltipContentProvider
+{
+	string GetTooltipText(GameObject o);
+
+	string GetAdvancedTooltipText(GameObject o);
+}

@@ -1,0 +1,12 @@
+public enum SpecialScenarioRuleType
+{
+	UnitFamiliesPriorityLosses,
+	UnitRestrictedToTheaters,
+	NationUnitsNotBuyableIfRegionsNotControlled,
+	DisablePhaseForPlayerInTurn,
+	ForbidConnectionsToNation,
+	LimitStructuresPerPlayer,
+	IgnoreForceAssignmentForTurns,
+	DefaultRegionOwnership,
+	KillUnitsWhenEnteringOwnedRegion
+}

@@ -1,0 +1,11 @@
+public enum ThemeGraphicAssetType
+{
+    PhaseWindowBorder,
+    PhaseWindowBackground,
+    InGameButtonBorder,
+    InGameButtonBackground,
+    MenuButtonBorder,
+    MenuButtonBackground,
+    ContextualWindowBackground,
+    ContextualWindowBorder
+}

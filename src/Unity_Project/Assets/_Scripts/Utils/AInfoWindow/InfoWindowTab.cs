@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class InfoWindowTab : MonoBehaviour {
+
+	public virtual void show(bool show) {
+		this.gameObject.SetActive(show);
+	}
+}

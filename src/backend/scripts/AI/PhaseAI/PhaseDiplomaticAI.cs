@@ -1,0 +1,4 @@
+public class PhaseDiplomaticAI : PhaseAI {
+	public PhaseDiplomaticAI () {
+	}
+}

@@ -1,0 +1,6 @@
+public class PhaseDrawCardAI : PhaseAI {
+	
+	public PhaseDrawCardAI () {
+	}
+	
+}

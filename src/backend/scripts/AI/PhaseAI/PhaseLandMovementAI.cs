@@ -1,0 +1,5 @@
+public class PhaseLandMovementAI : PhaseAI {
+	
+	public PhaseLandMovementAI () {
+	}
+}

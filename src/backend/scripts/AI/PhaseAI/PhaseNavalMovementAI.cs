@@ -1,0 +1,5 @@
+public class PhaseNavalMovementAI : PhaseAI {
+	
+	public PhaseNavalMovementAI () {
+	}
+}

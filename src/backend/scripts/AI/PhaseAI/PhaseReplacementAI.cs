@@ -1,0 +1,5 @@
+public class PhaseReplacementAI : PhaseAI {
+	
+	public PhaseReplacementAI () {
+	}
+}

@@ -1,0 +1,5 @@
+public class PhaseSiegeAI : PhaseAI {
+	
+	public PhaseSiegeAI () {
+	}
+}

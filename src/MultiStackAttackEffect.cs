@@ -125,7 +125,7 @@ public class MultiStackAttackEffect : GameEventEffect
             for (int i = 0; i < modifiedModels.Count; i++)
             {
                 Region realRegion = sc.Regions[(modifiedModels[i] as Region).id];
-                if (realRegion)
+                if (realRegion != null)
                 {
                     modifiedRegions.Add(realRegion);
                 }

@@ -323,7 +323,7 @@ public static class PathGameData {
 		}
 	}
 
-	public static string PathToSaveDir(string saveName, GameMatch match) {
+	public static string PathToSaveDir(string saveName, GameMatch match = null) {
 		if (match == null || match.type == MatchType.StandAlone) {
 			return SystemUtil.combinePath(PathToSavesDir, saveName);
 		}

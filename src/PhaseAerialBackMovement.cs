@@ -199,7 +199,7 @@ public class PhaseAerialBackMovement : Phase
 
             //reset stack # count if we remove any projectile
             if (!unitView.destroyed && unitView.unitCount > 0)
-                unitView.RemoveDeadUnits(useQueue: true);
+                unitView.RemoveDeadUnits();
         }
 
         GM.sc.Units.ClearScheduledLoads();

@@ -22,6 +22,11 @@ public static class SM
         MonoSingleton<SoundManager>.Instance.loadAudioClip(path, ext, type, onLoadedCallback, addToClips);
     }
 
+    public static void unmute(AudioType type)
+    {
+        MonoSingleton<SoundManager>.Instance.unmute(type);
+    }
+
     public static void stop(AudioType type, bool clearLoaded = true, bool fadeout = false)
     {
         MonoSingleton<SoundManager>.Instance.stop(type, clearLoaded, fadeout, null);

@@ -1,4 +1,3 @@
-using Client.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SODCommon;
 using UnityEngine;
 
 public class SupplyPenaltyLevel : CoreModel {

@@ -1,12 +1,9 @@
-using GameCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
 
-namespace Client.Model
-{
     public class Player : CoreModel
     {
         #region PUBLIC PROPERTIES 
@@ -652,4 +649,3 @@ namespace Client.Model
         }
         #endregion
     }
-}

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SODCommon;
 using UnityEngine;
 
 public struct ReinforcementResult {

@@ -142,7 +142,7 @@ public class CardDeck : IEnumerable
 		return this.pCards.ToArray();
 	}
 
-	public CardDeck withEffect(GameEventEffectType effectType, bool onlyActive)
+	public CardDeck withEffect(GameEventEffectType effectType, bool onlyActive = false)
 	{
 		CardDeck cardDeck = new CardDeck();
 		for (int i = 0; i < this.pCards.Count; i++)

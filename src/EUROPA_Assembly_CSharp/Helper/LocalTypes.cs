@@ -54,7 +54,7 @@ public static class LocalTypes
 	/// <param name="entrance">Type of entrance.</param>
 	/// <param name="moveDomain">Move domain.</param>
 	/// <param name="value"></param>
-	public static string structureEntranceErrorMsg(Structure structure, StructureEntrance entrance, DomainType moveDomain, int value) {
+	public static string structureEntranceErrorMsg(Structure structure, StructureEntrance entrance, DomainType moveDomain, int value = 0) {
 		if (structure == null) {
 			throw new ArgumentNullException();
 		}

@@ -162,7 +162,7 @@ public class GUICardTargetWindow : MonoBehaviour
 
 		// Stack container.
 		stackContainer.show (true);
-		stackContainer.highlightItem (0, highlight:true, exclusive:true);
+		stackContainer.highlightItem (0, true);
 	}
 
 	protected void updateButtons()
@@ -217,7 +217,7 @@ public class GUICardTargetWindow : MonoBehaviour
 
 		diceButton.gameObject.SetActive (true);
 		launchButton.setInteractable (false);
-		diceButton.launch (0.2f, true, true, diceValue, doFakeTransition:true);
+		diceButton.launch (0.2f, true, true, diceValue);
 	}
 
 	protected void displayNextStackDamage()

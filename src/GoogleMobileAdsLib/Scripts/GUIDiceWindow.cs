@@ -91,7 +91,7 @@ public class GUIDiceWindow : GUIScene
 
 	public void launchDice()
 	{
-		diceButton.launchDice (firstFakeDuration:0.5f, alwaysBest:true, alwaysBetter:true, diceResult:diceResult, doFakeTransitions:true);
+		diceButton.launchDice (0.5f, true, true, diceResult);
 	}
 
 	protected void onDiceDone()

@@ -420,7 +420,7 @@ public class AI_Tactic
                 states.Add(RegionState.MoveSelectedAntiAircraftAndOverstacking);
             }
 
-            float maxMoveRange = stack.moveRange();
+            float maxMoveRange = (float)stack.moveRange();
             maxMoveRange += aiProfile.aiRole.getMaxMoveRangeAllowed(maxMoveRange);
 
             maxMoveRange += cardAllyBonusMP != null ? cardAllyBonusMPValue : 0;
@@ -454,7 +454,7 @@ public class AI_Tactic
             if (!valid)
                 continue;
 
-            float cost = newPath.rawCost + off + countNotAcceptableAttStateForRiverCrossing;
+            float cost = (float)(newPath.rawCost + off + countNotAcceptableAttStateForRiverCrossing);
             if (cost > bestCost)
                 continue;
 

@@ -240,7 +240,7 @@ public class AI_Operation
     return this.mind.strategy.getOrderedRegionsForProfile(aiProfile).Where<KeyValuePair<Region, AI_Strategy.AI_Region>>(kvp => regions.Contains(kvp.Key)).Select<KeyValuePair<Region, AI_Strategy.AI_Region>, Region>(kvp => kvp.Key).ToList<Region>();
   }
 
-  public void updateUnits(string aiProfileName) => this.updateOperationalLeaders();
+  public void updateUnits(string aiProfileName = null) => this.updateOperationalLeaders();
 
   public void updatePostTactic(string aiProfileName) => this.updateMergeRequests(aiProfileName);
 

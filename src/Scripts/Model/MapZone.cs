@@ -214,7 +214,7 @@ public class MapZone {
         return units.Count - uList.Count;
     }
 
-    public List<Unit> filterUnits(UnitStack units, bool inclStructure)
+    public List<Unit> filterUnits(UnitStack units, bool inclStructure = true)
     {
         if (units == null)
             return null;

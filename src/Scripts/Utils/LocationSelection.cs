@@ -302,7 +302,7 @@ public class LocationSelection
 			return new StructureList(inList);
 		StructureList result = new StructureList();
 
-		for (int i = 0; i < inList.Count; i++) {
+		for (int i = 0; i < inList.count; i++) {
 			Structure s = inList[i];
 			if (s == null)
 				continue;

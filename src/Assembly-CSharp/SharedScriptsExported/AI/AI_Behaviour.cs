@@ -87,7 +87,7 @@ public class AI_Behaviour
         return currentAIProfiles;
     }
 
-    public AI_Profile getAIProfileForUnitInDefense(Unit unit, AI_Profile parentAIProfile)
+    public AI_Profile getAIProfileForUnitInDefense(Unit unit, AI_Profile parentAIProfile = null)
     {
         var unitRoleName = PREFIX_ROLE_DEFENSE_TYPE + unit.Role.ToString();
 
@@ -109,7 +109,7 @@ public class AI_Behaviour
         return parentAIProfile;
     }
 
-    public AI_Profile getAIProfileForUnit(Unit unit, AI_Profile parentAIProfile)
+    public AI_Profile getAIProfileForUnit(Unit unit, AI_Profile parentAIProfile = null)
     {
         AI_Profile aiProfile = null;
 

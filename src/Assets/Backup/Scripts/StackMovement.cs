@@ -592,7 +592,7 @@ public class StackMovement {
             }
             
             if (movingStack.mainMoveDomain == DomainType.Land) {
-                RegionList toEnemies = to.unitsEnemy (movingSide, false);
+                UnitStack toEnemies = to.unitsEnemy (movingSide, false);
                 if (MovementRules.SuperiorityCrush (movingStack, toEnemies)) {
                     cost += SharedData.unitBreakthroughMoveCost;
                 }

@@ -1228,7 +1228,7 @@ public class Unit : CoreModel, IModifiable, IUnitContainer
 	/// Resets the move (useful for creating new turns).
 	/// </summary>
 	/// <param name="factoryReset">If true, keep the information and modificators.</param>
-	public void ResetMove(bool factoryReset)
+	public void ResetMove(bool factoryReset = false)
 	{
 		if (IsProjectile && !factoryReset)
 		{
@@ -1758,7 +1758,7 @@ public class Unit : CoreModel, IModifiable, IUnitContainer
 	/// Sets the dead state for this unit.
 	/// </summary>
 	/// <param name="state">If set to <c>true</c> state.</param>
-	public void SetDead(bool state)
+	public void SetDead(bool state = true)
 	{
 		if (state)
 		{

@@ -1,5 +1,3 @@
-using Canvas_UI;
-using com.brileria.genzero;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -584,6 +582,41 @@ public class RegionController : CoreController
         }
 
         return retSieged;
+    }
+
+    /// <summary>
+    /// Find besieged enemy fortresses that the current player can assault this turn
+    /// (not yet assaulted this turn, not discarded, with own units outside the fortress)
+    /// </summary>
+    /// <returns>A list of regions with an assaultable fortress, or null</returns>
+    public List<Region> possibleFortressAssaults(ScenarioController sc)
+    {
+        if (sc == null || sc.Current == null || !sc.Current.sRule_fortressAssaults || sc.Players.current == null)
+            return null;
+
+        NationSide side = sc.Players.current.nationSide;
+        List<Region> retAssaults = null;
+        int count = this;
+        Region r;
+
+        for (int i = 0; i < count; ++i)
+        {
+            r = pRegions[i];
+
+            if (r == null || r.structure == null || !r.structure.IsFortification || r.structure.Side == side)
+                continue;
+            if (!PhaseSiege.hasSiege(r, true) || !r.hasUnits(side) || sc.Structures.hadAssault(r.structure))
+                continue;
+            if (PhasePreGroundBattle.discardedAssaults != null && PhasePreGroundBattle.discardedAssaults.Contains(r))
+                continue;
+
+            if (retAssaults == null)
+                retAssaults = new List<Region>();
+
+            retAssaults.Add(r);
+        }
+
+        return retAssaults;
     }
 
     /// <summary>

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Texture2DExtensions;
 
 [RequireComponent(typeof(CanvasGroup))]
 public class GUIFileBrowser : MonoBehaviour

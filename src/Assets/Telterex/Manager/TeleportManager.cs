@@ -24,7 +24,7 @@ public class TeleportManager : MonoBehaviour
     private Map map;
     private bool zoomToDestinationDone;
 
-    public void Init(Reinforcement tp, CommonDelegates.VoidDelegate callback, GUITextArrowButton button, UnitStackContainerView container)
+    public void Init(Reinforcement tp, CommonDelegates.VoidDelegate callback = null, GUITextArrowButton button = null, UnitStackContainerView container = null)
     {
         sc = GM.sc;
         map = GM.gameScene.map;

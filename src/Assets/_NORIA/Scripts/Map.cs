@@ -747,13 +747,13 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
         }
     }
 
-    public void setExclusiveAllowedMovingDomain(DomainType domain, bool updateRegionViews)
+    public void setExclusiveAllowedMovingDomain(DomainType domain, bool updateRegionViews = true)
     {
         clearAllowedMovingDomain(false);
         setAllowedMovingDomain(domain, updateRegionViews);
     }
 
-    public void clearAllowedMovingDomain(bool updateRegionViews)
+    public void clearAllowedMovingDomain(bool updateRegionViews = true)
     {
         allowedMovingDomain = DomainType.None;
         if (updateRegionViews)
@@ -821,7 +821,7 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
 
     private int debugAIProfilesIndex = -1;
 
-    public void setUserInteractions(bool allowed, bool clearRegionState = true)
+    public void setUserInteractions(bool allowed = true, bool clearRegionState = true)
     {
         if (!allowed)
         {
@@ -1193,8 +1193,8 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
             }
             view.setRegion(region);
 
-            region.setBlockade(SiegeRules.VerifyBlockade(region));
-            region.setSiege(SiegeRules.IsInSiege(region, GM.sc));
+            PhaseSiege.SetBlockade(region, SiegeRules.VerifyBlockade(region));
+            PhaseSiege.SetSiege(region, SiegeRules.IsInSiege(region, GM.sc));
 
             GM.sc.updateBattleStatus(region, true);
 
@@ -2083,7 +2083,7 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
         return new Vector3(camCentre.x + deltaX, camCentre.y + deltaY, camCentre.z);
     }
 
-    public void fitCamera(float xMin, float xMax, float yMin, float yMax, float margin)
+    public void fitCamera(float xMin, float xMax, float yMin, float yMax, float margin = 0.1f)
     {
         Vector3 targetCenter = new Vector3(
             (xMin + xMax) / 2,
@@ -2157,7 +2157,7 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
         _updateFOW(true, false, movingStack, movingView, curStackRegion, nextStackRegion);
     }
 
-    public void updateFOW(bool withFade)
+    public void updateFOW(bool withFade = true)
     {
         if (GM.players.noLocalFOWPlayer)
             return;

@@ -884,7 +884,7 @@ public static class SharedData
     /// </summary>
     /// <param name="state">Target State for cursor</param>
     /// <param name="autoMove">Is the owner of the playable unit automove activated</param>
-    public static void updateCursor(RegionState? state, bool autoMove, bool fusion = false)
+    public static void updateCursor(RegionState? state, bool autoMove = false, bool fusion = false)
     {
         if (!state.HasValue)
         {

@@ -6,10 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using LOH;
 using Core;
-using Core.Events;
-using Sequencer;
 using Com.LuisPedroFonseca.ProCamera2D;
 using PELSARAEngine;
 using PELSARA;
@@ -1046,7 +1043,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         anchorTransform.DOPath(path, 1f).OnComplete(OnMovementEnd);
     }
 
-    public void MoveGameObject(Vector3 pos, MovementType movementType)
+    public void MoveGameObject(Vector3 pos, MovementType movementType = MovementType.SingleMove)
     {
         if (this == null || destroyed || anchorTransform == null)
         {
@@ -1276,7 +1273,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         return Move(GM.regions.viewsForRegions(regionPath), tryFusion, finalPos, onEndMove);
     }
 
-    public Dictionary<RegionView, UnitStack> MoveToOrigin(bool autoResetVirtualLoads, CommonDelegates.UnitRegionViewBoolDelegate onEndMove = null)
+    public Dictionary<RegionView, UnitStack> MoveToOrigin(bool autoResetVirtualLoads = false, CommonDelegates.UnitRegionViewBoolDelegate onEndMove = null)
     {
         var result = new Dictionary<RegionView, UnitStack>();
         if (destroyed || unitCount == 0)
@@ -1993,7 +1990,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         Remove(new UnitStack(units));
     }
 
-    public RegionAnchorUnitView OutOfTransport(DomainType domain, bool excludeImmobile)
+    public RegionAnchorUnitView OutOfTransport(DomainType domain, bool excludeImmobile = false)
     {
         UnitStack out0;
         if (domain == DomainType.Air)

@@ -468,7 +468,7 @@ public class UnitStackViewer: MonoBehaviour, IPointerEnterHandler, IPointerExitH
 			Region r = GM.regions.regionWith (stack [0]);
 			NationSide side = GM.nationSides.sideFor (stack);
 
-			browseRegionButton.init (side, r);
+			browseRegionButton.init (side, r, stack.mainMoveDomain);
 		}
 
 		updateSize ();
@@ -587,7 +587,7 @@ public class UnitStackViewer: MonoBehaviour, IPointerEnterHandler, IPointerExitH
 		}
 	}
 
-	public void designateUnit(Unit unit, bool state)
+	public void designateUnit(Unit unit, bool state = false)
 	{
 		if (unitStackCtnrSelectedView != null)
 		{

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Android;
 
 public class SetNumberOfRoundsEffect : GameEventEffect
 {

@@ -2,7 +2,6 @@ using System.Collections;
 
 using DG.Tweening;
 
-using MeldeRen;
 
 using Sirenix.OdinInspector;
 
@@ -441,7 +440,7 @@ namespace CardsAnim
 				GotoBaseSmooth(callback);
 		}
 
-		public void SetDestination(Vector3 pos, Vector3 scale, Quaternion rot, bool initiateMove, TweenCallback callback = null)
+		public void SetDestination(Vector3 pos, Vector3 scale, Quaternion rot, bool initiateMove = true, TweenCallback callback = null)
 		{
 			this.destinationPos = pos;
 			this.destinationScale = scale;

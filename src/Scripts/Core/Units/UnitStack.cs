@@ -1313,6 +1313,14 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 		combats = null;
 	}
 
+	//! \brief Copy of the stack in display order: main leader, other leaders, supports, then combat units
+	public UnitStack orderForGUI()
+	{
+		UnitStack ordered = new UnitStack(this);
+		ordered.sortByLeader();
+		return ordered;
+	}
+
 	//! \brief Sort by ascending/descending morale
 	// UnitStack with all units of ownStack sorted by morale (descending order)
 	public UnitStack sortByMoral(bool ascending = true)
@@ -1842,7 +1850,7 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 	}
 
 	//! \brief Get the unit in front : the first that has the specified move domain, all domains in default mode
-	public string iconMain(DomainType moveDomain)
+	public string iconMain(DomainType moveDomain = DomainType.None)
 	{
 		Unit u = frontUnit(moveDomain);
 		if (u != null)

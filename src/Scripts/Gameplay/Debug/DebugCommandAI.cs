@@ -162,7 +162,7 @@ public static class DebugCommandAI
         if (parameters == null)
             return new DebugCommandDefs.CommandResult("No command", LogType.Error);
 
-        GM.sceneLoader.pushScene(SharedData.sceneNameGUIAIConfigPath, cleanStack: true);
+        GM.sceneLoader.pushScene(SharedData.sceneNameGUIAIConfigPath);
 
         return new DebugCommandDefs.CommandResult("Show AI path finding config window OK ", LogType.Log);
     }

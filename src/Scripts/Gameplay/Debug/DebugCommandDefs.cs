@@ -27,7 +27,7 @@ public static class DebugCommandDefs
     // the result of the command is now a struct and not a delegate
     public struct CommandResult
     {
-        public CommandResult(string message, LogType logType, string result = "")
+        public CommandResult(string message, LogType logType = LogType.Error, string result = "")
         {
             this.message = message;
             this.logType = logType;

@@ -189,7 +189,7 @@ public class GUITextArrowButton : MonoBehaviour
         }
     }
 
-    public void show(bool active, bool activateAutoPass = true)
+    public void show(bool active = true, bool activateAutoPass = true)
     {
         gameObject.SetActive(active);
 

@@ -132,7 +132,7 @@ public class GlobalManager : MonoSingleton<GlobalManager>
         this.model.loadingGame = false;
     }
 
-    public void launchSavedGame(ScenarioModel s, bool launchGameScene)
+    public void launchSavedGame(ScenarioModel s, bool launchGameScene = true)
     {
         this.model.loadingGame = true;
         bool result = this.scenarioCtrl.loadNewScenario(s.baseDirPath);

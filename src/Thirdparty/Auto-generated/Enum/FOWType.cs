@@ -2,5 +2,6 @@ public enum FOWType
 {
 	None,
 	StacksStructuresRegions,
-	StacksStructures
+	StacksStructures,
+	ShowDisplay = None
 }

@@ -4,5 +4,6 @@ public enum LeaderRankType
 	Star_1,
 	Star_2,
 	Star_3,
-	Monarch
+	Monarch,
+	Star_4 = Monarch
 }

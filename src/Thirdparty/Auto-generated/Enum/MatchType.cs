@@ -2,5 +2,8 @@ public enum MatchType
 {
 	Local,
 	Email,
-	Online
+	Online,
+	StandAlone = Local,
+	Solo = Local,
+	Hotseat = Local
 }

@@ -148,5 +148,18 @@ public enum ModificatorEffectType
 	UnitProdCostSet,
 	UnlimitedMove,
 	VirtualArtilleryUnits,
-	VoluntaryRetreatCFModifier
+	VoluntaryRetreatCFModifier,
+	MultiStackAttack = RegionMultiStackAttack,
+	MultiStackLateStackIgnoreRound = RegionMultiStackAttackLateSkip,
+	BattleExtraStepLossesOnlyRuleBased = BattleExtraStepLossesConditional,
+	BattleAttackChangeAir = CardAirCFModifier,
+	BattleAttackChangeLand = CardLandCFModifier,
+	BattleAttackChangeSea = CardSeaCFModifier,
+	BattleAttackChangeSpace = CardSpaceCFModifier,
+	BattleFirstRoundAttackChangeAir = CardAirCFModifierMainRound,
+	BattleFirstRoundAttackChangeLand = CardLandCFModifierMainRound,
+	BattleFirstRoundAttackChangeSea = CardSeaCFModifierMainRound,
+	BattleFirstRoundAttackChangeSpace = CardSpaceCFModifierMainRound,
+	ToggleOneWay = OneWayConnectionEnabled,
+	ToggleTwoWays = OneWayConnectionDisabled
 }

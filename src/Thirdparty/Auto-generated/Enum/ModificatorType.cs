@@ -3,5 +3,6 @@ public enum ModificatorType
 	None,
 	Bonus,
 	Malus,
-	Alteration
+	Alteration,
+	Neutral = None
 }

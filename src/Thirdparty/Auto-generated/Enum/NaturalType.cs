@@ -8,5 +8,7 @@ public enum NaturalType
 	Strait,
 	LittleRiver,
 	BigRiver,
-	Sea
+	Sea,
+	Normal = None,
+	NONE = None
 }

@@ -2,5 +2,6 @@ public enum PlayerType
 {
 	Computer,
 	Human,
-	Disabled
+	Disabled,
+	AI = Computer
 }

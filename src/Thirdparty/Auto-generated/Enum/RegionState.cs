@@ -53,5 +53,6 @@ public enum RegionState
 	DropRefused,
 	ProductionAccepted,
 	ProductionAcceptedButImpossible,
-	ProductionRefused
+	ProductionRefused,
+	MoveStackSelected = MoveSelectedPass
 }

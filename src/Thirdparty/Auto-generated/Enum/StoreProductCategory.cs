@@ -10,5 +10,6 @@ public enum StoreProductCategory
 	Product_WorldWars,
 	Product_Modern,
 	Product_MyScenarios,
-	Product_All
+	Product_All,
+	All = Product_All
 }

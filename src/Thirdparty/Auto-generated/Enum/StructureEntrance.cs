@@ -6,5 +6,6 @@ public enum StructureEntrance
 	Full,
 	WrongSide,
 	AlreadyInside,
-	AccessClosed
+	AccessClosed,
+	Accepted = Ok
 }

@@ -2,5 +2,6 @@ public enum UIHighlightPathEndpoint
 {
 	RegionCenter,
 	FreeStackAnchor,
-	SpecifiedUnit
+	SpecifiedUnit,
+	NoAnchor = RegionCenter
 }

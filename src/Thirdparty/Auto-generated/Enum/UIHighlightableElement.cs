@@ -4,5 +4,6 @@ public enum UIHighlightableElement
 	CardBuyButton,
 	ReplacementBuyButton,
 	PurchasableUnit,
-	MobileUnit
+	MobileUnit,
+	Region
 }

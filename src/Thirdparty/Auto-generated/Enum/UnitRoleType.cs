@@ -6,5 +6,6 @@ public enum UnitRoleType
 	Artillery,
 	Fighter,
 	Raider,
-	Transport
+	Transport,
+	Unknown = None
 }

@@ -25,7 +25,7 @@ public static class ACHM
     {
         return MonoSingleton<AchievementManager>.Instance.setAchievementStat(statName, value);
     }
-    public static bool add(AchievementStatType statName, int value)
+    public static bool add(AchievementStatType statName, int value = 1)
     {
         return MonoSingleton<AchievementManager>.Instance.addToAchievementStat(statName, value);
     }

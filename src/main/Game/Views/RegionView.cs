@@ -60,7 +60,9 @@ public class RegionView : MonoBehaviour
     {
         None,
         Aerial,
-        Other
+        Other,
+        StackingAerial = Aerial,
+        StackingGround = Other
     }
     private ShownStackingInfo currentShownStackingInfo = ShownStackingInfo.None;
     #endregion
@@ -527,7 +529,7 @@ public class RegionView : MonoBehaviour
 		setBaseColor(Color.white);
     }
 
-    public void showSideColor(bool state)
+    public void showSideColor(bool state = true)
     {
         sideColorOn = state;
         updateColor();
@@ -1015,7 +1017,7 @@ public class RegionView : MonoBehaviour
 
 				if (forceShowStacks)
 					if (view is RegionAnchorUnitView)
-						((RegionAnchorUnitView)view).show();
+						((RegionAnchorUnitView)view).show(true, false);
 			}
 		}
 	}
@@ -1803,7 +1805,7 @@ public class RegionView : MonoBehaviour
 	#endregion
 
 	#region LOOT
-	public RegionAnchorUnitView outOfStructure(DomainType domain, bool excludeImmobile)
+	public RegionAnchorUnitView outOfStructure(DomainType domain = DomainType.All, bool excludeImmobile = false)
 	{
 		var structView = structureView();
 		if (structView == null)
@@ -1811,7 +1813,7 @@ public class RegionView : MonoBehaviour
 		return structView.outOfStructure(domain, excludeImmobile);
 	}
 
-	public RegionAnchorUnitView outOfStructure(UnitStack stack, bool excludeImmobile)
+	public RegionAnchorUnitView outOfStructure(UnitStack stack, bool excludeImmobile = false)
 	{
 		var structView = structureView();
 		if (structView == null)
@@ -1875,7 +1877,7 @@ public class RegionView : MonoBehaviour
 	/// </summary>
 	/// <param name="domain"> </param>
 	/// <param name="excludeImmobile"> </param>
-	public void outOfTransport(DomainType domain, bool excludeImmobile)
+	public void outOfTransport(DomainType domain, bool excludeImmobile = false)
 	{
 		if (domain == DomainType.None)
 			return;
@@ -1939,7 +1941,7 @@ public class RegionView : MonoBehaviour
     /// <summary>
     /// Splits the stack, but if the split has crossed the whole stack, returns null
     /// </summary>
-    public RegionAnchorUnitView split(UnitStack newStack, Vector3 positionDelta, bool keepPunchAnim)
+    public RegionAnchorUnitView split(UnitStack newStack, Vector3 positionDelta, bool keepPunchAnim = false)
     {
         var fromView = unitViewFor(newStack);
         if (fromView is null)

@@ -74,7 +74,7 @@ public class GameSceneManager : MonoBehaviour
 				// Load game file whether it be standalone or by scenario		 
 				if (ScenarioController.loadScenarioFile(
 					SystemUtil.combinePath(PathGameData.PathToSaveDir(saveToLoad)
-						, PathGameData.ScenarioDataFileName), true, ref sm))
+						, PathGameData.ScenarioDataFileName), true, out sm))
 				{
 					ScenarioModel usm = GM.sc[sm.name];
 					if (usm != null)
@@ -82,7 +82,7 @@ public class GameSceneManager : MonoBehaviour
 						sm.baseDirPath = usm.baseDirPath;
 					}
 
-					MonoSingleton<GlobalManager>.Instance.launchSavedGame(sm);
+					MonoSingleton<GlobalManager>.Instance.launchSavedGame(sm, false);
 				}
 				else
 				{
@@ -98,7 +98,7 @@ public class GameSceneManager : MonoBehaviour
 				GM.sc.updateLocalization();
 				GM.sc.loadNewPlayersSides(true);
 				GM.sc.loadNewGame();
-				MonoSingleton<GlobalManager>.Instance.onScenarioDataLoaded(false);
+				MonoSingleton<GlobalManager>.Instance.onScenarioDataLoaded(false, false);
 			}
 
 			GM.sc.initCurrentPlayer();

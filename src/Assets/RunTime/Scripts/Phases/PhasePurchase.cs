@@ -365,7 +365,7 @@ public class PhasePurchase : Phase
 	}
 
 	public void AddBoughtCard(
-		int count)
+		int count = 1)
 	{
 		BoughtCards += count;
 		if (BoughtCards < 0)
@@ -375,7 +375,7 @@ public class PhasePurchase : Phase
 	}
 
 	public void RemoveBoughtCard(
-		int count)
+		int count = 1)
 	{
 		BoughtCards -= count;
 		if (BoughtCards < 0)
@@ -393,7 +393,7 @@ public class PhasePurchase : Phase
 	}
 
 	public void AddRepair(
-		int count)
+		int count = 1)
 	{
 		BoughtReplacements += count;
 		if (BoughtReplacements < 0)
@@ -403,7 +403,7 @@ public class PhasePurchase : Phase
 	}
 
 	public void RemoveRepair(
-		int count)
+		int count = 1)
 	{
 		BoughtReplacements -= count;
 		if (BoughtReplacements < 0)

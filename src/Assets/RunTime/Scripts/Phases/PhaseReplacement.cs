@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System.Text;
-using LoopType = RegionController.LoopType;
 
 public class PhaseReplacement : Phase
 {

@@ -89,7 +89,7 @@ public class GameEventEffectValueChange
     /// </summary>
     /// <returns>The modificator value.</returns>
     /// <param name="originalValue">Original value.</param>
-    public int getModificatorValue(int originalValue)
+    public int getModificatorValue(int originalValue = 0)
     {
         return getResultingValue(originalValue) - originalValue;
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Code.GameCore.DataContracts.World;
 
 [Serializable]
 public struct Modificator
@@ -217,7 +216,7 @@ public struct Modificator
         this.value = newValue;
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
     {
         effect = effectType;
         this.value = value;
@@ -235,7 +234,7 @@ public struct Modificator
         turn = GM.currentScenario?.currentTurn ?? -1;
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, CoreModel originObject, List<Guid> refIds, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, CoreModel originObject, List<Guid> refIds, bool isInternal = false)
     {
         effect = effectType;
         this.value = value;
@@ -253,7 +252,7 @@ public struct Modificator
         turn = GM.currentScenario?.currentTurn ?? -1;
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, CoreModel originObject, List<Guid> refIds, List<string> enums, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, CoreModel originObject, List<Guid> refIds, List<string> enums, bool isInternal = false)
     {
         effect = effectType;
         this.value = value;
@@ -271,40 +270,40 @@ public struct Modificator
         turn = GM.currentScenario?.currentTurn ?? -1;
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, bool value, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, bool value, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, value ? 1 : 0, phaseType, originObject, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, phaseType, originObject, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, float value, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, float value, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, phaseType, originObject, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, bool value, GamePhaseType phaseType, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, bool value, GamePhaseType phaseType, bool isInternal = false)
         : this(effectType, type, duration, description, value ? 1 : 0, phaseType, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, GamePhaseType phaseType, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, GamePhaseType phaseType, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, phaseType, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, float value, GamePhaseType phaseType, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, float value, GamePhaseType phaseType, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, phaseType, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, GamePhaseType phaseType, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, phaseType, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, bool value, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, bool value, bool isInternal = false)
         : this(effectType, type, duration, description, value ? 1 : 0, GamePhaseType.None, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value = 0, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, GamePhaseType.None, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, float value, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, float value, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, GamePhaseType.None, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, double value, bool isInternal = false)
         : this(effectType, type, duration, description, (double)value, GamePhaseType.None, null, isInternal) { }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, List<Guid> refIds, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, List<Guid> refIds, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, 0f, phaseType, originObject, isInternal)
     {
         if (refIds != null)
@@ -313,7 +312,7 @@ public struct Modificator
         }
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, 0f, phaseType, originObject, isInternal)
     {
         if (strings != null)
@@ -322,7 +321,7 @@ public struct Modificator
         }
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, List<Guid> refIds, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, List<Guid> refIds, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, 0f, phaseType, originObject, isInternal)
     {
         if (refIds != null)
@@ -336,7 +335,7 @@ public struct Modificator
         }
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, List<Guid> refIds, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, List<Guid> refIds, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, value, phaseType, originObject, isInternal)
     {
         if (refIds != null)
@@ -345,7 +344,7 @@ public struct Modificator
         }
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, value, phaseType, originObject, isInternal)
     {
         if (strings != null)
@@ -354,7 +353,7 @@ public struct Modificator
         }
     }
 
-    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, List<Guid> refIds, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal)
+    public Modificator(ModificatorEffectType effectType, ModificatorType type, ModificatorDurationType duration, string description, int value, List<Guid> refIds, List<string> strings, GamePhaseType phaseType, CoreModel originObject, bool isInternal = false)
         : this(effectType, type, duration, description, value, phaseType, originObject, isInternal)
     {
         if (refIds != null)

@@ -389,7 +389,7 @@ public class MovementManager
             ShowSelectStateMessage(regionView.region, moveDomain);
     }
 
-    public string EndPlanningMove(Region destinationRegion, Vector3 finalPosition, bool localIgnoreStacking)
+    public string EndPlanningMove(Region destinationRegion, Vector3 finalPosition, bool localIgnoreStacking = false)
     {
         if (!isBuildingMove || !stackAtRest)
         {

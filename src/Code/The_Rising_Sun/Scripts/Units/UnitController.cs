@@ -229,14 +229,14 @@ public class UnitController : CoreController, IEnumerable<Unit> {
 	}
 
 	// Note that Unit parameter can be null (direct param check for no debug mode)
-	public void KillUnit(Unit unit, UnitDamageCause cause, Guid contextEntityId, bool ignoreDeathForBattleMorale = false) {
+	public void KillUnit(Unit unit, UnitDamageCause cause, Guid contextEntityId = default(Guid), bool ignoreDeathForBattleMorale = false) {
 		if (unit == null) return;
 		unit.SetDead();
 		if (unit.IsDead) ManageDeadUnit(unit, cause, contextEntityId, ignoreDeathForBattleMorale);
 	}
 
 	// Note that UnitStack parameter can be null (direct param check for no debug mode)
-	public void KillStack(UnitStack unitStack, UnitDamageCause cause, Guid contextEntityId, bool ignoreDeathForBattleMorale = false) {
+	public void KillStack(UnitStack unitStack, UnitDamageCause cause, Guid contextEntityId = default(Guid), bool ignoreDeathForBattleMorale = false) {
 		Debug.Log(TextUtil.toColor(string.Format("Killing Stack {0} cause={1}", unitStack, cause), TextUtil.TextColorType.purple));
 		if (Util.isNullOrEmpty(unitStack)) return;
 
@@ -251,7 +251,7 @@ public class UnitController : CoreController, IEnumerable<Unit> {
 		if (unit == null) return 0;
 
 		var combat = cause == UnitDamageCause.Combat;
-		var substractedSteps = unit.TakeHit(count, combatStepBonus: combat);
+		var substractedSteps = unit.TakeHit(count, combat);
 
 		var di = new UnitDamageInfo(unit, GM.sc.CurrentTurn, GM.currentPhase.type, cause, contextEntityId, count, unit.IsDead);
 		unit.LastDamageInfo = di;

@@ -84,7 +84,7 @@ public class ForbidDomainMovesEffect : GameEventEffect
         {
             // Create list
             var mods = new ModificatorList();
-            Modificator mod = null;
+            Modificator mod = default;
             modifiedModels = new List<NationSide>();
             for (var i = 0; i < domains.Count; i++)
             {
@@ -118,7 +118,7 @@ public class ForbidDomainMovesEffect : GameEventEffect
         else // Affects regions with certain locomotion type
         {
             var mods = new ModificatorList();
-            Modificator mod = null;
+            Modificator mod = default;
             List<Guid> sideIds;
             if (targetSide == null)
             {

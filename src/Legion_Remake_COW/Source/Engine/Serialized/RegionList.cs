@@ -34,6 +34,7 @@ public class RegionList : IEnumerable
 	public int Count {
 		get { return pRegions == null ? 0 : pRegions.Count; }
 	}
+	public int count { get { return Count; } }
 
 	#endregion
 

@@ -440,7 +440,7 @@ namespace CardsAnim
         /// <param name="source">Source hand</param>
         /// <param name="cv">Card to take from the source hand and place in this one</param>
         /// <param name="flip">Flip the card as it is taken if true (otherwise do not change the state of the card)</param>
-        public bool TakeCard<T>(CardsHand source, CardView cv, bool flip, TweenCallback callback) where T : CardState
+        public bool TakeCard<T>(CardsHand source, CardView cv, bool flip = false, TweenCallback callback = null) where T : CardState
         {
             if (cv == null || source == null || !source.cards.Contains(cv))
             {
@@ -981,7 +981,7 @@ namespace CardsAnim
             targetCard.CurrentState = new CSWaitForCollect(targetCard);
         }
 
-        public void onCollectCard(CardView targetCard)
+        public void onCollectCard(CardView targetCard = null)
         {
             if (!canDraw)
                 return;
@@ -1170,7 +1170,7 @@ namespace CardsAnim
         /// <summary>
         /// Shows the hangd.
         /// </summary>
-        public void show(bool _autoHide, TweenCallback callback = null)
+        public void show(bool _autoHide = true, TweenCallback callback = null)
         {
             if (!gameObject.activeSelf)
                 gameObject.SetActive(true);

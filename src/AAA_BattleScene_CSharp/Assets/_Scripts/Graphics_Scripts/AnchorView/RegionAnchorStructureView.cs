@@ -495,7 +495,7 @@ public class RegionAnchorStructureView : RegionAnchorView, IDropHandler, IToolti
     }
 
     // Show a portion of the structure's units out of it and return the anchor view for that stack
-    public RegionAnchorUnitView outOfStructure(DomainType domain, bool excludeImmobile)
+    public RegionAnchorUnitView outOfStructure(DomainType domain, bool excludeImmobile = false)
     {
         if(domain == DomainType.None) { return null; }
 
@@ -929,7 +929,7 @@ public class RegionAnchorStructureView : RegionAnchorView, IDropHandler, IToolti
             sm.Add(fromRegion.region);
         }
 
-        return MovementRules.CalculateMoveState(regionView.region, sm, movingStack, isSimulatedMove : true);
+        return MovementRules.CalculateMoveState(regionView.region, sm, movingStack, showState : false);
     }
     /* Fake movement state simulation END */
     /**************************************/

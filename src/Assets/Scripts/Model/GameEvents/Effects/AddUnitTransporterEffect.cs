@@ -42,7 +42,7 @@ public class AddUnitTransporterEffect : GameEventEffect
     {
         if (sc == null || this.side == (NationSide)null || this.side != this.evt.Side || (ListUtil.isNullOrEmpty((IList)this.transporters) || this.destination == null) || this.destination.type == LocationType.Stacks || this.destination.count(sc.Regions, this.side) < 1)
             return false;
-        return new Reinforcement((GameEventEffect)this, sc.CurrentTurn, sc.Regions, this.evt).CanBeApplied(sc, false, 0);
+        return new Reinforcement(this, sc.CurrentTurn, sc.Regions, this.evt).CanBeApplied(sc, false, 0);
     }
 
     protected override List<GEEFeedback> applyImpl(

@@ -189,7 +189,7 @@ public class ReviveUnitsEffect : GameEventEffect
     {
         List<GEEFeedback> geeFeedbackList = new List<GEEFeedback>();
         if (new UnitStack(this.targets as List<Unit>).reconstructibleUnits().count > 0)
-            this.reinforcement = new Reinforcement((GameEventEffect)this, sc.Current.currentTurn, this.evt);
+            this.reinforcement = new Reinforcement(this, sc.Current.currentTurn, this.evt);
         else
             this.reinforcement = (Reinforcement)null;
         if (this.putReducedUnitsFaceUp)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WCS;
 using System.Collections.Generic;
 
 public class GUIPhasePreAerialBattle : GUIScene {

@@ -145,7 +145,7 @@ public class ScenarioEventController : CoreController {
     /// <summary>
     /// Callback called when scenario controller send us a new phase change signal
     /// </summary>
-    public void OnNewPhaseStarted(CommonDelegates.VoidDelegate callback, BattleController bc) {
+    public void OnNewPhaseStarted(CommonDelegates.VoidDelegate callback, BattleController bc = null) {
         
         onNewPhaseProcessed = callback;
         currentBattle = bc;

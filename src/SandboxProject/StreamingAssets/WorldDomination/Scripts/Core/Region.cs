@@ -901,7 +901,7 @@ public class Region : CoreModel, IModifiable
 		}
 	}
 
-	public bool isSupplySourceFor(NationSide side)
+	public bool isSupplySourceFor(NationSide side = null)
 	{
 		RegionAnchorSupply tAS = supplySource;
 		return tAS != null && (side == null || tAS.isAllowed(side));
@@ -2003,7 +2003,7 @@ public class Region : CoreModel, IModifiable
 		connections = cList.ToArray();
 	}
 	
-	public List<RegionConnection> connectionsWith(LocomotionType type, NationSide movingSide)
+	public List<RegionConnection> connectionsWith(LocomotionType type, NationSide movingSide = null)
 	{
 		List<RegionConnection> retVal = new List<RegionConnection>();
 		int cCount = connectionsCount;
@@ -2478,7 +2478,7 @@ public class Region : CoreModel, IModifiable
 		updateNationFlag();
 		return tRes;
 	}
-	public static List<Unit> filterUnits(RegionList regions, List<Unit> units, bool inclStructure)
+	public static List<Unit> filterUnits(RegionList regions, List<Unit> units, bool inclStructure = false)
 	{
 		if(regions == null || units == null)
 		{
@@ -2509,7 +2509,7 @@ public class Region : CoreModel, IModifiable
 	}
 	
 	
-	public static List<UnitStackList> filterStacks(RegionList regions, List<UnitStackList> stacks, bool inclStructure)
+	public static List<UnitStackList> filterStacks(RegionList regions, List<UnitStackList> stacks, bool inclStructure = false)
 	{
 		if(regions == null || stacks == null)
 		{
@@ -2539,7 +2539,7 @@ public class Region : CoreModel, IModifiable
 		return rList;
 	}
 	
-	public static RegionList filterRegions(RegionList regions, UnitStack units, bool inclStructure)
+	public static RegionList filterRegions(RegionList regions, UnitStack units, bool inclStructure = false)
 	{
 		if(Util.isNullOrEmpty(units))
 		{
@@ -2564,7 +2564,7 @@ public class Region : CoreModel, IModifiable
 		return filteredRegions;
 	}
 	
-	public static RegionList filterRegions(RegionList regions, List<UnitStackList> stacks, bool inclStructure)
+	public static RegionList filterRegions(RegionList regions, List<UnitStackList> stacks, bool inclStructure = false)
 	{
 		if (ListUtil.isNullOrEmpty(stacks))
 		{ return regions; }
@@ -2950,7 +2950,7 @@ public class Region : CoreModel, IModifiable
 		resources = new BasicResources(comRessIncome, comRessVP);
 	
 		anchors.reset(RegionAnchorType.UnitsStack);
-		anchors.fromDictionary(parser);
+		anchors.fromDictionary(parser, fromSave);
 		
 		if(parser.ContainsKey("zone"))
 		{

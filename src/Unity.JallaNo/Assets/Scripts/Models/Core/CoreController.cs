@@ -32,6 +32,8 @@ public abstract class CoreController
         return true;
     }
 
+    protected static System.Guid idFromDictionary(Dictionary<string, object> parser) { return CoreModel.idFromDictionary(parser); }
+
     public virtual void updateIdModels(ScenarioController sc, bool fromSave)
     {
     }

@@ -245,7 +245,7 @@ public class PhaseSiege : Phase
     #endregion
 
     #region Static Methods (Iconize/Siege)
-    public static bool hasSiege(Region region, bool withModificators)
+    public static bool hasSiege(Region region, bool withModificators = true)
     {
         if (region == null) return false;
         RegionAnchorStructure structure = region.structuresAnchor;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using System;
-using BattleDudes.Managers;
 
 public class CameraManager : MonoSingleton<CameraManager>
 {

@@ -1,4 +1,3 @@
-using cm.common.util;
 using System.Collections.Generic;
 using System.Linq;
 

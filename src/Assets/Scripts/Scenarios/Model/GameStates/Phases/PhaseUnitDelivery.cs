@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using cm.common.gui;
-using cm.common.util;
 using UnityEngine;
 
 /// <summary>

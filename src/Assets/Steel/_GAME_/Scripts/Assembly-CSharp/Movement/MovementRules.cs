@@ -36,7 +36,7 @@ public static class MovementRules
 		RegionState.MoveSelectedInterceptAndOverstacking, RegionState.MoveSelectedSiege
 	};
 
-	public static RegionState CalculateMoveState(Region destRegion, StackMovement stackMovement, UnitStack movingStack, int scheduledStackingChange, bool showState = true)
+	public static RegionState CalculateMoveState(Region destRegion, StackMovement stackMovement, UnitStack movingStack, int scheduledStackingChange = 0, bool showState = true)
 	{
 		if (stackMovement.count >= 1 && movingStack.moveRange() == 0)
 			return RegionState.MoveSelectedNoMoveLeft;

@@ -91,7 +91,7 @@ public static class EnumTypes
     {
         return (T)Enum.ToObject(typeof(T), v);
     }
-    public static T str2EnumType<T>(string v, T defaultVal) where T : struct, IConvertible
+    public static T str2EnumType<T>(string v, T defaultVal = default(T)) where T : struct, IConvertible
     {
         try
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using PELSARAEngine;
+using PELSARA;
 
 public class ScenarioMainMenu : PELVABEXMenu {
     [SerializeField]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using PELSARAEngine;
 
 public delegate void VideoTutorialEntryCallback(VideoTutorialEntry entry);

@@ -1,0 +1,10 @@
+public enum AIScenarioTrigger
+{
+	None,
+	RegionConquered,
+	RegionLost,
+	StructureConquered,
+	StructureLost,
+	UnitIsInGame,
+	UnitDeadInGame
+}

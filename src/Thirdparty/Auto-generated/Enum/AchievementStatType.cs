@@ -1,0 +1,11 @@
+public enum AchievementStatType
+{
+	None,
+	StatBattleDone,
+	StatBattleLandWon,
+	StatBattleSeaWon,
+	StatSiegeWon,
+	StatBreathroughDone,
+	StatKilledUnit,
+	StatVP
+}

@@ -1,0 +1,10 @@
+public enum AchievementType
+{
+	None,
+	ACH_EXPLORER,
+	ACH_TRADER,
+	ACH_CONQUISTADOR,
+	ACH_DEALER,
+	ACH_LAS_VEGAS,
+	ACH_CAESAR
+}

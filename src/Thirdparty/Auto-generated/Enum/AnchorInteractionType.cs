@@ -1,0 +1,6 @@
+public enum AnchorInteractionType
+{
+	None,
+	Fusion,
+	Load
+}

@@ -1,0 +1,7 @@
+public enum AttackResultType
+{
+	None,
+	Fail,
+	Hit,
+	CriticalHit
+}

@@ -1,0 +1,7 @@
+public enum BattleDamageType
+{
+	None,
+	StepLoss,
+	Panic,
+	PanicOrStepLoss
+}

@@ -1,0 +1,8 @@
+public enum BattleLogViewType
+{
+	Simple,
+	Hit,
+	Miss,
+	Panic,
+	FriendlyFire
+}

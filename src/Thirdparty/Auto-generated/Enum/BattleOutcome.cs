@@ -1,0 +1,5 @@
+public enum BattleOutcome
+{
+	Victory,
+	Defeat
+}

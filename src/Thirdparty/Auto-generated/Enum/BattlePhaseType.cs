@@ -1,0 +1,12 @@
+public enum BattlePhaseType
+{
+	Start,
+	Losses,
+	Panics,
+	LeaderLoss,
+	Elimination,
+	Rout,
+	Retreat,
+	Pursuit,
+	NoValidTarget
+}

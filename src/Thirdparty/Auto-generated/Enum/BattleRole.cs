@@ -1,0 +1,8 @@
+public enum BattleRole
+{
+	None,
+	Attacker,
+	Defender,
+	Both,
+	NotSet = None
+}

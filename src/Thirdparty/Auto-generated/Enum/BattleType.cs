@@ -1,0 +1,9 @@
+public enum BattleType
+{
+	None,
+	Regular,
+	FortressAssault,
+	AerialInterception,
+	AerialAAInterception,
+	Bombing
+}

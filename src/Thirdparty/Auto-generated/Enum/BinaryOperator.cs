@@ -1,0 +1,6 @@
+public enum BinaryOperator
+{
+	AND,
+	OR,
+	XOR
+}

@@ -1,0 +1,5 @@
+public enum CameraLayer
+{
+	Default = 0,
+	RegionAnchors = 8
+}

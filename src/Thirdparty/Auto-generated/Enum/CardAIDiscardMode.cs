@@ -1,0 +1,6 @@
+public enum CardAIDiscardMode
+{
+	Neutral,
+	Always,
+	Never
+}

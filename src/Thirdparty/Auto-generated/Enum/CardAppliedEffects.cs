@@ -1,0 +1,6 @@
+public enum CardAppliedEffects
+{
+	None,
+	Main,
+	Alternative
+}

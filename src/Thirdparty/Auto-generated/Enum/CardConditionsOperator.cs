@@ -1,0 +1,5 @@
+public enum CardConditionsOperator
+{
+	AllConditions,
+	AnyCondition
+}

@@ -1,0 +1,7 @@
+public enum CardDeckPosition
+{
+	None,
+	Top,
+	Bottom,
+	Random
+}

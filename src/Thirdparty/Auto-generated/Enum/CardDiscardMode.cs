@@ -1,0 +1,6 @@
+public enum CardDiscardMode
+{
+	None,
+	DiscNormal,
+	DiscOneShot
+}

@@ -1,0 +1,6 @@
+public enum CardMainUsage
+{
+	None,
+	Event,
+	Battle
+}

@@ -1,0 +1,7 @@
+public enum CardNotifierState
+{
+	DEFAULT,
+	HIGHLIGHTED,
+	PLAYABLE_FORCED,
+	FORBIDDEN
+}

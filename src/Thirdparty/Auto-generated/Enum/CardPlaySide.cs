@@ -1,0 +1,6 @@
+public enum CardPlaySide
+{
+	SideSelf,
+	SideOpponent,
+	CardSideOnly = SideSelf
+}

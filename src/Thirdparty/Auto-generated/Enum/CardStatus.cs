@@ -1,0 +1,6 @@
+public enum CardStatus
+{
+	None,
+	Active,
+	Inactive
+}

@@ -1,0 +1,8 @@
+public enum ChoiceType
+{
+	NoChoice,
+	RandomChoice,
+	UserChoice,
+	PlayerChoice = UserChoice,
+	Choose = UserChoice
+}

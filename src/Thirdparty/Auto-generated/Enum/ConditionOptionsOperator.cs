@@ -1,0 +1,7 @@
+public enum ConditionOptionsOperator
+{
+	AllOptions,
+	AnyOption,
+	NoneOption,
+	InRange
+}

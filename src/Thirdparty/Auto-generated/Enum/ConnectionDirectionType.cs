@@ -1,0 +1,6 @@
+public enum ConnectionDirectionType
+{
+	None,
+	AToB,
+	BToA
+}

@@ -1,0 +1,7 @@
+public enum ContextInfoWindowPosition
+{
+	Top,
+	Bottom,
+	Left,
+	Right
+}

@@ -1,0 +1,5 @@
+public enum ContextInfoWindowTrigger
+{
+	OnMouseEnter,
+	OnPointerClick
+}

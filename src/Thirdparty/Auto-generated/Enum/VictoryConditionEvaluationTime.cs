@@ -1,0 +1,7 @@
+public enum VictoryConditionEvaluationTime
+{
+	None,
+	EndEachTurnVC,
+	EndSpecifiedTurnsVC,
+	EndGameVC
+}

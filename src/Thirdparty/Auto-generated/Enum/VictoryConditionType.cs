@@ -1,0 +1,10 @@
+public enum VictoryConditionType
+{
+	None,
+	HighestVP,
+	GoalVP,
+	OccupiedZone,
+	EliminatedUnits,
+	TensionIndex,
+	ForcedDraw
+}

@@ -1,0 +1,5 @@
+public enum VisualEffectLayer
+{
+	Back,
+	Front
+}

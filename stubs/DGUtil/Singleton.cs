@@ -1,0 +1,17 @@
+// Stand-in for DG.Util (a Demigiant utility package): the generic singleton accessor the game uses for its bug reporter.
+namespace DG.Util
+{
+	/// <summary>Plain singleton holder: one instance of T, found in the scene or created on first access.</summary>
+	public class Singleton<T> where T : UnityEngine.Component
+	{
+		static T pInstance;
+		public static T Instance
+		{
+			get
+			{
+				if (pInstance == null) pInstance = UnityEngine.Object.FindObjectOfType<T>() ?? new UnityEngine.GameObject(typeof(T).Name).AddComponent<T>();
+				return pInstance;
+			}
+		}
+	}
+}

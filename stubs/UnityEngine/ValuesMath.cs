@@ -1,0 +1,73 @@
+// Stand-in for UnityEngine (Unity engine): Mathf, AnimationCurve and Keyframe.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float NegativeInfinity = float.NegativeInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+
+		public static float Abs(float f) => Math.Abs(f);
+		public static int Abs(int value) => Math.Abs(value);
+		public static float Min(float a, float b) => a < b ? a : b;
+		public static int Min(int a, int b) => a < b ? a : b;
+		public static float Max(float a, float b) => a > b ? a : b;
+		public static int Max(int a, int b) => a > b ? a : b;
+		public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
+		public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
+		public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+		public static float Sqrt(float f) => (float)Math.Sqrt(f);
+		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+		public static float Sin(float f) => (float)Math.Sin(f);
+		public static float Cos(float f) => (float)Math.Cos(f);
+		public static float Floor(float f) => (float)Math.Floor(f);
+		public static float Ceil(float f) => (float)Math.Ceiling(f);
+		public static int FloorToInt(float f) => (int)Math.Floor(f);
+		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		public static int RoundToInt(float f) => (int)Math.Round(f);
+		public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
+		public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+	}
+
+	public struct Keyframe
+	{
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
+
+		public float time { get; set; }
+		public float value { get; set; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		private Keyframe[] pKeys;
+
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			pKeys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
+			Array.Sort(pKeys, (a, b) => a.time.CompareTo(b.time));
+		}
+
+		// Linear interpolation between the surrounding keys, clamped to the first/last key outside their range.
+		public float Evaluate(float time)
+		{
+			if (pKeys.Length == 0) return 0f;
+			if (time <= pKeys[0].time) return pKeys[0].value;
+			for (int i = 1; i < pKeys.Length; i++)
+			{
+				if (time <= pKeys[i].time)
+				{
+					Keyframe a = pKeys[i - 1], b = pKeys[i];
+					float span = b.time - a.time;
+					return span <= 0f ? b.value : a.value + (b.value - a.value) * (time - a.time) / span;
+				}
+			}
+			return pKeys[pKeys.Length - 1].value;
+		}
+	}
+}

@@ -131,7 +131,7 @@ public class LockUnitsEffect : GameEventEffect
             }
             else
             {
-                if (targetChoiceType == AffectedModelsChoiceType.UserChoice)
+                if (targetChoiceType == ChoiceType.UserChoice)
                 {
                     string actionStr = "";
                     if (action == UnitMovementStatus.LockMovement)

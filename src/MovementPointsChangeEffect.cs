@@ -179,7 +179,7 @@ public class MovementPointsChangeEffect : GameEventEffect
             }
             else
             {
-                if (targetChoiceType == AffectedModelsChoiceType.UserChoice)
+                if (targetChoiceType == ChoiceType.UserChoice)
                 {
                     switch (targetType)
                     {

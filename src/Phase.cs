@@ -94,7 +94,7 @@ public abstract class Phase : IModifiable
 
     public virtual bool executeAI(ScenarioController sController, Map map)
     {
-        if (sController == null || map == null || sController.Players.current.playerType != Player.Type.computer)
+        if (sController == null || map == null || sController.Players.current.playerType != PlayerType.Computer)
             return false;
 
         return true;

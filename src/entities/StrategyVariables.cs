@@ -54,7 +54,7 @@ public struct ReinforcementResult {
         destinationRegion = null;
     }
 
-    public ReinforcementResult(UnitStack stack, string destName, Region destRegion, UnitStack previousUnits, UnitStack rejectedUnits, string rejMessage) {
+    public ReinforcementResult(UnitStack stack, string destName, Region destRegion, UnitStack previousUnits, UnitStack rejectedUnits, string rejMessage = null) {
         if (stack == null) {
             isSuccess = false;
             destinationName = null;

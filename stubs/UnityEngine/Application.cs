@@ -208,6 +208,7 @@ namespace UnityEngine
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get { return fullScreenMode != FullScreenMode.Windowed; } set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; } }
 		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
 		public static Resolution[] resolutions
 		{
 			get

@@ -534,7 +534,7 @@ public class GUIPhaseReinforcements : GUIRegionListScene
                         // Add stack to anchor
                         rFreeAnchor.addStack(GM.units, filteredUnits);
 
-                        rView.addAnchorView(rFreeAnchor, true, false, VisualFXType.Creation_Scale_A, SharedData.visualFXCreateUnit).UpdateOpacity(false);
+                        (rView.addAnchorView(rFreeAnchor, true, false, VisualFXType.Creation_Scale_A, SharedData.visualFXCreateUnit) as RegionAnchorUnitView)?.UpdateOpacity(false);
                     }
                 }
                 else
@@ -567,7 +567,7 @@ public class GUIPhaseReinforcements : GUIRegionListScene
                     // Add stack to anchor
                     rFreeAnchor.addStack(GM.units, filteredUnits);
 
-                    rView.createNewAnchorView(rFreeAnchor, true, VisualFXType.Creation_Scale_A, SharedData.visualFXCreateUnit).UpdateOpacity(false);
+                    (rView.createNewAnchorView(rFreeAnchor, true, VisualFXType.Creation_Scale_A, SharedData.visualFXCreateUnit) as RegionAnchorUnitView)?.UpdateOpacity(false);
                 }
 
                 // Pay necessary points if allied (or free if enemy)

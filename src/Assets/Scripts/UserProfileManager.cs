@@ -81,7 +81,7 @@ public class UserProfileManager
         {
             bool state = ParserUtil.GetBoolean(parser, phaseTypes[i].ToString(), true);
 
-            if (!state && phaseTypes[i] != GamePhaseType.Scenario_Load_And_Start)
+            if (!state && phaseTypes[i] != GamePhaseType.None)
             {
                 deactivatedPhases.Add(phaseTypes[i]);
             }

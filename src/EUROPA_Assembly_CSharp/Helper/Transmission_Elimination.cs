@@ -15,7 +15,7 @@ public struct UnitEliminationGains
 	#endregion
 
 	#region constructor
-	public UnitEliminationGains(NationSide side, BasicResources resources) {
+	public UnitEliminationGains(NationSide side, BasicResources resources = null) {
 		this.pSide = side;
 		this.pResources = resources;
 	}

@@ -525,7 +525,7 @@ public class AI_Operation
 
   protected bool isBasicMergeAllowed(Unit leaderTarget, Unit leaderJoining)
   {
-    if (leaderJoining == leaderTarget || leaderJoining.MainMoveDomain != leaderTarget.MainMoveDomain || (leaderTarget.IsTransport || leaderTarget.InsideTransport || (leaderTarget.InsideStructure || !leaderTarget.IsSupplied())) || leaderJoining.LeaderRank >= leaderTarget.LeaderRank && leaderTarget.LeaderRank != LeaderRank.None || !leaderTarget.IsLeader && leaderTarget.MainMoveDomain == DomainType.Land)
+    if (leaderJoining == leaderTarget || leaderJoining.MainMoveDomain != leaderTarget.MainMoveDomain || (leaderTarget.IsTransport || leaderTarget.InsideTransport || (leaderTarget.InsideStructure || !leaderTarget.IsSupplied())) || leaderJoining.LeaderRank >= leaderTarget.LeaderRank && leaderTarget.LeaderRank != LeaderRankType.None || !leaderTarget.IsLeader && leaderTarget.MainMoveDomain == DomainType.Land)
       return false;
     AI_Unit targetAIUnit = this.getAIUnit(leaderTarget);
     AI_Unit joiningAIUnit = this.getAIUnit(leaderJoining);
@@ -560,7 +560,7 @@ public class AI_Operation
     if (regionList.Count > 1)
     {
       regionList.reverse();
-      AI.addOrder(new StackPath(regionList, lastTransportRegion, new UnitStack(leaderAIUnit.transportUnit)), mainMoveDomain == DomainType.Sea ? GamePhaseType.NavalTransport : GamePhaseType.AerialTransport, aiProfileName);
+      AI.addOrder(new StackPath(regionList, lastTransportRegion, new UnitStack(leaderAIUnit.transportUnit)), mainMoveDomain == DomainType.Sea ? GamePhaseType.NavalMovement : GamePhaseType.AerialMovement, aiProfileName);
     }
     return disembarkRegion ?? lastTransportRegion ?? stackPath.firstRegion;
   }

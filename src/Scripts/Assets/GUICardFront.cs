@@ -19,7 +19,7 @@ public class GUICardFront : MonoBehaviour
     public Card card { get; private set; }
     public void setCard(Card c)
     {
-        Scenario s = GM.currentScenario;
+        ScenarioModel s = GM.currentScenario;
         if (c == null)
         {
             return;

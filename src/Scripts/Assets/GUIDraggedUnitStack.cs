@@ -170,7 +170,7 @@ public class GUIDraggedUnitStack : MonoBehaviour
         {
             gameObject.SetActive(true);
         }
-        Scenario scenario = GM.currentScenario;
+        ScenarioModel scenario = GM.currentScenario;
         string graphxPath = scenario.pathToUnitsGraphx(this.stack.iconMain(DomainType.None));
         if ((unitFace != null))
         {
@@ -282,7 +282,7 @@ public class GUIDraggedUnitStack : MonoBehaviour
         {
             return;
         }
-        if (anchor.DropStatus(this, true) == RuleCheckResult.Success_NoMessage)
+        if (anchor.DropStatus(this, true) == AnchorInteractionType.None)
         {
             return;
         }

@@ -142,7 +142,7 @@ public class LocationSelection
 			return 0;
 		}
 	}
-	public UnitStack removeUnitsOutside(UnitStack units, RegionController rc, NationSide side, bool inclStructure)
+	public UnitStack removeUnitsOutside(UnitStack units, RegionController rc, NationSide side, bool inclStructure = false)
 	{
 		if (units == null)
 			return null;
@@ -152,7 +152,7 @@ public class LocationSelection
 			return null;
 		return new UnitStack(outList);
 	}
-	public List<Unit> removeUnitsOutside(List<Unit> units, RegionController rc, NationSide side, bool inclStructure)
+	public List<Unit> removeUnitsOutside(List<Unit> units, RegionController rc, NationSide side, bool inclStructure = false)
 	{
 		if (side == null || units == null)
 			return null;

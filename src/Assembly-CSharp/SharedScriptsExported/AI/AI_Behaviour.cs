@@ -91,7 +91,7 @@ public class AI_Behaviour
     {
         var unitRoleName = PREFIX_ROLE_DEFENSE_TYPE + unit.Role.ToString();
 
-        if (unit.Role == UnitRole.Air && unit.MainMoveDomain == DomainType.Air)
+        if (unit.Role == UnitRoleType.StrategicBomber && unit.MainMoveDomain == DomainType.Air)
         {
             unitRoleName = BOMBER_ROLE_DEFENSE;
         }
@@ -119,7 +119,7 @@ public class AI_Behaviour
         {
             unitRoleName = DECOY_ROLE;
         }
-        else if (unit.Role == UnitRole.Air && unit.MainMoveDomain == DomainType.Air)
+        else if (unit.Role == UnitRoleType.StrategicBomber && unit.MainMoveDomain == DomainType.Air)
         {
             unitRoleName = BOMBER_ROLE;
        

@@ -336,7 +336,7 @@ public class CardController : CoreController
         }
     }
 
-    public CardDeck cardsPlayed(NationSide side, int turn, GamePhaseType phaseType, bool active, bool justPlayed)
+    public CardDeck cardsPlayed(NationSide side, int turn, GamePhaseType phaseType, bool active, bool justPlayed = false)
     {
         if (side == null || cards == null)
         {

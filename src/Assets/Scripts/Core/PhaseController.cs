@@ -285,7 +285,7 @@ public class PhaseController : CoreController
 
 		// If in a PBEM game where a player has won, skip the rest of the phases. Go straight to End Turn
 		if ((previousType == GamePhaseType.Summary) &&
-			(GM.currentScenario.outcomeType != OutcomeType.None) &&
+			(GM.currentScenario.outcomeType != GameOutcomeType.None) &&
 			(GM.currentScenario.match.type == MatchType.Email))
 		{
 			overrideNextPhase = GamePhaseType.EndTurn;
@@ -328,7 +328,7 @@ public class PhaseController : CoreController
 
 		if (
 			(current.type == GamePhaseType.BeginTurn) &&
-			(GM.currentScenario.outcomeType != OutcomeType.None) &&
+			(GM.currentScenario.outcomeType != GameOutcomeType.None) &&
 			(GM.currentScenario.match.type == MatchType.Email)
 		)
 		{

@@ -560,7 +560,7 @@ public class RegionController : CoreController
     /// <param name="side">Size of the</param>
     /// <param name="withModificators">Should search consider siege prevention modificators</param>
     /// <returns>A list of sieged regions</returns>
-    public List<Region> siegeList(NationSide side, bool withModificators)
+    public List<Region> siegeList(NationSide side, bool withModificators = true)
     {
         if (side == null) return null;
 

@@ -30,7 +30,7 @@ public class InfoWindowPropListUnit : MonoBehaviour
         if (moral != null) { moral.set(unit); }
         if (steps != null) { steps.set(unit); }
 
-        if (moveDomains != null && unit.MainMoveDomain.isNot(DomainType.Unknown))
+        if (moveDomains != null && unit.MainMoveDomain != DomainType.None)
         {
             StringBuilder builder = new StringBuilder();
             builder.Append(L.str(LocalTypes.domainTypeLocaString(unit.MainMoveDomain)));

@@ -16,6 +16,6 @@ public class InfoWindowPropUnitCombatDomain : InfoWindowProp
         if (attackValue != null) { attackValue.text = atkValue; }
         if (defenseValue != null) { defenseValue.text = defValue; }
         if (domainIcon != null) { domainIcon.sprite = UIManager.Instance.getDomainIcon(domain); }
-        gameObject.SetActive(!TextUtil.isNullOrEmpty(name) && !TextUtil.isNullOrEmpty(atkValue) && !TextUtil.isNullOrEmpty(defValue) && domain.isNot(DomainType.Unknown));
+        gameObject.SetActive(!TextUtil.isNullOrEmpty(name) && !TextUtil.isNullOrEmpty(atkValue) && !TextUtil.isNullOrEmpty(defValue) && domain != DomainType.None);
     }
 }

@@ -1117,8 +1117,8 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
 
     public void setBackground()
     {
-        int mapWidth = GM.sc.Current.mapWidth;
-        int mapHeight = GM.sc.Current.mapHeight;
+        float mapWidth = GM.sc.Current.mapWidth;
+        float mapHeight = GM.sc.Current.mapHeight;
         background.localScale = new Vector3(mapWidth, mapHeight, 1f);
     }
 
@@ -1139,8 +1139,8 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
 
         if (createWaterPlane)
         {
-            int mapWidth = GM.sc.Current.mapWidth;
-            int mapHeight = GM.sc.Current.mapHeight;
+            float mapWidth = GM.sc.Current.mapWidth;
+            float mapHeight = GM.sc.Current.mapHeight;
             waterPlane.localScale = new Vector3(mapWidth / waterPlaneSize, 1f, mapHeight / waterPlaneSize);
             waterPlane.gameObject.SetActive(true);
         }

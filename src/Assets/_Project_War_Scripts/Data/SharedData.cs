@@ -773,12 +773,12 @@ public static class SharedData
         return "Game_Difficulty_" + (difficulty).ToString();
     }
     #region RegionState related color
-    public static Color colorForState(RegionState state, bool alt = false)
+    public static Color colorForState(this RegionState state, bool alt = false)
     {
         return colorForState(state, Color.white, alt);
     }
 
-    public static Color colorForState(RegionState state, Color baseColor, bool alt = false)
+    public static Color colorForState(this RegionState state, Color baseColor, bool alt = false)
     {
         switch (state)
         {
@@ -1016,7 +1016,7 @@ public static class SharedData
         return aiPurchasePhaseBIVMoveRangeBonus(domain);
     }
     #endregion
-    public static Vector3 toDefaultMoveZ(Vector3 pos)
+    public static Vector3 toDefaultMoveZ(this Vector3 pos)
     {
         return new Vector3(pos.x, pos.y, defaultMoveZ);
     }

@@ -45,7 +45,7 @@ public static class BattleRules
 		if (unit == null || unitRole == BattleRole.None || unitRole == BattleRole.Both)
 			return AttackResultType.None;
 
-		int cf = unit.CombatFactor(combatDomain, unitRole, applyFatigue: true, globCFMalus: 0) + extraModifier;
+		int cf = unit.CombatFactor(combatDomain, unitRole, true, 0) + extraModifier;
 
 		if (cf < 0)
 			cf = 0;

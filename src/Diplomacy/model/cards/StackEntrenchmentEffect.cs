@@ -42,7 +42,7 @@ public class StackEntrenchmentEffect : GameEventEffect
         {
             targets = possibleTargets;
         }
-        else if (targetChoiceType == GameEventEffectTargetChoiceType.Player)
+        else if (targetChoiceType == ChoiceType.UserChoice)
         {
             stackRequest = new StackSelectionRequest(this, possibleTargets as List<UnitStackList>, targetChoice.choosingSide,
                                                      targetChoice.minNumber, targetChoice.maxNumber, getRequestMessage("CardsGUI_SelectTargetStacks"));

@@ -144,7 +144,7 @@ public class TeleportUnitsEffect : GameEventEffect
 			} else {
 				// Check single or group selection
 				if (targetType == GameEventEffectTargetType.Units) {
-					if (targetChoiceType == GameEventEffectTargetChoiceType.Allowed) {
+					if (targetChoiceType == ChoiceType.UserChoice) {
 						tpUnitRequest = new UnitSelectionRequest(this, possibleTargets as List<Unit>, targetChoice.choosingSide,
 						                                         targetChoice.minNumber, targetChoice.maxNumber,
 						                                         getRequestMessage("CardsGUI_SelectTargetUnits", "CardsGUI_TP"), false);
@@ -153,7 +153,7 @@ public class TeleportUnitsEffect : GameEventEffect
 						targets = targetChoice.selectRandomItems<Unit>(possibleTargets as List<Unit>);
 					}
 				} else if (targetType == GameEventEffectTargetType.Stacks) {
-					if (targetChoiceType == GameEventEffectTargetChoiceType.Allowed) {
+					if (targetChoiceType == ChoiceType.UserChoice) {
 						tpStackRequest = new StackSelectionRequest(this, possibleTargets as List<UnitStackList>, targetChoice.choosingSide,
 						                                           targetChoice.minNumber, targetChoice.maxNumber,
 						                                           getRequestMessage("CardsGUI_SelectTargetStacks", "CardsGUI_TP"), false);

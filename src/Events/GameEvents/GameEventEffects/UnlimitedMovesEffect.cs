@@ -39,7 +39,7 @@ public class UnlimitedMovesEffect : GameEventEffect
 
 		if (!targetChoice.needsChoice(possibleTargets.Count)) {
 			targets = possibleTargets;
-		} else if (targetChoiceType == GameEventEffectTargetChoiceType.Allowed) {
+		} else if (targetChoiceType == ChoiceType.UserChoice) {
 			if (targetType == GameEventEffectTargetType.Stacks) {
 				stackRequest = new StackSelectionRequest(this, possibleTargets as List<UnitStackList>, targetChoice.choosingSide, 
 				                                         targetChoice.minNumber, targetChoice.maxNumber,

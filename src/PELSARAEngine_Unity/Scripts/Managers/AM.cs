@@ -6,6 +6,10 @@ public static class AM
     {
         return MonoSingleton<AssetManager>.Instance.loadTexture(path, forceLoadFromFile, cache, false, true, false);
     }
+    public static Texture2D loadTexture(string path, bool forceLoadFromFile = false, bool cache = true, bool compressed = false, bool mipChain = true, bool clamped = false)
+    {
+        return MonoSingleton<AssetManager>.Instance.loadTexture(path, forceLoadFromFile, cache, compressed, mipChain, clamped);
+    }
     public static Sprite loadSprite(string path, bool forceLoadFromFile = false)
     {
         return MonoSingleton<AssetManager>.Instance.loadSprite(path, forceLoadFromFile);

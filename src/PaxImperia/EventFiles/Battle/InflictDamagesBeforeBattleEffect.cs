@@ -26,7 +26,7 @@ public class InflictDamagesBeforeBattleEffect : GameEventEffect
         if (damageType != BattleDamageType.Panic && damageType != BattleDamageType.StepLoss)
             return false;
 
-        BattleRole cRole = (engagedUnitsSelection.targetStack == StackOwner.Self) ? getCardOwnerRole(sc, bc) : getOpponentRole(sc, bc);
+        BattleRole cRole = (engagedUnitsSelection.targetStack == CardPlaySide.SideSelf) ? getCardOwnerRole(sc, bc) : getOpponentRole(sc, bc);
         UnitStack combatUnits = bc.CombatUnits(cRole, true, true);
         if (combatUnits == null)
             return false;
@@ -45,8 +45,8 @@ public class InflictDamagesBeforeBattleEffect : GameEventEffect
         if (bc == null)
             return null;
 
-        NationSide targetSide = (engagedUnitsSelection.targetStack == StackOwner.Self) ? evt.Side : getOpponentSide(sc, bc);
-        NationSide enemySide = (engagedUnitsSelection.targetStack == StackOwner.Self) ? getOpponentSide(sc, bc) : evt.Side;
+        NationSide targetSide = (engagedUnitsSelection.targetStack == CardPlaySide.SideSelf) ? evt.Side : getOpponentSide(sc, bc);
+        NationSide enemySide = (engagedUnitsSelection.targetStack == CardPlaySide.SideSelf) ? getOpponentSide(sc, bc) : evt.Side;
         List<string> refStrs = null;
         if (!ListUtil.isNullOrEmpty(engagedUnitsSelection.domains))
         {
@@ -72,7 +72,7 @@ public class InflictDamagesBeforeBattleEffect : GameEventEffect
         ModificatorEffectType mofEffType = ModificatorEffectType.ForceTargets;
         Modificator mof = new Modificator(mofEffType, ModificatorType.Malus, ModificatorDurationType.NextPhase, getModificatorDesc("CardModificator_IDBB"),
                                           0, nationIds, refStrs, GamePhaseType.None, this, false);
-        BattleRole bRole = (engagedUnitsSelection.targetStack == StackOwner.Self) ? getCardOwnerRole(sc, bc) : getOpponentRole(sc, bc);
+        BattleRole bRole = (engagedUnitsSelection.targetStack == CardPlaySide.SideSelf) ? getCardOwnerRole(sc, bc) : getOpponentRole(sc, bc);
         bc.AddModifier(mof, bRole);
 
         if (damageType == BattleDamageType.StepLoss)

@@ -168,7 +168,7 @@ public class MoraleChangeEffect : GameEventEffect
                 targets = possibleTargets;
             else
             {
-                if (targetChoiceType == TargetChoiceType.PlayerChooses)
+                if (targetChoiceType == ChoiceType.UserChoice)
                 {
                     switch (targetType)
                     {

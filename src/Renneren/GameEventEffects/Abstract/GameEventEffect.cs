@@ -534,8 +534,8 @@ public abstract class GameEventEffect : CoreModel {
   }
 
   #region GameState methods
-  public bool canBeApplied(ScenarioController sc, BattleController bc, GameEventEffectTargetType prevTargetType,
-                           bool delayed, bool reapplying = false) {
+  public bool canBeApplied(ScenarioController sc, BattleController bc = null, GameEventEffectTargetType prevTargetType = GameEventEffectTargetType.None,
+                           bool delayed = false, bool reapplying = false) {
     // No effect in online game
     if (sc == null) {
       return false;

@@ -133,7 +133,7 @@ public class PhaseMessageManager : MonoSingleton<PhaseMessageManager>
     #endregion user actions
 
     #region game start and battle phase start
-    public virtual void displayMessagesOnStart(bool phaseInitialized, CommonDelegates.VoidDelegate callback)
+    public virtual void displayMessagesOnStart(bool phaseInitialized, CommonDelegates.VoidDelegate callback = null)
     {
         //ignore the message effect display at start of battle phase; displayMessagesOnBattlePhaseStart handles it.
         if (GM.currentPhase.type == GamePhaseType.Battle)

@@ -2304,7 +2304,7 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 		for (int i = 0; i < nLen; i++)
 		{
 			Unit unit = pUnits[i];
-			if (unit.ModificatorList != null && unit.PoolStatus == UnitStatusType.None)
+			if (unit.ModificatorList != null && unit.PoolStatus == UnitStatusType.In_Force_Pool)
 			{
 				if (unit.ModificatorList.hasEffect(ModificatorEffectType.UnitDestroyedOnce))
 				{ results.addUnit(unit); }

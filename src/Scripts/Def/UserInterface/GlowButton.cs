@@ -81,7 +81,7 @@ public class GlowButton : MonoBehaviour
         if (state)
         {
             glowImage.color = glowColor1;
-            glowTweener = DOTween.To(() => (glowImage.color), x => (glowImage.color = x), glowColor2, period)
+            glowTweener = DOTween.To(() => (glowImage.color), x => glowImage.color = x, glowColor2, period)
                      .SetLoops(-1, LoopType.Yoyo);
         }
         else

@@ -311,7 +311,7 @@ public class MainMenu : MonoBehaviour
 			GameMatch loadedMatch = new GameMatch(GM.userProfile.lastMatchId, System.Guid.Empty);
 			loadedMatch.type = GM.userProfile.lastMatchType;
 			loadedMatch.name = GM.userProfile.lastMatchName;
-			ScenarioController.loadScenarioFile(SystemUtil.combinePath(PathGameData.PathToSaveDir(GM.userProfile.lastSave, loadedMatch), PathGameData.ScenarioDataFileName, "", ""), true, ref scenario);
+			ScenarioController.loadScenarioFile(SystemUtil.combinePath(PathGameData.PathToSaveDir(GM.userProfile.lastSave, loadedMatch), PathGameData.ScenarioDataFileName, "", ""), true, out scenario);
 
 			// Update baseDirPath to point to the current location of the scenario files.
 			ScenarioModel availableScenario = GM.sc[scenario.name];

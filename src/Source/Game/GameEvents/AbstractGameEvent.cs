@@ -213,7 +213,7 @@ public abstract class AbstractGameEvent : CoreModel {
         return false;
     }
 
-    public bool UpdatePlayableState(ScenarioController sc, BattleController bc, bool ignoreCurrentPlayer) {
+    public bool UpdatePlayableState(ScenarioController sc, BattleController bc = null, bool ignoreCurrentPlayer = false) {
         return UpdatePlayableState(sc, bc, sc.Phases.currentPhaseType, ignoreCurrentPlayer);
     }
 

@@ -372,7 +372,7 @@ public class GameSceneManager : MonoBehaviour
 	{
 		if (hud != null)
 		{
-			GamePhase p = GM.phases.current; 
+			Phase p = GM.phases.current; 
 			if (!p.hideHUD)
 			{
 				if(hud.hidden)
@@ -505,7 +505,7 @@ public class GameSceneManager : MonoBehaviour
 	    highlightRequestEvent?.Invoke(type, args);
     }
 
-	public void cancelHighlight(UIHighlightableElement type, params object[] args)
+	public void cancelHighlight(UIHighlightableElement type = UIHighlightableElement.None, params object[] args)
     {
 		cancelHighlightEvent?.Invoke(type, args);
 	}

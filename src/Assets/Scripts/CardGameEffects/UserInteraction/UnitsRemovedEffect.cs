@@ -72,7 +72,7 @@ public class UnitsRemovedEffect : GameEventEffect
         {
             if (!targetChoice.needsChoice(possibleTargets.Count))
                 targets = possibleTargets;
-            else if (targetChoiceType == TargetChoiceType.PlayerChoice)
+            else if (targetChoiceType == ChoiceType.UserChoice)
             {
                 unitRequest = new UnitSelectionRequest(this, possibleTargets as List<Unit>, targetChoice.choosingSide,
                     targetChoice.minNumber, targetChoice.maxNumber, getRequestMessage("CardsGUI_SelectTargetUnits", "CardsGUI_Remove"), false);

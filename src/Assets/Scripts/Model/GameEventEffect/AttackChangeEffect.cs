@@ -240,7 +240,7 @@ public class AttackChangeEffect : GameEventEffect
 		{
 			if (targetChoice.needsChoice(possibleTargets.Count))
 			{
-				if (targetChoiceType == GameEventEffectTargetChoiceType.InGame)
+				if (targetChoiceType == ChoiceType.UserChoice)
 				{
 					switch (targetType)
 					{

@@ -28,7 +28,7 @@ public class ExtraBattleRollsEffect : GameEventEffect
 		if (engagedUnitsSelection != null)
 		{
 			BattleRole role; 
-			if (engagedUnitsSelection.targetStack == UnitTargetStackType.Owner)
+			if (engagedUnitsSelection.targetStack == CardPlaySide.SideSelf)
 			{
 				role = getCardOwnerRole(sc, bc);
 			}
@@ -66,7 +66,7 @@ public class ExtraBattleRollsEffect : GameEventEffect
 		}
 
 		BattleRole role; 
-		if (engagedUnitsSelection.targetStack == UnitTargetStackType.Owner)
+		if (engagedUnitsSelection.targetStack == CardPlaySide.SideSelf)
 		{
 			role = getCardOwnerRole(sc, bc);
 		}

@@ -112,11 +112,102 @@ public class PhaseEndTurn : Phase
 	// Protected
 
 	/// <summary>
-	/// Évaluation des conditions de victoire et du résultat de la partie
+	/// Évaluation des conditions de victoire et du résultat de la partie, quand le dernier joueur du tour finit et tant
+	/// qu'aucun résultat n'est fixé : conditions de défaite, dernier survivant, conditions de victoire (les prioritaires
+	/// seules si l'une d'elles est remplie), puis au dernier tour, sans vainqueur, match nul des camps encore en jeu
 	/// </summary>
 	protected void evaluateVictoryConditions(ScenarioController sController)
 	{
-		throw new NotImplementedException("End of turn, victory conditions and the end-game screen");
+		ScenarioModel scenario = sController.Current;
+		if (scenario == null || scenario.outcomeType != GameOutcomeType.None || !sController.currentPlayerIsLast())
+			return;
+
+		PlayerController players = sController.Players;
+		VictoryCondition[] conditions = scenario.victoryConditionsArray() ?? new VictoryCondition[0];
+		if (scenario.loosingConditions == null)
+			scenario.loosingConditions = new List<VictoryCondition>();
+		if (scenario.winningConditions == null)
+			scenario.winningConditions = new List<VictoryCondition>();
+
+		foreach (VictoryCondition vc in conditions)
+		{
+			if (vc.outcomeType != PlayerOutcomeType.Loses || !isEvaluatedNow(vc, sController) || !vc.evaluate(sController))
+				continue;
+			scenario.loosingConditions.Add(vc);
+			foreach (NationSide side in vc.sides)
+				players.setPlayerLost(players.with(side));
+		}
+
+		if (players.loosersCount > 0 && players.notLoosingPlayersCount <= 1)
+		{
+			Player[] survivors = players.notLoosingPlayers;
+			if (survivors.Length == 1)
+				players.setPlayerWon(survivors[0]);
+			scenario.outcomeType = (survivors.Length == 1) ? GameOutcomeType.WonLastSurvivor : GameOutcomeType.AllPlayersLost;
+			return;
+		}
+
+		List<VictoryCondition> met = new List<VictoryCondition>();
+		foreach (VictoryCondition vc in conditions)
+		{
+			if (vc.outcomeType == PlayerOutcomeType.Wins && isEvaluatedNow(vc, sController) && vc.evaluate(sController))
+				met.Add(vc);
+		}
+		foreach (VictoryCondition vc in VictoryCondition.getPrioritaryVC(met))
+		{
+			scenario.winningConditions.Add(vc);
+			foreach (NationSide side in vc.sides)
+			{
+				if (isInGame(players.with(side)))
+					players.setPlayerWon(players.with(side));
+			}
+		}
+
+		if (players.winnersCount == 0 && isLastTurnOfGame(sController))
+		{
+			foreach (Player player in players.notLoosingPlayers)
+			{
+				DefaultVictoryCondition vc = new DefaultVictoryCondition();
+				vc.SetSide(player.nationSide);
+				scenario.winningConditions.Add(vc);
+				players.setPlayerWon(player);
+			}
+		}
+
+		int winners = players.winnersCount;
+		if (winners > 0)
+			scenario.outcomeType = (winners == 1) ? GameOutcomeType.Won : GameOutcomeType.Draw;
+	}
+
+	/// <summary>
+	/// Vrai si la condition est évaluée à la fin de ce tour (chaque tour, tours indiqués, dernier
+	/// tour) et concerne un camp encore en jeu
+	/// </summary>
+	protected static bool isEvaluatedNow(VictoryCondition vc, ScenarioController sController)
+	{
+		int turn = sController.Current.currentTurn;
+		switch (vc.evaluationTime)
+		{
+			case VictoryConditionEvaluationTime.EndEachTurnVC:
+				break;
+			case VictoryConditionEvaluationTime.EndSpecifiedTurnsVC:
+				if (turn < vc.evaluationFirstTurn || turn > vc.evaluationLastTurn)
+					return false;
+				break;
+			case VictoryConditionEvaluationTime.EndGameVC:
+				if (!isLastTurnOfGame(sController))
+					return false;
+				break;
+			default:
+				return false;
+		}
+		return vc.sides.Exists(side => isInGame(sController.Players.with(side)));
+	}
+
+	/// <summary>Joueur d'un camp non neutre qui n'a pas perdu</summary>
+	protected static bool isInGame(Player player)
+	{
+		return player != null && !player.hasLost && !player.neutral;
 	}
 
 	protected void clearEndGameGains()

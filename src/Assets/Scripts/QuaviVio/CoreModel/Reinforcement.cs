@@ -1016,7 +1016,7 @@ public class Reinforcement
         this.turnNumber += turns;
     }
 
-    public bool CanBeApplied(ScenarioController sController, bool checkSide, int delay = 0)
+    public bool CanBeApplied(ScenarioController sController, bool checkSide = false, int delay = 0)
     {
         this.canBeApplied = false;
         if (sController == null)

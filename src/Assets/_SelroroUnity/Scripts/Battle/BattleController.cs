@@ -549,7 +549,7 @@ public class BattleController
 
 		hitsOn(target).addUnit(shooter);
 		if (result == AttackResultType.CriticalHit)
-			criticalHitsOn(target).addUnit(shooter);
+			CriticalHitsToDistribute(target).addUnit(shooter);
 	}
 
 	/// <summary>Moves to the next shooter once the current one has no trial (elite) nor shot (rate of fire) left.</summary>
@@ -575,7 +575,8 @@ public class BattleController
 		return role == BattleRole.Attacker ? PAttackerHitsToDistribute : PDefenderHitsToDistribute;
 	}
 
-	protected UnitStack criticalHitsOn(BattleRole role)
+	/// <summary>The shooters whose critical hits fall on this side (they test its units for panic).</summary>
+	public UnitStack CriticalHitsToDistribute(BattleRole role)
 	{
 		return role == BattleRole.Attacker ? PAttackerCriticalHitsToDistribute : PDefenderCriticalHitsToDistribute;
 	}
@@ -680,7 +681,7 @@ public class BattleController
 	public void ClearHitsToDistribute(BattleRole role)
 	{
 		hitsOn(role).clear();
-		criticalHitsOn(role).clear();
+		CriticalHitsToDistribute(role).clear();
 		StepLossDistribution(role)?.Clear();
 	}
 

@@ -86,7 +86,7 @@ public class BattleRoundType : CoreModel
 	public int remainingExecutions => maxConsecutiveExecutions - consecutiveExecutions;
 	public bool maxExecutionsReached => remainingExecutions <= 0;
 
-	public BattleRound getNextInstance(BattleController bc, bool ignoreExecutions)
+	public BattleRound getNextInstance(BattleController bc, bool ignoreExecutions = false)
 	{
 		if (bc == null) return null;
 

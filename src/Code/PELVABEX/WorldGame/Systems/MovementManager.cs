@@ -178,12 +178,12 @@ public class MovementManager
             {
                 if (destStack.mainMoveDomain == DomainType.Air)
                 {
-                    if (destStack.helicopters().canTransport(stackMoving) == LoadCheckTransport.Ok)
+                    if (destStack.helicopters().canTransport(stackMoving) == TransportCasesType.Ok)
                         return AnchorInteractionType.Load;
                 }
                 else
                 {
-                    if (destStack.canTransport(stackMoving) == LoadCheckTransport.Ok)
+                    if (destStack.canTransport(stackMoving) == TransportCasesType.Ok)
                         return AnchorInteractionType.Load;
                 }
             }
@@ -199,7 +199,7 @@ public class MovementManager
                     {
                         var destUnitAnchor = anchorDest.region.unitAnchor(anchorDest.hostAsStack);
                         var destHostStack = destUnitAnchor == null ? null : destUnitAnchor.stacks.ToUnitStack();
-                        if (destHostStack == null || destHostStack.canTransport(stackMoving) != LoadCheckTransport.Ok)
+                        if (destHostStack == null || destHostStack.canTransport(stackMoving) != TransportCasesType.Ok)
                         {
                             MsgIgShow("Movement_Cannot_Load_Stack_In_Destination_Host", anchorDest.mapPosition, Color.yellow);
                             return AnchorInteractionType.None;
@@ -2309,7 +2309,7 @@ public class MovementManager
                     UnitStack us = ranchs[i].units;
                     if (us == null)
                         continue;
-                    if (us.canTransport(movingStack) == LoadCheckTransport.Ok)
+                    if (us.canTransport(movingStack) == TransportCasesType.Ok)
                     {
                         pDestinationUnitView = destRegionView.unitViewFor(us);
                         pDestinationUnitView.SetHighlighted(true, Color.green);

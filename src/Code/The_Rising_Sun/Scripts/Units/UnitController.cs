@@ -210,7 +210,7 @@ public class UnitController : CoreController, IEnumerable<Unit> {
 		return res;
 	}
 
-	public int SetUnsupplied(ScenarioController sc, Unit unit, Region region, int leaderMorale, int testModifier) {
+	public int SetUnsupplied(ScenarioController sc, Unit unit, Region region, int leaderMorale = 0, int testModifier = 0) {
 		if (unit == null) return 0;
 		bool killed; int dmg;
 		unit.SetUnsupplied(sc, leaderMorale, testModifier, out killed, out dmg);
@@ -236,7 +236,7 @@ public class UnitController : CoreController, IEnumerable<Unit> {
 	}
 
 	// Note that UnitStack parameter can be null (direct param check for no debug mode)
-	public void KillStack(UnitStack unitStack, UnitDamageCause cause, Guid contextEntityId = default(Guid), bool ignoreDeathForBattleMorale = false) {
+	public void KillStack(UnitStack unitStack, UnitDamageCause cause = UnitDamageCause.None, Guid contextEntityId = default(Guid), bool ignoreDeathForBattleMorale = false) {
 		Debug.Log(TextUtil.toColor(string.Format("Killing Stack {0} cause={1}", unitStack, cause), TextUtil.TextColorType.purple));
 		if (Util.isNullOrEmpty(unitStack)) return;
 

@@ -35,7 +35,7 @@ public class GUIPhaseEndTurn : GUIScene
 		GM.gameScene.hud.updateHUDPlayerInfos();
 		GSM.hud.updateStackViewer();
 
-		GameController gc = GM.gameScene;
+		GameSceneManager gc = GM.gameScene;
 		gc.guiCards.shakeRecentlyActiveCards(null);
 		displayEndGameVP();
 

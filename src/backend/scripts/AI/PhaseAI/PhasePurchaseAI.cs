@@ -614,7 +614,7 @@ public class PhasePurchaseAI : PhaseAI {
 			ret += SharedData.aiPurchasePhaseBIVRoleFBonus;
 		}
 		
-		ret += (int)Mathf.Floor (SharedData.aiPurchasePhaseBIVMoveRangeBonus (unit.MainMoveDomain) * unit.BaseMoveRange);
+		ret += (int)Mathf.Floor ((float)(SharedData.aiPurchasePhaseBIVMoveRangeBonus (unit.MainMoveDomain) * unit.BaseMoveRange));
 		
 		log ("BIV Unit " + unit.name + " " + ret.ToString ());
 		

@@ -98,7 +98,7 @@ public class GUISummaryWindow : GUIRegionListScene
 
         if (displayOption != null)
         {
-            if(GM.currentScenario.match.type == MatchSetup.MatchType.Single)
+            if(GM.currentScenario.match.type == MatchType.Local)
             {
                 displayOption.isOn = GM.userProfile.alwaysDisplaySummary;
                 displayOption.gameObject.SetActive(true);
@@ -277,7 +277,7 @@ public class GUISummaryWindow : GUIRegionListScene
 
     public override void onNextPhase()
     {
-        if (displayOption != null && GM.currentScenario.match.type == MatchSetup.MatchType.Single)
+        if (displayOption != null && GM.currentScenario.match.type == MatchType.Local)
             GM.userProfile.alwaysDisplaySummary = displayOption.isOn;
             
         base.onNextPhase();

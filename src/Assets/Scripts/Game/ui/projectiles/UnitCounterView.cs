@@ -110,7 +110,7 @@ public class UnitCounterView : MonoBehaviour
         }
 
 
-        if (pCFDomain == DomainType.NotSet)
+        if (pCFDomain == DomainType.None)
         {
             pCFDomain = (unit.CanFightInDomain(unit.MainMoveDomain) || unit.Category == UnitCategoryType.Leader) ? unit.MainMoveDomain : unit.FirstCanFightCombatDomain();
         }
@@ -573,7 +573,7 @@ public class UnitCounterView : MonoBehaviour
                 {
                     atkCombatFactor.color = TextUtil.colorForVariationInt(unweakenedCF, cf, SharedData.normalCombatFactorColor, SharedData.normalCombatFactorColorDark, true, pCFBattleRole == BattleRole.Defender);
                 }
-                atkCombatFactor.gameObject.SetActive(pCFDomain != DomainType.NotSet || unit.Category == UnitCategoryType.Leader);
+                atkCombatFactor.gameObject.SetActive(pCFDomain != DomainType.None || unit.Category == UnitCategoryType.Leader);
             }
             else
             {
@@ -598,7 +598,7 @@ public class UnitCounterView : MonoBehaviour
                 {
                     defCombatFactor.color = TextUtil.colorForVariationInt(unweakenedCF, cf, SharedData.normalCombatFactorColor, SharedData.normalCombatFactorColorDark, true, pCFBattleRole == BattleRole.Attacker);
                 }
-                defCombatFactor.gameObject.SetActive(pCFDomain != DomainType.NotSet || unit.Category == UnitCategoryType.Leader);
+                defCombatFactor.gameObject.SetActive(pCFDomain != DomainType.None || unit.Category == UnitCategoryType.Leader);
             }
             else
             {
@@ -611,7 +611,7 @@ public class UnitCounterView : MonoBehaviour
 
     public void setCFDomain(DomainType domain)
     {
-        if (domain == DomainType.All || domain == DomainType.NotSet || domain == pCFDomain)
+        if (domain == DomainType.All || domain == DomainType.None || domain == pCFDomain)
         {
             return;
         }

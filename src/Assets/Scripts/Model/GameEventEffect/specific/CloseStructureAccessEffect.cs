@@ -36,7 +36,7 @@ public class CloseStructureAccessEffect : GameEventEffect
 		{
 			this.targets = this.possibleTargets;
 		}
-		else if (this.targetChoiceType == GameEventEffectTargetChoiceType.UserChoice)
+		else if (this.targetChoiceType == ChoiceType.UserChoice)
 		{
 			this.structureRequest = new StructureSelectionRequest(this, this.possibleTargets as StructureList,
 				this.evt.Side,

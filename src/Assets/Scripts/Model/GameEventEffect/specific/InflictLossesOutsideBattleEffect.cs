@@ -196,7 +196,7 @@ public class InflictLossesOutsideBattleEffect : GameEventEffect
 				{
 					selectedRegions = regs;
 				}
-				else if (this.locationChoice.type == GameEventEffectTargetChoiceType.UserChoice)
+				else if (this.locationChoice.type == ChoiceType.UserChoice)
 				{
 					regionRequest = new RegionSelectionRequest(this, regs, this.locationChoice.choosingSide,
 						this.locationChoice.minNumber, this.locationChoice.maxNumber, this.getRequestMessage("CardsGUI_SelectTargetRegions"));
@@ -233,7 +233,7 @@ public class InflictLossesOutsideBattleEffect : GameEventEffect
 				{
 					selectedStructs = this.selectedStructures;
 				}
-				else if (this.locationChoice.type == GameEventEffectTargetChoiceType.UserChoice)
+				else if (this.locationChoice.type == ChoiceType.UserChoice)
 				{
 					structureRequest = new StructureSelectionRequest(this, selectedStructures, this.locationChoice.choosingSide,
 						this.locationChoice.minNumber, this.locationChoice.maxNumber, this.getRequestMessage("CardsGUI_SelectTargetRegions"));
@@ -286,7 +286,7 @@ public class InflictLossesOutsideBattleEffect : GameEventEffect
 				this.targets = selectableUnits;
 			}
 		}
-		else if (this.targetChoiceType == GameEventEffectTargetChoiceType.UserChoice)
+		else if (this.targetChoiceType == ChoiceType.UserChoice)
 		{
 			bool chosenRegionOrStructure = this.structureRequest != null || this.regionRequest != null;
 			if (this.finalTargetType == GameEventEffectTargetType.Stacks)

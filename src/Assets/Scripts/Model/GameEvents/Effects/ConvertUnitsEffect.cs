@@ -35,7 +35,7 @@ public class ConvertUnitsEffect : GameEventEffect
         {
             if (this.stackSelection == null)
                 return false;
-            List<UnitStackList> stackList = !this.restrictedToZone ? this.stackSelection.stacks(sc.Regions, (List<StackType>)null, (MapZone)null) : this.stackSelection.stacks(sc.Regions, (List<StackType>)null, this.restrictionZone);
+            List<UnitStackList> stackList = !this.restrictedToZone ? this.stackSelection.stacks(sc.Regions, (NationSide)null, (MapZone)null) : this.stackSelection.stacks(sc.Regions, (NationSide)null, this.restrictionZone);
             stackList.RemoveAll((Predicate<UnitStackList>)(s => s == null || !s.hasConvertibleUnits(true)));
             if (stackList.Count == 0)
                 return false;
@@ -63,7 +63,7 @@ public class ConvertUnitsEffect : GameEventEffect
             this.targets = this.possibleTargets;
         else if (this.targetType == GameEventEffectTargetType.Units)
         {
-            if (this.targetChoiceType == TargetChoiceType.ByPlayer)
+            if (this.targetChoiceType == ChoiceType.UserChoice)
             {
                 this.unitRequest = new UnitSelectionRequest((GameEventEffect)this, this.possibleTargets as List<Unit>, this.targetChoice.choosingSide, this.targetChoice.minNumber, this.targetChoice.maxNumber, this.getRequestMessage("CardsGUI_SelectTargetUnits", "CardsGUI_Convert"));
                 this.selectionRequests.Add((UserSelectionRequest)this.unitRequest);
@@ -71,7 +71,7 @@ public class ConvertUnitsEffect : GameEventEffect
             else
                 this.targets = this.targetChoice.selectRandomItems<Unit>(this.possibleTargets as List<Unit>);
         }
-        else if (this.targetChoiceType == TargetChoiceType.ByPlayer)
+        else if (this.targetChoiceType == ChoiceType.UserChoice)
         {
             this.stackRequest = new StackSelectionRequest((GameEventEffect)this, this.possibleTargets as List<UnitStackList>, this.targetChoice.choosingSide, this.targetChoice.minNumber, this.targetChoice.maxNumber, this.getRequestMessage("CardsGUI_SelectTargetStacks", "CardsGUI_Convert"));
             this.selectionRequests.Add((UserSelectionRequest)this.stackRequest);
@@ -170,8 +170,8 @@ public class ConvertUnitsEffect : GameEventEffect
         geeFeedbackList.Add(regionsFeedback);
         if (changedSideUnits.count > 0)
         {
-            UnitStackList deadUnitStacks;
-            List<Reinforcement> teleportationsToCapital = Reinforcement.CreateTeleportationsToCapital(changedSideUnits, true, true, this.evt, sc, out deadUnitStacks);
+            UnitStackList deadUnitStacks = null;
+            List<Reinforcement> teleportationsToCapital = Reinforcement.CreateTeleportationsToCapital(changedSideUnits, true, true, this.evt, sc, ref deadUnitStacks);
             if (!ListUtil.isNullOrEmpty((IList)teleportationsToCapital))
             {
                 for (int index = 0; index < teleportationsToCapital.Count; ++index)

@@ -66,7 +66,7 @@ public class HealUnitsEffect : GameEventEffect
         this.unitRequest = (UnitSelectionRequest)null;
         if (!this.targetChoice.needsChoice(this.possibleTargets.Count))
             this.targets = this.possibleTargets;
-        else if (this.targetChoiceType == TargetChoiceType.ByPlayer)
+        else if (this.targetChoiceType == ChoiceType.UserChoice)
         {
             this.unitRequest = new UnitSelectionRequest((GameEventEffect)this, this.possibleTargets as List<Unit>, this.targetChoice.choosingSide, this.targetChoice.minNumber, this.targetChoice.maxNumber, this.getRequestMessage("CardsGUI_SelectTargetUnits", "CardsGUI_Heal"));
             this.selectionRequests.Add((UserSelectionRequest)this.unitRequest);

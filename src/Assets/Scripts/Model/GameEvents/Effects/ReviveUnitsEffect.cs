@@ -90,7 +90,7 @@ public class ReviveUnitsEffect : GameEventEffect
             return (List<UserSelectionRequest>)null;
         if (!this.targetChoice.needsChoice(this.possibleTargets.Count))
             this.targets = this.possibleTargets;
-        else if (this.targetChoiceType == TargetChoiceType.ByPlayer)
+        else if (this.targetChoiceType == ChoiceType.UserChoice)
         {
             this.unitRequest = new UnitSelectionRequest((GameEventEffect)this, this.possibleTargets as List<Unit>, this.targetChoice.choosingSide, this.targetChoice.minNumber, this.targetChoice.maxNumber, this.getRequestMessage("CardsGUI_SelectTargetUnits", "CardsGUI_Rebuild"));
             this.selectionRequests.Add((UserSelectionRequest)this.unitRequest);

@@ -15,7 +15,6 @@ public class QuickBattleController : BattleController
 		    || inRegion == null
 		    || inDomain == DomainType.All
 		    || inDomain == DomainType.None
-		    || role == BattleRole.None
 		    || role == BattleRole.Both)
 		{
 			return false;
@@ -39,6 +38,7 @@ public class QuickBattleController : BattleController
 		: base(attackers, defenders, region, domain)
 	{
 		interceptorRole = interceptor;
+		CurrentBattleType = interceptor == BattleRole.None ? BattleType.AerialAAInterception : BattleType.AerialInterception;
 		if (attackers.count == 0 || defenders.count == 0)
 		{
 			//do nothing no battle possilbe
@@ -292,7 +292,7 @@ public class QuickBattleController : BattleController
 				panickedList[i].CombatFactor(DomainType.Air, battleRole, false),
 				panickedList[i].Morale(true),
 				panickedList[i].Morale(false), i));
-			panickedList[i].setOnPanic();
+			panickedList[i].setOnPanic(true);
 		}
 	}
 

@@ -9,11 +9,11 @@ public class RegionConnectionView: MonoBehaviour
     {
         if (text != null)
         {
-            if(connection.naturalType != RegionConnectionTypes.Undefined && connection.BaseLocoType != RegionConnectionTypes.Undefined)
+            if(connection.naturalType != NaturalType.None && connection.BaseLocoType != LocomotionType.None)
                     text.text = string.Format("{0}\n{1}", connection.naturalType.ToString(), connection.BaseLocoType.ToString());
-            else if(connection.naturalType != RegionConnectionTypes.Undefined)
+            else if(connection.naturalType != NaturalType.None)
                 text.text = string.Format("{0}", connection.naturalType.ToString());
-            else if(connection.BaseLocoType != RegionConnectionTypes.Undefined)
+            else if(connection.BaseLocoType != LocomotionType.None)
                 text.text = string.Format("{0}", connection.BaseLocoType.ToString());
             else
                 text.text = string.Empty;

@@ -72,7 +72,7 @@ public class PhaseSummary : Phase
         if (DictionaryUtil.isNullOrEmpty(MonoSingleton<StatisticManager>.Instance.getRegionOwners(turn, re)))
             return false;
 
-        if (GM.userProfile.alwaysDisplaySummary || GM.currentScenario.outcomeType != ScenarioArchiveType.None){
+        if (GM.userProfile.alwaysDisplaySummary || GM.currentScenario.outcomeType != GameOutcomeType.None){
             return true;
         }
 

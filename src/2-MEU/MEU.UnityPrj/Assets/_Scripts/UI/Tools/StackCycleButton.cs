@@ -52,7 +52,7 @@ public class StackCycleButton : GlowButton
 
     public void init(NationSide side, Region regionToBrowse, DomainType domain)
     {
-        if (side == null || domain == DomainType.NONE)
+        if (side == null || domain == DomainType.None)
         {
             return;
         }
@@ -237,7 +237,7 @@ public class StackCycleButton : GlowButton
 
     protected UnitStack getSortedUnits()
     {
-        if (browsedSide == null || browsedDomain == DomainType.NONE)
+        if (browsedSide == null || browsedDomain == DomainType.None)
         {
             return null;
         }

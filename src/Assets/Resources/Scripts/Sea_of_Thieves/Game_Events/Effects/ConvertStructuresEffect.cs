@@ -67,7 +67,7 @@ public class ConvertStructuresEffect : GameEventEffect
 					if (Util.isNotEmpty(stack))
 					{
 						List<Reinforcement> reinfs = Reinforcement.CreateTeleportationsToCapital(stack,
-							doTransformation: true, showMessage: true,
+							true, true,
 							this.evt, sc, ref savedUnits);
 						if (!ListUtil.isNullOrEmpty(reinfs))
 							teleports.AddRange(reinfs);
@@ -81,7 +81,7 @@ public class ConvertStructuresEffect : GameEventEffect
 					if (Util.isNotEmpty(stack))
 					{
 						List<Reinforcement> reinfs = Reinforcement.CreateTeleportationsToCapital(stack,
-							doTransformation: true, showMessage: true,
+							true, true,
 							this.evt, sc, ref savedUnits);
 						if (!ListUtil.isNullOrEmpty(reinfs))
 							teleports.AddRange(reinfs);

@@ -60,7 +60,7 @@ public class RemoveStructuresEffect : GameEventEffect
 				{
 					List<Reinforcement> reinfs = Reinforcement.CreateTeleportationsToCapital(
 					structure.ToStack,
-					doTransformation: true, showMessage: true,
+					true, true,
 					this.evt, sc, ref savedUnits);
 
 					// Move back to reinforcements

@@ -29,7 +29,7 @@ public class SetLocationControlEffect : GameEventEffect
 	protected override bool canBeAppliedImpl(ScenarioController sc, BattleController bc, GameEventEffectTargetType prevTargetType)
 	{
 		// Reject if the req data are not provided or if all targets belong to the controlling power
-		if (this.location == null || this.location.count(sc.Regions) < 1 || this.controllingSide == null || this.targetChoice == null || !this.targetChoice.isValid)
+		if (this.location == null || this.location.count(sc.Regions, this.controllingSide) < 1 || this.controllingSide == null || this.targetChoice == null || !this.targetChoice.isValid)
 			return false;
 
 		if (this.location.type == LocationType.Regions)
@@ -86,7 +86,7 @@ public class SetLocationControlEffect : GameEventEffect
 			if (!this.targetChoice.needsChoice(this.possibleTargets.Count))
 				this.targets = possibleTargets;
 			// B- Perform a manual selection request
-			else if (this.targetChoiceType == EnhancedSelectionType.Manual)
+			else if (this.targetChoiceType == ChoiceType.UserChoice)
 			{
 				this.structureRequest = new StructureSelectionRequest(this, this.possibleTargets as StructureList,
 					this.targetChoice.choosingSide, this.targetChoice.minNumber, this.targetChoice.maxNumber,
@@ -103,7 +103,7 @@ public class SetLocationControlEffect : GameEventEffect
 			if (!this.targetChoice.needsChoice(this.possibleTargets.Count))
 				this.targets = possibleTargets;
 			// B- Perform a manual selection request
-			else if (this.targetChoiceType == EnhancedSelectionType.Manual)
+			else if (this.targetChoiceType == ChoiceType.UserChoice)
 			{
 				RegionList targetReq = new RegionList(this.possibleTargets as List<Region>);
 				this.regionRequest = new RegionSelectionRequest(this, targetReq,
@@ -168,7 +168,7 @@ public class SetLocationControlEffect : GameEventEffect
 
 					// Ensure every region is converted: this function does not check if there is any change needed
 					List<SideResourcesTension> resChangesRegion = sc.Regions.changeNationality(sc, region, this.controllingSide,
-						sc.Current.currentDate.date.Year, force: false);
+						sc.Current.currentDate.date.Year, false, false);
 					resChanges.AddRange(resChangesRegion);
 				}
 			}
@@ -229,7 +229,7 @@ public class SetLocationControlEffect : GameEventEffect
 		// Teleport units and kill them accordingly to context
 		savedUnits = null;
 		teleports = Reinforcement.CreateTeleportations(defendingUnits, this.destinations,
-			doTransformation: true, showMessage: true,
+			true, true,
 			this.evt, sc, ref savedUnits);
 
 		// Remove unconvertable stack from game and add a feedback

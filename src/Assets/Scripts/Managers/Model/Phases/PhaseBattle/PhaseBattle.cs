@@ -386,7 +386,7 @@ public class PhaseBattle : Phase {
             }
             else {
                 atkWinNationChanged = true;
-                srtList = sController.Regions.changeNationality(sController, region, battleCtlr.WinnerPlayer.nationSide, GM.currentScenario.currentDate.date.Year);
+                srtList = sController.Regions.changeNationality(sController, region, battleCtlr.WinnerPlayer.nationSide, GM.currentScenario.currentDate.date.Year, false, false);
             }
 
             if (srtList.Count > 0) {
@@ -906,7 +906,7 @@ public class PhaseBattle : Phase {
         unitView.units.resetMove();
         movingRetreatAnchors--;
         if (movingRetreatAnchors == 0 && !autoSaveDone) {
-            MonoSingleton<GlobalManager>.Instance.autoSave();
+            MonoSingleton<GlobalManager>.Instance.autoSave(true);
             autoSaveDone = true;
         }
     }
@@ -918,7 +918,7 @@ public class PhaseBattle : Phase {
 
         anchorRetreat.showPathOnMove = false;
         anchorRetreat.SetForceMove();
-        bool result = anchorRetreat.Move(fortress, true, onEndMove: onEndRetreatMove) == GameError.NO_ERROR;
+        bool result = anchorRetreat.Move(fortress, true, onEndMove: onEndRetreatMove) == MovementManager.NoMoveError;
 
         if (result) {
             movingRetreatAnchors++;
@@ -933,7 +933,7 @@ public class PhaseBattle : Phase {
 
         anchorRetreat.showPathOnMove = false;
         anchorRetreat.SetForceMove();
-        bool result = anchorRetreat.Move(anchorTo, onEndMove: onEndRetreatMove) == GameError.NO_ERROR;
+        bool result = anchorRetreat.Move(anchorTo, onEndMove: onEndRetreatMove) == MovementManager.NoMoveError;
 
         if (result) {
             movingRetreatAnchors++;
@@ -948,7 +948,7 @@ public class PhaseBattle : Phase {
 
         anchorRetreat.showPathOnMove = false;
         anchorRetreat.SetForceMove();
-        bool result = anchorRetreat.Move(regionPath, anchorTo, onEndRetreatMove) == GameError.NO_ERROR;
+        bool result = anchorRetreat.Move(regionPath, anchorTo, onEndRetreatMove) == MovementManager.NoMoveError;
 
         if (result) {
             movingRetreatAnchors++;
@@ -963,7 +963,7 @@ public class PhaseBattle : Phase {
 
         anchorRetreat.showPathOnMove = false;
         anchorRetreat.SetForceMove();
-        bool result = anchorRetreat.Move(regionPath, true, onEndMove: onEndRetreatMove) == GameError.NO_ERROR;
+        bool result = anchorRetreat.Move(regionPath, true, onEndMove: onEndRetreatMove) == MovementManager.NoMoveError;
 
         if (result) {
             movingRetreatAnchors++;
@@ -1011,7 +1011,7 @@ public class PhaseBattle : Phase {
         UnitStack stack = unitView.GetAnchorUnit().toStack;
         if(Util.isNotEmpty(stack))
         {
-            sc.Units.DecimateStack(stack, UnitDamageCause.CannotRetreat, unitView.region.id, (int)excessStacking);
+            sc.Units.DecimateStack(stack, UnitDamageCause.CannotRetreat, unitView.region.id, (int)excessStacking, LossDistribution.Random);
             unitView.RemoveDeadUnits(true);
         }
 
@@ -1424,7 +1424,7 @@ public class PhaseBattle : Phase {
     /// Basic retreating method, traveling across full path of regions
     /// </summary>
     private void tryRetreatingAlongPath(UnitStack unitsToPlace, Dictionary<Region, UnitStack> resultDict, StackPath path, NationSide side, HashSet<Region> invalidRegions, Dictionary<Region, UnitStack> stackingBalance) {
-        if (Util.isNullOrEmpty(path)) {
+        if (path == null || path.Count == 0) {
             return;
         }
 

@@ -83,15 +83,15 @@ public static class EnumTypes
         }
     }
 
-    public static int enumType2Int<T>(T v) where T : struct, IConvertible
+    public static int enumType2Int<T>(this T v) where T : struct, IConvertible
     {
         return Convert.ToInt32(v);
     }
-    public static T int2EnumType<T>(int v) where T : struct, IConvertible
+    public static T int2EnumType<T>(this int v) where T : struct, IConvertible
     {
         return (T)Enum.ToObject(typeof(T), v);
     }
-    public static T str2EnumType<T>(string v, T defaultVal = default(T)) where T : struct, IConvertible
+    public static T str2EnumType<T>(this string v, T defaultVal = default(T)) where T : struct, IConvertible
     {
         try
         {

@@ -139,6 +139,11 @@ public static class Util
 		return !isNullOrEmpty(items);
 	}
 
+	public static bool isNotEmpty(CardDeck deck)
+	{
+		return !isNullOrEmpty(deck);
+	}
+
 	public static bool isNotEmpty(this UnitStack stack)
 	{
 		return !isNullOrEmpty(stack);

@@ -224,6 +224,7 @@ namespace DG.Tweening
 		}
 		public static T Play<T>(this T t) where T : Tween { if (t != null) t.playing = true; return t; }
 		public static bool IsActive(this Tween t) { return t != null && t.active; }
+		public static bool IsPlaying(this Tween t) { return t != null && t.active && t.playing; }
 	}
 
 	public static class TweenSettingsExtensions

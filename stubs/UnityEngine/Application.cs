@@ -208,6 +208,8 @@ namespace UnityEngine
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get { return fullScreenMode != FullScreenMode.Windowed; } set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; } }
 		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+		/// <summary>Unknown, as Unity reports it when the display does not tell.</summary>
+		public static float dpi { get { return 0f; } }
 		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
 		public static Resolution[] resolutions
 		{
@@ -230,6 +232,8 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return Environment.MachineName; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+		/// <summary>No graphics device here.</summary>
+		public static string graphicsDeviceVersion { get { return "Null Device"; } }
 	}
 
 	public static class QualitySettings

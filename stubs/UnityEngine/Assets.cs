@@ -139,6 +139,20 @@ namespace UnityEngine
 		public void Apply() { Apply(true, false); }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) isReadable = false; }
 		public bool isReadable { get; private set; } = true;
+
+		Color[] pPixels;
+		public void SetPixels(Color[] colors) { pPixels = colors; }
+		public bool Reinitialize(int w, int h) { width = w; height = h; pPixels = null; return true; }
+		/// <summary>Bilinear sample at normalized (u, v); an image that was never given pixels reads as clear.</summary>
+		public Color GetPixelBilinear(float u, float v)
+		{
+			if (pPixels == null || pPixels.Length < width * height || width == 0 || height == 0) return Color.clear;
+			float x = Mathf.Clamp(u * width - 0.5f, 0f, width - 1), y = Mathf.Clamp(v * height - 0.5f, 0f, height - 1);
+			int x0 = (int)x, y0 = (int)y, x1 = Math.Min(x0 + 1, width - 1), y1 = Math.Min(y0 + 1, height - 1);
+			Color top = Color.Lerp(pPixels[y0 * width + x0], pPixels[y0 * width + x1], x - x0);
+			Color bottom = Color.Lerp(pPixels[y1 * width + x0], pPixels[y1 * width + x1], x - x0);
+			return Color.Lerp(top, bottom, y - y0);
+		}
 	}
 
 	public class RenderTexture : Texture

@@ -2,6 +2,7 @@ using System.Collections;
 
 using DG.Tweening;
 
+using PELSARAEngine;
 
 using Sirenix.OdinInspector;
 

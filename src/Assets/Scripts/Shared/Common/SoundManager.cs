@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using PELSARAEngine;
 using UnityEngine;
 
 public class SoundManager : MonoSingleton<SoundManager> {

@@ -38,7 +38,7 @@ namespace UnityEngine
 			{
 				asset = systemTypeInstance == typeof(ScriptableObject) || systemTypeInstance.IsSubclassOf(typeof(ScriptableObject))
 					? ScriptableObject.CreateInstance(systemTypeInstance)
-					: (Object)Activator.CreateInstance(systemTypeInstance, true);
+					: systemTypeInstance == typeof(Texture2D) ? new Texture2D(1, 1) : (Object)Activator.CreateInstance(systemTypeInstance, true);
 				asset.name = name;
 			}
 			return sCache[(path, systemTypeInstance)] = asset;

@@ -13,7 +13,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
 
 	#region PROPERTIES
 
-	/// <summary>The instance: the registered one, else the one in the scene, else a new one on its own object.</summary>
+	/// <summary>The instance: the registered one, else the one in the scene, else a new one on its own object, kept across scene loads.</summary>
 	public static T Instance
 	{
 		get
@@ -25,7 +25,9 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
 			pInstance = Object.FindObjectOfType<T>();
 			if (pInstance == null)
 			{
-				pInstance = new GameObject(typeof(T).Name).AddComponent<T>();
+				GameObject owner = new GameObject(typeof(T).Name);
+				DontDestroyOnLoad(owner);
+				pInstance = owner.AddComponent<T>();
 			}
 			return pInstance;
 		}

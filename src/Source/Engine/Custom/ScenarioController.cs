@@ -325,9 +325,9 @@ public class ScenarioController
             c.reset();
             if (c == this.AIRoles)
             {
-                this.AIRoles.loadFromCSVFile();
                 Dictionary<string, object> roles = ScenarioController.loadFile(SystemUtil.combinePath(dir, this.fileFor(c)));
                 result &= this.AIRoles.fromDictionary(roles ?? new Dictionary<string, object>(), false);
+                this.AIRoles.loadFromCSVFile();
                 continue;
             }
             result &= this.loadController(c, dir, false, c == this.Regions || c == this.Units);

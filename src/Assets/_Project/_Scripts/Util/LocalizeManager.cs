@@ -45,6 +45,7 @@ public class LocalizeManager : MonoSingleton<LocalizeManager>
 	{
 		base.OnSingletonAwake();
 		pLocale = Application.systemLanguage;
+		loadLocalization(SystemUtil.combinePath(PathGameData.PathToGameDataDir, PathGameData.LocalizationDataFilename));
 	}
 
 	/// <summary>The text of key in the current locale, else in English, else the key itself.</summary>

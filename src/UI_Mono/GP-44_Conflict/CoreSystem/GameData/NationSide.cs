@@ -454,7 +454,7 @@ public class NationSide : CoreModel, IModifiable
     {
         pRelations = new Dictionary<NationSide, NationRelation>();
     }
-    private Dictionary<NationSide, NationRelation> pRelations;
+    private Dictionary<NationSide, NationRelation> pRelations = new Dictionary<NationSide, NationRelation>();
 
     public static bool operator ==(NationSide nA, NationSide nB)
     {

@@ -164,7 +164,13 @@ namespace DG.Tweening
 		internal static void remove(Tween t) { pActive.Remove(t); }
 		internal static void update(float dt)
 		{
-			foreach (var t in pActive.ToArray()) t.step(dt);
+			// Safe mode, as DOTween's: a tween whose target was destroyed, or that throws, is killed.
+			foreach (var t in pActive.ToArray())
+			{
+				if (t.target is UnityEngine.Object o && o == null) { t.active = false; continue; }
+				try { t.step(dt); }
+				catch (Exception e) { t.active = false; Debug.LogWarning("DOTween: tween killed: " + e.Message); }
+			}
 			pActive.RemoveAll(t => !t.active);
 		}
 		internal static void kill(object target, bool complete)

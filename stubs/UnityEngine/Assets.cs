@@ -40,6 +40,7 @@ namespace UnityEngine
 					? ScriptableObject.CreateInstance(systemTypeInstance)
 					: systemTypeInstance == typeof(Texture2D) ? new Texture2D(1, 1) : (Object)Activator.CreateInstance(systemTypeInstance, true);
 				asset.name = name;
+				if (asset is AudioClip clip) clip.length = 1f; // a blank placeholder clip: one second of silence
 			}
 			return sCache[(path, systemTypeInstance)] = asset;
 		}

@@ -96,7 +96,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
+			// objects that OnDestroy/OnDisable create (a singleton asked for again) are destroyed in the next pass
+			for (int pass = 0; pass < 4 && sObjects.Count > 0; pass++)
+				foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
 			sObjects.Clear();
 			sBehaviours.Clear();
 			sPendingStart.Clear();
@@ -160,9 +162,13 @@ namespace UnityEngine
 				roots.Add(c);
 			}
 			foreach (Component c in roots) wire(c, 0);
+			sceneWired?.Invoke(scene.scene);
 			foreach (Component root in roots)
 				foreach (Component c in root.GetComponentsInChildren<Component>(true)) c.awaken();
 		}
+
+		/// <summary>Host: sets the references the editor wired that the generic wiring cannot tell (before Awake).</summary>
+		public static Action<Scene> sceneWired;
 
 		static bool isObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 

@@ -52,7 +52,15 @@ namespace UnityEngine
 			Transform t = this;
 			foreach (string part in n.Split('/'))
 			{
+				Transform parent = t;
 				t = t.pChildren.Find(c => c.gameObject.name == part);
+				if (t == null && parent.gameObject.pAutoAdd)
+				{
+					// a placeholder prefab's contents are not written: the named child is made on first asking, like its components
+					var child = new GameObject(part) { pAutoAdd = true };
+					child.transform.SetParent(parent, false);
+					t = child.transform;
+				}
 				if (t == null) return null;
 			}
 			return t;

@@ -54,7 +54,7 @@ namespace ZalviVan.FeedReader
 
 		IEnumerator GetFeedData(AppInfo appInfo)
 		{
-			UnityWebRequest www = UnityWebRequest.Get(FeedReader.GetRssUrl(appInfo.appId, L.currentLocale));
+			UnityWebRequest www = UnityWebRequest.Get(appInfo.feedUrl.isNullOrEmpty() ? FeedReader.GetRssUrl(appInfo.appId, L.currentLocale) : appInfo.feedUrl);
 			yield return www.SendWebRequest();
 			this.feedsToReceive -= 1;
 

@@ -21,6 +21,7 @@ public class StartTests : GameTest
 	public override void Dispose()
 	{
 		Application.logMessageReceived -= onLog;
+		Screen.SetResolution(1920, 1080, true);
 		base.Dispose();
 	}
 
@@ -70,6 +71,41 @@ public class StartTests : GameTest
 		Assert.False(GM.userProfile.enableFogOfWar);
 		Assert.False(GM.userProfile.enableVSync);
 		Assert.Equal(DifficultyLevelType.Expert, GM.userProfile.aiLevel);
+	}
+
+	[Fact]
+	public void J15_CancelRestoresTheLanguageTheVolumeAndTheScreen()
+	{
+		Assert.True(boot());
+		act("MainMenu.onOptionsMenu");
+		OptionsMainMenu options = live<OptionsMainMenu>();
+		act("GameLanguage.onNextLanguage");
+		Assert.Equal(SystemLanguage.French, L.currentLocale);
+		options.optionMusic.value = 0.1f;
+		options.onChangeMusicVolume(options.optionMusic);
+		Assert.Equal(0.1f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
+		options.fullscreenToggle.isOn = false;
+		Assert.False(Screen.fullScreen);
+		act("MainMenu.onCancel");
+		Assert.Equal(SystemLanguage.English, L.currentLocale);
+		Assert.Equal(0.6f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
+		Assert.True(Screen.fullScreen);
+	}
+
+	[Fact]
+	public void J15_J31_ANewResolutionIsKeptOnlyWhenConfirmed()
+	{
+		Assert.True(boot());
+		act("MainMenu.onOptionsMenu");
+		act("GameResolution.onNextResolution");
+		act("GameResolution.applyChange");
+		Assert.Equal(2560, Screen.width);
+		act("GUIMessageBox.onCancelButton");
+		Assert.Equal(1920, Screen.width);
+		act("GameResolution.onPreviousResolution");
+		act("GameResolution.applyChange");
+		act("GUIMessageBox.onOkButton");
+		Assert.Equal(1600, Screen.width);
 	}
 
 	[Fact]

@@ -34,7 +34,7 @@ public class GameResolution : MonoBehaviour
         initialResolution = new Resolution() { width = Screen.width, height = Screen.height};
         displayResolution(initialResolution);
         supportedResolutions = Screen.resolutions;
-        currentResolutionIndex = Array.IndexOf(supportedResolutions, initialResolution);
+        currentResolutionIndex = Array.FindIndex(supportedResolutions, r => r.width == initialResolution.width && r.height == initialResolution.height);
         resolutionIndex = currentResolutionIndex;
     }
 

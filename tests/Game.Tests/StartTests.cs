@@ -35,6 +35,25 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J01_TheUsersDebugParamsAreReadAtTheStart()
+	{
+		Directory.CreateDirectory(userDir);
+		File.WriteAllText(Path.Combine(userDir, "debugParams.json"), "{\"debugParams\": {\"pelvabexDebugMode\": true, \"noRailroad\": true, \"Supply\": false}}");
+		try
+		{
+			Assert.True(boot());
+			Assert.True(SharedData.debugMode);
+			Assert.True(SharedData.debugNoRailroad);
+			Assert.False(GM.userProfile.isEnabled(GamePhaseType.Supply));
+			Assert.True(GM.userProfile.isEnabled(GamePhaseType.Purchase));
+		}
+		finally
+		{
+			SharedData.debugMode = SharedData.debugNoRailroad = false;
+		}
+	}
+
+	[Fact]
 	public void J03_TheKeyWindowRefusesATypedKeyAndCancelQuits()
 	{
 		Assert.True(boot());
@@ -161,6 +180,17 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J18_TheScenarioDescriptionFallsBackToEnglish()
+	{
+		Assert.True(boot());
+		act("GameLanguage.onNextLanguage");
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		typeof(ScenarioMainMenu).GetMethod("onScenarioSelected", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(live<ScenarioMainMenu>(), new object[] { scenario });
+		act("ScenarioMainMenu.showScenarioInformation");
+		Assert.EndsWith("Default_Desc_English.pdf", live<GUIScenarioDescriptionScene>().viewer.Document.FilePath);
+	}
+
+	[Fact]
 	public void J19_TheTutorialListComesFromTutoVideosAndAnEntryPlays()
 	{
 		Assert.True(boot());
@@ -180,6 +210,23 @@ public class StartTests : GameTest
 		EngineLoop.RunUntil(() => live<RssItemsScroller>().GetNumberOfCells(null) > 0, 100);
 		Assert.Equal(2, live<RssItemsScroller>().GetNumberOfCells(null));
 		Assert.Equal("Tue, 01 Dec 2026 10:00:00 +00:00", PlayerPrefs.GetString("ZalviVan.FeedReader.LastItemDate"));
+	}
+
+	[Fact]
+	public void J20_AFeedThatCannotBeReadShowsNoItems()
+	{
+		GameHost.newsFeedUrl = new System.Uri(Path.Combine(userDir, "missing.xml")).AbsoluteUri;
+		try
+		{
+			Assert.True(boot());
+			EngineLoop.RunFrames(20);
+			Assert.Equal(0, live<RssItemsScroller>().GetNumberOfCells(null));
+			Assert.Equal(string.Empty, PlayerPrefs.GetString("ZalviVan.FeedReader.LastItemDate"));
+		}
+		finally
+		{
+			GameHost.newsFeedUrl = null;
+		}
 	}
 
 	[Fact]

@@ -243,6 +243,17 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J21_QuitFromTheGameAlsoAsksFirst()
+	{
+		Assert.True(startNewGame());
+		act("GlobalManager.showInGameOptions");
+		act("InGameMenu.onQuitApp");
+		Assert.NotNull(live<GUIMessageBox>());
+		Assert.False(Application.quitRequested);
+		Assert.False(act("GUIMessageBox.onOkButton"));
+	}
+
+	[Fact]
 	public void J23_F10OpensTheBugReportWhichIsSavedToTheLogs()
 	{
 		Assert.True(boot());

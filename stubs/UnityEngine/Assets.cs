@@ -32,6 +32,7 @@ namespace UnityEngine
 			if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance))
 			{
 				GameObject template = newTemplate(name);
+				if (EngineLoop.prefabs.TryGetValue(name, out Type[] roots)) foreach (Type t in roots) template.attach(t);
 				asset = systemTypeInstance == typeof(GameObject) ? template : template.GetComponent(systemTypeInstance);
 			}
 			else

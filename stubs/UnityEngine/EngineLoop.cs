@@ -2,6 +2,7 @@
 //
 // Host API (everything else here is internal):
 //   EngineLoop.RegisterScene(string sceneName, params Type[] rootComponentTypes)  the scene table: what a scene holds
+//   EngineLoop.RegisterPrefab(string prefabName, params Type[] rootComponentTypes)  the prefab table: what a prefab's root carries
 //   EngineLoop.RunFrame()                 one frame: due scene loads/unloads, Start, Update, coroutines, Invoke timers,
 //                                         LateUpdate, end-of-frame coroutines, deferred Destroy; Time advances by frameDelta
 //   EngineLoop.RunFrames(int n)           n frames
@@ -26,6 +27,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<string, Type[]> sScenes = new Dictionary<string, Type[]>();
 		static readonly List<string> sSceneOrder = new List<string>();
+		internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
 		static readonly List<GameObject> sObjects = new List<GameObject>();
 		static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> sPendingStart = new List<MonoBehaviour>();
@@ -47,6 +49,9 @@ namespace UnityEngine
 			if (!sScenes.ContainsKey(sceneName)) sSceneOrder.Add(sceneName);
 			sScenes[sceneName] = rootComponentTypes;
 		}
+
+		/// <summary>A Resources prefab (by its file name) whose root carries these components, as the editor made it.</summary>
+		public static void RegisterPrefab(string prefabName, params Type[] rootComponentTypes) { prefabs[prefabName] = rootComponentTypes; }
 
 		public static void RunFrame()
 		{
@@ -106,6 +111,7 @@ namespace UnityEngine
 			pendingSceneOps.Clear();
 			sScenes.Clear();
 			sSceneOrder.Clear();
+			prefabs.Clear();
 			SceneManager.reset(firstSceneName);
 			Resources.clearCache();
 			Time.reset();

@@ -73,7 +73,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in pComponents)
 				if (type.IsInstanceOfType(c) && !c.pDestroyed) return c;
-			if (pAutoAdd && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+			if (pAutoAdd && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !holdsSibling(type))
 			{
 				Component added = attach(type);
 				EngineLoop.wire(added, 1);
@@ -81,6 +81,13 @@ namespace UnityEngine
 				return added;
 			}
 			return null;
+		}
+		/// <summary>A prefab carries one view of a family: true if a component shares a game base class with type.</summary>
+		bool holdsSibling(Type type)
+		{
+			for (Type b = type.BaseType; b != null && b.Assembly != typeof(Object).Assembly; b = b.BaseType)
+				foreach (Component c in pComponents) if (b.IsInstanceOfType(c)) return true;
+			return false;
 		}
 		public Component GetComponent(Type type) { return getComponent(type); }
 		public T GetComponent<T>() { return (T)(object)getComponent(typeof(T)); }

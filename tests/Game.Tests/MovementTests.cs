@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Moving on the map (issue 7): movement phases, paths, stack moves, split/merge, special orders, the map's screens.</summary>
+public class MovementTests : GameTest
+{
+	/// <summary>
+	/// A new game of the shipped scenario, past its begin-turn screen, in the given phase: entered as
+	/// PhaseController.executeCurrentPhase enters it for a human player (the turn's own run to it is issue 6's).
+	/// </summary>
+	protected void startIn(GamePhaseType type)
+	{
+		Assert.True(startNewGame());
+		EngineLoop.RunFrames(60);
+		GM.phases.setPhase(type);
+		Phase p = GM.phases.current;
+		p.reset(false);
+		p.EarlyInit(GM.sc);
+		p.onAutoPass = GM.phases.startNextPhase;
+		Assert.True(p.Init(GM.sc) && p.applyMapModification(GSM.map) && p.execute(GM.sc));
+		p.onExecutionSuccess();
+		EngineLoop.RunFrames(5);
+	}
+
+	protected static Region region(string name) { return GM.regions.toArray.First(r => r.name == "SK_Region_" + name); }
+	protected static Unit unit(string name) { return GM.units.First(u => u.name == "SK_Unit_" + name); }
+	protected static Region at(Unit u) { return GSM.map.regionFor(u); }
+	protected static string message => MonoSingleton<InGameMessageManager>.Instance.dynamicMessageWindow.text.text;
+
+	/// <summary>
+	/// The map's drag of a stack (Map.onClickDownMain/OnDrag/onClickUpMain): the stack is focused, each region the
+	/// pointer enters is added to the path, the release on the last region ends the move; returns the move's code.
+	/// </summary>
+	protected RegionState lastState;
+	protected string lastMessage;
+	protected string drag(Unit u, params string[] path)
+	{
+		Map map = GSM.map;
+		RegionAnchorUnitView view = map.viewFor(u);
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(view, map.allowedMovingDomain, GM.currentPlayer.owns(view.units), GM.phases.currentPhaseType);
+		mm.showPath = mm.showMessage = true;
+		if (!mm.StartPlanningMove(true)) return null;
+		foreach (string r in path) mm.Add(map.viewFor(region(r)));
+		lastState = region(path[path.Length - 1]).state;
+		lastMessage = message;
+		string code = mm.EndPlanningMove(region(path[path.Length - 1]), SharedData.invalidVector3);
+		EngineLoop.RunFrames(60);
+		return code;
+	}
+
+	[Fact]
+	public void J47_J61_InTheLandMovementPhaseAStackMovesAlongALegalPathAndSpendsItsPoints()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1"), leader = unit("Arden");
+		Assert.Equal(DomainType.Land, GSM.map.allowedMovingDomain);
+		Assert.Equal(2, foot.MovePointsLeft);
+
+		Assert.Equal(MovementManager.NoMoveError, drag(foot, "Greenvale"));
+		Assert.Equal(region("Greenvale"), at(foot));
+		Assert.Equal(region("Greenvale"), at(leader));
+		Assert.Equal(region("Westmark"), at(unit("BlueFighters")));		// the air unit is not moved by land
+		Assert.Equal(1, foot.MovePointsLeft);
+		Assert.True(foot.HasMoved);
+	}
+
+	[Fact]
+	public void J61_AMoveBeyondTheStacksPointsIsRefusedWithTheReasonAndTheStackStays()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1");
+		// Greenvale (plains, 1) then Highcrag (hills, 2): 3 points for a stack that has 2
+		Assert.Equal("C002", drag(foot, "Greenvale", "Highcrag"));
+		Assert.Equal(RegionState.MoveSelectedNoMoveLeft, lastState);
+		Assert.Contains(L.str("Movement_No_More_Remaining_Moves"), lastMessage);
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.Equal(2, foot.MovePointsLeft);
+		Assert.False(foot.HasMoved);
+	}
+}

@@ -81,4 +81,52 @@ public class MovementTests : GameTest
 		Assert.Equal(2, foot.MovePointsLeft);
 		Assert.False(foot.HasMoved);
 	}
+
+	protected static string names(RegionList list) { return string.Join(" ", list.toArray.Select(r => r.name.Replace("SK_Region_", ""))); }
+
+	PathFinding paths(bool ignoreUnexplored = false, bool forceSide = false, params string[] ignored)
+	{
+		UnitStack stack = GSM.map.viewFor(unit("BlueFoot1")).units.withMoveDomain(DomainType.Land);
+		var pf = new PathFinding(region("Westmark"), stack);
+		pf.SetParameters(false, ignoreUnexplored, null, forceNationSide: forceSide);
+		pf.AddIgnoredRegions(ignored.Select(region));
+		return pf;
+	}
+
+	[Fact]
+	public void PathFindingFindsTheCheapestPathByTerrainAndConnectionCostsAndGoesAroundIgnoredRegions()
+	{
+		startIn(GamePhaseType.LandMovement);
+		PathFinding pf = paths();
+		// plains (1) then hills (2), rather than over the river (1 + 1) then hills (2)
+		Assert.Equal("Westmark Greenvale Highcrag", names(pf.GetCheapestPathTo(region("Highcrag")).ToRegionList));
+		Assert.Equal(3, pf.PathFindingCost(region("Highcrag")));
+		Region[] near = pf.RegionsWithDecreasingCost(2);
+		Assert.Equal(region("Ashmoor"), near.First());
+		Assert.Equal(region("Westmark"), near.Last());
+		Assert.DoesNotContain(region("Highcrag"), near);
+
+		pf = paths(false, false, "Greenvale");
+		Assert.Equal("Westmark Ashmoor Highcrag", names(pf.GetCheapestPathTo(region("Highcrag")).ToRegionList));
+		Assert.Equal(4, pf.PathFindingCost(region("Highcrag")));
+		Assert.Null(pf.GetCheapestPathTo(region("Greenvale")));
+		// only through its own side's regions: none is left
+		Assert.Null(paths(false, true, "Greenvale").GetCheapestPathTo(region("Highcrag")));
+	}
+
+	[Fact]
+	public void PathFindingLeavesOutRegionsBeyondTheExploredRangeAndKnowsWhenTheStartCannotBeLeft()
+	{
+		startIn(GamePhaseType.LandMovement);
+		PathFinding pf = paths(true);
+		pf.UpdateRegionCosts(false, 2);
+		Assert.Equal(double.PositiveInfinity, pf.PathFindingCost(region("Highcrag")));
+		Assert.Null(pf.GetCheapestPathTo(region("Highcrag")));
+		Assert.NotNull(pf.GetCheapestPathTo(region("Ashmoor")));
+
+		Assert.False(pf.CannotLeaveStartRegion);
+		pf = paths(false, false, "Greenvale", "Ashmoor", "WestSea", "Westmark");
+		Assert.True(pf.CannotLeaveStartRegion);
+		Assert.Equal(new[] { region("Westmark") }, pf.ReachableRegions());
+	}
 }

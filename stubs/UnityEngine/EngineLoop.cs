@@ -171,20 +171,40 @@ namespace UnityEngine
 		/// a game component type gets the scene's one placeholder of that type (a child object carrying it), an engine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
 		/// arrays, lists, strings and serializable classes start empty. Placeholders are wired in turn, to a bounded depth.
+		/// A second field of the same game type in one component is another object (its own placeholder); the game's
+		/// serializable classes held by a component (e.g. a set of anchors) have their fields wired the same way.
 		/// </summary>
 		internal static void wire(Component c, int depth)
 		{
 			SceneData scene = c.gameObject.sceneData;
 			if (depth > maxWireDepth || scene == null) return;
-			foreach (FieldInfo f in Object.serializedFields(c.GetType()))
+			wireFields(c, c, scene, depth, 0);
+		}
+
+		static bool isGameSerializable(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+				&& t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Object).Assembly && !t.IsGenericType;
+		}
+
+		static void wireFields(object target, Component c, SceneData scene, int depth, int nesting)
+		{
+			var given = new HashSet<Type>();
+			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 				Type t = f.FieldType;
-				object value = null;
+				object value = f.GetValue(target);
+				if (value != null)
+				{
+					if (isObjectType(t)) given.Add(t);
+					else if (nesting < 2 && isGameSerializable(value.GetType())) wireFields(value, c, scene, depth, nesting + 1);
+					continue;
+				}
 				if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
-					else value = placeholder(c, scene, t, f.Name, depth);
+					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));
 				}
 				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
 				else if (t == typeof(string)) value = "";
@@ -192,13 +212,13 @@ namespace UnityEngine
 				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 					&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null)
 					value = Activator.CreateInstance(t);
-				if (value != null) f.SetValue(c, value);
+				if (value != null) f.SetValue(target, value);
 			}
 		}
 
-		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth)
+		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth, bool another = false)
 		{
-			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly;
+			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);

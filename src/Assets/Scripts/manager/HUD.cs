@@ -130,6 +130,7 @@ public class HUD : MonoBehaviour
     public void updateHUDPlayerInfos()
     {
         sidesInfos.update();
+        blockResources.update();
     }
 
     public void updateHUDTimeInfos()

@@ -113,6 +113,11 @@ public class SoundManager : MonoSingleton<SoundManager> {
 		}
 
 		pValidExt = new string[] { ".ogg", ".wav" };
+
+		// loadClip adds the loaded clips to these lists
+		pFxClips = new List<AudioClip>();
+		pMusicClips = new List<AudioClip>();
+		pAmbientSndClips = new List<AudioClip>();
 	}
 
 	// Functions

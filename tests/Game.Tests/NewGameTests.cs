@@ -1,11 +1,140 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 public class NewGameTests : GameTest
 {
+	const string me = "me@home.example", rival = "rival@away.example";
+
+	static object call(object target, string method, params object[] args)
+	{
+		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).First(x => x.Name == method && x.GetParameters().Length == args.Length);
+		return m.Invoke(target, args);
+	}
+
+	static string saveDir(string name) { return PathGameData.PathToSaveDir(name, GM.currentScenario.match); }
+
+	/// <summary>Behind the licence check: the new-game menu with the shipped scenario selected as a click on its entry would, its two side entries wired as in the editor.</summary>
+	ScenarioMainMenu chooseScenario()
+	{
+		Assert.True(boot());
+		Assert.True(act("MainMenu.onNewGame"));
+		ScenarioMainMenu menu = live<ScenarioMainMenu>();
+		NationEntry side = new GameObject("Side").AddComponent<NationEntry>();
+		menu.sides = new[] { Object.Instantiate(side, menu.transform), Object.Instantiate(side, menu.transform) };
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		call(menu, "onScenarioSelected", scenario);
+		return menu;
+	}
+
+	bool gameSceneUp() { return EngineLoop.RunUntil(() => live<GameSceneManager>() != null && GM.currentPhase != null, 600); }
+
+	/// <summary>Behind the licence check, as the menu's Continue and the save list do: the save read by its path, the scenario's folder its own.</summary>
+	bool loadSave(string dir)
+	{
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(dir, PathGameData.ScenarioDataFileName), true, out ScenarioModel save));
+		save.baseDirPath = scenarioDir;
+		live<LoadingScreen>().launchGame(save, false);
+		return gameSceneUp();
+	}
+
+	/// <summary>Every JSON file of a save folder, by name.</summary>
+	static string[] files(string dir) { return Directory.GetFiles(dir).OrderBy(f => f).Select(f => Path.GetFileName(f) + "\n" + File.ReadAllText(f)).ToArray(); }
+
+	void pbemProfile()
+	{
+		GM.userProfile.userEmail = me;
+		GM.userProfile.pathToPBEMSavesDir = Directory.CreateDirectory(Path.Combine(userDir, "PBEM")).FullName;
+		GM.userProfile.sendPBEMSavesWithUserClient = true;
+	}
+
 	[Fact]
-	public void J05_J24_ANewGameFromTheScenarioOpensTheGameSceneWithItsMap()
+	public void J04_ChoosingTheScenarioSetsUpItsSidesAndTheirPlayers()
+	{
+		ScenarioMainMenu menu = chooseScenario();
+		Assert.Equal(2, GM.players.count);
+		Assert.Same(menu.sides[0].player, GM.players.with(GM.nationSides[GM.currentScenario.sideOrder[0]]));
+		Assert.True(menu.sides[0].player.isHuman);
+		Assert.True(menu.sides[1].player.isComputer);
+		menu.sides[1].humanSelected(true);
+		Assert.True(GM.sc.isLocalHuman(menu.sides[1].player));
+	}
+
+	[Fact]
+	public void J05_ANewGameStartsFromTheMenuWithTheSidesAsChosen()
+	{
+		ScenarioMainMenu menu = chooseScenario();
+		menu.sides[0].aiSelected(true);
+		menu.sides[1].humanSelected(true);
+		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
+		Assert.True(gameSceneUp());
+		Assert.True(GM.players[1].isHuman && GM.players[0].isComputer);
+		Assert.Equal(1, GM.currentScenario.currentTurn);
+	}
+
+	[Fact]
+	public void J24_TheGameSceneBuildsAViewForEveryRegionAndStartsTheFirstPhase()
 	{
 		Assert.True(startNewGame());
-		Assert.Equal(8, GM.regions.count);
+		Assert.True(EngineLoop.RunUntil(() => live<Map>().regionViews.Count > 0, 300));
+		Assert.Equal(Enumerable.Range(0, GM.regions.count).Count(i => !GM.regions[i].offBoard), live<Map>().regionViews.Count);
+		Assert.Equal(GamePhaseType.BeginTurn, GM.currentPhase.type);
+	}
+
+	/// <summary>
+	/// A save's files, each as its sorted lines but the time played and the date saved: a load lists a region's unit anchors
+	/// last, and a phase's missing list of inactive turns reads back as an empty one.
+	/// </summary>
+	static string[] canonical(string dir)
+	{
+		return Directory.GetFiles(dir).OrderBy(f => f).Select(f => Path.GetFileName(f) + "\n" + string.Join("\n", File.ReadAllLines(f).Where(l => !l.Contains("playedTime") && !l.Contains("lastDatePlayed"))
+			.Select(l => l.Trim().TrimEnd(',').Replace("\"inactiveTurns\": null", "\"inactiveTurns\": []")).OrderBy(l => l, System.StringComparer.Ordinal))).ToArray();
+	}
+
+	/// <summary>The in-game options, whose save menu takes the name typed into it.</summary>
+	MenuSaveLoadGame inGameSaveMenu()
+	{
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.NotNull(live<InGameMenu>());
+		Assert.True(act("InGameMenu.onSaveGameMenu"));
+		return live<MenuSaveLoadGame>();
+	}
+
+	[Fact]
+	public void J09_J08_ASavedGameLoadsBackTheSameState()
+	{
+		Assert.True(startNewGame());
+		GM.currentScenario.nextTurn();
+		GM.players[0].addTreasury(7);
+		int treasury = GM.players[0].treasury;
+		inGameSaveMenu().inputField.text = "First";
+		Assert.True(act("MenuSaveLoadGame.onSave"));
+		string first = saveDir("First");
+		string[] saved = canonical(first);
+		Assert.Contains(saved, f => f.StartsWith(PathGameData.UnitsDataFileName));
+		Assert.Equal("First", GM.userProfile.lastSave);
+		GlobalManager.Instance.backToMainMenu();
+		EngineLoop.RunFrames(10);
+		Assert.True(loadSave(first));
+		Assert.Equal(2, GM.currentScenario.currentTurn);
+		Assert.Equal(treasury, GM.players[0].treasury);
+		GlobalManager.Instance.save(saveDir("Again"));
+		Assert.Equal(saved, canonical(saveDir("Again")));
+	}
+
+	[Fact]
+	public void J36_AbandoningTheGameClearsItAndShowsTheMainMenu()
+	{
+		Assert.True(startNewGame());
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.True(EngineLoop.RunUntil(() => live<MainMenu>() != null, 100));
+		Assert.Null(live<GameSceneManager>());
+		Assert.Null(GM.currentScenario);
+		Assert.Equal(0, GM.regions.count);
+		Assert.True(Directory.Exists(PathGameData.PathToSaveDir("Autosave")));
 	}
 }

@@ -825,7 +825,7 @@ public class ScenarioModel : CoreModel, IModifiable {
 		if (parser.ContainsKey("loosingVCs")) {
 			List<Guid> ids = ParserUtil.GetGuidList(parser, "loosingVCs");
 			if (ids != null) {
-				if (loosingConditions == null) loosingConditions = new List<VictoryCondition>();
+				loosingConditions = new List<VictoryCondition>();
 				for (int i=0; i < ids.Count; i++) {
 					VictoryCondition vc = Util.getCoreModelFromList<VictoryCondition>(ids[i], pVictoryConditions);
 					if (vc != null) this.loosingConditions.Add(vc);
@@ -835,7 +835,7 @@ public class ScenarioModel : CoreModel, IModifiable {
 		if (parser.ContainsKey("winningVCs")) {
 			List<Guid> ids = ParserUtil.GetGuidList(parser, "winningVCs");
 			if (ids != null) {
-				if (winningConditions == null) winningConditions = new List<VictoryCondition>();
+				winningConditions = new List<VictoryCondition>();
 				for (int i=0; i < ids.Count; i++) {
 					VictoryCondition vc = Util.getCoreModelFromList<VictoryCondition>(ids[i], pVictoryConditions);
 					if (vc != null) this.winningConditions.Add(vc);

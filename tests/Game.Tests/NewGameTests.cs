@@ -137,4 +137,50 @@ public class NewGameTests : GameTest
 		Assert.Equal(0, GM.regions.count);
 		Assert.True(Directory.Exists(PathGameData.PathToSaveDir("Autosave")));
 	}
+
+	[Fact]
+	public void J10_AutosaveKeepsThePreviousPhaseAndTheTurnStart()
+	{
+		Assert.True(startNewGame());
+		Assert.False(Directory.Exists(saveDir("Autosave")));	// the game's first phase is not saved
+		GlobalManager.Instance.autoSave(false);
+		GM.players[0].addTreasury(5);
+		GlobalManager.Instance.autoSave(false);
+		Assert.Equal("Autosave", GM.userProfile.lastSave);
+		Assert.Equal(canonical(saveDir("Autosave")), canonical(saveDir("AutosaveTurnStart")));
+		Assert.NotEqual(canonical(saveDir("Autosave")), canonical(saveDir("AutosavePrevPhase")));
+		Assert.Equal(canonical(saveDir("AutosavePrevPhase")), canonical(saveDir("AutosavePrevPlayerTurn")));
+	}
+
+	[Fact]
+	public void J07_ContinueLoadsTheLastSaveOfTheAbandonedGame()
+	{
+		Assert.True(startNewGame());
+		GM.currentScenario.nextTurn();
+		Player current = GM.currentPlayer;
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.NotNull(live<MainMenu>());
+		Assert.Null(live<ContinueButton>());	// behind the licence check the scenario is not listed, so no Continue
+		var match = new GameMatch(GM.userProfile.lastMatchId, System.Guid.Empty) { type = GM.userProfile.lastMatchType, name = GM.userProfile.lastMatchName };
+		Assert.True(loadSave(PathGameData.PathToSaveDir(GM.userProfile.lastSave, match)));
+		Assert.Equal(2, GM.currentScenario.currentTurn);
+		Assert.Equal(current.id, GM.currentPlayer.id);
+	}
+
+	[Fact]
+	public void J11_DeletingASaveFromTheListRemovesItsFolder()
+	{
+		Assert.True(startNewGame());
+		GlobalManager.Instance.save(saveDir("Old"));
+		MenuSaveLoadGame menu = inGameSaveMenu();
+		menu.loadMode = true;
+		Assert.True(act("MenuSaveLoadGame.onLoad"));
+		Assert.Equal("Old", live<SaveLoadListEntry>().saveName.text);
+		Assert.True(act("SaveLoadListEntry.delete"));
+		Assert.True(Directory.Exists(saveDir("Old")));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.False(Directory.Exists(saveDir("Old")));
+	}
 }

@@ -183,4 +183,80 @@ public class NewGameTests : GameTest
 		Assert.True(act("GUIMessageBox.onOkButton"));
 		Assert.False(Directory.Exists(saveDir("Old")));
 	}
+
+	/// <summary>A new play-by-email match against the rival, as set up in the menu's window; returns when its game scene is up.</summary>
+	void startPBEMMatch()
+	{
+		ScenarioMainMenu menu = chooseScenario();
+		pbemProfile();
+		menu.sides[1].emailSelected(true);
+		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
+		NewPBEMGameWindow window = live<NewPBEMGameWindow>();
+		Assert.NotNull(window);
+		window.newOpponentName.text = "Rival";
+		window.newOpponentEmail.text = rival;
+		Assert.True(act("NewPBEMGameWindow.onNewOpponentAdded"));
+		window.matchNameInput.text = "Duel";
+		Assert.True(act("NewPBEMGameWindow.onOpponentValidated"));
+		Assert.True(gameSceneUp());
+	}
+
+	[Fact]
+	public void J06_ANewPBEMMatchIsPlayedAgainstTheChosenOpponent()
+	{
+		startPBEMMatch();
+		Assert.Equal(MatchType.Email, GM.currentScenario.match.type);
+		Assert.Equal("Duel", GM.currentScenario.match.name);
+		Assert.Equal(rival, GM.players.with(GM.nationSides[GM.currentScenario.sideOrder[1]]).matchIdentifier);
+		Assert.True(GM.userProfile.hasPBEMOpponentWithEmail(rival));
+		Assert.True(GM.sc.isLocalPlayer(GM.currentPlayer));
+	}
+
+	/// <summary>The first player ends the turn of a new match: the end-turn screen's Send button. Returns the mail written.</summary>
+	string sendTurn()
+	{
+		startPBEMMatch();
+		// The first player's turn played up to its last phase (the turn's phases are not this test's): the phase engine moves on to the end of turn.
+		GM.phases.setPhase(GamePhaseType.Replacement);
+		typeof(PhaseController).GetProperty("pCurrentOrderIndex", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GM.phases, GM.phases.orderIndexOf(GamePhaseType.Replacement));
+		GM.phases.advanceToNextPhase();
+		Assert.Equal(GamePhaseType.EndTurn, GM.currentPhase.type);
+		GM.sceneLoader.pushScene(SharedData.guiPhaseScenePrefix + "PhaseEndTurn", true, true);
+		EngineLoop.RunFrames(5);
+		Assert.True(act("GUIPhaseEndTurn.onSendSaveButtonPressed"));
+		Assert.True(EngineLoop.RunUntil(() => live<MainMenu>() != null, 100));
+		return Directory.GetFiles(UT.Mail.OutboxPath, "*.eml").Single();
+	}
+
+	[Fact]
+	public void J13_SendingTheTurnMailsTheZippedSaveToTheOpponent()
+	{
+		string mail = File.ReadAllText(sendTurn());
+		Assert.Contains("To: " + rival, mail);
+		const string save = "SK_Scenario_Duel_SK_Side_Red_Turn1_Start";	// scenario, match, the player to play next, turn
+		Assert.Equal(save, GM.userProfile.lastSave);
+		Assert.Contains(save + ".zip", mail);
+		Assert.True(File.Exists(PathGameData.PathToSaveDir(save, new GameMatch(GM.userProfile.lastMatchId, System.Guid.Empty) { type = MatchType.Email, name = "Duel" }) + ".zip"));
+	}
+
+	[Fact]
+	public void J12_TheOpponentPicksUpTheMailedSaveFromThePBEMFolderAndPlaysOn()
+	{
+		sendTurn();
+		// The rival's computer: the mailed zip dropped into the play-by-email folder, no copy of the match yet.
+		string root = GM.userProfile.pathToPBEMSavesDir, zip = Directory.GetFiles(root, "*.zip", SearchOption.AllDirectories).Single();
+		File.Move(zip, Path.Combine(root, Path.GetFileName(zip)));
+		foreach (string dir in Directory.GetDirectories(root)) Directory.Delete(dir, true);
+		GM.userProfile.userEmail = rival;
+		live<MenuSaveLoadGame>().loadMode = true;
+		Assert.True(act("MenuSaveLoadGame.onTabEmail"));
+		Assert.True(act("MenuSaveLoadGame.onRefreshPBEMList"));
+		MatchListEntry entry = live<MatchListEntry>();
+		Assert.Equal("Duel", entry.matchName.text);
+		Assert.True(entry.currentPlayerIsLocal);
+		GameMatch match = GM.sc.updateEmailMatches().Single();
+		Assert.True(loadSave(match.savesPath.Single()));
+		Assert.Equal(rival, GM.currentPlayer.matchIdentifier);
+		Assert.True(GM.sc.isLocalPlayer(GM.currentPlayer));
+	}
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using PELSARA;
-using UnityEngine.UI;
 using ZalviVan.FeedReader;
 using UnityEngine;
 using Xunit;
@@ -57,9 +56,8 @@ public class StartTests : GameTest
 	public void J03_TheKeyWindowRefusesATypedKeyAndCancelQuits()
 	{
 		Assert.True(boot());
-		Guards guards = live<Guards>();
-		Assert.NotNull(guards);
-		guards.keyField.text = "ABCDEF-123456-ABCDEF-123456";
+		Assert.NotNull(live<Guards>());
+		act("set Guards.keyField ABCDEF-123456-ABCDEF-123456");
 		act("Guards.onOk");
 		Assert.True(logged("Invalid Key ABCDEF-123456-ABCDEF-123456"));
 		Assert.NotNull(live<Guards>());
@@ -74,9 +72,8 @@ public class StartTests : GameTest
 		Assert.True(boot());
 		act("MainMenu.onOptionsMenu");
 		act("GameLanguage.onNextLanguage");
-		OptionsMainMenu options = live<OptionsMainMenu>();
-		options.fogOfWar.isOn = false;
-		options.vSyncToggle.isOn = false;
+		act("set OptionsMainMenu.fogOfWar false");
+		act("set OptionsMainMenu.vSyncToggle false");
 		act("GameDifficulty.onNextDifficulty");
 		act("MainMenu.onValidate");
 		Assert.Contains("\"language\": \"French\"", userCfg);
@@ -97,13 +94,12 @@ public class StartTests : GameTest
 	{
 		Assert.True(boot());
 		act("MainMenu.onOptionsMenu");
-		OptionsMainMenu options = live<OptionsMainMenu>();
 		act("GameLanguage.onNextLanguage");
 		Assert.Equal(SystemLanguage.French, L.currentLocale);
-		options.optionMusic.value = 0.1f;
-		options.onChangeMusicVolume(options.optionMusic);
+		act("set OptionsMainMenu.optionMusic 0.1");
+		act("OptionsMainMenu.onChangeMusicVolume optionMusic");
 		Assert.Equal(0.1f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
-		options.fullscreenToggle.isOn = false;
+		act("set OptionsMainMenu.fullscreenToggle false");
 		Assert.False(Screen.fullScreen);
 		act("MainMenu.onCancel");
 		Assert.Equal(SystemLanguage.English, L.currentLocale);
@@ -132,14 +128,14 @@ public class StartTests : GameTest
 	{
 		Assert.True(boot());
 		string saves = Directory.CreateDirectory(Path.Combine(userDir, "PBEM")).FullName;
+		GM.userProfile.pathToPBEMSavesDir = userDir;
 		act("MainMenu.onOptionsMenu");
 		OptionsMainMenu options = live<OptionsMainMenu>();
-		options.pbemSavesPathText.text = userDir;
 		act("OptionsMainMenu.onChangePBEMSavesPath");
 		GUIFileBrowser browser = live<GUIFileBrowser>();
 		Assert.Contains(browser.m_contentGO.GetComponentsInChildren<FileSelector>(), f => f.itemName == "PBEM" && f.isFolder);
-		browser.m_itemNameInput.text = "PBEM";
-		browser.onInputFieldChanged(browser.m_itemNameInput);
+		act("set GUIFileBrowser.m_itemNameInput PBEM");
+		act("GUIFileBrowser.onInputFieldChanged m_itemNameInput");
 		act("GUIFileBrowser.TryExecuteCallback");
 		Assert.Null(live<GUIFileBrowser>());
 		Assert.Equal(saves, options.pbemSavesPathText.text);
@@ -262,7 +258,7 @@ public class StartTests : GameTest
 		Assert.True(bug.isOpen);
 		act("BugReporterView.Send");
 		Assert.True(bug.isOpen);
-		bug.GetComponentInChildren<InputField>(true).text = "The map does not scroll";
+		act("set BugReporterView.descriptionInput \"The map does not scroll\"");
 		act("BugReporterView.Send");
 		Assert.False(bug.isOpen);
 		Assert.Contains("The map does not scroll", File.ReadAllText(bug.lastReportPath));

@@ -74,6 +74,8 @@ public class StartTests : GameTest
 		act("GameLanguage.onNextLanguage");
 		act("set OptionsMainMenu.fogOfWar false");
 		act("set OptionsMainMenu.vSyncToggle false");
+		act("set OptionsMainMenu.optionMusic 0.3");
+		act("OptionsMainMenu.onChangeMusicVolume optionMusic");
 		act("GameDifficulty.onNextDifficulty");
 		act("MainMenu.onValidate");
 		Assert.Contains("\"language\": \"French\"", userCfg);
@@ -87,6 +89,7 @@ public class StartTests : GameTest
 		Assert.False(GM.userProfile.enableFogOfWar);
 		Assert.False(GM.userProfile.enableVSync);
 		Assert.Equal(DifficultyLevelType.Expert, GM.userProfile.aiLevel);
+		Assert.Equal(0.3f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
 	}
 
 	[Fact]

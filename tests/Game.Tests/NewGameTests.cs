@@ -259,4 +259,25 @@ public class NewGameTests : GameTest
 		Assert.Equal(rival, GM.currentPlayer.matchIdentifier);
 		Assert.True(GM.sc.isLocalPlayer(GM.currentPlayer));
 	}
+
+	[Fact]
+	public void J14_TheSendSaveScreenMailsTheZippedSaveToTheDevelopers()
+	{
+		Assert.True(startNewGame());
+		GlobalManager.Instance.save(saveDir("Odd"));
+		inGameSaveMenu().loadMode = true;
+		Assert.True(act("MenuSaveLoadGame.onLoad"));
+		Assert.True(act("SaveLoadListEntry.emailSave"));
+		GUISendSave screen = live<GUISendSave>();
+		screen.userNameField.text = "Me";
+		screen.userEmailField.text = me;
+		screen.saveDescriptionField.text = "The units vanished.";
+		Assert.True(act("GUISendSave.onSend"));
+		EngineLoop.RunFrames(10);
+		Assert.Null(live<GUISendSave>());
+		Assert.Equal(me, GM.userProfile.userEmail);
+		string mail = File.ReadAllText(Directory.GetFiles(UT.Mail.OutboxPath, "*.eml").Single());
+		Assert.Contains("Odd.zip", mail);
+		Assert.Contains("The units vanished.", mail);
+	}
 }

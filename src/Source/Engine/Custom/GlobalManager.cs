@@ -665,7 +665,7 @@ public class GlobalManager : MonoSingleton<GlobalManager>
             sb.Append(description);
         }
 
-        MonoSingleton<NetworkManager>.Instance.emailFiles("betatest.saves@feedback.example", saveToSend.name, sb.ToString(), this.saveToSend.savePath, userName + "_", false);
+        MonoSingleton<NetworkManager>.Instance.emailFiles("betatest.saves@feedback.example", saveToSend.name, sb.ToString(), this.saveToSend.savePath, userName + "_", true);
         this.saveToSend = null;
     }
 

@@ -93,12 +93,12 @@ public class NewGameTests : GameTest
 			.Select(l => l.Trim().TrimEnd(',').Replace("\"inactiveTurns\": null", "\"inactiveTurns\": []")).OrderBy(l => l, System.StringComparer.Ordinal))).ToArray();
 	}
 
-	/// <summary>The in-game options, whose save menu takes the name typed into it.</summary>
+	/// <summary>The in-game options' save menu, shown as InGameMenu.onSaveGameMenu shows the menu wired to it.</summary>
 	MenuSaveLoadGame inGameSaveMenu()
 	{
 		Assert.True(act("HUD.onOptionButton"));
-		Assert.NotNull(live<InGameMenu>());
 		Assert.True(act("InGameMenu.onSaveGameMenu"));
+		Assert.True(act("MenuSaveLoadGame.show"));
 		return live<MenuSaveLoadGame>();
 	}
 
@@ -184,8 +184,8 @@ public class NewGameTests : GameTest
 		Assert.False(Directory.Exists(saveDir("Old")));
 	}
 
-	/// <summary>A new play-by-email match against the rival, as set up in the menu's window; returns when its game scene is up.</summary>
-	void startPBEMMatch()
+	/// <summary>Behind the licence check, the new-game menu set for a play-by-email match: the rival's side played by e-mail, the window asking for its opponent.</summary>
+	NewPBEMGameWindow pbemWindow()
 	{
 		ScenarioMainMenu menu = chooseScenario();
 		pbemProfile();
@@ -193,12 +193,27 @@ public class NewGameTests : GameTest
 		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
 		NewPBEMGameWindow window = live<NewPBEMGameWindow>();
 		Assert.NotNull(window);
-		window.newOpponentName.text = "Rival";
-		window.newOpponentEmail.text = rival;
-		Assert.True(act("NewPBEMGameWindow.onNewOpponentAdded"));
-		window.matchNameInput.text = "Duel";
+		return window;
+	}
+
+	/// <summary>The rival picked (added as a new opponent the first time) and the match named: true when its game scene comes up.</summary>
+	bool validateMatch(NewPBEMGameWindow window, string matchName)
+	{
+		if (!GM.userProfile.hasPBEMOpponentWithEmail(rival))
+		{
+			window.newOpponentName.text = "Rival";
+			window.newOpponentEmail.text = rival;
+			Assert.True(act("NewPBEMGameWindow.onNewOpponentAdded"));
+		}
+		window.matchNameInput.text = matchName;
 		Assert.True(act("NewPBEMGameWindow.onOpponentValidated"));
-		Assert.True(gameSceneUp());
+		return EngineLoop.RunUntil(() => live<GameSceneManager>() != null && GM.currentPhase != null, 60);
+	}
+
+	/// <summary>A new play-by-email match against the rival, as set up in the menu's window; returns when its game scene is up.</summary>
+	void startPBEMMatch()
+	{
+		Assert.True(validateMatch(pbemWindow(), "Duel"));
 	}
 
 	[Fact]
@@ -266,7 +281,7 @@ public class NewGameTests : GameTest
 		Assert.True(startNewGame());
 		GlobalManager.Instance.save(saveDir("Odd"));
 		inGameSaveMenu().loadMode = true;
-		Assert.True(act("MenuSaveLoadGame.onLoad"));
+		Assert.True(act("MenuSaveLoadGame.onLoad"));	// the list as the load menu shows it
 		Assert.True(act("SaveLoadListEntry.emailSave"));
 		GUISendSave screen = live<GUISendSave>();
 		screen.userNameField.text = "Me";
@@ -279,5 +294,111 @@ public class NewGameTests : GameTest
 		string mail = File.ReadAllText(Directory.GetFiles(UT.Mail.OutboxPath, "*.eml").Single());
 		Assert.Contains("Odd.zip", mail);
 		Assert.Contains("The units vanished.", mail);
+	}
+
+	[Fact]
+	public void Licence_WithoutAKeyTheShippedScenarioIsListedInvalidAndCannotBeContinued()
+	{
+		Assert.True(boot());
+		Assert.Empty(GM.sc.AvailableScenarios);
+		Assert.Contains("SK_Scenario", GM.sc.InvalidScenarios);
+		Assert.True(startNewGame());
+		GlobalManager.Instance.autoSave(false);
+		GlobalManager.Instance.autoSave(false);
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.True(act("MainMenu.onStartBattle"));	// Continue: the last save's scenario is not at hand
+		Assert.Null(live<GameSceneManager>());
+		Assert.NotNull(live<MainMenu>());
+	}
+
+	/// <summary>The current player's turn played up to its last phase (the turn's phases are not these tests'), then the phase engine moves on.</summary>
+	static void endTurn()
+	{
+		GM.phases.setPhase(GamePhaseType.Replacement);
+		typeof(PhaseController).GetProperty("pCurrentOrderIndex", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GM.phases, GM.phases.orderIndexOf(GamePhaseType.Replacement));
+		GM.phases.advanceToNextPhase();
+		Assert.Equal(GamePhaseType.EndTurn, GM.currentPhase.type);
+		GM.phases.advanceToNextPhase();
+	}
+
+	[Fact]
+	public void Rules_TheTurnPassesInSideOrderAndTheNextTurnComesAfterTheLastActivePlayer()
+	{
+		Assert.True(startNewGame());
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(true);
+		Assert.NotSame(blue, red);
+		endTurn();
+		Assert.Same(red, GM.currentPlayer);
+		Assert.Equal(1, GM.currentScenario.currentTurn);
+		endTurn();
+		Assert.Same(blue, GM.currentPlayer);
+		Assert.Equal(2, GM.currentScenario.currentTurn);
+		red.eliminate();
+		endTurn();
+		Assert.Same(blue, GM.currentPlayer);
+		Assert.Equal(3, GM.currentScenario.currentTurn);
+	}
+
+	[Fact]
+	public void Rules_AutosaveSkipsTheComputersPhasesButItsTurnStart()
+	{
+		Assert.True(startNewGame());
+		GlobalManager.Instance.autoSave(false);
+		Directory.Delete(saveDir("Autosave"), true);
+		GM.currentPlayer.playerType = PlayerType.Computer;
+		GlobalManager.Instance.autoSave(false);
+		Assert.True(Directory.Exists(saveDir("Autosave")));
+		Directory.Delete(saveDir("Autosave"), true);
+		GM.phases.setPhase(GamePhaseType.Supply);
+		GlobalManager.Instance.autoSave(false);
+		Assert.False(Directory.Exists(saveDir("Autosave")));
+	}
+
+	[Fact]
+	public void Rules_SavingUnderATakenNameAsksBeforeOverwriting()
+	{
+		Assert.True(startNewGame());
+		GlobalManager.Instance.save(saveDir("Slot"));
+		Assert.Throws<FileExistsException>(() => GlobalManager.Instance.save(saveDir("Slot")));
+		GM.currentScenario.nextTurn();
+		inGameSaveMenu().inputField.text = "Slot";
+		Assert.True(act("MenuSaveLoadGame.onSave"));
+		Assert.True(act("GUIMessageBox.onCancelButton"));
+		Assert.DoesNotContain("\"turnCount\": 2", File.ReadAllText(Path.Combine(saveDir("Slot"), PathGameData.ScenarioDataFileName)));
+		Assert.True(act("MenuSaveLoadGame.onSave"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.Contains("\"turnCount\": 2", File.ReadAllText(Path.Combine(saveDir("Slot"), PathGameData.ScenarioDataFileName)));
+	}
+
+	[Fact]
+	public void Rules_APBEMMatchNeedsANameNoOtherMatchHas()
+	{
+		startPBEMMatch();
+		GlobalManager.Instance.autoSave(false);
+		GlobalManager.Instance.autoSave(false);
+		GlobalManager.Instance.backToMainMenu();
+		EngineLoop.RunFrames(10);
+		NewPBEMGameWindow window = pbemWindow();
+		Assert.False(validateMatch(window, ""));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.False(validateMatch(window, "duel"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.True(validateMatch(window, "Rematch"));
+		Assert.Equal("Rematch", GM.currentScenario.match.name);
+	}
+
+	[Fact]
+	public void Rules_OnlyPBEMSavesAreImportedFromThePBEMFolder()
+	{
+		Assert.True(startNewGame());
+		pbemProfile();
+		GlobalManager.Instance.save(saveDir("Local"));
+		string root = GM.userProfile.pathToPBEMSavesDir, stray = Path.Combine(root, "Local.zip");
+		Assert.True(ZipUtils.CompressDirectory(stray, saveDir("Local")));
+		Assert.Empty(GM.sc.updateEmailMatches());
+		Assert.Empty(Directory.GetDirectories(root));
+		Assert.False(GM.sc.HasNewPbemSaves);
 	}
 }

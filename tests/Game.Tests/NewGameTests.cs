@@ -408,4 +408,28 @@ public class NewGameTests : GameTest
 		Assert.Empty(Directory.GetDirectories(root));
 		Assert.False(GM.sc.HasNewPbemSaves);
 	}
+
+	[Fact]
+	public void J08_ASaveLoadedDuringAGameReplacesIt()
+	{
+		Assert.True(startNewGame());
+		GlobalManager.Instance.save(saveDir("Start"));
+		GM.currentScenario.nextTurn();
+		GM.players[1].addTreasury(9);
+		string[] before = canonical(saveDir("Start"));
+		inGameSaveMenu().loadMode = true;
+		Assert.True(act("MenuSaveLoadGame.onLoad"));
+		Assert.Equal("Start", live<SaveLoadListEntry>().saveName.text);
+		// Behind the licence check the entry does not know the scenario's folder: what its load does, with it.
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(saveDir("Start"), PathGameData.ScenarioDataFileName), true, out ScenarioModel save));
+		save.baseDirPath = scenarioDir;
+		GlobalManager.Instance.launchSavedGame(save);
+		Assert.True(gameSceneUp());
+		EngineLoop.RunFrames(10);
+		Assert.Single(Object.FindObjectsOfType<GameSceneManager>());
+		Assert.Null(live<InGameMenu>());
+		Assert.Equal(1, GM.currentScenario.currentTurn);
+		GlobalManager.Instance.save(saveDir("Again"));
+		Assert.Equal(before, canonical(saveDir("Again")));
+	}
 }

@@ -2,6 +2,7 @@
 //
 // Host API (everything else here is internal):
 //   EngineLoop.RegisterScene(string sceneName, params Type[] rootComponentTypes)  the scene table: what a scene holds
+//   EngineLoop.RegisterPrefab(string prefabName, params Type[] rootComponentTypes)  the prefab table: what a prefab's root carries
 //   EngineLoop.RunFrame()                 one frame: due scene loads/unloads, Start, Update, coroutines, Invoke timers,
 //                                         LateUpdate, end-of-frame coroutines, deferred Destroy; Time advances by frameDelta
 //   EngineLoop.RunFrames(int n)           n frames
@@ -26,6 +27,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<string, Type[]> sScenes = new Dictionary<string, Type[]>();
 		static readonly List<string> sSceneOrder = new List<string>();
+		internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
 		static readonly List<GameObject> sObjects = new List<GameObject>();
 		static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> sPendingStart = new List<MonoBehaviour>();
@@ -47,6 +49,9 @@ namespace UnityEngine
 			if (!sScenes.ContainsKey(sceneName)) sSceneOrder.Add(sceneName);
 			sScenes[sceneName] = rootComponentTypes;
 		}
+
+		/// <summary>A Resources prefab (by its file name) whose root carries these components, as the editor made it.</summary>
+		public static void RegisterPrefab(string prefabName, params Type[] rootComponentTypes) { prefabs[prefabName] = rootComponentTypes; }
 
 		public static void RunFrame()
 		{
@@ -96,7 +101,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
+			// objects that OnDestroy/OnDisable create (a singleton asked for again) are destroyed in the next pass
+			for (int pass = 0; pass < 4 && sObjects.Count > 0; pass++)
+				foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
 			sObjects.Clear();
 			sBehaviours.Clear();
 			sPendingStart.Clear();
@@ -106,6 +113,7 @@ namespace UnityEngine
 			pendingSceneOps.Clear();
 			sScenes.Clear();
 			sSceneOrder.Clear();
+			prefabs.Clear();
 			SceneManager.reset(firstSceneName);
 			Resources.clearCache();
 			Time.reset();
@@ -160,9 +168,13 @@ namespace UnityEngine
 				roots.Add(c);
 			}
 			foreach (Component c in roots) wire(c, 0);
+			sceneWired?.Invoke(scene.scene);
 			foreach (Component root in roots)
 				foreach (Component c in root.GetComponentsInChildren<Component>(true)) c.awaken();
 		}
+
+		/// <summary>Host: sets the references the editor wired that the generic wiring cannot tell (before Awake).</summary>
+		public static Action<Scene> sceneWired;
 
 		static bool isObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
@@ -171,20 +183,40 @@ namespace UnityEngine
 		/// a game component type gets the scene's one placeholder of that type (a child object carrying it), an engine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
 		/// arrays, lists, strings and serializable classes start empty. Placeholders are wired in turn, to a bounded depth.
+		/// A second field of the same game type in one component is another object (its own placeholder); the game's
+		/// serializable classes held by a component (e.g. a set of anchors) have their fields wired the same way.
 		/// </summary>
 		internal static void wire(Component c, int depth)
 		{
 			SceneData scene = c.gameObject.sceneData;
 			if (depth > maxWireDepth || scene == null) return;
-			foreach (FieldInfo f in Object.serializedFields(c.GetType()))
+			wireFields(c, c, scene, depth, 0);
+		}
+
+		static bool isGameSerializable(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+				&& t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Object).Assembly && !t.IsGenericType;
+		}
+
+		static void wireFields(object target, Component c, SceneData scene, int depth, int nesting)
+		{
+			var given = new HashSet<Type>();
+			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 				Type t = f.FieldType;
-				object value = null;
+				object value = f.GetValue(target);
+				if (value != null)
+				{
+					if (isObjectType(t)) given.Add(t);
+					else if (nesting < 2 && isGameSerializable(value.GetType())) wireFields(value, c, scene, depth, nesting + 1);
+					continue;
+				}
 				if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
-					else value = placeholder(c, scene, t, f.Name, depth);
+					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));
 				}
 				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
 				else if (t == typeof(string)) value = "";
@@ -192,13 +224,13 @@ namespace UnityEngine
 				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 					&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null)
 					value = Activator.CreateInstance(t);
-				if (value != null) f.SetValue(c, value);
+				if (value != null) f.SetValue(target, value);
 			}
 		}
 
-		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth)
+		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth, bool another = false)
 		{
-			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly;
+			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);

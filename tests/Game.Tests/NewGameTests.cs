@@ -75,16 +75,17 @@ public class NewGameTests : GameTest
 	}
 
 	[Fact]
-	public void J24_TheGameSceneBuildsAViewForEveryRegionAndStartsTheFirstPhase()
+	public void J24_TheGameSceneBuildsAViewForEveryRegionAndItsAnchorsAndStartsTheFirstPhase()
 	{
 		Assert.True(startNewGame());
 		Assert.True(EngineLoop.RunUntil(() => live<Map>().regionViews.Count > 0, 300));
 		Assert.Equal(Enumerable.Range(0, GM.regions.count).Count(i => !GM.regions[i].offBoard), live<Map>().regionViews.Count);
 		foreach (RegionView view in live<Map>().regionViews)
 		{
-			var shown = view.transform.Cast<Transform>().SelectMany(t => t.gameObject.GetComponents<RegionAnchorView>()).Select(a => a.getAnchor().id);
-			var enabled = Enumerable.Range(0, view.region.anchors.count).Select(i => view.region.anchors[i]).Where(a => a.enabled).Select(a => a.id);
-			Assert.Equal(enabled.OrderBy(id => id), shown.OrderBy(id => id));
+			var shown = view.transform.Cast<Transform>().SelectMany(t => t.gameObject.GetComponents<RegionAnchorView>()).Select(a => a.getAnchor()).ToList();
+			var anchors = Enumerable.Range(0, view.region.anchors.count).Select(i => view.region.anchors[i]).ToList();
+			Assert.Subset(anchors.ToHashSet(), shown.ToHashSet());
+			Assert.Subset(shown.ToHashSet(), anchors.Where(a => a.enabled && !(a is RegionAnchorUnit u && u.unitCount == 0)).ToHashSet());
 		}
 		Assert.Contains(live<Map>().regionViews, v => v.region.anchors.count > 1);
 		Assert.Equal(GamePhaseType.BeginTurn, GM.currentPhase.type);

@@ -16,14 +16,12 @@ public class NewGameTests : GameTest
 
 	static string saveDir(string name) { return PathGameData.PathToSaveDir(name, GM.currentScenario.match); }
 
-	/// <summary>Behind the licence check: the new-game menu with the shipped scenario selected as a click on its entry would, its two side entries wired as in the editor.</summary>
+	/// <summary>Behind the licence check: the new-game menu with the shipped scenario selected as a click on its entry would.</summary>
 	ScenarioMainMenu chooseScenario()
 	{
 		Assert.True(boot());
 		Assert.True(act("MainMenu.onNewGame"));
 		ScenarioMainMenu menu = live<ScenarioMainMenu>();
-		NationEntry side = new GameObject("Side").AddComponent<NationEntry>();
-		menu.sides = new[] { Object.Instantiate(side, menu.transform), Object.Instantiate(side, menu.transform) };
 		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
 		call(menu, "onScenarioSelected", scenario);
 		return menu;
@@ -101,12 +99,11 @@ public class NewGameTests : GameTest
 			.Select(l => l.Trim().TrimEnd(',').Replace("\"inactiveTurns\": null", "\"inactiveTurns\": []")).OrderBy(l => l, System.StringComparer.Ordinal))).ToArray();
 	}
 
-	/// <summary>The in-game options' save menu, shown as InGameMenu.onSaveGameMenu shows the menu wired to it.</summary>
+	/// <summary>The in-game options' save menu.</summary>
 	MenuSaveLoadGame inGameSaveMenu()
 	{
 		Assert.True(act("HUD.onOptionButton"));
 		Assert.True(act("InGameMenu.onSaveGameMenu"));
-		Assert.True(act("MenuSaveLoadGame.show"));
 		return live<MenuSaveLoadGame>();
 	}
 

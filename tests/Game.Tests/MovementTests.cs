@@ -48,7 +48,9 @@ public class MovementTests : GameTest
 		lastState = region(path[path.Length - 1]).state;
 		lastMessage = message;
 		string code = mm.EndPlanningMove(region(path[path.Length - 1]), SharedData.invalidVector3);
-		EngineLoop.RunFrames(60);
+		if (!mm.stackAtRest) mm.onEndMovement = (CommonDelegates.UnitRegionViewBoolDelegate)Delegate.CreateDelegate(typeof(CommonDelegates.UnitRegionViewBoolDelegate), map, "onEndMovement");
+		EngineLoop.RunUntil(() => mm.stackAtRest, 900);
+		EngineLoop.RunFrames(5);
 		return code;
 	}
 
@@ -128,5 +130,78 @@ public class MovementTests : GameTest
 		pf = paths(false, false, "Greenvale", "Ashmoor", "WestSea", "Westmark");
 		Assert.True(pf.CannotLeaveStartRegion);
 		Assert.Equal(new[] { region("Westmark") }, pf.ReachableRegions());
+	}
+
+	[Fact]
+	public void J47_TheLandPhaseEndsWithItsMovedStacksMergedAndTheirPointsBack()
+	{
+		startIn(GamePhaseType.LandMovement);
+		int ended = 0;
+		GSM.map.onMoveEndedEvent += (v, d) => ended++;
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot1"), "Greenvale"));
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot2"), "Greenvale"));
+		Assert.Equal(2, ended);
+		RegionView greenvale = GSM.map.viewFor(region("Greenvale"));
+		Assert.Equal(2, greenvale.unitViewsForSide(GM.currentSide).Count);
+
+		// as PhaseController.advanceToNextPhase ends it
+		Phase phase = GM.phases.current;
+		phase.endExecute(GM.sc);
+		phase.endExecute(GSM.map);
+		EngineLoop.RunFrames(30);
+		Assert.Single(greenvale.unitViewsForSide(GM.currentSide));
+		Assert.Equal(3, greenvale.unitViewsForSide(GM.currentSide)[0].unitCount);
+		Assert.Equal(2, unit("BlueFoot2").MovePointsLeft);
+		Assert.Equal(DomainType.None, GSM.map.allowedMovingDomain);
+	}
+
+	[Fact]
+	public void J61_AStackEnteringAnEmptyEnemyRegionConquersIt()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Assert.Equal("SK_Side_Red", region("Ashmoor").nationSide.name);
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot1"), "Ashmoor"));
+		Assert.Equal(RegionState.MoveSelectedConquer, lastState);
+		Assert.Equal(region("Ashmoor"), at(unit("BlueFoot1")));
+		Assert.Equal(GM.currentSide, region("Ashmoor").nationSide);
+		Assert.Equal(0, unit("BlueFoot1").MovePointsLeft);		// plains (1) over a river (+1)
+	}
+
+	[Fact]
+	public void J47_J61_InTheNavalPhaseAFleetEnteringTheEnemyFleetsSeaStartsABattle()
+	{
+		startIn(GamePhaseType.NavalMovement);
+		Assert.Equal(DomainType.Sea, GSM.map.allowedMovingDomain);
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFleet"), "EastSea"));
+		Assert.Equal(RegionState.MoveSelectedBattle, lastState);
+		Assert.Equal(region("EastSea"), at(unit("BlueFleet")));
+		Assert.True(region("EastSea").isInBattle);
+		Assert.True(GSM.map.viewFor(region("EastSea")).isInBattle);
+	}
+
+	[Fact]
+	public void J47_J62_InTheAerialPhaseFightersInterceptedOnTheirPathDogfightTheEnemyBombers()
+	{
+		startIn(GamePhaseType.AerialMovement);
+		Assert.Equal(DomainType.Air, GSM.map.allowedMovingDomain);
+		Unit fighters = unit("BlueFighters"), bombers = unit("RedBombers");
+		SystemUtil.initRNG(1);		// the interception test succeeds
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Ashmoor", "Redfield"));
+		Assert.Equal(RegionState.MoveSelectedIntercept, lastState);
+		Assert.False(region("Redfield").isInBattle);		// settled by the dogfight's quick battle
+		Assert.Equal(UnitStatusType.Not_Available, bombers.PoolStatus);
+	}
+
+	[Fact]
+	public void J62_FightersNotInterceptedReachTheEnemyAndEngageABattleThere()
+	{
+		startIn(GamePhaseType.AerialMovement);
+		Unit fighters = unit("BlueFighters");
+		SystemUtil.initRNG(0);		// the interception test fails
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Ashmoor", "Redfield"));
+		Assert.Equal(region("Redfield"), at(fighters));
+		Assert.Equal(2, fighters.MovePointsLeft);
+		Assert.True(region("Redfield").isInBattle);
+		Assert.Equal(UnitStatusType.On_Map, unit("RedBombers").PoolStatus);
 	}
 }

@@ -204,11 +204,16 @@ namespace UnityEngine
 
 		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth)
 		{
-			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly;
+			// a prefab's references stay inside it: each instance gets its own
+			bool shared = !owner.gameObject.pAutoAdd && t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);
-			if (t == typeof(GameObject)) return go;
+			if (t == typeof(GameObject))
+			{
+				go.pAutoAdd = true;		// an editor object whose contents are not written, as a prefab's
+				return go;
+			}
 			Component c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.attach(t);
 			if (shared) scene.placeholders[t] = c;
 			wire(c, depth + 1);

@@ -34,6 +34,21 @@ public class MovementTests : GameTest
 	/// The map's drag of a stack (Map.onClickDownMain/OnDrag/onClickUpMain): the stack is focused, each region the
 	/// pointer enters is added to the path, the release on the last region ends the move; returns the move's code.
 	/// </summary>
+	/// <summary>The drag released on another stack (Map.onClickUpMain → MovementManager.EndPlanningMove(RegionAnchorUnitView)).</summary>
+	protected string dragOnto(Unit u, Unit target, params string[] path)
+	{
+		Map map = GSM.map;
+		RegionAnchorUnitView view = map.viewFor(u);
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(view, map.allowedMovingDomain, true, GM.phases.currentPhaseType);
+		if (!mm.StartPlanningMove(true)) return null;
+		foreach (string r in path) mm.Add(map.viewFor(region(r)));
+		string code = mm.EndPlanningMove(map.viewFor(target));
+		EngineLoop.RunUntil(() => mm.stackAtRest, 900);
+		EngineLoop.RunFrames(30);
+		return code;
+	}
+
 	protected RegionState lastState;
 	protected string lastMessage;
 	protected string drag(Unit u, params string[] path)
@@ -203,5 +218,68 @@ public class MovementTests : GameTest
 		Assert.Equal(2, fighters.MovePointsLeft);
 		Assert.True(region("Redfield").isInBattle);
 		Assert.Equal(UnitStatusType.On_Map, unit("RedBombers").PoolStatus);
+	}
+
+	/// <summary>As Map.onClickUpMain on a stack at rest: the stack is selected and the stack viewer shows it with its action buttons.</summary>
+	protected UnitStackViewer select(Unit u, params Unit[] picked)
+	{
+		RegionAnchorUnitView view = GSM.map.viewFor(u);
+		GSM.map.selectStack(view);
+		GSM.hud.activateUnitStackViewer(true, view.units, true);
+		EngineLoop.RunFrames(10);
+		UnitStackViewer viewer = GSM.hud.unitStackViewer;
+		if (picked.Length > 0) viewer.updateButtons(new UnitStack(picked.ToList()));		// units picked in the viewer
+		return viewer;
+	}
+
+	protected static T button<T>(UnitStackViewer viewer) where T : UnitActionButton
+	{
+		for (int i = 0; i < viewer.buttonRoot.childCount; i++)
+		{
+			T b = viewer.buttonRoot.GetChild(i).GetComponent<T>();
+			if (b != null) return b;
+		}
+		return null;
+	}
+
+	protected static void click(UnitActionButton b) { b.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); EngineLoop.RunFrames(5); }
+
+	[Fact]
+	public void J64_TheStackViewersEntrenchButtonEntrenchesTheStackOnce()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot2");
+		UnitStackViewer viewer = select(foot);
+		var entrench = button<EntrenchedUnitActionButton>(viewer);
+		Assert.NotNull(entrench);
+		Assert.Null(button<SplitStackActionButton>(viewer));		// the whole stack is shown: nothing to split off
+		click(entrench);
+		Assert.True(new UnitStack(foot).isEntrenched());
+		Assert.False(entrench.GetComponent<UnityEngine.UI.Button>().interactable);
+
+		// a stack that has moved cannot entrench
+		Assert.Equal(MovementManager.NoMoveError, drag(foot, "Greenvale"));
+		Assert.False(new UnitStack(foot).isEntrenched());
+		Assert.Null(button<EntrenchedUnitActionButton>(select(foot)));
+	}
+
+	[Fact]
+	public void J63_AStackDroppedOnAnotherMergesWithItAndTheSplitButtonTakesUnitsApartAgain()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot1 = unit("BlueFoot1"), foot2 = unit("BlueFoot2");
+		Assert.Equal(MovementManager.NoMoveError, drag(foot1, "Greenvale"));
+		Assert.Equal(MovementManager.NoMoveError, dragOnto(foot2, foot1, "Greenvale"));
+		RegionView greenvale = GSM.map.viewFor(region("Greenvale"));
+		Assert.Single(greenvale.unitViewsForSide(GM.currentSide));
+		Assert.Same(GSM.map.viewFor(foot1), GSM.map.viewFor(foot2));
+
+		UnitStackViewer viewer = select(foot1, foot2);
+		var split = button<SplitStackActionButton>(viewer);
+		Assert.NotNull(split);
+		click(split);
+		Assert.Equal(2, greenvale.unitViewsForSide(GM.currentSide).Count);
+		Assert.NotSame(GSM.map.viewFor(foot1), GSM.map.viewFor(foot2));
+		Assert.Equal(new[] { foot2 }, GSM.map.viewFor(foot2).units.ToList());
 	}
 }

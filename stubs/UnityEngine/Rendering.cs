@@ -44,13 +44,13 @@ namespace UnityEngine
 			set { pAspect = value; }
 		}
 
-		/// <summary>The enabled camera tagged MainCamera (else the first one); a scene always has one, so it is made on demand.</summary>
+		/// <summary>The enabled camera tagged MainCamera; a scene always has one, so it is made on demand.</summary>
 		public static Camera main
 		{
 			get
 			{
 				Camera[] all = FindObjectsOfType<Camera>();
-				Camera found = Array.Find(all, c => c.gameObject.CompareTag("MainCamera")) ?? (all.Length > 0 ? all[0] : null);
+				Camera found = Array.Find(all, c => c.gameObject.CompareTag("MainCamera"));
 				if (found != null) return found;
 				var go = new GameObject("Main Camera") { tag = "MainCamera" };
 				go.transform.position = new Vector3(0f, 0f, -10f);

@@ -20,7 +20,9 @@ public class MovementTests : GameTest
 		p.reset(false);
 		p.EarlyInit(GM.sc);
 		p.onAutoPass = GM.phases.startNextPhase;
-		Assert.True(p.Init(GM.sc) && p.applyMapModification(GSM.map) && p.execute(GM.sc));
+		Assert.True(p.Init(GM.sc) && p.applyMapModification(GSM.map));
+		GSM.hud.showStackCycle(true);
+		Assert.True(p.execute(GM.sc));
 		p.onExecutionSuccess();
 		EngineLoop.RunFrames(5);
 	}
@@ -281,5 +283,48 @@ public class MovementTests : GameTest
 		Assert.Equal(2, greenvale.unitViewsForSide(GM.currentSide).Count);
 		Assert.NotSame(GSM.map.viewFor(foot1), GSM.map.viewFor(foot2));
 		Assert.Equal(new[] { foot2 }, GSM.map.viewFor(foot2).units.ToList());
+	}
+
+	[Fact]
+	public void J61_AutoMoveTakesTheCheapestPathToAReachableRegionAndRefusesOthers()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot2");
+		Map map = GSM.map;
+		// as Map.onClickUpAlternative on a stack of the phase
+		RegionAnchorUnitView view = map.viewFor(foot);
+		RegionStatePair[] states = MovementRules.GetStatesForStackMovement(view, (MovementPhase)GM.currentPhase, out PathFinding pf);
+		map.enterAutoMoveMode(states, pf, view);
+		Assert.True(map.autoMoveMode);
+		Assert.True(map.canAutomoveTo(region("Westmark"), out RegionState state));
+		Assert.False(map.canAutomoveTo(region("Ironhold"), out state));		// hills over a river: 3 points
+
+		map.tryAutoMove(region("Ironhold"), new UnityEngine.EventSystems.PointerEventData(null));
+		Assert.True(map.autoMoveMode);
+		Assert.Equal(region("Highcrag"), at(foot));
+
+		map.tryAutoMove(region("Westmark"), new UnityEngine.EventSystems.PointerEventData(null));
+		EngineLoop.RunUntil(() => foot.HasMoved, 900);
+		Assert.False(map.autoMoveMode);
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.Equal(0, foot.MovePointsLeft);
+		Assert.Equal(new[] { region("Highcrag"), region("Greenvale"), region("Westmark") }, foot.LastMovementPath.toArray);
+	}
+
+	[Fact]
+	public void J61_TheStackCycleButtonBringsEachStackThatCanStillMoveIntoView()
+	{
+		startIn(GamePhaseType.LandMovement);
+		StackCycleButton cycle = UnityEngine.Object.FindObjectOfType<StackCycleButton>();
+		Vector3 start = MonoSingleton<CameraManager>.Instance.localPosition;
+		cycle.onClick();
+		EngineLoop.RunFrames(60);
+		Vector3 first = MonoSingleton<CameraManager>.Instance.localPosition;
+		cycle.onClick();
+		EngineLoop.RunFrames(60);
+		Vector3 second = MonoSingleton<CameraManager>.Instance.localPosition;
+		// first the stack in the west (Westmark), then the one in the east (Highcrag)
+		Assert.NotEqual(start, first);
+		Assert.True(first.x < GSM.map.getUnitMapPosition(unit("BlueFoot2")).x - 400 && second.x > first.x + 400);
 	}
 }

@@ -327,4 +327,50 @@ public class MovementTests : GameTest
 		Assert.NotEqual(start, first);
 		Assert.True(first.x < GSM.map.getUnitMapPosition(unit("BlueFoot2")).x - 400 && second.x > first.x + 400);
 	}
+
+	[Fact]
+	public void J25_TheMapZoomsByKeysAndWheelWithinItsLimitsAndPans()
+	{
+		startIn(GamePhaseType.LandMovement);
+		CameraManager cam = MonoSingleton<CameraManager>.Instance;
+		float size = cam.orthographicSize;
+		act("key Plus");				// GameSceneManager's zoom-in shortcut
+		Assert.True(cam.orthographicSize < size);
+		act("key Minus");
+		Assert.Equal(size, cam.orthographicSize, 0.01f);
+		act("Map.onZoom 1000");		// wheel far in: stops at the closest zoom
+		Assert.Equal(SharedData.zoomMapMax, cam.orthographicSize);
+		act("Map.onZoom -1000");
+		Assert.True(cam.orthographicSize > SharedData.zoomMapMax);
+
+		Vector3 before = cam.localPosition;
+		GSM.map.onDragMap(new Vector2(100, 0), new Vector3(960, 540), new Rect(0, 0, 10000, 10000));		// the map dragged to the right
+		Assert.True(cam.localPosition.x < before.x);
+		Assert.Equal(before.y, cam.localPosition.y);
+	}
+
+	[Fact]
+	public void Scratch()
+	{
+		startIn(GamePhaseType.LandMovement);
+		var cm = MonoSingleton<CameraManager>.Instance;
+		Console.WriteLine("DBG start " + cm.orthographicSize + " " + cm.localPosition);
+		act("key Plus");
+		Console.WriteLine("DBG plus " + cm.orthographicSize + " " + cm.localPosition);
+		act("key Minus");
+		Console.WriteLine("DBG minus " + cm.orthographicSize + " " + cm.localPosition);
+		act("Map.onZoom 1000");
+		Console.WriteLine("DBG zoom " + cm.orthographicSize + " " + cm.localPosition);
+		act("Map.onZoom -1000");
+		Console.WriteLine("DBG zoom " + cm.orthographicSize + " " + cm.localPosition);
+		var mini = UnityEngine.Object.FindObjectOfType<HUDMiniMap>();
+		foreach (var v in new[] { new Vector2(10, 10), new Vector2(200, 100), new Vector2(-300, -100) })
+		{
+		mini.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = v });
+		EngineLoop.RunFrames(60);
+		Console.WriteLine("DBG mini " + cm.orthographicSize + " " + cm.localPosition);
+		}
+		GSM.map.onDragMap(new Vector2(100, 0), new Vector3(960, 540), new Rect(0, 0, 1200, 750));
+		Console.WriteLine("DBG drag " + cm.orthographicSize + " " + cm.localPosition);
+	}
 }

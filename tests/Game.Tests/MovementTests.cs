@@ -350,6 +350,27 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
+	public void J26_TheOverlayTogglesShowStackingAndSideColorsOnTheRegions()
+	{
+		startIn(GamePhaseType.LandMovement);
+		RegionView westmark = GSM.map.viewFor(region("Westmark")), highcrag = GSM.map.viewFor(region("Highcrag"));
+		act("HUDCameraControls.OnToggleStacking true");
+		Assert.Equal("1/8", westmark.infoText.text);		// the infantry (the leader counts 0) in plains
+		Assert.Equal("1/6", highcrag.infoText.text);		// hills
+		act("HUDCameraControls.OnToggleAerialStacking true");
+		Assert.Equal("1/3", westmark.infoText.text);		// the fighters
+		act("HUDCameraControls.OnToggleAerialStacking false");
+		Assert.False(westmark.infoText.gameObject.activeSelf);
+
+		act("HUDCameraControls.OnToggleRegionColors true");
+		Assert.True(westmark.sideColorOn);
+		Assert.Equal(GM.currentSide.sideColor, westmark.GetComponent<Renderer>().material.GetColor("_Color"));
+		Assert.Equal(region("Ironhold").nationSide.sideColor, GSM.map.viewFor(region("Ironhold")).GetComponent<Renderer>().material.GetColor("_Color"));
+		act("HUDCameraControls.OnToggleRegionColors false");
+		Assert.NotEqual(GM.currentSide.sideColor, westmark.GetComponent<Renderer>().material.GetColor("_Color"));
+	}
+
+	[Fact]
 	public void Scratch()
 	{
 		startIn(GamePhaseType.LandMovement);

@@ -176,16 +176,30 @@ namespace UnityEngine
 		/// Fills the null public and [SerializeField] fields of a component as the editor's references would:
 		/// a game component type gets the scene's one placeholder of that type (a child object carrying it), an engine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
-		/// arrays, lists, strings and serializable classes start empty. Placeholders are wired in turn, to a bounded depth.
+		/// arrays, lists and strings start empty, serializable classes are created and their fields filled the same way.
+		/// Placeholders are wired in turn, to a bounded depth.
 		/// </summary>
 		internal static void wire(Component c, int depth)
 		{
+			if (depth <= maxWireDepth && c.gameObject.sceneData != null) wireFields(c, c, depth, 0);
+		}
+
+		/// <summary>The fields of a component or of a serializable class it holds (whose references the editor fills too).</summary>
+		static void wireFields(object target, Component c, int depth, int nesting)
+		{
 			SceneData scene = c.gameObject.sceneData;
-			if (depth > maxWireDepth || scene == null) return;
-			foreach (FieldInfo f in Object.serializedFields(c.GetType()))
+			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 				Type t = f.FieldType;
+				object held = f.GetValue(target);
+				if (held == null && isSerializableClass(t) && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+					f.SetValue(target, held = Activator.CreateInstance(t));
+				if (held != null)
+				{
+					if (isSerializableClass(t) && t.Assembly != typeof(object).Assembly && nesting < 2) wireFields(held, c, depth, nesting + 1);
+					continue;
+				}
 				object value = null;
 				if (isObjectType(t) && !t.IsAbstract)
 				{
@@ -195,11 +209,14 @@ namespace UnityEngine
 				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
 				else if (t == typeof(string)) value = "";
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
-				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-					&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null)
-					value = Activator.CreateInstance(t);
-				if (value != null) f.SetValue(c, value);
+				if (value != null) f.SetValue(target, value);
 			}
+		}
+
+		static bool isSerializableClass(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
 		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth)

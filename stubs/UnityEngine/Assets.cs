@@ -33,6 +33,7 @@ namespace UnityEngine
 			{
 				GameObject template = newTemplate(name);
 				if (EngineLoop.prefabs.TryGetValue(name, out Type[] roots)) foreach (Type t in roots) template.attach(t);
+				if (roots != null && roots.Length == 0) template.pAutoAdd = false; // a prefab that carries no script (an effect)
 				asset = systemTypeInstance == typeof(GameObject) ? template : template.GetComponent(systemTypeInstance);
 			}
 			else

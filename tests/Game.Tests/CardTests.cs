@@ -1,15 +1,21 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
+/// <summary>Cards and scenario events on a new game of the shipped scenario; test events are read from CardTests.json.</summary>
 public class CardTests : GameTest
 {
 	readonly ITestOutputHelper o;
 	public CardTests(ITestOutputHelper o) { this.o = o; }
 
+	const string blueId = "00000000-0000-0000-0001-000000000001", redId = "00000000-0000-0000-0001-000000000002";
 	static readonly Guid warChest = new Guid("00000000-0000-0000-000c-000000000001");
+	static string dataFile([CallerFilePath] string here = "") { return Path.Combine(Path.GetDirectoryName(here), "CardTests.json"); }
 
 	/// <summary>A new game up to the human's cards drawn and collected (Return) in the first DrawCard phase.</summary>
 	void startAndCollect()
@@ -19,6 +25,23 @@ public class CardTests : GameTest
 		EngineLoop.RunFrames(30);
 		act("key Return");
 		Assert.Equal(GamePhaseType.DrawCard, GM.sc.Phases.currentPhaseType);
+	}
+
+	/// <summary>Adds the events of CardTests.json's section to the live game as the scenario's events file would, then lets the
+	/// event controller process the current phase as the phase controller does; returns the events by name.</summary>
+	Dictionary<string, ScenarioEvent> fire(string section, string side = blueId, int frames = 60)
+	{
+		string text = File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"");
+		string tmp = Path.Combine(userDir, section + ".json");
+		var d = ParserUtil.Load(dataFile());
+		File.WriteAllText(tmp, System.Text.Json.JsonSerializer.Serialize(System.Text.Json.JsonDocument.Parse(text).RootElement.GetProperty(section)));
+		var ids = new HashSet<Guid>(((List<object>)ParserUtil.Load(tmp)["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
+		Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
+		GM.events.updateIdModels(GM.sc, false);
+		bool done = false;
+		GM.events.OnNewPhaseStarted(() => done = true);
+		EngineLoop.RunUntil(() => done, frames);
+		return GM.events.ToArray.Where(e => ids.Contains(e.id)).ToDictionary(e => e.name);
 	}
 
 	[Fact]
@@ -34,5 +57,39 @@ public class CardTests : GameTest
 		Assert.Equal(treasury + 3, blue.treasury);
 		Assert.False(blue.cardsInHand.contains(card));
 		Assert.False(blue.deck.contains(card));	// DiscOneShot: out of the game
+	}
+
+	[Fact]
+	public void J66_TheHumanChoosesAnEffectsTargetByClicks()
+	{
+		startAndCollect();
+		Assert.True(fire("J66", blueId, 30)["T_Annex"].IsActive);
+		Region ironhold = GM.sc.Regions["SK_Region_Ironhold"], redfield = GM.sc.Regions["SK_Region_Redfield"];
+		act("UserSelectionRequestManager.onRegionClicked SK_Region_Ironhold_View null");
+		act("UserSelectionRequestManager.initNextRequest");	// the confirm button
+		EngineLoop.RunFrames(30);
+		Assert.Equal(blueId, ironhold.nationSide.id.ToString());
+		Assert.Equal(redId, redfield.nationSide.id.ToString());
+		Assert.Empty(ironhold.unitsAllied(redfield.nationSide).ToList());	// its defenders killed, out of the region
+	}
+
+	[Fact]
+	public void J66_WhenTheComputerChoosesItsCardsAIAnswers()
+	{
+		startAndCollect();
+		fire("J66", redId, 200);
+		var sides = new[] { "SK_Region_Ironhold", "SK_Region_Redfield" }.Select(n => GM.sc.Regions[n].nationSide.id.ToString()).ToList();
+		Assert.Equal(1, sides.Count(s => s == blueId));
+	}
+
+	[Fact]
+	public void J67_TheShippedEventFiresWhenItsConditionHolds()
+	{
+		startAndCollect();
+		ScenarioEvent dispatch = GM.sc.Events[new Guid("00000000-0000-0000-000d-000000000001")];
+		Assert.True(dispatch.IsActive);
+		Assert.Equal(1, dispatch.LastPlayTurn);
+		Assert.Equal(3, GM.sc.Current.tensionIndex);	// 2 + its CE_TensionIndexChange
+		Assert.False(dispatch.UpdatePlayableState(GM.sc, null, GamePhaseType.DrawCard, true));	// fired once: not again
 	}
 }

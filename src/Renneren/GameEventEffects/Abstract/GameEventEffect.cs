@@ -1019,8 +1019,6 @@ public abstract class GameEventEffect : CoreModel {
       if (u != null && u.PoolStatus == UnitStatusType.On_Map) {
         sc.Units.KillUnit(u, UnitDamageCause.Card, evt.id);
 
-        u.ResetIfDead(sc.Units);
-
         var s = sc.Structures.withUnit(u);
         if (s != null) {
           var r = sc.Regions.withStructure(s);
@@ -1038,6 +1036,8 @@ public abstract class GameEventEffect : CoreModel {
             }
           }
         }
+
+        u.ResetIfDead(sc.Units); // once out of its region (removeDeadUnits only takes units still dead)
       }
     }
 

@@ -92,4 +92,33 @@ public class CardTests : GameTest
 		Assert.Equal(3, GM.sc.Current.tensionIndex);	// 2 + its CE_TensionIndexChange
 		Assert.False(dispatch.UpdatePlayableState(GM.sc, null, GamePhaseType.DrawCard, true));	// fired once: not again
 	}
+
+	static Unit unit(string name) { return GM.sc.Units.ToList().First(u => u.name == name); }
+	static NationSide side(string id) { return GM.sc.NationSides[new Guid(id)]; }
+
+	[Fact]
+	public void J70_EconomyVictoryPointsTensionProductionAndSupplyEffects()
+	{
+		startAndCollect();
+		int vp = side(blueId).victoryPoints;
+		Assert.True(fire("J70")["T_Economy"].MainEffects.All(e => e.applied));
+		Region redfield = GM.sc.Regions["SK_Region_Redfield"];
+		Assert.Equal(vp + 2, side(blueId).victoryPoints);
+		Assert.Equal(7, GM.sc.Current.tensionIndex);
+		Assert.True(((RegionAnchorProduction)redfield.anchors.firstAnchorType(RegionAnchorType.Production)).canProduce(unit("SK_Unit_BlueReserve")));
+		Assert.NotEmpty(side(redId).GetModifiers().withEffect(ModificatorEffectType.SideBlockPortSupply).ToList());
+		Assert.True(redfield.supplySource.isAllowed(side(blueId)));
+		Assert.NotEmpty(unit("SK_Unit_BlueFoot1").GetModifiers().withEffect(ModificatorEffectType.SuppliedByCard).ToList());
+	}
+
+	[Fact]
+	public void J74_SkipPhaseVictoryConditionAndDurationEffects()
+	{
+		startAndCollect();
+		Assert.True(fire("J74")["T_Rules"].MainEffects.All(e => e.applied));
+		Assert.NotEmpty(GM.sc.Phases.getPhase(GamePhaseType.Purchase).GetModifiers().withEffect(ModificatorEffectType.SkipPhase).ToList());
+		Assert.False(GM.sc.Current.victoryCondition(new Guid("00000000-0000-0000-000e-000000000002")).enabled);
+		Assert.True(GM.sc.Current.victoryCondition(new Guid("00000000-0000-0000-000e-000000000001")).enabled);
+		Assert.Equal(9, GM.sc.Current.lastTurn);
+	}
 }

@@ -121,4 +121,81 @@ public class CardTests : GameTest
 		Assert.True(GM.sc.Current.victoryCondition(new Guid("00000000-0000-0000-000e-000000000001")).enabled);
 		Assert.Equal(9, GM.sc.Current.lastTurn);
 	}
+
+	static Structure structure(string name) { return GM.sc.Structures[name]; }
+
+	[Fact]
+	public void J68_SiegeModifiersOnStructuresAndOnlyInASiege()
+	{
+		startAndCollect();
+		var effects = fire("J68")["T_Siege"].MainEffects;
+		var mods = structure("SK_Structure_Ironhold").GetModifiers().withEffect(ModificatorEffectType.StructureSiegeModifier).ToList();
+		Assert.Equal(2, mods.Single().value);
+		Assert.Contains(new Guid(blueId), mods.Single().refIds);	// counts for the sieges the event's side leads
+		Assert.False(effects[1].applied);	// a siege roll modifier waits for a siege
+	}
+
+	[Fact]
+	public void J69_MovementPointsAndLockEffects()
+	{
+		startAndCollect();
+		Assert.True(fire("J69")["T_Moves"].MainEffects.All(e => e.applied));
+		Assert.NotEmpty(unit("SK_Unit_BlueFoot1").GetModifiers().withEffect(ModificatorEffectType.GenericMoveModifier).ToList());
+		Assert.NotEmpty(unit("SK_Unit_RedFoot1").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
+	}
+
+	[Fact]
+	public void J71_CardsRemovedAndCardPlayForbidden()
+	{
+		startAndCollect();
+		Card incident = GM.sc.Cards[new Guid("00000000-0000-0000-000c-000000000004")];
+		Assert.True(fire("J71")["T_Cards"].MainEffects.All(e => e.applied));
+		Assert.True(incident.isRemovedFromGame);
+		Assert.False(GM.sc.Players.with(side(redId)).deck.contains(incident));
+		Assert.NotEmpty(side(redId).GetModifiers().withEffect(ModificatorEffectType.ForbidCardPlay).ToList());
+	}
+
+	[Fact]
+	public void J72_UnitsRemovedWithTheirValueAndLossesOutsideBattle()
+	{
+		startAndCollect();
+		int vp = side(blueId).victoryPoints, steps = unit("SK_Unit_BlueFoot2").StepsCurrent;
+		Assert.True(fire("J72")["T_Units"].MainEffects.All(e => e.applied));
+		Assert.NotEqual(UnitStatusType.On_Map, unit("SK_Unit_RedFoot1").PoolStatus);
+		Assert.Null(GM.sc.Regions.regionWith(unit("SK_Unit_RedFoot1")));
+		Assert.Equal(vp + 1, side(blueId).victoryPoints);
+		Assert.Equal(steps - 1, unit("SK_Unit_BlueFoot2").StepsCurrent);
+	}
+
+	[Fact]
+	public void J73_StructureControlAndRemovedStructures()
+	{
+		startAndCollect();
+		Assert.True(fire("J73")["T_Map"].MainEffects.All(e => e.applied));
+		Assert.True(side(blueId).contains(structure("SK_Structure_Redfield").Nation));
+		Assert.Null(GM.sc.Regions["SK_Region_Ironhold"].structure);
+	}
+
+	/// <summary>Events named Y_… fire (their conditions hold on the game state), N_… stay unfired.</summary>
+	static void assertFiredAsNamed(Dictionary<string, ScenarioEvent> events)
+	{
+		Assert.Contains(events.Values, e => e.name.StartsWith("N_"));
+		Assert.All(events.Values, e => Assert.True(e.IsActive == e.name.StartsWith("Y_"), e.name + ": " + e.ReasonNotPlayable));
+	}
+
+	[Fact]
+	public void J75_MapUnitAndBattleConditions()
+	{
+		startAndCollect();
+		assertFiredAsNamed(fire("J75"));
+	}
+
+	[Fact]
+	public void J76_TurnRandomResourceTensionScoreAndHistoryConditions()
+	{
+		startAndCollect();
+		act("GUICards.OnPlayerHandEvent PLAYED SK_Card_WarChest");
+		EngineLoop.RunFrames(60);
+		assertFiredAsNamed(fire("J76"));
+	}
 }

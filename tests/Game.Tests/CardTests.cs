@@ -5,14 +5,10 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>Cards and scenario events on a new game of the shipped scenario; test events are read from CardTests.json.</summary>
 public class CardTests : GameTest
 {
-	readonly ITestOutputHelper o;
-	public CardTests(ITestOutputHelper o) { this.o = o; }
-
 	const string blueId = "00000000-0000-0000-0001-000000000001", redId = "00000000-0000-0000-0001-000000000002";
 	static readonly Guid warChest = new Guid("00000000-0000-0000-000c-000000000001");
 	static string dataFile([CallerFilePath] string here = "") { return Path.Combine(Path.GetDirectoryName(here), "CardTests.json"); }
@@ -33,7 +29,6 @@ public class CardTests : GameTest
 	{
 		string text = File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"");
 		string tmp = Path.Combine(userDir, section + ".json");
-		var d = ParserUtil.Load(dataFile());
 		File.WriteAllText(tmp, System.Text.Json.JsonSerializer.Serialize(System.Text.Json.JsonDocument.Parse(text).RootElement.GetProperty(section)));
 		var ids = new HashSet<Guid>(((List<object>)ParserUtil.Load(tmp)["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
 		Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
@@ -49,14 +44,18 @@ public class CardTests : GameTest
 	{
 		startAndCollect();
 		Player blue = GM.sc.Players.current;
-		Card card = GM.sc.Cards[warChest];
+		Card card = GM.sc.Cards[warChest], envoys = GM.sc.Cards[new Guid("00000000-0000-0000-000c-000000000002")];
 		Assert.True(card.IsPlayable, card.ReasonNotPlayable);
+		Assert.False(envoys.IsPlayable);	// its play phase is Purchase
 		int treasury = blue.treasury;
-		act("GUICards.OnPlayerHandEvent PLAYED SK_Card_WarChest");
+		act("CardView#SK_Card_WarChest.OnPointerDown null");	// shows the hand
+		act("CardView#SK_Card_WarChest.OnPointerDown null");	// takes the card
+		act("CardView#SK_Card_WarChest.OnPointerUp null");	// drops it on the play zone
 		EngineLoop.RunFrames(60);
 		Assert.Equal(treasury + 3, blue.treasury);
 		Assert.False(blue.cardsInHand.contains(card));
 		Assert.False(blue.deck.contains(card));	// DiscOneShot: out of the game
+		Assert.True(blue.cardsInHand.contains(envoys));
 	}
 
 	[Fact]
@@ -194,8 +193,15 @@ public class CardTests : GameTest
 	public void J76_TurnRandomResourceTensionScoreAndHistoryConditions()
 	{
 		startAndCollect();
-		act("GUICards.OnPlayerHandEvent PLAYED SK_Card_WarChest");
+		foreach (string m in new[] { "OnPointerDown", "OnPointerDown", "OnPointerUp" }) act("CardView#SK_Card_WarChest." + m + " null");
 		EngineLoop.RunFrames(60);
 		assertFiredAsNamed(fire("J76"));
+	}
+
+	[Fact]
+	public void J68_J74_EveryEffectTypeMapsToAnEffectClass()
+	{
+		foreach (GameEventEffectType t in Enum.GetValues<GameEventEffectType>().Where(t => t != GameEventEffectType.CE_None))
+			Assert.True(typeof(GameEventEffect).IsAssignableFrom(GameEventEffect.effectTypesClassMapping[t]), t.ToString());
 	}
 }

@@ -100,6 +100,7 @@ public class DebugCommand : MonoBehaviour, ISubmitHandler
     {
         pLogDir = PathGameData.PathToLogDir;
         pCmdFilename = PathGameData.DebugCmdFilename;
+        pAliasDir = PathGameData.PathToGameUserConfigDir;
         onLoadHistory();
         loadAliases();
 
@@ -507,6 +508,10 @@ public class DebugCommand : MonoBehaviour, ISubmitHandler
         if (outputCommand == null || outputCommand.text == null)
         {
             return;
+        }
+        if (!SystemUtil.dirExists(pLogDir))
+        {
+            SystemUtil.createDir(pLogDir);
         }
         string path = SystemUtil.combinePath(pLogDir, DebugCommandDefs.pSaveLogFileName, "", "");
         System.IO.StreamWriter writer = null;

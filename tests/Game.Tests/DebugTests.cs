@@ -51,4 +51,36 @@ public class DebugTests : GameTest
 		Assert.Contains("alias regs listRegions", type(console, "cmdHistory"));
 		Assert.Contains("SK_Region_Ashmoor", type(console, "!regs"));
 	}
+
+	static Unit unit(string name) { return GM.units.First(u => u.name == "SK_Unit_" + name); }
+	static Unit[] unitsIn(string region) { return GM.units.Where(u => GSM.map.regionFor(u)?.name == "SK_Region_" + region).ToArray(); }
+
+	[Fact]
+	public void J85_TheGameModelCommandsListAndChangeTheLoadedGame()
+	{
+		DebugCommand console = openConsole();
+		Assert.Contains("SK_Region_Westmark - ID", type(console, "listRegions"));
+		Assert.Contains("Region SK_Region_", type(console, "connectedRegions SK_Region_Westmark"));
+		foreach (string cmd in new[] { "listTheaters", "listStructures", "listNations", "listPlayers", "listPhases", "listCards", "listEvents", "controllers", "paths", "version" })
+			Assert.Contains("Command OK", type(console, cmd));
+		System.Console.WriteLine(string.Join("\n====\n", new[] { "listTheaters", "listStructures", "listNations", "listPlayers", "listPhases", "listCards", "listEvents", "controllers", "gameDifficulty" }.Select(c => type(console, c))));
+
+		// A unit added beside the side's stack stands there on the map.
+		Unit[] before = unitsIn("Westmark");
+		SystemUtil.initRNG(2);		// the unit drawn from the side's units: its reserve, in the force pool
+		Assert.Contains("Added 1 unit(s)", type(console, "unitAdd 1 UC L A SK_Region_Westmark"));
+		Unit added = Assert.Single(unitsIn("Westmark").Except(before));
+		Assert.Equal("SK_Unit_BlueReserve", added.name);
+		Assert.NotNull(GSM.map.viewFor(added));
+
+		Unit foot = unit("BlueFoot1");
+		double range = foot.MoveRange;
+		Assert.Contains("Move range modified : +2", type(console, "addMoveRange 2 " + foot.id));
+		Assert.Equal(range + 2, foot.MoveRange);
+		int steps = foot.StepsCurrent;
+		Assert.Contains("1 unit(s) shot", type(console, "unitHit 1 " + foot.id));
+		Assert.Equal(steps - 1, foot.StepsCurrent);
+		Assert.Contains("1 unit(s) killed", type(console, "unitKill " + added.id));
+		Assert.DoesNotContain(added, unitsIn("Westmark"));
+	}
 }

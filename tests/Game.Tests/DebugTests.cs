@@ -12,7 +12,7 @@ public class DebugTests : GameTest
 		Directory.CreateDirectory(userDir);
 		File.WriteAllText(Path.Combine(userDir, PathGameData.DebugParamsFileName), "{\"debugParams\": {\"pelvabexDebugMode\": true}}");
 		Assert.True(startNewGame());
-		EngineLoop.RunFrames(30);
+		Assert.True(EngineLoop.RunUntil(() => !live<GameSceneManager>().HasOverlay, 300));		// the first phase's screen has passed
 		Assert.True(act("key " + InputManager.keyShortcutDebug));
 		DebugCommand console = live<DebugCommand>();
 		Assert.NotNull(console);
@@ -82,5 +82,39 @@ public class DebugTests : GameTest
 		Assert.Equal(steps - 1, foot.StepsCurrent);
 		Assert.Contains("1 unit(s) killed", type(console, "unitKill " + added.id));
 		Assert.DoesNotContain(added, unitsIn("Westmark"));
+	}
+
+	[Fact]
+	public void J86_TheAICommandsShowGradesAndPathCostsAndTheDebugHotkeysWork()
+	{
+		DebugCommand console = openConsole();
+		Assert.Contains("Objective Grade Values", type(console, "aiRegionsGradeValue Land"));
+		Assert.Contains("Domain is not valid", type(console, "aiRegionsGradeValue Moon"));
+
+		// The AI path configuration window: its choices come from the game; validating shows each region's path cost.
+		Assert.Contains("Command OK", type(console, "aiShowPathConfig"));
+		GUIAIConfigPath config = live<GUIAIConfigPath>();
+		Assert.NotNull(config);
+		EngineLoop.RunFrames(5);
+		Assert.NotEmpty(config.regionFromChoice.options);
+		Assert.True(act("GUIAIConfigPath.onValidate"));
+		Assert.Null(live<GUIAIConfigPath>());
+		Assert.False(console.isVisible);
+		Assert.Equal("0", GSM.map.regionViews.First(v => v.region.name == "SK_Region_Westmark").infoText.text);		// the first choices: from Westmark, its stack
+		Assert.All(GSM.map.regionViews, v => Assert.NotEmpty(v.infoText.text));
+
+		// Hotkeys: the region grades, the AI path window, the time scale (in a debug build).
+		Assert.True(act("key " + InputManager.keyShortcutDebugRegionGradeSwitch));
+		Assert.True(act("key " + InputManager.keyShortcutDebugAIPathConfig));
+		Assert.NotNull(live<GUIAIConfigPath>());
+		Assert.True(act("GUIAIConfigPath.onCancel"));
+		Debug.isDebugBuild = true;
+		try
+		{
+			float scale = Time.timeScale;
+			Assert.True(act("key " + InputManager.keyShortcutDebugTimeScaleUp));
+			Assert.Equal(scale + 0.5f, Time.timeScale);
+		}
+		finally { Debug.isDebugBuild = false; Time.timeScale = 1f; }
 	}
 }

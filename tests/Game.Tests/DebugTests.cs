@@ -117,4 +117,22 @@ public class DebugTests : GameTest
 		}
 		finally { Debug.isDebugBuild = false; Time.timeScale = 1f; }
 	}
+
+	[Fact]
+	public void J83_TheGameStateCheckRemovesANavalStackFromALandRegionWithoutAPortOfItsSide()
+	{
+		Assert.True(startNewGame());
+		// A broken game state, as an older save could hold: Blue's fleet in a stack of Greenvale, inland.
+		Unit fleet = unit("BlueFleet");
+		Region greenvale = GM.regions.toArray.First(r => r.name == "SK_Region_Greenvale");
+		RegionAnchorUnit anchor = greenvale.anchors.anchorUnits()[0];
+		anchor.addStack(GM.units, new UnitStack(fleet));
+		Assert.Equal(DomainType.Sea, anchor.mainMoveDomain);
+
+		MonoSingleton<GlobalManager>.Instance.CheckGameState(true);		// only reports it
+		Assert.False(fleet.IsDead);
+		MonoSingleton<GlobalManager>.Instance.CheckGameState(false);
+		Assert.True(fleet.IsDead);
+		Assert.False(unit("BlueFoot1").IsDead);		// land stacks are left alone
+	}
 }

@@ -6,11 +6,13 @@ using Xunit;
 /// <summary>The debug console and its commands, achievements, and the game-state check (issue 13).</summary>
 public class DebugTests : GameTest
 {
+	const string debugParams = "{\"debugParams\": {\"pelvabexDebugMode\": true}}";
+
 	/// <summary>A new game with the user's debug parameters on (the game's own debugParams.json in the user folder), then its console key.</summary>
 	DebugCommand openConsole()
 	{
 		Directory.CreateDirectory(userDir);
-		File.WriteAllText(Path.Combine(userDir, PathGameData.DebugParamsFileName), "{\"debugParams\": {\"pelvabexDebugMode\": true}}");
+		File.WriteAllText(Path.Combine(userDir, PathGameData.DebugParamsFileName), debugParams);
 		Assert.True(startNewGame());
 		Assert.True(EngineLoop.RunUntil(() => !live<GameSceneManager>().HasOverlay, 300));		// the first phase's screen has passed
 		Assert.True(act("key " + InputManager.keyShortcutDebug));
@@ -134,5 +136,48 @@ public class DebugTests : GameTest
 		MonoSingleton<GlobalManager>.Instance.CheckGameState(false);
 		Assert.True(fleet.IsDead);
 		Assert.False(unit("BlueFoot1").IsDead);		// land stacks are left alone
+	}
+
+	/// <summary>A battle of the battle tests, played in its own user folder (not a test class of its own).</summary>
+	class Battle : BattleTests
+	{
+		public void winWithoutLosses()
+		{
+			battleInAshmoor(0, 6, 0, 6);		// Blue hits twice, Red misses twice
+			Assert.True(act("BattleListEntry.launchBattle"));
+			fightToTheEnd();
+		}
+		public bool restartInDebugMode()
+		{
+			File.WriteAllText(Path.Combine(userDir, PathGameData.DebugParamsFileName), debugParams);
+			return startNewGame();
+		}
+	}
+
+	[Fact]
+	public void J22_ABattleWonWithoutLossesUnlocksItsAchievementWhichIsListedAndKeptAfterARestart()
+	{
+		using var game = new Battle();
+		game.winWithoutLosses();
+		AchievementManager achievements = MonoSingleton<AchievementManager>.Instance;
+		Assert.True(ACHM.initialized);
+		Assert.True(achievements[AchievementType.ACH_CAESAR].achieved);
+		Assert.Equal(1, achievements.statValue(AchievementStatType.StatBattleDone));
+		Assert.Equal(1, achievements.statValue(AchievementStatType.StatBattleLandWon));
+		Assert.True(File.Exists(PathGameData.GameAchievementFile));
+
+		// The program starts again with the same user folder: the achievement is still unlocked, and the list shows it.
+		EngineLoop.Reset();
+		Assert.True(game.restartInDebugMode());
+		achievements = MonoSingleton<AchievementManager>.Instance;
+		Assert.True(achievements[AchievementType.ACH_CAESAR].achieved);
+		Assert.False(achievements[AchievementType.ACH_DEALER].achieved);
+		Assert.Equal(1, achievements.statValue(AchievementStatType.StatBattleDone));
+		Assert.True(EngineLoop.RunUntil(() => !live<GameSceneManager>().HasOverlay, 300));
+		Assert.True(act("key " + InputManager.keyShortcutDebug));
+		Assert.Contains("Command OK", type(live<DebugCommand>(), "achievements"));
+		AchievementListEntry[] entries = live<GUIAchievements>().listRoot.GetComponentsInChildren<AchievementListEntry>(true);
+		Assert.Equal(achievements.count, entries.Length);
+		Assert.Equal(new[] { "ACH_CAESAR" }, entries.Where(e => e.achieved.activeSelf).Select(e => e.title.text));
 	}
 }

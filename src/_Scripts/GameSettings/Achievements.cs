@@ -84,6 +84,7 @@ public class Achievement
         description = ParserUtil.GetString(parser, "desc", description);
         name = ParserUtil.GetString(parser, "name", name);
         objectiveValue = ParserUtil.GetInt32(parser, "objectiveValue", objectiveValue);
+        achieved = ParserUtil.GetBoolean(parser, "achieved", achieved);
 
         return true;
     }
@@ -132,6 +133,11 @@ public class Achievement
         }
 
         dict["objectiveValue"] = objectiveValue;
+
+        if (achieved)
+        {
+            dict["achieved"] = achieved;
+        }
 
         return dict;
     }

@@ -38,6 +38,10 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 
             steam_RequestStats();
         }
+        else
+        {
+            pSteamStatsInit = true;     // no Steam: the stats are the achievements file's
+        }
     }
     #endregion
 
@@ -92,9 +96,8 @@ public class AchievementManager : MonoSingleton<AchievementManager>
         if (SteamWrapper.IsSteamInitialized)
         {
             SteamUserStats.SetAchievement(achName.ToString());
-            return push();
         }
-        return false;
+        return push();
     }
 
     public bool setAchievementStat(AchievementStatType statName, int value)

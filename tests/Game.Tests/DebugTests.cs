@@ -54,6 +54,34 @@ public class DebugTests : GameTest
 		Assert.Contains("SK_Region_Ashmoor", type(console, "!regs"));
 	}
 
+	[Fact]
+	public void J84_WrongCommandsAreRefusedWithTheirReasonAndOnlyDoneOnesEnterTheHistoryWhichTheArrowsRecall()
+	{
+		DebugCommand console = openConsole();
+		Assert.Contains("Command Warning : Usage : unitAdd <Count>", type(console, "unitAdd ?"));
+		Assert.Contains("Unit categorie type should be in", type(console, "unitAdd 1 UX L A SK_Region_Westmark"));
+		Assert.Contains("Region name is not valid", type(console, "unitAdd 1 UC L A Nowhere"));
+		Assert.Contains("Unknown alias : !nothing", type(console, "!nothing"));
+		Assert.Contains("Alias not found !nothing", type(console, "unalias nothing"));
+		Assert.Contains("Command OK", type(console, "listPlayers"));
+		Assert.Contains("Command OK", type(console, "listNations"));
+		string history = type(console, "cmdHistory");
+		Assert.Contains("listPlayers", history);
+		Assert.DoesNotContain("unitAdd", history);
+		Assert.Equal("", console.inputCommand.text);		// a done command clears the input
+
+		// The arrows recall the done commands, the newest first; the tab key completes a command's name.
+		act("key UpArrow");
+		Assert.Equal("cmdHistory", console.inputCommand.text);
+		act("key UpArrow");
+		Assert.Equal("listNations", console.inputCommand.text);
+		act("key DownArrow");
+		Assert.Equal("cmdHistory", console.inputCommand.text);
+		console.inputCommand.text = "listRegionsU";
+		act("key Tab");
+		Assert.Equal("listRegionsUnits", console.inputCommand.text);
+	}
+
 	static Unit unit(string name) { return GM.units.First(u => u.name == "SK_Unit_" + name); }
 	static Unit[] unitsIn(string region) { return GM.units.Where(u => GSM.map.regionFor(u)?.name == "SK_Region_" + region).ToArray(); }
 

@@ -166,6 +166,28 @@ public class DebugTests : GameTest
 		Assert.False(unit("BlueFoot1").IsDead);		// land stacks are left alone
 	}
 
+	[Fact]
+	public void J86_TheAchievementCommandsAddToAStatPushItAndClearIt()
+	{
+		DebugCommand console = openConsole();
+		Assert.Contains("Usage : achievementStatAdd", type(console, "achievementStatAdd StatNope 1"));
+		Assert.Contains("Added 3 to StatKilledUnit (3)", type(console, "achievementStatAdd StatKilledUnit 3"));
+		Assert.Contains("ACH_CAESAR", type(console, "achievementTypeList"));
+		Assert.Contains("pushed", type(console, "achievementPush"));
+
+		EngineLoop.Reset();
+		console = openConsole();
+		Assert.Equal(3, MonoSingleton<AchievementManager>.Instance.statValue(AchievementStatType.StatKilledUnit));
+		Assert.Contains("Added 1 to StatKilledUnit (4)", type(console, "achievementStatAdd StatKilledUnit 1"));
+		Assert.Contains("cleared OK", type(console, "achievementClearAll"));
+		Assert.Equal(0, MonoSingleton<AchievementManager>.Instance.statValue(AchievementStatType.StatKilledUnit));
+		type(console, "achievementPush");
+
+		EngineLoop.Reset();
+		openConsole();
+		Assert.Equal(0, MonoSingleton<AchievementManager>.Instance.statValue(AchievementStatType.StatKilledUnit));
+	}
+
 	/// <summary>A battle of the battle tests, played in its own user folder (not a test class of its own).</summary>
 	class Battle : BattleTests
 	{

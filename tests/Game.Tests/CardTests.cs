@@ -23,15 +23,22 @@ public class CardTests : GameTest
 		Assert.Equal(GamePhaseType.DrawCard, GM.sc.Phases.currentPhaseType);
 	}
 
-	/// <summary>Adds the events of CardTests.json's section to the live game as the scenario's events file would, then lets the
-	/// event controller process the current phase as the phase controller does; returns the events by name.</summary>
-	Dictionary<string, ScenarioEvent> fire(string section, string side = blueId, int frames = 60)
+	/// <summary>The section of CardTests.json, read as the scenario's events or cards file.</summary>
+	Dictionary<string, object> section(string name, string side)
 	{
-		string text = File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"");
-		string tmp = Path.Combine(userDir, section + ".json");
-		File.WriteAllText(tmp, System.Text.Json.JsonSerializer.Serialize(System.Text.Json.JsonDocument.Parse(text).RootElement.GetProperty(section)));
-		var ids = new HashSet<Guid>(((List<object>)ParserUtil.Load(tmp)["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
-		Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
+		string tmp = Path.Combine(userDir, name + ".json");
+		var root = System.Text.Json.JsonDocument.Parse(File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"")).RootElement;
+		File.WriteAllText(tmp, root.GetProperty(name).GetRawText());
+		return ParserUtil.Load(tmp);
+	}
+
+	/// <summary>Adds the events of a section to the live game as the scenario's events file would, then lets the event
+	/// controller process the current phase as the phase controller does; returns those events by name.</summary>
+	Dictionary<string, ScenarioEvent> fire(string name, string side = blueId, int frames = 60)
+	{
+		var d = section(name, side);
+		var ids = new HashSet<Guid>(((List<object>)d["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
+		Assert.True(GM.events.fromDictionary(d, false));
 		GM.events.updateIdModels(GM.sc, false);
 		bool done = false;
 		GM.events.OnNewPhaseStarted(() => done = true);
@@ -70,6 +77,29 @@ public class CardTests : GameTest
 		Assert.Equal(blueId, ironhold.nationSide.id.ToString());
 		Assert.Equal(redId, redfield.nationSide.id.ToString());
 		Assert.Empty(ironhold.unitsAllied(redfield.nationSide).ToList());	// its defenders killed, out of the region
+	}
+
+	[Fact]
+	public void J66_TheHumanRollsTheDiceOfARandomIncomeCard()
+	{
+		startAndCollect();
+		Assert.True(GM.cards.fromDictionary(section("J66dice", blueId), false));
+		GM.cards.updateIdModels(GM.sc, false);
+		Card fortune = GM.sc.Cards[new Guid("00000000-0000-0000-000c-00000000e601")];
+		Player blue = GM.sc.Players.current;
+		blue.cardsInHand.addCard(fortune);
+		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { fortune }), false);
+		Assert.True(fortune.UpdatePlayableState(GM.sc), fortune.ReasonNotPlayable);
+		int treasury = blue.treasury;
+		act("GUICards.OnPlayerHandEvent PLAYED T_Fortune");
+		Assert.True(EngineLoop.RunUntil(() => live<GUIDiceWindow>() != null, 60));
+		act("GUIDiceWindow.launchDice");
+		EngineLoop.RunFrames(60);
+		act("GUIDiceWindow.onClose");	// its done button
+		EngineLoop.RunFrames(60);
+		Assert.InRange(blue.treasury - treasury, 1, 6);
+		Assert.Null(live<GUIDiceWindow>());
+		Assert.False(blue.cardsInHand.contains(fortune));
 	}
 
 	[Fact]

@@ -32,6 +32,8 @@ namespace UnityEngine
 			if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance))
 			{
 				GameObject template = newTemplate(name);
+				if (EngineLoop.prefabs.TryGetValue(name, out Type[] roots)) foreach (Type t in roots) template.attach(t);
+				if (roots != null && roots.Length == 0) template.pAutoAdd = false; // a prefab that carries no script (an effect)
 				asset = systemTypeInstance == typeof(GameObject) ? template : template.GetComponent(systemTypeInstance);
 			}
 			else

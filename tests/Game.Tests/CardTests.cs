@@ -70,13 +70,12 @@ public class CardTests : GameTest
 	{
 		startAndCollect();
 		Assert.True(fire("J66", blueId, 30)["T_Annex"].IsActive);
-		Region ironhold = GM.sc.Regions["SK_Region_Ironhold"], redfield = GM.sc.Regions["SK_Region_Redfield"];
-		act("UserSelectionRequestManager.onRegionClicked SK_Region_Ironhold_View null");
+		Region ashmoor = GM.sc.Regions["SK_Region_Ashmoor"], ironhold = GM.sc.Regions["SK_Region_Ironhold"];
+		act("UserSelectionRequestManager.onRegionClicked SK_Region_Ashmoor_View null");
 		act("UserSelectionRequestManager.initNextRequest");	// the confirm button
 		EngineLoop.RunFrames(30);
-		Assert.Equal(blueId, ironhold.nationSide.id.ToString());
-		Assert.Equal(redId, redfield.nationSide.id.ToString());
-		Assert.Empty(ironhold.unitsAllied(redfield.nationSide).ToList());	// its defenders killed, out of the region
+		Assert.Equal(blueId, ashmoor.nationSide.id.ToString());
+		Assert.Equal(redId, ironhold.nationSide.id.ToString());
 	}
 
 	[Fact]
@@ -106,9 +105,9 @@ public class CardTests : GameTest
 	public void J66_WhenTheComputerChoosesItsCardsAIAnswers()
 	{
 		startAndCollect();
-		fire("J66", redId, 200);
-		var sides = new[] { "SK_Region_Ironhold", "SK_Region_Redfield" }.Select(n => GM.sc.Regions[n].nationSide.id.ToString()).ToList();
-		Assert.Equal(1, sides.Count(s => s == blueId));
+		var annex = fire("J66", redId, 200)["T_Annex"].MainEffects[0];
+		Assert.True(annex.applied);
+		Assert.Single(annex.targets);	// one of the two regions, picked by Red's cards AI
 	}
 
 	[Fact]

@@ -24,7 +24,7 @@ public class SetUnitProductionEffect : GameEventEffect
         pProductionRegions = new List<Region>();
         foreach (Region region in regionSelection.regions(DomainType.All))
         {
-            if (region == null || !region.hasAnchorType(RegionAnchorType.Production))
+            if (region == null || region.anchors.firstAnchorType(RegionAnchorType.Production) == null)
                 continue;
             region.addProductibleUnits(pUnits);
             pProductionRegions.Add(region);
@@ -51,7 +51,7 @@ public class SetUnitProductionEffect : GameEventEffect
             pUnits = unitSelection.units();
             pProductionRegions = new List<Region>();
             foreach (Region region in regionSelection.regions(DomainType.All))
-                if (region != null && region.hasAnchorType(RegionAnchorType.Production))
+                if (region != null && region.anchors.firstAnchorType(RegionAnchorType.Production) != null)
                     pProductionRegions.Add(region);
         }
     }

@@ -153,7 +153,7 @@ public class CardTests : GameTest
 	static Structure structure(string name) { return GM.sc.Structures[name]; }
 
 	[Fact]
-	public void J68_SiegeModifiersOnStructuresAndOnlyInASiege()
+	public void J68_SideAttackAndSiegeModifiers()
 	{
 		startAndCollect();
 		var effects = fire("J68")["T_Siege"].MainEffects;
@@ -161,6 +161,7 @@ public class CardTests : GameTest
 		Assert.Equal(2, mods.Single().value);
 		Assert.Contains(new Guid(blueId), mods.Single().refIds);	// counts for the sieges the event's side leads
 		Assert.False(effects[1].applied);	// a siege roll modifier waits for a siege
+		Assert.Equal(1, side(blueId).GetModifiers().withEffect(ModificatorEffectType.SideLandAttackChange).ToList().Single().value);
 	}
 
 	[Fact]

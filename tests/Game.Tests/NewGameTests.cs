@@ -430,4 +430,24 @@ public class NewGameTests : GameTest
 		GlobalManager.Instance.save(saveDir("Again"));
 		Assert.Equal(before, canonical(saveDir("Again")));
 	}
+
+	[Fact]
+	public void J36_RestartingStartsTheScenarioAgainWithTheSameSides()
+	{
+		ScenarioMainMenu menu = chooseScenario();
+		menu.sides[0].aiSelected(true);
+		menu.sides[1].humanSelected(true);
+		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
+		Assert.True(gameSceneUp());
+		GM.currentScenario.nextTurn();
+		GM.players[0].addTreasury(3);
+		int treasury = GM.players[0].treasury - 3;
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.startGame"));
+		Assert.True(gameSceneUp());
+		EngineLoop.RunFrames(10);
+		Assert.Equal(1, GM.currentScenario.currentTurn);
+		Assert.Equal(treasury, GM.players[0].treasury);
+		Assert.True(GM.players[1].isHuman && GM.players[0].isComputer);
+	}
 }

@@ -305,13 +305,13 @@ public class ScenarioController
         return c.fromDictionary(ScenarioController.loadFile(defaultFile), false);
     }
 
-    /// <summary>Loads every other controller of Current's scenario; players and sides stay as chosen in the menu.</summary>
+    /// <summary>Loads Current's scenario afresh, every controller from its files; the players stay as chosen in the menu.</summary>
     public bool loadNewGame()
     {
         if (this.Current == null)
             return false;
         this.refreshCurrentFromList();
-        if (this.Players.count == 0 && !this.loadNewPlayersSides(true))
+        if (!this.reloadPlayersSides())
             return false;
 
         string dir = this.Current.baseDirPath;
@@ -340,11 +340,9 @@ public class ScenarioController
         return true;
     }
 
-    /// <summary>A scenario picked in the menu is the list's own model: play a fresh copy of it, keeping the chosen match.</summary>
+    /// <summary>A new game (or a restart) plays a fresh copy of the scenario, not the list's own model, keeping the chosen match.</summary>
     private void refreshCurrentFromList()
     {
-        if (!this.pAvailableScenarios.Contains(this.Current))
-            return;
         ScenarioModel fresh;
         if (ScenarioController.loadScenarioFile(SystemUtil.combinePath(this.Current.baseDirPath, PathGameData.ScenarioDataFileName), false, out fresh))
         {
@@ -352,6 +350,25 @@ public class ScenarioController
             fresh.match.name = this.Current.match.name;
             this.Current = fresh;
         }
+    }
+
+    /// <summary>Sides and players afresh from the scenario, each player kept as chosen in the menu (human, computer or by e-mail).</summary>
+    private bool reloadPlayersSides()
+    {
+        Dictionary<Guid, KeyValuePair<PlayerType, string>> seats = new Dictionary<Guid, KeyValuePair<PlayerType, string>>();
+        for (int i = 0; i < this.Players.count; i++)
+            seats[this.Players[i].id] = new KeyValuePair<PlayerType, string>(this.Players[i].playerType, this.Players[i].matchIdentifier);
+        if (!this.loadNewPlayersSides(true))
+            return false;
+        KeyValuePair<PlayerType, string> seat;
+        for (int i = 0; i < this.Players.count; i++)
+        {
+            if (!seats.TryGetValue(this.Players[i].id, out seat))
+                continue;
+            this.Players[i].playerType = seat.Key;
+            this.Players[i].matchIdentifier = seat.Value;
+        }
+        return true;
     }
 
     /// <summary>Applies a save over the scenario loaded by loadNewScenario/loadNewGame.</summary>

@@ -450,4 +450,21 @@ public class NewGameTests : GameTest
 		Assert.Equal(treasury, GM.players[0].treasury);
 		Assert.True(GM.players[1].isHuman && GM.players[0].isComputer);
 	}
+
+	[Fact]
+	public void J11_DeletingAPBEMMatchRemovesItsSavesAndItsFolder()
+	{
+		startPBEMMatch();
+		GlobalManager.Instance.autoSave(false);
+		GlobalManager.Instance.autoSave(false);
+		string matchDir = Path.GetDirectoryName(saveDir("Autosave"));
+		GlobalManager.Instance.backToMainMenu();
+		EngineLoop.RunFrames(10);
+		Assert.True(act("MenuSaveLoadGame.onTabEmail"));
+		Assert.True(act("MenuSaveLoadGame.onRefreshPBEMList"));
+		Assert.True(act("MatchListEntry.delete"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.False(Directory.Exists(matchDir));
+		Assert.Empty(GM.sc.updateEmailMatches());
+	}
 }

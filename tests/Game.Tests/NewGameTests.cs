@@ -38,8 +38,13 @@ public class NewGameTests : GameTest
 		return gameSceneUp();
 	}
 
-	/// <summary>Every JSON file of a save folder, by name.</summary>
-	static string[] files(string dir) { return Directory.GetFiles(dir).OrderBy(f => f).Select(f => Path.GetFileName(f) + "\n" + File.ReadAllText(f)).ToArray(); }
+	/// <summary>The in-game options' Main Menu button, confirmed.</summary>
+	void abandon()
+	{
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+	}
 
 	void pbemProfile()
 	{
@@ -82,8 +87,8 @@ public class NewGameTests : GameTest
 		{
 			var shown = view.transform.Cast<Transform>().SelectMany(t => t.gameObject.GetComponents<RegionAnchorView>()).Select(a => a.getAnchor()).ToList();
 			var anchors = Enumerable.Range(0, view.region.anchors.count).Select(i => view.region.anchors[i]).ToList();
-			Assert.Subset(anchors.ToHashSet(), shown.ToHashSet());
-			Assert.Subset(shown.ToHashSet(), anchors.Where(a => a.enabled && !(a is RegionAnchorUnit u && u.unitCount == 0)).ToHashSet());
+			Assert.Subset(anchors.ToHashSet(), shown.ToHashSet());		// each view is one of the region's anchors
+			Assert.Subset(shown.ToHashSet(), anchors.Where(a => a.enabled && !(a is RegionAnchorUnit u && u.unitCount == 0)).ToHashSet());	// each anchor in use has its view
 		}
 		Assert.Contains(live<Map>().regionViews, v => v.region.anchors.count > 1);
 		Assert.Equal(GamePhaseType.BeginTurn, GM.currentPhase.type);
@@ -133,9 +138,7 @@ public class NewGameTests : GameTest
 	public void J36_AbandoningTheGameClearsItAndShowsTheMainMenu()
 	{
 		Assert.True(startNewGame());
-		Assert.True(act("HUD.onOptionButton"));
-		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
-		Assert.True(act("GUIMessageBox.onOkButton"));
+		abandon();
 		Assert.True(EngineLoop.RunUntil(() => live<MainMenu>() != null, 100));
 		Assert.Null(live<GameSceneManager>());
 		Assert.Null(GM.currentScenario);
@@ -163,9 +166,7 @@ public class NewGameTests : GameTest
 		Assert.True(startNewGame());
 		GM.currentScenario.nextTurn();
 		Player current = GM.currentPlayer;
-		Assert.True(act("HUD.onOptionButton"));
-		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
-		Assert.True(act("GUIMessageBox.onOkButton"));
+		abandon();
 		Assert.NotNull(live<MainMenu>());
 		Assert.Null(live<ContinueButton>());	// behind the licence check the scenario is not listed, so no Continue
 		var match = new GameMatch(GM.userProfile.lastMatchId, System.Guid.Empty) { type = GM.userProfile.lastMatchType, name = GM.userProfile.lastMatchName };
@@ -310,9 +311,7 @@ public class NewGameTests : GameTest
 		Assert.True(startNewGame());
 		GlobalManager.Instance.autoSave(false);
 		GlobalManager.Instance.autoSave(false);
-		Assert.True(act("HUD.onOptionButton"));
-		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
-		Assert.True(act("GUIMessageBox.onOkButton"));
+		abandon();
 		Assert.True(act("MainMenu.onStartBattle"));	// Continue: the last save's scenario is not at hand
 		Assert.Null(live<GameSceneManager>());
 		Assert.NotNull(live<MainMenu>());

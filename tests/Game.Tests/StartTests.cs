@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using PELSARA;
-using UnityEngine.UI;
 using ZalviVan.FeedReader;
 using UnityEngine;
 using Xunit;
@@ -21,6 +20,7 @@ public class StartTests : GameTest
 	public override void Dispose()
 	{
 		Application.logMessageReceived -= onLog;
+		Screen.SetResolution(1920, 1080, true);
 		base.Dispose();
 	}
 
@@ -34,12 +34,30 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J01_TheUsersDebugParamsAreReadAtTheStart()
+	{
+		Directory.CreateDirectory(userDir);
+		File.WriteAllText(Path.Combine(userDir, "debugParams.json"), "{\"debugParams\": {\"pelvabexDebugMode\": true, \"noRailroad\": true, \"Supply\": false}}");
+		try
+		{
+			Assert.True(boot());
+			Assert.True(SharedData.debugMode);
+			Assert.True(SharedData.debugNoRailroad);
+			Assert.False(GM.userProfile.isEnabled(GamePhaseType.Supply));
+			Assert.True(GM.userProfile.isEnabled(GamePhaseType.Purchase));
+		}
+		finally
+		{
+			SharedData.debugMode = SharedData.debugNoRailroad = false;
+		}
+	}
+
+	[Fact]
 	public void J03_TheKeyWindowRefusesATypedKeyAndCancelQuits()
 	{
 		Assert.True(boot());
-		Guards guards = live<Guards>();
-		Assert.NotNull(guards);
-		guards.keyField.text = "ABCDEF-123456-ABCDEF-123456";
+		Assert.NotNull(live<Guards>());
+		act("set Guards.keyField ABCDEF-123456-ABCDEF-123456");
 		act("Guards.onOk");
 		Assert.True(logged("Invalid Key ABCDEF-123456-ABCDEF-123456"));
 		Assert.NotNull(live<Guards>());
@@ -54,9 +72,10 @@ public class StartTests : GameTest
 		Assert.True(boot());
 		act("MainMenu.onOptionsMenu");
 		act("GameLanguage.onNextLanguage");
-		OptionsMainMenu options = live<OptionsMainMenu>();
-		options.fogOfWar.isOn = false;
-		options.vSyncToggle.isOn = false;
+		act("set OptionsMainMenu.fogOfWar false");
+		act("set OptionsMainMenu.vSyncToggle false");
+		act("set OptionsMainMenu.optionMusic 0.3");
+		act("OptionsMainMenu.onChangeMusicVolume optionMusic");
 		act("GameDifficulty.onNextDifficulty");
 		act("MainMenu.onValidate");
 		Assert.Contains("\"language\": \"French\"", userCfg);
@@ -70,6 +89,41 @@ public class StartTests : GameTest
 		Assert.False(GM.userProfile.enableFogOfWar);
 		Assert.False(GM.userProfile.enableVSync);
 		Assert.Equal(DifficultyLevelType.Expert, GM.userProfile.aiLevel);
+		Assert.Equal(0.3f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
+	}
+
+	[Fact]
+	public void J15_CancelRestoresTheLanguageTheVolumeAndTheScreen()
+	{
+		Assert.True(boot());
+		act("MainMenu.onOptionsMenu");
+		act("GameLanguage.onNextLanguage");
+		Assert.Equal(SystemLanguage.French, L.currentLocale);
+		act("set OptionsMainMenu.optionMusic 0.1");
+		act("OptionsMainMenu.onChangeMusicVolume optionMusic");
+		Assert.Equal(0.1f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
+		act("set OptionsMainMenu.fullscreenToggle false");
+		Assert.False(Screen.fullScreen);
+		act("MainMenu.onCancel");
+		Assert.Equal(SystemLanguage.English, L.currentLocale);
+		Assert.Equal(0.6f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
+		Assert.True(Screen.fullScreen);
+	}
+
+	[Fact]
+	public void J15_J31_ANewResolutionIsKeptOnlyWhenConfirmed()
+	{
+		Assert.True(boot());
+		act("MainMenu.onOptionsMenu");
+		act("GameResolution.onNextResolution");
+		act("GameResolution.applyChange");
+		Assert.Equal(2560, Screen.width);
+		act("GUIMessageBox.onCancelButton");
+		Assert.Equal(1920, Screen.width);
+		act("GameResolution.onPreviousResolution");
+		act("GameResolution.applyChange");
+		act("GUIMessageBox.onOkButton");
+		Assert.Equal(1600, Screen.width);
 	}
 
 	[Fact]
@@ -77,14 +131,14 @@ public class StartTests : GameTest
 	{
 		Assert.True(boot());
 		string saves = Directory.CreateDirectory(Path.Combine(userDir, "PBEM")).FullName;
+		GM.userProfile.pathToPBEMSavesDir = userDir;
 		act("MainMenu.onOptionsMenu");
 		OptionsMainMenu options = live<OptionsMainMenu>();
-		options.pbemSavesPathText.text = userDir;
 		act("OptionsMainMenu.onChangePBEMSavesPath");
 		GUIFileBrowser browser = live<GUIFileBrowser>();
 		Assert.Contains(browser.m_contentGO.GetComponentsInChildren<FileSelector>(), f => f.itemName == "PBEM" && f.isFolder);
-		browser.m_itemNameInput.text = "PBEM";
-		browser.onInputFieldChanged(browser.m_itemNameInput);
+		act("set GUIFileBrowser.m_itemNameInput PBEM");
+		act("GUIFileBrowser.onInputFieldChanged m_itemNameInput");
 		act("GUIFileBrowser.TryExecuteCallback");
 		Assert.Null(live<GUIFileBrowser>());
 		Assert.Equal(saves, options.pbemSavesPathText.text);
@@ -125,6 +179,17 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J18_TheScenarioDescriptionFallsBackToEnglish()
+	{
+		Assert.True(boot());
+		act("GameLanguage.onNextLanguage");
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		typeof(ScenarioMainMenu).GetMethod("onScenarioSelected", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(live<ScenarioMainMenu>(), new object[] { scenario });
+		act("ScenarioMainMenu.showScenarioInformation");
+		Assert.EndsWith("Default_Desc_English.pdf", live<GUIScenarioDescriptionScene>().viewer.Document.FilePath);
+	}
+
+	[Fact]
 	public void J19_TheTutorialListComesFromTutoVideosAndAnEntryPlays()
 	{
 		Assert.True(boot());
@@ -147,6 +212,23 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J20_AFeedThatCannotBeReadShowsNoItems()
+	{
+		GameHost.newsFeedUrl = new System.Uri(Path.Combine(userDir, "missing.xml")).AbsoluteUri;
+		try
+		{
+			Assert.True(boot());
+			EngineLoop.RunFrames(20);
+			Assert.Equal(0, live<RssItemsScroller>().GetNumberOfCells(null));
+			Assert.Equal(string.Empty, PlayerPrefs.GetString("ZalviVan.FeedReader.LastItemDate"));
+		}
+		finally
+		{
+			GameHost.newsFeedUrl = null;
+		}
+	}
+
+	[Fact]
 	public void J21_QuitAsksToConfirmThenEndsTheProgram()
 	{
 		Assert.True(boot());
@@ -160,6 +242,17 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J21_QuitFromTheGameAlsoAsksFirst()
+	{
+		Assert.True(startNewGame());
+		act("GlobalManager.showInGameOptions");
+		act("InGameMenu.onQuitApp");
+		Assert.NotNull(live<GUIMessageBox>());
+		Assert.False(Application.quitRequested);
+		Assert.False(act("GUIMessageBox.onOkButton"));
+	}
+
+	[Fact]
 	public void J23_F10OpensTheBugReportWhichIsSavedToTheLogs()
 	{
 		Assert.True(boot());
@@ -168,7 +261,7 @@ public class StartTests : GameTest
 		Assert.True(bug.isOpen);
 		act("BugReporterView.Send");
 		Assert.True(bug.isOpen);
-		bug.GetComponentInChildren<InputField>(true).text = "The map does not scroll";
+		act("set BugReporterView.descriptionInput \"The map does not scroll\"");
 		act("BugReporterView.Send");
 		Assert.False(bug.isOpen);
 		Assert.Contains("The map does not scroll", File.ReadAllText(bug.lastReportPath));

@@ -146,18 +146,26 @@ public class NewGameTests : GameTest
 		Assert.True(Directory.Exists(PathGameData.PathToSaveDir("Autosave")));
 	}
 
+	/// <summary>What the HUD's next-phase button does (the phase's own screen, which shows it, is not this test's).</summary>
+	static void nextPhase()
+	{
+		live<HUD>().nextPhaseButton.onClick();
+		EngineLoop.RunFrames(10);
+	}
+
 	[Fact]
-	public void J10_AutosaveKeepsThePreviousPhaseAndTheTurnStart()
+	public void J10_EachNewPhaseIsAutosavedAndThePreviousPhaseKept()
 	{
 		Assert.True(startNewGame());
 		Assert.False(Directory.Exists(saveDir("Autosave")));	// the game's first phase is not saved
-		GlobalManager.Instance.autoSave(false);
-		GM.players[0].addTreasury(5);
-		GlobalManager.Instance.autoSave(false);
+		nextPhase();
+		Assert.Equal(GamePhaseType.DrawCard, GM.currentPhase.type);
+		string[] drawCard = canonical(saveDir("Autosave"));
 		Assert.Equal("Autosave", GM.userProfile.lastSave);
-		Assert.Equal(canonical(saveDir("Autosave")), canonical(saveDir("AutosaveTurnStart")));
-		Assert.NotEqual(canonical(saveDir("Autosave")), canonical(saveDir("AutosavePrevPhase")));
-		Assert.Equal(canonical(saveDir("AutosavePrevPhase")), canonical(saveDir("AutosavePrevPlayerTurn")));
+		nextPhase();
+		Assert.NotEqual(GamePhaseType.DrawCard, GM.currentPhase.type);
+		Assert.Equal(drawCard, canonical(saveDir("AutosavePrevPhase")));
+		Assert.NotEqual(drawCard, canonical(saveDir("Autosave")));
 	}
 
 	[Fact]
@@ -346,10 +354,16 @@ public class NewGameTests : GameTest
 	}
 
 	[Fact]
-	public void Rules_AutosaveSkipsTheComputersPhasesButItsTurnStart()
+	public void Rules_AutosaveKeepsTheTurnStartsAndSkipsTheComputersOtherPhases()
 	{
 		Assert.True(startNewGame());
+		GlobalManager.Instance.autoSave(false);		// skipped: the game's first phase
 		GlobalManager.Instance.autoSave(false);
+		GM.players[0].addTreasury(5);
+		GlobalManager.Instance.autoSave(false);
+		Assert.Equal(canonical(saveDir("Autosave")), canonical(saveDir("AutosaveTurnStart")));
+		Assert.NotEqual(canonical(saveDir("Autosave")), canonical(saveDir("AutosavePrevPlayerTurn")));
+		Assert.Equal(canonical(saveDir("AutosavePrevPhase")), canonical(saveDir("AutosavePrevPlayerTurn")));
 		Directory.Delete(saveDir("Autosave"), true);
 		GM.currentPlayer.playerType = PlayerType.Computer;
 		GlobalManager.Instance.autoSave(false);

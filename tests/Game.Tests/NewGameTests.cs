@@ -116,7 +116,7 @@ public class NewGameTests : GameTest
 	public void J09_J08_ASavedGameLoadsBackTheSameState()
 	{
 		Assert.True(startNewGame());
-		GM.currentScenario.nextTurn();
+		nextPhase();		// the shipped event fires in this phase
 		GM.players[0].addTreasury(7);
 		int treasury = GM.players[0].treasury;
 		inGameSaveMenu().inputField.text = "First";
@@ -128,7 +128,7 @@ public class NewGameTests : GameTest
 		GlobalManager.Instance.backToMainMenu();
 		EngineLoop.RunFrames(10);
 		Assert.True(loadSave(first));
-		Assert.Equal(2, GM.currentScenario.currentTurn);
+		Assert.Equal(GamePhaseType.DrawCard, GM.currentPhase.type);
 		Assert.Equal(treasury, GM.players[0].treasury);
 		GlobalManager.Instance.save(saveDir("Again"));
 		Assert.Equal(saved, canonical(saveDir("Again")));

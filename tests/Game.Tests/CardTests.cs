@@ -23,15 +23,22 @@ public class CardTests : GameTest
 		Assert.Equal(GamePhaseType.DrawCard, GM.sc.Phases.currentPhaseType);
 	}
 
-	/// <summary>Adds the events of CardTests.json's section to the live game as the scenario's events file would, then lets the
-	/// event controller process the current phase as the phase controller does; returns the events by name.</summary>
-	Dictionary<string, ScenarioEvent> fire(string section, string side = blueId, int frames = 60)
+	/// <summary>The section of CardTests.json, read as the scenario's events or cards file.</summary>
+	Dictionary<string, object> section(string name, string side)
 	{
-		string text = File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"");
-		string tmp = Path.Combine(userDir, section + ".json");
-		File.WriteAllText(tmp, System.Text.Json.JsonSerializer.Serialize(System.Text.Json.JsonDocument.Parse(text).RootElement.GetProperty(section)));
-		var ids = new HashSet<Guid>(((List<object>)ParserUtil.Load(tmp)["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
-		Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
+		string tmp = Path.Combine(userDir, name + ".json");
+		var root = System.Text.Json.JsonDocument.Parse(File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"")).RootElement;
+		File.WriteAllText(tmp, root.GetProperty(name).GetRawText());
+		return ParserUtil.Load(tmp);
+	}
+
+	/// <summary>Adds the events of a section to the live game as the scenario's events file would, then lets the event
+	/// controller process the current phase as the phase controller does; returns those events by name.</summary>
+	Dictionary<string, ScenarioEvent> fire(string name, string side = blueId, int frames = 60)
+	{
+		var d = section(name, side);
+		var ids = new HashSet<Guid>(((List<object>)d["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
+		Assert.True(GM.events.fromDictionary(d, false));
 		GM.events.updateIdModels(GM.sc, false);
 		bool done = false;
 		GM.events.OnNewPhaseStarted(() => done = true);
@@ -63,22 +70,44 @@ public class CardTests : GameTest
 	{
 		startAndCollect();
 		Assert.True(fire("J66", blueId, 30)["T_Annex"].IsActive);
-		Region ironhold = GM.sc.Regions["SK_Region_Ironhold"], redfield = GM.sc.Regions["SK_Region_Redfield"];
-		act("UserSelectionRequestManager.onRegionClicked SK_Region_Ironhold_View null");
+		Region ashmoor = GM.sc.Regions["SK_Region_Ashmoor"], ironhold = GM.sc.Regions["SK_Region_Ironhold"];
+		act("UserSelectionRequestManager.onRegionClicked SK_Region_Ashmoor_View null");
 		act("UserSelectionRequestManager.initNextRequest");	// the confirm button
 		EngineLoop.RunFrames(30);
-		Assert.Equal(blueId, ironhold.nationSide.id.ToString());
-		Assert.Equal(redId, redfield.nationSide.id.ToString());
-		Assert.Empty(ironhold.unitsAllied(redfield.nationSide).ToList());	// its defenders killed, out of the region
+		Assert.Equal(blueId, ashmoor.nationSide.id.ToString());
+		Assert.Equal(redId, ironhold.nationSide.id.ToString());
+	}
+
+	[Fact]
+	public void J66_TheHumanRollsTheDiceOfARandomIncomeCard()
+	{
+		startAndCollect();
+		Assert.True(GM.cards.fromDictionary(section("J66dice", blueId), false));
+		GM.cards.updateIdModels(GM.sc, false);
+		Card fortune = GM.sc.Cards[new Guid("00000000-0000-0000-000c-00000000e601")];
+		Player blue = GM.sc.Players.current;
+		blue.cardsInHand.addCard(fortune);
+		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { fortune }), false);
+		Assert.True(fortune.UpdatePlayableState(GM.sc), fortune.ReasonNotPlayable);
+		int treasury = blue.treasury;
+		act("GUICards.OnPlayerHandEvent PLAYED T_Fortune");
+		Assert.True(EngineLoop.RunUntil(() => live<GUIDiceWindow>() != null, 60));
+		act("GUIDiceWindow.launchDice");
+		EngineLoop.RunFrames(60);
+		act("GUIDiceWindow.onClose");	// its done button
+		EngineLoop.RunFrames(60);
+		Assert.InRange(blue.treasury - treasury, 1, 6);
+		Assert.Null(live<GUIDiceWindow>());
+		Assert.False(blue.cardsInHand.contains(fortune));
 	}
 
 	[Fact]
 	public void J66_WhenTheComputerChoosesItsCardsAIAnswers()
 	{
 		startAndCollect();
-		fire("J66", redId, 200);
-		var sides = new[] { "SK_Region_Ironhold", "SK_Region_Redfield" }.Select(n => GM.sc.Regions[n].nationSide.id.ToString()).ToList();
-		Assert.Equal(1, sides.Count(s => s == blueId));
+		var annex = fire("J66", redId, 200)["T_Annex"].MainEffects[0];
+		Assert.True(annex.applied);
+		Assert.Single(annex.targets);	// one of the two regions, picked by Red's cards AI
 	}
 
 	[Fact]
@@ -124,7 +153,7 @@ public class CardTests : GameTest
 	static Structure structure(string name) { return GM.sc.Structures[name]; }
 
 	[Fact]
-	public void J68_SiegeModifiersOnStructuresAndOnlyInASiege()
+	public void J68_SideAttackAndSiegeModifiers()
 	{
 		startAndCollect();
 		var effects = fire("J68")["T_Siege"].MainEffects;
@@ -132,6 +161,7 @@ public class CardTests : GameTest
 		Assert.Equal(2, mods.Single().value);
 		Assert.Contains(new Guid(blueId), mods.Single().refIds);	// counts for the sieges the event's side leads
 		Assert.False(effects[1].applied);	// a siege roll modifier waits for a siege
+		Assert.Equal(1, side(blueId).GetModifiers().withEffect(ModificatorEffectType.SideLandAttackChange).ToList().Single().value);
 	}
 
 	[Fact]

@@ -38,8 +38,13 @@ public class NewGameTests : GameTest
 		return gameSceneUp();
 	}
 
-	/// <summary>Every JSON file of a save folder, by name.</summary>
-	static string[] files(string dir) { return Directory.GetFiles(dir).OrderBy(f => f).Select(f => Path.GetFileName(f) + "\n" + File.ReadAllText(f)).ToArray(); }
+	/// <summary>The in-game options' Main Menu button, confirmed.</summary>
+	void abandon()
+	{
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+	}
 
 	void pbemProfile()
 	{
@@ -82,8 +87,8 @@ public class NewGameTests : GameTest
 		{
 			var shown = view.transform.Cast<Transform>().SelectMany(t => t.gameObject.GetComponents<RegionAnchorView>()).Select(a => a.getAnchor()).ToList();
 			var anchors = Enumerable.Range(0, view.region.anchors.count).Select(i => view.region.anchors[i]).ToList();
-			Assert.Subset(anchors.ToHashSet(), shown.ToHashSet());
-			Assert.Subset(shown.ToHashSet(), anchors.Where(a => a.enabled && !(a is RegionAnchorUnit u && u.unitCount == 0)).ToHashSet());
+			Assert.Subset(anchors.ToHashSet(), shown.ToHashSet());		// each view is one of the region's anchors
+			Assert.Subset(shown.ToHashSet(), anchors.Where(a => a.enabled && !(a is RegionAnchorUnit u && u.unitCount == 0)).ToHashSet());	// each anchor in use has its view
 		}
 		Assert.Contains(live<Map>().regionViews, v => v.region.anchors.count > 1);
 		Assert.Equal(GamePhaseType.BeginTurn, GM.currentPhase.type);
@@ -111,7 +116,7 @@ public class NewGameTests : GameTest
 	public void J09_J08_ASavedGameLoadsBackTheSameState()
 	{
 		Assert.True(startNewGame());
-		GM.currentScenario.nextTurn();
+		nextPhase();		// the shipped event fires in this phase
 		GM.players[0].addTreasury(7);
 		int treasury = GM.players[0].treasury;
 		inGameSaveMenu().inputField.text = "First";
@@ -123,7 +128,7 @@ public class NewGameTests : GameTest
 		GlobalManager.Instance.backToMainMenu();
 		EngineLoop.RunFrames(10);
 		Assert.True(loadSave(first));
-		Assert.Equal(2, GM.currentScenario.currentTurn);
+		Assert.Equal(GamePhaseType.DrawCard, GM.currentPhase.type);
 		Assert.Equal(treasury, GM.players[0].treasury);
 		GlobalManager.Instance.save(saveDir("Again"));
 		Assert.Equal(saved, canonical(saveDir("Again")));
@@ -133,9 +138,7 @@ public class NewGameTests : GameTest
 	public void J36_AbandoningTheGameClearsItAndShowsTheMainMenu()
 	{
 		Assert.True(startNewGame());
-		Assert.True(act("HUD.onOptionButton"));
-		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
-		Assert.True(act("GUIMessageBox.onOkButton"));
+		abandon();
 		Assert.True(EngineLoop.RunUntil(() => live<MainMenu>() != null, 100));
 		Assert.Null(live<GameSceneManager>());
 		Assert.Null(GM.currentScenario);
@@ -143,18 +146,26 @@ public class NewGameTests : GameTest
 		Assert.True(Directory.Exists(PathGameData.PathToSaveDir("Autosave")));
 	}
 
+	/// <summary>What the HUD's next-phase button does (the phase's own screen, which shows it, is not this test's).</summary>
+	static void nextPhase()
+	{
+		live<HUD>().nextPhaseButton.onClick();
+		EngineLoop.RunFrames(10);
+	}
+
 	[Fact]
-	public void J10_AutosaveKeepsThePreviousPhaseAndTheTurnStart()
+	public void J10_EachNewPhaseIsAutosavedAndThePreviousPhaseKept()
 	{
 		Assert.True(startNewGame());
 		Assert.False(Directory.Exists(saveDir("Autosave")));	// the game's first phase is not saved
-		GlobalManager.Instance.autoSave(false);
-		GM.players[0].addTreasury(5);
-		GlobalManager.Instance.autoSave(false);
+		nextPhase();
+		Assert.Equal(GamePhaseType.DrawCard, GM.currentPhase.type);
+		string[] drawCard = canonical(saveDir("Autosave"));
 		Assert.Equal("Autosave", GM.userProfile.lastSave);
-		Assert.Equal(canonical(saveDir("Autosave")), canonical(saveDir("AutosaveTurnStart")));
-		Assert.NotEqual(canonical(saveDir("Autosave")), canonical(saveDir("AutosavePrevPhase")));
-		Assert.Equal(canonical(saveDir("AutosavePrevPhase")), canonical(saveDir("AutosavePrevPlayerTurn")));
+		nextPhase();
+		Assert.NotEqual(GamePhaseType.DrawCard, GM.currentPhase.type);
+		Assert.Equal(drawCard, canonical(saveDir("AutosavePrevPhase")));
+		Assert.NotEqual(drawCard, canonical(saveDir("Autosave")));
 	}
 
 	[Fact]
@@ -163,9 +174,7 @@ public class NewGameTests : GameTest
 		Assert.True(startNewGame());
 		GM.currentScenario.nextTurn();
 		Player current = GM.currentPlayer;
-		Assert.True(act("HUD.onOptionButton"));
-		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
-		Assert.True(act("GUIMessageBox.onOkButton"));
+		abandon();
 		Assert.NotNull(live<MainMenu>());
 		Assert.Null(live<ContinueButton>());	// behind the licence check the scenario is not listed, so no Continue
 		var match = new GameMatch(GM.userProfile.lastMatchId, System.Guid.Empty) { type = GM.userProfile.lastMatchType, name = GM.userProfile.lastMatchName };
@@ -310,9 +319,7 @@ public class NewGameTests : GameTest
 		Assert.True(startNewGame());
 		GlobalManager.Instance.autoSave(false);
 		GlobalManager.Instance.autoSave(false);
-		Assert.True(act("HUD.onOptionButton"));
-		Assert.True(act("InGameMenu.onShowMainMenuMenu"));
-		Assert.True(act("GUIMessageBox.onOkButton"));
+		abandon();
 		Assert.True(act("MainMenu.onStartBattle"));	// Continue: the last save's scenario is not at hand
 		Assert.Null(live<GameSceneManager>());
 		Assert.NotNull(live<MainMenu>());
@@ -347,10 +354,16 @@ public class NewGameTests : GameTest
 	}
 
 	[Fact]
-	public void Rules_AutosaveSkipsTheComputersPhasesButItsTurnStart()
+	public void Rules_AutosaveKeepsTheTurnStartsAndSkipsTheComputersOtherPhases()
 	{
 		Assert.True(startNewGame());
+		GlobalManager.Instance.autoSave(false);		// skipped: the game's first phase
 		GlobalManager.Instance.autoSave(false);
+		GM.players[0].addTreasury(5);
+		GlobalManager.Instance.autoSave(false);
+		Assert.Equal(canonical(saveDir("Autosave")), canonical(saveDir("AutosaveTurnStart")));
+		Assert.NotEqual(canonical(saveDir("Autosave")), canonical(saveDir("AutosavePrevPlayerTurn")));
+		Assert.Equal(canonical(saveDir("AutosavePrevPhase")), canonical(saveDir("AutosavePrevPlayerTurn")));
 		Directory.Delete(saveDir("Autosave"), true);
 		GM.currentPlayer.playerType = PlayerType.Computer;
 		GlobalManager.Instance.autoSave(false);
@@ -429,5 +442,42 @@ public class NewGameTests : GameTest
 		Assert.Equal(1, GM.currentScenario.currentTurn);
 		GlobalManager.Instance.save(saveDir("Again"));
 		Assert.Equal(before, canonical(saveDir("Again")));
+	}
+
+	[Fact]
+	public void J36_RestartingStartsTheScenarioAgainWithTheSameSides()
+	{
+		ScenarioMainMenu menu = chooseScenario();
+		menu.sides[0].aiSelected(true);
+		menu.sides[1].humanSelected(true);
+		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
+		Assert.True(gameSceneUp());
+		GM.currentScenario.nextTurn();
+		GM.players[0].addTreasury(3);
+		int treasury = GM.players[0].treasury - 3;
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.startGame"));
+		Assert.True(gameSceneUp());
+		EngineLoop.RunFrames(10);
+		Assert.Equal(1, GM.currentScenario.currentTurn);
+		Assert.Equal(treasury, GM.players[0].treasury);
+		Assert.True(GM.players[1].isHuman && GM.players[0].isComputer);
+	}
+
+	[Fact]
+	public void J11_DeletingAPBEMMatchRemovesItsSavesAndItsFolder()
+	{
+		startPBEMMatch();
+		GlobalManager.Instance.autoSave(false);
+		GlobalManager.Instance.autoSave(false);
+		string matchDir = Path.GetDirectoryName(saveDir("Autosave"));
+		GlobalManager.Instance.backToMainMenu();
+		EngineLoop.RunFrames(10);
+		Assert.True(act("MenuSaveLoadGame.onTabEmail"));
+		Assert.True(act("MenuSaveLoadGame.onRefreshPBEMList"));
+		Assert.True(act("MatchListEntry.delete"));
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.False(Directory.Exists(matchDir));
+		Assert.Empty(GM.sc.updateEmailMatches());
 	}
 }

@@ -91,15 +91,14 @@ public class DebugTests : GameTest
 		DebugCommand console = openConsole();
 		Assert.Contains("SK_Region_Westmark - ID", type(console, "listRegions"));
 		Assert.Contains("Region SK_Region_", type(console, "connectedRegions SK_Region_Westmark"));
-		foreach (string cmd in new[] { "listTheaters", "listStructures", "listNations", "listPlayers", "listPhases", "listCards", "listEvents", "controllers", "paths", "version" })
+		foreach (string cmd in new[] { "listTheaters", "listStructures", "listNations", "listPlayers", "listPhases", "listCards", "listEvents", "controllers", "gameDifficulty", "paths", "version" })
 			Assert.Contains("Command OK", type(console, cmd));
-		System.Console.WriteLine(string.Join("\n====\n", new[] { "listTheaters", "listStructures", "listNations", "listPlayers", "listPhases", "listCards", "listEvents", "controllers", "gameDifficulty" }.Select(c => type(console, c))));
 
-		// A unit added beside the side's stack stands there on the map.
-		Unit[] before = unitsIn("Westmark");
+		// A unit added on an empty region stands there on the map.
+		Assert.Empty(unitsIn("Greenvale"));
 		SystemUtil.initRNG(2);		// the unit drawn from the side's units: its reserve, in the force pool
-		Assert.Contains("Added 1 unit(s)", type(console, "unitAdd 1 UC L A SK_Region_Westmark"));
-		Unit added = Assert.Single(unitsIn("Westmark").Except(before));
+		Assert.Contains("Added 1 unit(s)", type(console, "unitAdd 1 UC L A SK_Region_Greenvale"));
+		Unit added = Assert.Single(unitsIn("Greenvale"));
 		Assert.Equal("SK_Unit_BlueReserve", added.name);
 		Assert.NotNull(GSM.map.viewFor(added));
 
@@ -111,7 +110,7 @@ public class DebugTests : GameTest
 		Assert.Contains("1 unit(s) shot", type(console, "unitHit 1 " + foot.id));
 		Assert.Equal(steps - 1, foot.StepsCurrent);
 		Assert.Contains("1 unit(s) killed", type(console, "unitKill " + added.id));
-		Assert.DoesNotContain(added, unitsIn("Westmark"));
+		Assert.Empty(unitsIn("Greenvale"));
 	}
 
 	[Fact]

@@ -9,12 +9,17 @@ public class DebugTests : GameTest
 	const string debugParams = "{\"debugParams\": {\"pelvabexDebugMode\": true}}";
 
 	/// <summary>A new game with the user's debug parameters on (the game's own debugParams.json in the user folder), then its console key.</summary>
-	DebugCommand openConsole()
+	DebugCommand openConsole(GamePhaseType phase = GamePhaseType.None)
 	{
 		Directory.CreateDirectory(userDir);
 		File.WriteAllText(Path.Combine(userDir, PathGameData.DebugParamsFileName), debugParams);
 		Assert.True(startNewGame());
 		Assert.True(EngineLoop.RunUntil(() => !live<GameSceneManager>().HasOverlay, 300));		// the first phase's screen has passed
+		for (int i = 0; i < 20 && phase != GamePhaseType.None && GM.phases.currentPhaseType != phase; i++)
+		{
+			GM.phases.startNextPhase();		// the HUD's next phase button
+			EngineLoop.RunFrames(10);
+		}
 		Assert.True(act("key " + InputManager.keyShortcutDebug));
 		DebugCommand console = live<DebugCommand>();
 		Assert.NotNull(console);
@@ -116,7 +121,7 @@ public class DebugTests : GameTest
 	[Fact]
 	public void J86_TheAICommandsShowGradesAndPathCostsAndTheDebugHotkeysWork()
 	{
-		DebugCommand console = openConsole();
+		DebugCommand console = openConsole(GamePhaseType.LandMovement);
 		Assert.Contains("Objective Grade Values", type(console, "aiRegionsGradeValue Land"));
 		Assert.Contains("Domain is not valid", type(console, "aiRegionsGradeValue Moon"));
 
@@ -125,12 +130,14 @@ public class DebugTests : GameTest
 		GUIAIConfigPath config = live<GUIAIConfigPath>();
 		Assert.NotNull(config);
 		EngineLoop.RunFrames(5);
-		Assert.NotEmpty(config.regionFromChoice.options);
+		// From Highcrag, with its stack (as the choice's change event updates the other choices).
+		config.regionFromChoice.value = config.regionFromChoice.options.FindIndex(o => o.text == "SK_Region_Highcrag");
+		config.updateStackChoices();
+		config.updateRegionToChoices();
 		Assert.True(act("GUIAIConfigPath.onValidate"));
 		Assert.Null(live<GUIAIConfigPath>());
 		Assert.False(console.isVisible);
-		Assert.Equal("0", GSM.map.regionViews.First(v => v.region.name == "SK_Region_Westmark").infoText.text);		// the first choices: from Westmark, its stack
-		Assert.All(GSM.map.regionViews, v => Assert.NotEmpty(v.infoText.text));
+		Assert.Equal(new[] { "0", "1", "2" }, new[] { "Highcrag", "Greenvale", "Westmark" }.Select(r => GSM.map.regionViews.First(v => v.region.name == "SK_Region_" + r).infoText.text));
 
 		// Hotkeys: the region grades, the AI path window, the time scale (in a debug build).
 		Assert.True(act("key " + InputManager.keyShortcutDebugRegionGradeSwitch));

@@ -141,6 +141,9 @@ public class DebugTests : GameTest
 
 		// Hotkeys: the region grades, the AI path window, the time scale (in a debug build).
 		Assert.True(act("key " + InputManager.keyShortcutDebugRegionGradeSwitch));
+		Assert.All(GSM.map.regionViews, v => Assert.Contains(" (x 1)", v.infoText.text));		// each region's grade for the first AI profile
+		Assert.True(act("key " + InputManager.keyShortcutDebugRegionGradeHide));
+		Assert.All(GSM.map.regionViews, v => Assert.False(v.infoText.gameObject.activeSelf));
 		Assert.True(act("key " + InputManager.keyShortcutDebugAIPathConfig));
 		Assert.NotNull(live<GUIAIConfigPath>());
 		Assert.True(act("GUIAIConfigPath.onCancel"));

@@ -38,14 +38,10 @@ public class DebugTests : GameTest
 	public void J84_TheConsoleOpensFromItsKeyRunsCommandsKeepsHistoryAndAliasesShowsHelpAndSavesItsLog()
 	{
 		DebugCommand console = openConsole();
-		string output = type(console, "help");
-		Assert.Contains("listRegions", output);
-		output = type(console, "alias regs listRegions");
-		Assert.Contains("Alias added", output);
-		output = type(console, "!regs");
-		Assert.Contains("SK_Region_Ashmoor", output);
-		output = type(console, "cmdHistory");
-		Assert.Contains("alias regs listRegions", output);
+		Assert.Contains("listRegions", type(console, "help"));
+		Assert.Contains("Alias added", type(console, "alias regs listRegions"));
+		Assert.Contains("SK_Region_Ashmoor", type(console, "!regs"));
+		Assert.Contains("alias regs listRegions", type(console, "cmdHistory"));
 		Assert.Contains("Unknown command : nope", type(console, "nope"));
 		Assert.Contains("Log output saved", type(console, "saveLog"));
 		Assert.Contains("Unknown command : nope", File.ReadAllText(Path.Combine(PathGameData.PathToLogDir, DebugCommandDefs.pSaveLogFileName)));

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The turn runs: the phase engine, the phases of a turn answered by typed clicks, end of turn and victory.</summary>
+public class TurnTests : GameTest
+{
+	readonly List<(int turn, string player, GamePhaseType phase)> seen = new List<(int, string, GamePhaseType)>();
+
+	/// <summary>A new game of the shipped scenario with both sides played by humans at this machine; every phase change is noted.</summary>
+	void startHotSeat()
+	{
+		Assert.True(startNewGame());
+		foreach (Player p in GM.players.players) p.playerType = PlayerType.Human;
+		GM.sc.OnCurrentPhaseChangedEvent += () => seen.Add((GM.sc.CurrentTurn, GM.currentPlayer.name, GM.phases.currentPhaseType));
+		EngineLoop.RunFrames(10);
+	}
+
+	static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
+
+	/// <summary>The human's answer to what the game shows: the question asked, the phase's screen, the cards to play,
+	/// the drawn cards to collect (Return), or the HUD's next phase button.</summary>
+	void answer()
+	{
+		HUD hud = live<HUD>();
+		if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+		else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+		else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
+		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
+		else act("key Return");
+		EngineLoop.RunFrames(10);
+	}
+
+	/// <summary>Answers until cond holds (true) or too many answers were given (false).</summary>
+	bool answerUntil(Func<bool> cond, int max = 60)
+	{
+		for (int i = 0; i < max && !cond(); i++) answer();
+		return cond();
+	}
+
+	bool at(GamePhaseType phase, string player = null) =>
+		GM.phases.currentPhaseType == phase && (player == null || GM.currentPlayer.name == player) && (phase != GamePhaseType.EndTurn || screen is GUIPhaseEndTurn || !GM.sc.currentPlayerIsLast());
+
+	[Fact]
+	public void J37_ThePhasesRunInTheScenariosOrderThenTheNextPlayerThenTheNextTurn()
+	{
+		startHotSeat();
+		Assert.Equal(GamePhaseType.BeginTurn, GM.phases.currentPhaseType);
+		Assert.IsType<GUIPhaseBeginTurn>(screen);
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2));
+		var order = GM.phases.phases.Select(p => p.type).ToList();
+		var blue = seen.Where(s => s.turn == 1 && s.player == "SK_Player_Blue").Select(s => s.phase).ToList();
+		Assert.Equal(new[] { GamePhaseType.DrawCard, GamePhaseType.Income, GamePhaseType.Maintenance },
+			blue.Where(p => p == GamePhaseType.DrawCard || p == GamePhaseType.Income || p == GamePhaseType.Maintenance));
+		// In the order of phases.json, each phase once; PurchaseCards begins at turn 2; the movement phases in between.
+		Assert.Equal(blue.OrderBy(p => GM.phases.orderIndexOf(p)), blue);
+		Assert.Equal(blue.Count, blue.Distinct().Count());
+		Assert.DoesNotContain(GamePhaseType.PurchaseCards, blue);
+		Assert.Contains(GamePhaseType.LandMovement, blue);
+		Assert.Equal(GamePhaseType.EndTurn, blue.Last());
+		// Then Red's turn (its first phase with its summary of Blue's turn), then Blue's turn 2.
+		var red = seen.Where(s => s.turn == 1 && s.player == "SK_Player_Red").Select(s => s.phase).ToList();
+		Assert.Equal(new[] { GamePhaseType.BeginTurn, GamePhaseType.Summary }, red.Take(2));
+		Assert.Equal(GamePhaseType.EndTurn, red.Last());
+		Assert.Equal((2, "SK_Player_Blue", GamePhaseType.BeginTurn), seen.Last());
+	}
+}

@@ -66,4 +66,94 @@ public class TurnTests : GameTest
 		Assert.Equal(GamePhaseType.EndTurn, red.Last());
 		Assert.Equal((2, "SK_Player_Blue", GamePhaseType.BeginTurn), seen.Last());
 	}
+
+	[Fact]
+	public void J43_J44_IncomeIsAddedToTheTreasuryAndShownThenUpkeepIsPaid()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer;
+		int before = blue.treasury;
+		Assert.True(answerUntil(() => screen is GUIPhaseIncome));
+		StatisticIncomeDetails details = ((PhaseIncome)GM.phases.current).incomeDetails;
+		Assert.Equal(4, details.regionsIncome);	// Westmark 2, Greenvale 1, Highcrag 1
+		Assert.Equal(before + details.value(), blue.treasury);
+		Assert.Contains(details.regionsIncome.ToString(), live<GUIPhaseIncome>().regionIncome.text);
+
+		// Maintenance: the upkeep of Blue's stacks is paid from the treasury.
+		int collected = blue.treasury;
+		Assert.True(answerUntil(() => screen is GUIPhaseMaintenance));
+		PhaseMaintenance upkeep = (PhaseMaintenance)GM.phases.current;
+		int cost = upkeep.stackMaintenanceCost(DomainType.All);
+		Assert.True(cost > 0);
+		Assert.True(upkeep.allPaid());
+		Assert.Equal(collected - cost, blue.treasury);
+	}
+
+	[Fact]
+	public void J44_UpkeepThatCannotBePaidDisbandsSteps()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer;
+		Assert.True(answerUntil(() => screen is GUIPhaseIncome));
+		blue.treasury = 0;
+		int steps = GM.units.WithSide(blue.nationSide).stepsCurrent;
+		Assert.True(answerUntil(() => screen is GUIPhaseMaintenance));
+		PhaseMaintenance upkeep = (PhaseMaintenance)GM.phases.current;
+		Assert.True(upkeep.needDisband());
+		Assert.False(upkeep.allPaid());
+		Assert.True(answerUntil(() => !(screen is GUIPhaseMaintenance)));
+		Assert.Equal(0, blue.treasury);
+		Assert.True(GM.units.WithSide(blue.nationSide).stepsCurrent < steps);
+	}
+
+	/// <summary>The outcome window of Red's end of turn (the last player's), then its button to the end-game screen.</summary>
+	void endGameScreen()
+	{
+		Assert.True(answerUntil(() => at(GamePhaseType.EndTurn, "SK_Player_Red"), 120));
+		Assert.True(live<GUIPhaseEndTurn>().window.activeSelf);
+		act("GUIPhaseEndTurn.showEndGameScreen");
+		Assert.NotNull(live<GUIEndGame>());
+	}
+
+	[Fact]
+	public void J60_ReachingTheVPGoalEndsTheGameWithThatSideTheWinnerOnTheEndGameScreen()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		blue.victoryPoints = 12;	// Blue's goal
+		red.victoryPoints = 11;
+		endGameScreen();
+		Assert.Equal(GameOutcomeType.Won, GM.currentScenario.outcomeType);
+		Assert.Equal(new[] { blue }, GM.players.winners);
+		Assert.Equal("SK_VC_BlueGoal", Assert.Single(GM.currentScenario.winningConditions).name);
+		Assert.Equal(L.str("EndGamePanel_Victory"), live<EndGameResultWindow>().GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+		Assert.Single(live<EndGameResultWindow>().GetComponentsInChildren<EndGameWinEntry>(true));
+	}
+
+	[Fact]
+	public void J60_AtTheLastTurnTheHighestVPWinsAndEqualVPsAreADraw()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		while (GM.currentScenario.currentTurn < GM.currentScenario.lastTurn) GM.currentScenario.nextTurn();
+		red.victoryPoints = 5;
+		blue.victoryPoints = 3;
+		endGameScreen();
+		Assert.Equal(GameOutcomeType.Won, GM.currentScenario.outcomeType);
+		Assert.Equal(new[] { red }, GM.players.winners);
+		Assert.Equal("SK_VC_RedHighest", Assert.Single(GM.currentScenario.winningConditions).name);
+	}
+
+	[Fact]
+	public void J60_AtTheLastTurnEqualVPsAreADrawAndBeforeItNoOneWins()
+	{
+		startHotSeat();
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2, 120));
+		Assert.Equal(GameOutcomeType.None, GM.currentScenario.outcomeType);
+		while (GM.currentScenario.currentTurn < GM.currentScenario.lastTurn) GM.currentScenario.nextTurn();
+		endGameScreen();
+		Assert.Equal(GameOutcomeType.Draw, GM.currentScenario.outcomeType);
+		Assert.Equal(2, GM.players.winners.Length);
+		Assert.Equal(L.str("EndGamePanel_Draw"), live<EndGameResultWindow>().GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+	}
 }

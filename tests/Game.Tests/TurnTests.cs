@@ -90,20 +90,21 @@ public class TurnTests : GameTest
 	}
 
 	[Fact]
-	public void J44_UpkeepThatCannotBePaidDisbandsSteps()
+	public void J44_UpkeepThatCannotBePaidLocksTheUnpaidFleetAndAircraft()
 	{
 		startHotSeat();
 		Player blue = GM.currentPlayer;
 		Assert.True(answerUntil(() => screen is GUIPhaseIncome));
 		blue.treasury = 0;
-		int steps = GM.units.WithSide(blue.nationSide).stepsCurrent;
 		Assert.True(answerUntil(() => screen is GUIPhaseMaintenance));
 		PhaseMaintenance upkeep = (PhaseMaintenance)GM.phases.current;
 		Assert.True(upkeep.needDisband());
-		Assert.False(upkeep.allPaid());
-		Assert.True(answerUntil(() => !(screen is GUIPhaseMaintenance)));
+		// Nothing to pay with: the unpaid fleet and fighters are disbanded to port, locked for their next moves.
+		Assert.Equal(MaintenanceModeType.Summary, upkeep.currentMode);
+		Assert.Equal(0, upkeep.totalPaid());
 		Assert.Equal(0, blue.treasury);
-		Assert.True(GM.units.WithSide(blue.nationSide).stepsCurrent < steps);
+		UnitStack locked = GM.units.WithSide(blue.nationSide).NewStackWith(u => u.ModificatorsWithEffect(ModificatorEffectType.LockMoveModifier).count > 0);
+		Assert.Equal(new[] { "SK_Unit_BlueFighters", "SK_Unit_BlueFleet" }, locked.Select(u => u.name).OrderBy(n => n));
 	}
 
 	/// <summary>The outcome window of Red's end of turn (the last player's), then its button to the end-game screen.</summary>

@@ -182,37 +182,36 @@ namespace UnityEngine
 		/// Fills the null public and [SerializeField] fields of a component as the editor's references would:
 		/// a game component type gets the scene's one placeholder of that type (a child object carrying it), an engine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
-		/// arrays, lists, strings and serializable classes start empty. Placeholders are wired in turn, to a bounded depth.
-		/// A second field of the same game type in one component is another object (its own placeholder); the game's
-		/// serializable classes held by a component (e.g. a set of anchors) have their fields wired the same way.
+		/// arrays, lists and strings start empty, serializable classes are created and their fields filled the same way.
+		/// A second field of the same game type in one component is another object (its own placeholder).
+		/// Placeholders are wired in turn, to a bounded depth.
 		/// </summary>
 		internal static void wire(Component c, int depth)
 		{
+			if (depth <= maxWireDepth && c.gameObject.sceneData != null) wireFields(c, c, depth, 0);
+		}
+
+		/// <summary>The fields of a component or of a serializable class it holds (whose references the editor fills too).</summary>
+		static void wireFields(object target, Component c, int depth, int nesting)
+		{
 			SceneData scene = c.gameObject.sceneData;
-			if (depth > maxWireDepth || scene == null) return;
-			wireFields(c, c, scene, depth, 0);
-		}
-
-		static bool isGameSerializable(Type t)
-		{
-			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
-				&& t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Object).Assembly && !t.IsGenericType;
-		}
-
-		static void wireFields(object target, Component c, SceneData scene, int depth, int nesting)
-		{
 			var given = new HashSet<Type>();
 			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 				Type t = f.FieldType;
-				object value = f.GetValue(target);
-				if (value != null)
+				object held = f.GetValue(target);
+				if (held == null && isSerializableClass(t) && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+					f.SetValue(target, held = Activator.CreateInstance(t));
+				if (held != null)
 				{
+					Type h = held.GetType();
 					if (isObjectType(t)) given.Add(t);
-					else if (nesting < 2 && isGameSerializable(value.GetType())) wireFields(value, c, scene, depth, nesting + 1);
+					else if (nesting < 2 && isSerializableClass(h) && !h.IsGenericType && h.Assembly != typeof(object).Assembly && h.Assembly != typeof(Object).Assembly)
+						wireFields(held, c, depth, nesting + 1);
 					continue;
 				}
+				object value = null;
 				if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
@@ -221,20 +220,28 @@ namespace UnityEngine
 				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
 				else if (t == typeof(string)) value = "";
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
-				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-					&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null)
-					value = Activator.CreateInstance(t);
 				if (value != null) f.SetValue(target, value);
 			}
 		}
 
+		static bool isSerializableClass(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null;
+		}
+
 		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth, bool another = false)
 		{
-			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
+			// a prefab's references stay inside it: each instance gets its own
+			bool shared = !owner.gameObject.pAutoAdd && t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);
-			if (t == typeof(GameObject)) return go;
+			if (t == typeof(GameObject))
+			{
+				go.pAutoAdd = true;		// an editor object whose contents are not written, as a prefab's
+				return go;
+			}
 			Component c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.attach(t);
 			if (shared) scene.placeholders[t] = c;
 			wire(c, depth + 1);

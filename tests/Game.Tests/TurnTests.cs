@@ -157,4 +157,53 @@ public class TurnTests : GameTest
 		Assert.Equal(2, GM.players.winners.Length);
 		Assert.Equal(L.str("EndGamePanel_Draw"), live<EndGameResultWindow>().GetComponentInChildren<UnityEngine.UI.Text>(true).text);
 	}
+
+	/// <summary>A hot-seat game where Blue's first foot lost a step before its turn.</summary>
+	Unit startWithDepletedFoot()
+	{
+		startHotSeat();
+		Unit foot = GM.units.WithSide(GM.currentSide).First(u => u.name == "SK_Unit_BlueFoot1");
+		GM.units.HitUnit(foot, UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
+		Assert.Equal(1, foot.StepsCurrent);
+		return foot;
+	}
+
+	[Fact]
+	public void J45_J59_ARepairBoughtInPurchaseIsSpentInReplacementOnTheDepletedUnit()
+	{
+		Unit foot = startWithDepletedFoot();
+		Player blue = GM.currentPlayer;
+		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
+		PhasePurchase purchase = (PhasePurchase)GM.phases.current;
+		int treasury = blue.treasury, replacements = GM.currentSide.replacements;
+		act("GUIPhasePurchase.onRepairClicked Left");
+		Assert.Equal(1, purchase.BoughtReplacements);
+		Assert.Equal(treasury - purchase.RepairUnitCost, purchase.ProjectedTreasury());
+		answer();
+		Assert.Equal(treasury - purchase.RepairUnitCost, blue.treasury);
+		Assert.Equal(replacements + 1, GM.currentSide.replacements);
+
+		// Replacement: the depleted foot is on the screen; a click gives it a replacement, restored when the phase ends.
+		Assert.True(answerUntil(() => screen is GUIPhaseReplacement));
+		GUIUnitStack entry = UnityEngine.Object.FindObjectsOfType<GUIUnitStack>().Single(g => g.stack != null && g.stack.contains(foot));
+		act("GUIPhaseReplacement.onUnitLeftClicked " + entry.name);
+		Assert.Equal(replacements, GM.currentSide.replacements);
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.EndTurn));
+		Assert.Equal(2, foot.StepsCurrent);
+	}
+
+	[Fact]
+	public void J45_ARepairThatTheTreasuryCannotPayIsRefused()
+	{
+		startWithDepletedFoot();
+		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
+		PhasePurchase purchase = (PhasePurchase)GM.phases.current;
+		GM.currentPlayer.treasury = purchase.RepairUnitCost - 1;
+		act("GUIPhasePurchase.onRepairClicked Left");
+		Assert.Equal(0, purchase.BoughtReplacements);
+		Assert.NotNull(live<GUIMessageBox>());	// not enough treasury
+		act("GUIMessageBox.onOkButton");
+		answer();
+		Assert.Equal(purchase.RepairUnitCost - 1, GM.currentPlayer.treasury);
+	}
 }

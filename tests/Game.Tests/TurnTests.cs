@@ -206,4 +206,33 @@ public class TurnTests : GameTest
 		answer();
 		Assert.Equal(purchase.RepairUnitCost - 1, GM.currentPlayer.treasury);
 	}
+
+	[Fact]
+	public void J38_J39_TheTurnBeginsWithItsScreenAndTheNextPlayerSeesTheSummaryOfTheLastTurn()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		// Blue's first turn begins: the statistics of the turn before the first are taken (regions held at the start).
+		Assert.IsType<GUIPhaseBeginTurn>(screen);
+		Assert.Equal(new[] { 3, 3 }, StatisticManager.Instance.getRegionOwners(0, blue).Values.Select(r => r.Count));
+		Assert.True(answerUntil(() => at(GamePhaseType.Summary, "SK_Player_Red")));
+		Assert.IsType<GUISummaryWindow>(screen);
+		PhaseSummary summary = (PhaseSummary)GM.phases.current;
+		Assert.Equal(blue.treasury - 10, summary.resourcesDelta[blue].gold);
+		Assert.Equal(0, summary.resourcesDelta[red].gold);
+		answer();
+		Assert.Equal(GamePhaseType.DrawCard, GM.phases.currentPhaseType);
+	}
+
+	[Fact]
+	public void J40_TheCardsOfTheTurnAreDrawnAndCollectedIntoTheHand()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer;
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.DrawCard));
+		int hand = blue.cardsInHand.count, deck = blue.deck.count;
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType != GamePhaseType.DrawCard));
+		Assert.Equal(hand + GM.currentScenario.normalCardDrawnPerTurn, blue.cardsInHand.count);
+		Assert.Equal(deck - GM.currentScenario.normalCardDrawnPerTurn, blue.deck.count);
+	}
 }

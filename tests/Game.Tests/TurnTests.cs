@@ -235,4 +235,24 @@ public class TurnTests : GameTest
 		Assert.Equal(hand + GM.currentScenario.normalCardDrawnPerTurn, blue.cardsInHand.count);
 		Assert.Equal(deck - GM.currentScenario.normalCardDrawnPerTurn, blue.deck.count);
 	}
+
+	[Fact]
+	public void J46_AStackCutOffFromSupplyIsShownAndTakesThePenalty()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		Region greenvale = GM.regions.toList.Single(r => r.name == "SK_Region_Greenvale");
+		greenvale.setSide(red.nationSide);	// Highcrag's only way to Blue's capital
+		Unit cutOff = GM.units.WithSide(blue.nationSide).First(u => u.name == "SK_Unit_BlueFoot2");
+		Unit home = GM.units.WithSide(blue.nationSide).First(u => u.name == "SK_Unit_BlueFoot1");
+		Assert.True(answerUntil(() => screen is GUIPhaseSupply));
+		PhaseSupply supply = (PhaseSupply)GM.phases.current;
+		Assert.Equal("SK_Region_Highcrag", Assert.Single(supply.unsuppliedRegions()).region.name);
+		Assert.False(cutOff.IsSupplied());
+		Assert.True(cutOff.GetModifiers().hasEffect(ModificatorEffectType.SupplyAttackCFPenalty));
+		Assert.True(home.IsSupplied());
+		Assert.False(home.GetModifiers().hasEffect(ModificatorEffectType.SupplyAttackCFPenalty));
+		answer();
+		Assert.NotEqual(GamePhaseType.Supply, GM.phases.currentPhaseType);
+	}
 }

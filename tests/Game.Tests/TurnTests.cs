@@ -255,4 +255,69 @@ public class TurnTests : GameTest
 		answer();
 		Assert.NotEqual(GamePhaseType.Supply, GM.phases.currentPhaseType);
 	}
+
+	/// <summary>Adds a condition to the running scenario as its scenario.json entry would declare it.</summary>
+	static VictoryCondition condition(VictoryConditionType type, Player side, string outcome, string evaluation, params (string key, object value)[] more)
+	{
+		var d = new Dictionary<string, object> { ["id"] = Guid.NewGuid().ToString(), ["name"] = type + " " + side.name, ["type"] = type.ToString(),
+			["enabled"] = true, ["sideId"] = side.nationSide.id.ToString(), ["outcome"] = outcome, ["evaluation"] = evaluation };
+		foreach (var (key, value) in more) d[key] = value;
+		var vc = (VictoryCondition)Activator.CreateInstance(VictoryCondition.typeMapping[type]);
+		Assert.True(vc.fromDictionary(d, false));
+		vc.updateIdModels(GM.sc);
+		GM.currentScenario.addVictoryCondition(vc);
+		return vc;
+	}
+
+	[Fact]
+	public void J60_AMetTensionOrZoneConditionOutranksAVPGoalAndIsOnlyEvaluatedInItsTurns()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		condition(VictoryConditionType.TensionIndex, blue, "Wins", "EndEachTurnVC", ("tiComparison", "GreaterThanOrEqual"), ("tiThreshold", 4));
+		VictoryCondition zone = condition(VictoryConditionType.OccupiedZone, red, "Wins", "EndSpecifiedTurnsVC", ("evalFirstTurn", 2), ("evalLastTurn", 3),
+			("occupyingSideId", red.nationSide.id.ToString()), ("occupiedLocationType", "Regions"), ("numberOccupiedPlaces", "AnyOption"),
+			("occupiedZone", new Dictionary<string, object> { ["zoneType"] = "Regions", ["regions"] = new List<object> { "00000000-0000-0000-0006-000000000002" } }));
+		GM.regions.toList.Single(r => r.name == "SK_Region_Greenvale").setSide(red.nationSide);
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2, 120));	// turn 1: the tension is below, the zone not yet evaluated
+		Assert.Equal(GameOutcomeType.None, GM.currentScenario.outcomeType);
+		Assert.Equal(-1, zone.turnMet);
+		Assert.True(GM.sc.Current.tensionIndex < 4);
+		GM.sc.Current.tensionIndex = 4;
+		red.victoryPoints = 12;	// Red's VP goal too, but the tension and zone conditions come first
+		endGameScreen();
+		Assert.Equal(GameOutcomeType.Draw, GM.currentScenario.outcomeType);
+		Assert.Equal(new[] { blue, red }, GM.players.winners.OrderBy(p => p.name == "SK_Player_Red"));
+		Assert.DoesNotContain(GM.currentScenario.winningConditions, vc => vc.type == VictoryConditionType.GoalVP);
+	}
+
+	[Fact]
+	public void J60_ASideThatMeetsItsLosingConditionLosesAndTheLastSurvivorWins()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		condition(VictoryConditionType.EliminatedUnits, red, "Loses", "EndEachTurnVC", ("eliminationType", "UnitsElimination"),
+			("eliminatedUnits", new List<object> { "00000000-0000-0000-000a-000000000007" }), ("numEliminatedUnits", "AnyOption"));
+		GM.units.KillUnit(GM.units.WithSide(red.nationSide).First(u => u.name == "SK_Unit_Voss"), UnitDamageCause.DisbandPenalty);
+		endGameScreen();
+		Assert.Equal(GameOutcomeType.WonLastSurvivor, GM.currentScenario.outcomeType);
+		Assert.True(red.hasLost);
+		Assert.Equal(new[] { blue }, GM.players.winners);
+		Assert.Single(live<EndGameResultWindow>().GetComponentsInChildren<EndGameWinEntry>(true));
+		Assert.Single(live<EndGameResultWindow>().GetComponentsInChildren<EndGameLossEntry>(true));
+	}
+
+	[Fact]
+	public void J60_AForcedDrawMakesEverySideWithItAWinner()
+	{
+		startHotSeat();
+		Player blue = GM.currentPlayer, red = GM.sc.nextPlayer(false);
+		condition(VictoryConditionType.ForcedDraw, blue, "Wins", "EndEachTurnVC");
+		condition(VictoryConditionType.ForcedDraw, red, "Wins", "EndEachTurnVC");
+		blue.victoryPoints = 12;
+		endGameScreen();
+		Assert.Equal(GameOutcomeType.Draw, GM.currentScenario.outcomeType);
+		Assert.Equal(2, GM.players.winners.Length);
+		Assert.All(GM.currentScenario.winningConditions, vc => Assert.Equal(VictoryConditionType.ForcedDraw, vc.type));
+	}
 }

@@ -50,7 +50,6 @@ public class TurnTests : GameTest
 		Assert.Equal(GamePhaseType.BeginTurn, GM.phases.currentPhaseType);
 		Assert.IsType<GUIPhaseBeginTurn>(screen);
 		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2));
-		var order = GM.phases.phases.Select(p => p.type).ToList();
 		var blue = seen.Where(s => s.turn == 1 && s.player == "SK_Player_Blue").Select(s => s.phase).ToList();
 		Assert.Equal(new[] { GamePhaseType.DrawCard, GamePhaseType.Income, GamePhaseType.Maintenance },
 			blue.Where(p => p == GamePhaseType.DrawCard || p == GamePhaseType.Income || p == GamePhaseType.Maintenance));

@@ -37,8 +37,6 @@ namespace Steamworks
 		/// <summary>Fails: the Steam client is not running.</summary>
 		public static bool Init() { return false; }
 		public static bool IsSteamRunning() { return false; }
-		public static void Shutdown() { }
-		public static void RunCallbacks() { }
 	}
 
 	public static class SteamUser

@@ -55,7 +55,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static string version { get; set; } = "1.0";
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
 		public static event LowMemoryCallback lowMemory;
@@ -73,8 +72,6 @@ namespace UnityEngine
 		}
 		/// <summary>No browser here: the URL is written to the log.</summary>
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		/// <summary>Host: tells the game memory runs low, as the OS would.</summary>
-		public static void RaiseLowMemory() { lowMemory?.Invoke(); }
 
 		internal static void reset()
 		{
@@ -85,14 +82,12 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static readonly System.Diagnostics.Stopwatch sClock = System.Diagnostics.Stopwatch.StartNew();
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
 
 		internal static void beginFrame(float unscaled)
 		{
@@ -172,9 +167,6 @@ namespace UnityEngine
 		{
 			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -196,7 +188,6 @@ namespace UnityEngine
 		public int width { get; set; }
 		public int height { get; set; }
 		public RefreshRate refreshRateRatio { get; set; }
-		public int refreshRate { get { return (int)Math.Round(refreshRateRatio.value); } }
 		public override string ToString() { return width + " x " + height + " @ " + refreshRateRatio.value + "Hz"; }
 	}
 

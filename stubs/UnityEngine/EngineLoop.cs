@@ -10,7 +10,7 @@
 //   EngineLoop.Reset()                    destroys everything, clears scenes, the table, timers, Time, Input, prefs cache
 //   EngineLoop.frameDelta                 unscaled seconds per frame (default 1/30)
 //   EngineLoop.firstSceneName             name of the scene that is active before any load ("Boot")
-// With Application.SetPaths(...), Input.PressKey/PressMouseButton/SetMousePosition/SetAxis and Application.quitRequested.
+// With Application.SetPaths(...), Input.PressKey/SetMousePosition/SetAxis and Application.quitRequested.
 using System;
 using System.Collections.Generic;
 using System.Linq;

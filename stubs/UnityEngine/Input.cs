@@ -40,7 +40,6 @@ namespace UnityEngine
 
 		#region Host API
 		public static void PressKey(KeyCode key) { sPressed.Add(key); }
-		public static void PressMouseButton(int button) { PressKey(KeyCode.Mouse0 + button); }
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 		/// <summary>Holds an axis (e.g. "Mouse ScrollWheel") at a value during the next frame.</summary>
 		public static void SetAxis(string axisName, float value) { sAxes[axisName] = value; }
@@ -73,14 +72,11 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { beginIfNeeded(); return sDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { beginIfNeeded(); return sUp.Contains(key); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static bool anyKey { get { beginIfNeeded(); return sHeld.Count > 0; } }
 		public static bool anyKeyDown { get { beginIfNeeded(); return sDown.Count > 0; } }
 		public static float GetAxis(string axisName) { return sAxes.TryGetValue(axisName, out float v) ? v : 0f; }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
 	}
 
 	public enum CursorMode { Auto, ForceSoftware }

@@ -93,8 +93,6 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { EngineLoop.invocations.RemoveAll(i => i.owner == (object)this); }
 		public void CancelInvoke(string methodName) { EngineLoop.invocations.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-		public bool IsInvoking() { return EngineLoop.invocations.Any(i => i.owner == (object)this); }
-		public bool IsInvoking(string methodName) { return EngineLoop.invocations.Any(i => i.owner == (object)this && i.method == methodName); }
 		#endregion
 	}
 
@@ -186,7 +184,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; private set; }
 		public float progress { get; private set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		Action<AsyncOperation> pCompleted;
 		public event Action<AsyncOperation> completed

@@ -41,8 +41,6 @@ namespace UnityEngine.Networking
 				return pTexture;
 			}
 		}
-
-		public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
 	}
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation

@@ -20,7 +20,6 @@ namespace UnityEngine
 			set { if (this is Component c) c.gameObject.name = value; else pName = value ?? ""; }
 		}
 
-		public int GetInstanceID() { return pId; }
 		public override int GetHashCode() { return pId; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && pDestroyed; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }

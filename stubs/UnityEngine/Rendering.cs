@@ -105,7 +105,6 @@ namespace UnityEngine
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 
 	public class CanvasRenderer : Component
@@ -173,7 +172,6 @@ namespace UnityEngine
 	{
 		float pStartedAt;
 		bool pPlaying, pPaused;
-		float pPausedAt;
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
@@ -193,15 +191,7 @@ namespace UnityEngine
 		public void Stop() { pPlaying = false; pPaused = false; }
 		public void Pause()
 		{
-			if (!pPlaying || pPaused) return;
-			pPaused = true;
-			pPausedAt = Time.unscaledTime;
-		}
-		public void UnPause()
-		{
-			if (!pPaused) return;
-			pStartedAt += Time.unscaledTime - pPausedAt;
-			pPaused = false;
+			if (pPlaying) pPaused = true;
 		}
 		public void PlayOneShot(AudioClip oneShot) { PlayOneShot(oneShot, 1f); }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) { PlayClipAtPoint(oneShot, transform.position, volume * volumeScale); }

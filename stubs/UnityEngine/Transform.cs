@@ -42,10 +42,6 @@ namespace UnityEngine
 			pParent = p;
 			p?.pChildren.Add(this);
 		}
-		public void DetachChildren()
-		{
-			foreach (Transform child in pChildren.ToArray()) child.SetParent(null, true);
-		}
 
 		public Transform Find(string n)
 		{

@@ -81,8 +81,6 @@ namespace UnityEngine.UI
 		private bool pDragging;
 
 		public RectTransform content { get => m_Content; set => m_Content = value; }
-		public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-		public bool vertical { get => m_Vertical; set => m_Vertical = value; }
 		public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
 		public float horizontalNormalizedPosition { get => pHorizontalPosition; set => pHorizontalPosition = Mathf.Clamp01(value); }
 		public float verticalNormalizedPosition { get => pVerticalPosition; set => pVerticalPosition = Mathf.Clamp01(value); }

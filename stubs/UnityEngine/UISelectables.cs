@@ -196,7 +196,6 @@ namespace UnityEngine.UI
 		}
 
 		public bool AnyTogglesOn() => pToggles.Any(t => t.isOn);
-		public IEnumerable<Toggle> ActiveToggles() => pToggles.Where(t => t.isOn);
 
 		public void SetAllTogglesOff(bool sendCallback = true)
 		{
@@ -225,7 +224,6 @@ namespace UnityEngine.UI
 
 		public float minValue { get => m_MinValue; set { m_MinValue = value; set(m_Value); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; set(m_Value); } }
-		public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; set(m_Value); } }
 		public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => set(value); }
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
@@ -321,7 +319,6 @@ namespace UnityEngine.UI
 		[SerializeField] private int m_Value;
 		[SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-		public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
 		public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
 		public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 

@@ -50,24 +50,6 @@ namespace UnityEngine
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			pKeys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
-			Array.Sort(pKeys, (a, b) => a.time.CompareTo(b.time));
-		}
-
-		// Linear interpolation between the surrounding keys, clamped to the first/last key outside their range.
-		public float Evaluate(float time)
-		{
-			if (pKeys.Length == 0) return 0f;
-			if (time <= pKeys[0].time) return pKeys[0].value;
-			for (int i = 1; i < pKeys.Length; i++)
-			{
-				if (time <= pKeys[i].time)
-				{
-					Keyframe a = pKeys[i - 1], b = pKeys[i];
-					float span = b.time - a.time;
-					return span <= 0f ? b.value : a.value + (b.value - a.value) * (time - a.time) / span;
-				}
-			}
-			return pKeys[pKeys.Length - 1].value;
 		}
 	}
 }

@@ -85,21 +85,19 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 
 		internal static void beginFrame(float unscaled)
 		{
 			frameCount++;
-			unscaledDeltaTime = unscaled;
 			deltaTime = unscaled * timeScale;
 			unscaledTime += unscaled;
 			time += deltaTime;
 		}
 		internal static void reset()
 		{
-			time = unscaledTime = deltaTime = unscaledDeltaTime = 0f;
+			time = unscaledTime = deltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}

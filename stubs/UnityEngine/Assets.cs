@@ -253,7 +253,6 @@ namespace UnityEngine
 	{
 		public float length { get; internal set; }
 		public int frequency { get; internal set; } = 44100;
-		public int channels { get; internal set; } = 2;
 		public AudioDataLoadState loadState { get; internal set; } = AudioDataLoadState.Loaded;
 
 		/// <summary>Length read from a WAV or Ogg Vorbis file's headers; Failed when the bytes are neither.</summary>
@@ -263,7 +262,6 @@ namespace UnityEngine
 			string head = data.Length >= 4 ? Encoding.ASCII.GetString(data, 0, 4) : "";
 			if (head == "RIFF" && data.Length >= 44)
 			{
-				clip.channels = BitConverter.ToInt16(data, 22);
 				clip.frequency = BitConverter.ToInt32(data, 24);
 				int byteRate = BitConverter.ToInt32(data, 28);
 				clip.length = byteRate > 0 ? (data.Length - 44) / (float)byteRate : 0f;
@@ -274,7 +272,6 @@ namespace UnityEngine
 				int last = LastIndexOf(data, Encoding.ASCII.GetBytes("OggS"));
 				if (ident >= 0 && ident + 16 <= data.Length)
 				{
-					clip.channels = data[ident + 11];
 					clip.frequency = BitConverter.ToInt32(data, ident + 12);
 					long granule = BitConverter.ToInt64(data, last + 6);
 					clip.length = clip.frequency > 0 ? granule / (float)clip.frequency : 0f;

@@ -45,7 +45,6 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; internal set; }
 		internal void finish() { complete(); }
 	}
 
@@ -72,16 +71,15 @@ namespace UnityEngine.Networking
 		public DownloadHandler downloadHandler { get; set; }
 		public Result result { get; private set; } = Result.InProgress;
 		public string error { get; private set; }
-		public long responseCode { get; private set; }
 		public bool isDone { get; private set; }
 
 		/// <summary>Starts the transfer; the returned operation is done (and yields in a coroutine resume) once it ends.</summary>
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (pOperation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
-			pOperation = new UnityWebRequestAsyncOperation { webRequest = this };
+			pOperation = new UnityWebRequestAsyncOperation();
 			Uri uri;
-			if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) end(Result.ConnectionError, "Cannot resolve destination host", 0, null);
+			if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) end(Result.ConnectionError, "Cannot resolve destination host", null);
 			else if (uri.IsFile) readFile(uri.LocalPath);
 			else Task.Run(() => download(uri));
 			return pOperation;
@@ -89,8 +87,8 @@ namespace UnityEngine.Networking
 
 		private void readFile(string path)
 		{
-			try { end(Result.Success, null, 200, File.ReadAllBytes(path)); }
-			catch (Exception) { end(Result.ConnectionError, "Cannot connect to destination host", 0, null); }
+			try { end(Result.Success, null, File.ReadAllBytes(path)); }
+			catch (Exception) { end(Result.ConnectionError, "Cannot connect to destination host", null); }
 		}
 
 		private async Task download(Uri uri)
@@ -105,19 +103,18 @@ namespace UnityEngine.Networking
 					{
 						byte[] body = await response.Content.ReadAsByteArrayAsync(cts.Token);
 						int code = (int)response.StatusCode;
-						if (response.IsSuccessStatusCode) end(Result.Success, null, code, body);
-						else end(Result.ProtocolError, "HTTP/1.1 " + code + " " + response.ReasonPhrase, code, body);
+						if (response.IsSuccessStatusCode) end(Result.Success, null, body);
+						else end(Result.ProtocolError, "HTTP/1.1 " + code + " " + response.ReasonPhrase, body);
 					}
 				}
 			}
-			catch (OperationCanceledException) { end(Result.ConnectionError, "Request timeout", 0, null); }
-			catch (Exception) { end(Result.ConnectionError, "Cannot connect to destination host", 0, null); }
+			catch (OperationCanceledException) { end(Result.ConnectionError, "Request timeout", null); }
+			catch (Exception) { end(Result.ConnectionError, "Cannot connect to destination host", null); }
 		}
 
-		private void end(Result outcome, string message, long code, byte[] body)
+		private void end(Result outcome, string message, byte[] body)
 		{
 			if (body != null) downloadHandler?.receive(body);
-			responseCode = code;
 			error = message;
 			result = outcome;
 			isDone = true;

@@ -15,12 +15,10 @@ public class PBEMOpponentListEntry : MonoBehaviour
 	public Action<PBEMOpponentListEntry> onSelectCallback;
 	public Action<PBEMOpponentListEntry> onDeletedCallback;
 
-	public string nameStr { get; protected set; }
 	public string emailStr { get; protected set; }
 
 	public void init(string name, string email)
 	{
-		nameStr = name;
 		emailStr = email;
 		if (nameText != null)
 		{

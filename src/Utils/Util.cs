@@ -104,36 +104,6 @@ public static class Util
 		return view == null || view.count == 0;
 	}
 
-	public static bool isNotEmpty(string s)
-	{
-		return !isNullOrEmpty(s);
-	}
-
-	public static bool isNotEmpty(ICollection c)
-	{
-		return !isNullOrEmpty(c);
-	}
-
-	public static bool isNotEmpty<T>(List<T> list)
-	{
-		return !isNullOrEmpty(list);
-	}
-
-	public static bool isNotEmpty<T>(T[] array)
-	{
-		return !isNullOrEmpty(array);
-	}
-
-	public static bool isNotEmpty<T>(HashSet<T> set)
-	{
-		return !isNullOrEmpty(set);
-	}
-
-	public static bool isNotEmpty<T, U>(Dictionary<T, U> dict)
-	{
-		return !isNullOrEmpty(dict);
-	}
-
 	public static bool isNotEmpty<T>(IEnumerable<T> items)
 	{
 		return !isNullOrEmpty(items);

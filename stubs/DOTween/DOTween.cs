@@ -193,24 +193,9 @@ namespace DG.Tweening
 			});
 		}
 		public static Tweener To(DOGetter<float> g, DOSetter<float> s, float end, float d) { return to(g, s, end, d, (a, b, f, l) => a + (b - a) * (f + l)); }
-		public static Tweener To(DOGetter<double> g, DOSetter<double> s, double end, float d) { return to(g, s, end, d, (a, b, f, l) => a + (b - a) * (f + l)); }
-		public static Tweener To(DOGetter<int> g, DOSetter<int> s, int end, float d) { return to(g, s, end, d, (a, b, f, l) => (int)Math.Round(a + (b - a) * (double)(f + l))); }
-		public static Tweener To(DOGetter<uint> g, DOSetter<uint> s, uint end, float d) { return to(g, s, end, d, (a, b, f, l) => (uint)Math.Round(a + ((double)b - a) * (f + l))); }
-		public static Tweener To(DOGetter<long> g, DOSetter<long> s, long end, float d) { return to(g, s, end, d, (a, b, f, l) => (long)Math.Round(a + (b - a) * (double)(f + l))); }
-		public static Tweener To(DOGetter<string> g, DOSetter<string> s, string end, float d) { return to(g, s, end, d, (a, b, f, l) => end.Substring(0, (int)(end.Length * Mathf.Clamp01(f)))); }
 		public static Tweener To(DOGetter<Vector2> g, DOSetter<Vector2> s, Vector2 end, float d) { return to(g, s, end, d, (a, b, f, l) => a + (b - a) * (f + l)); }
 		public static Tweener To(DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float d) { return to(g, s, end, d, (a, b, f, l) => a + (b - a) * (f + l)); }
-		public static Tweener To(DOGetter<Vector4> g, DOSetter<Vector4> s, Vector4 end, float d) { return to(g, s, end, d, (a, b, f, l) => a + (b - a) * (f + l)); }
 		public static Tweener To(DOGetter<Color> g, DOSetter<Color> s, Color end, float d) { return to(g, s, end, d, (a, b, f, l) => Color.LerpUnclamped(a, b, f)); }
-		public static Tweener To(DOGetter<Rect> g, DOSetter<Rect> s, Rect end, float d)
-		{
-			return to(g, s, end, d, (a, b, f, l) => new Rect(a.x + (b.x - a.x) * f, a.y + (b.y - a.y) * f, a.width + (b.width - a.width) * f, a.height + (b.height - a.height) * f));
-		}
-		public static Tweener To(DOGetter<Quaternion> g, DOSetter<Quaternion> s, Vector3 endEuler, float d)
-		{
-			return to(g, s, Quaternion.Euler(endEuler), d, (a, b, f, l) => Quaternion.Slerp(a, b, f));
-		}
-		public static Tweener To(DOSetter<float> s, float start, float end, float d) { return to(() => start, s, end, d, (a, b, f, l) => a + (b - a) * f); }
 	}
 
 	/// <summary>The object that drives the tweens once a frame, as DOTween's own component does.</summary>

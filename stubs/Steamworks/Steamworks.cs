@@ -70,8 +70,6 @@ namespace Steamworks
 		public static bool GetAchievement(string pchName, out bool pbAchieved) { pbAchieved = false; return false; }
 		public static string GetAchievementDisplayAttribute(string pchName, string pchKey) { return ""; }
 		public static bool GetStat(string pchName, out int pData) { pData = 0; return false; }
-		public static bool GetStat(string pchName, out float pData) { pData = 0f; return false; }
 		public static bool SetStat(string pchName, int nData) { return false; }
-		public static bool SetStat(string pchName, float fData) { return false; }
 	}
 }

@@ -52,7 +52,6 @@ namespace UnityEngine
 			RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
 			: RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isPlaying { get { return true; } }
 		public static string version { get; set; } = "1.0";
 		public static int targetFrameRate { get; set; } = -1;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
@@ -117,16 +116,12 @@ namespace UnityEngine
 			Application.log(text, "", type);
 		}
 		public static void Log(object message) { write(LogType.Log, message, null); }
-		public static void Log(object message, Object context) { write(LogType.Log, message, context); }
 		public static void LogWarning(object message) { write(LogType.Warning, message, null); }
 		public static void LogWarning(object message, Object context) { write(LogType.Warning, message, context); }
 		public static void LogError(object message) { write(LogType.Error, message, null); }
-		public static void LogError(object message, Object context) { write(LogType.Error, message, context); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context) { write(LogType.Exception, exception, context); }
-		public static void Assert(bool condition) { if (!condition) write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) write(LogType.Assert, message, null); }
 		/// <summary>Debug lines are drawn in the editor's scene view only: nothing to draw here.</summary>
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 	}
@@ -150,17 +145,7 @@ namespace UnityEngine
 		internal static void reset() { sValues = null; }
 
 		static void set(string key, object value) { values[key] = JsonSerializer.SerializeToElement(value); }
-		public static void SetInt(string key, int value) { set(key, value); }
-		public static void SetFloat(string key, float value) { set(key, value); }
 		public static void SetString(string key, string value) { set(key, value); }
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-		}
 		public static string GetString(string key, string defaultValue = "")
 		{
 			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;

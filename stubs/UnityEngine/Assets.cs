@@ -46,8 +46,6 @@ namespace UnityEngine
 			}
 			return sCache[(path, systemTypeInstance)] = asset;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { return new[] { Load<T>(path) }; }
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(GameObject)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
@@ -188,13 +186,6 @@ namespace UnityEngine
 	{
 		readonly HashSet<string> pKeywords = new HashSet<string>();
 		readonly Dictionary<string, object> pProperties = new Dictionary<string, object>();
-
-		public Material(Material source)
-		{
-			pKeywords.UnionWith(source.pKeywords);
-			foreach (var p in source.pProperties) pProperties[p.Key] = p.Value;
-			name = source.name;
-		}
 		internal Material() { }
 
 		T get<T>(string property, T fallback) { return pProperties.TryGetValue(property, out object v) && v is T t ? t : fallback; }
@@ -244,8 +235,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	/// <summary>Holds what a clip would know: its name, length and load state (no samples are decoded).</summary>

@@ -32,7 +32,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { addCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { removeCall(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls()) a(arg0); }
 	}
 }

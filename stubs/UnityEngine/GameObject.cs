@@ -142,19 +142,6 @@ namespace UnityEngine
 		}
 		#endregion
 
-		public static GameObject Find(string name)
-		{
-			if (string.IsNullOrEmpty(name)) return null;
-			string[] path = name.TrimStart('/').Split('/');
-			foreach (GameObject go in EngineLoop.liveObjects())
-			{
-				if (go.transform.parent != null || go.name != path[0] || !go.activeInHierarchy) continue;
-				Transform t = path.Length == 1 ? go.transform : go.transform.Find(string.Join("/", path.Skip(1)));
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
-			return EngineLoop.liveObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy && !name.Contains("/"));
-		}
-
 		internal override void destroyNow()
 		{
 			if (pDestroyed) return;
@@ -175,8 +162,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return pGameObject; } }
 		public Transform transform { get { return pGameObject?.transform; } }
-
-		public Component GetComponent(Type type) { return pGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return pGameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return pGameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return pGameObject.GetComponentInChildren<T>(); }
@@ -185,7 +170,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return pGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return pGameObject.GetComponentInParent<T>(); }
 		public T[] GetComponentsInParent<T>() { return pGameObject.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return pGameObject.GetComponentsInParent<T>(includeInactive); }
 
 		/// <summary>Awake (once) then OnEnable, when the object is active in the hierarchy.</summary>
 		internal virtual void awaken() { pAwoken = pAwoken || (!pDestroyed && pGameObject.activeInHierarchy); }

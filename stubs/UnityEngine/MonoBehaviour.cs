@@ -56,7 +56,6 @@ namespace UnityEngine
 
 		#region Coroutines
 		public Coroutine StartCoroutine(IEnumerator routine) { return startCoroutine(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			return startCoroutine(callMessage(methodName, value, value != null) as IEnumerator, methodName);
@@ -76,7 +75,6 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(IEnumerator routine) { stopWhere(c => c.root == routine); }
 		public void StopCoroutine(Coroutine routine) { stopWhere(c => c == routine); }
-		public void StopCoroutine(string methodName) { stopWhere(c => c.methodName == methodName); }
 		public void StopAllCoroutines() { stopWhere(c => true); }
 		void stopWhere(Func<Coroutine, bool> match)
 		{
@@ -184,7 +182,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; private set; }
 		public float progress { get; private set; }
-		public int priority { get; set; }
 		Action<AsyncOperation> pCompleted;
 		public event Action<AsyncOperation> completed
 		{

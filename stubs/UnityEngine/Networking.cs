@@ -25,8 +25,6 @@ namespace UnityEngine.Networking
 	public sealed class DownloadHandlerTexture : DownloadHandler
 	{
 		private Texture2D pTexture;
-
-		public DownloadHandlerTexture() { }
 		public DownloadHandlerTexture(bool readable) { }
 
 		public Texture2D texture

@@ -77,15 +77,9 @@ namespace UnityEngine
 
 		#region Instantiate
 		public static Object Instantiate(Object original) { return cloneObject(original, null, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return cloneObject(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return cloneObject(original, parent, instantiateInWorldSpace, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return cloneObject(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return cloneObject(original, parent, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)cloneObject(original, null, false, null, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)cloneObject(original, parent, false, null, null); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)cloneObject(original, parent, worldPositionStays, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)cloneObject(original, null, true, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)cloneObject(original, parent, true, position, rotation); }
 
 		static Object cloneObject(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
 		{

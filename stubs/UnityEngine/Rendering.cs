@@ -112,14 +112,10 @@ namespace UnityEngine
 		float pAlpha = 1f;
 		public Color color { get; private set; } = Color.white;
 		public void SetAlpha(float alpha) { pAlpha = alpha; }
-		public float GetAlpha() { return pAlpha; }
-		public void SetColor(Color c) { color = c; }
-		public Color GetColor() { return color; }
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled { get; set; } = true;
 		public Material material { get; set; } = new Material();
 		public bool receiveShadows { get; set; } = true;
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
@@ -159,10 +155,8 @@ namespace UnityEngine
 			readonly ParticleSystem pSystem;
 			internal MainModule(ParticleSystem system) { pSystem = system; }
 			public bool loop { get { return pSystem.pLoop; } set { pSystem.pLoop = value; } }
-			public float duration { get { return pSystem.duration; } set { pSystem.duration = value; } }
 		}
 		public MainModule main { get { return new MainModule(this); } }
-		public bool isPlaying { get { return pStarted >= 0f && (pLoop || Time.time - pStarted < duration); } }
 		public void Play() { pStarted = Time.time; }
 		public void Stop() { pStarted = -1f; }
 	}
@@ -189,11 +183,6 @@ namespace UnityEngine
 
 		public void Play() { pStartedAt = Time.unscaledTime; pPlaying = true; pPaused = false; }
 		public void Stop() { pPlaying = false; pPaused = false; }
-		public void Pause()
-		{
-			if (pPlaying) pPaused = true;
-		}
-		public void PlayOneShot(AudioClip oneShot) { PlayOneShot(oneShot, 1f); }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) { PlayClipAtPoint(oneShot, transform.position, volume * volumeScale); }
 
 		/// <summary>As Unity does: a temporary object with a source that plays the clip and is destroyed after it.</summary>
@@ -213,7 +202,6 @@ namespace UnityEngine
 	/// <summary>Nothing is rendered: a capture writes a blank (transparent) PNG of the screen's size, scaled by superSize.</summary>
 	public static class ScreenCapture
 	{
-		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
 		public static void CaptureScreenshot(string filename, int superSize)
 		{
 			int s = Math.Max(1, superSize);

@@ -28,7 +28,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return pData?.name; } }
 		public bool isLoaded { get { return pData != null && pData.loaded; } }
-		public bool IsValid() { return pData != null; }
 
 		public static bool operator ==(Scene a, Scene b) { return a.pData == b.pData; }
 		public static bool operator !=(Scene a, Scene b) { return a.pData != b.pData; }
@@ -69,11 +68,8 @@ namespace UnityEngine.SceneManagement
 			activeSceneData = d;
 			activeSceneChanged?.Invoke(previous, GetActiveScene());
 		}
-
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		/// <summary>As in Unity, the scene is loaded in the next frame.</summary>
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		/// <summary>The scene is loaded at the start of the next frame, as Unity integrates async loads over frames.</summary>
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
@@ -82,7 +78,6 @@ namespace UnityEngine.SceneManagement
 			EngineLoop.pendingSceneOps.Add(() => load(sceneName, mode, op));
 			return op;
 		}
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
 			SceneData d = loaded.FirstOrDefault(s => s.scene == scene);

@@ -209,7 +209,6 @@ namespace UnityEngine
 			localPoint = rect.InverseTransformPoint(toWorld(rect, screenPoint, cam));
 			return true;
 		}
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
 			ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local);

@@ -63,7 +63,6 @@ namespace UnityEngine.UI
 				return longest * m_FontSize * 0.5f;
 			}
 		}
-		public virtual float preferredHeight => m_Text.Split('\n').Length * m_FontSize * 1.15f;
 	}
 
 	public class Shadow : UIBehaviour

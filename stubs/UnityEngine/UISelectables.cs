@@ -221,11 +221,8 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_WholeNumbers;
 		[SerializeField] private float m_Value;
 		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-		public float minValue { get => m_MinValue; set { m_MinValue = value; set(m_Value); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; set(m_Value); } }
 		public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => set(value); }
-		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
 		private void set(float input)
 		{
@@ -278,20 +275,6 @@ namespace UnityEngine.UI
 		public void DeactivateInputField() { pFocused = false; }
 		public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
 
-		/// <summary>Typing at the caret while focused: each character passes onValidateInput; '\0' drops it.</summary>
-		public void Append(string input)
-		{
-			if (!pFocused || input == null) return;
-			foreach (char c in input)
-			{
-				char accepted = onValidateInput != null ? onValidateInput(m_Text, caretPosition, c) : c;
-				if (accepted == '\0') continue;
-				m_Text = m_Text.Insert(caretPosition, accepted.ToString());
-				caretPosition++;
-			}
-			updateLabel();
-		}
-
 		public override void OnDeselect(BaseEventData eventData)
 		{
 			DeactivateInputField();
@@ -305,7 +288,6 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class OptionData
 		{
-			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
 
 			public string text { get; set; }
@@ -320,7 +302,6 @@ namespace UnityEngine.UI
 		[SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
 		public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
-		public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
 		public int value
 		{

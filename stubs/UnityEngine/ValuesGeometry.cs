@@ -9,16 +9,13 @@ namespace UnityEngine
 		private float pX, pY, pWidth, pHeight;
 
 		public Rect(float x, float y, float width, float height) { pX = x; pY = y; pWidth = width; pHeight = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
 		public static Rect zero => new Rect(0f, 0f, 0f, 0f);
 		public float x { get => pX; set => pX = value; }
 		public float y { get => pY; set => pY = value; }
 		public float width { get => pWidth; set => pWidth = value; }
 		public float height { get => pHeight; set => pHeight = value; }
-		public Vector2 position { get => new Vector2(pX, pY); set { pX = value.x; pY = value.y; } }
 		public Vector2 size { get => new Vector2(pWidth, pHeight); set { pWidth = value.x; pHeight = value.y; } }
-		public Vector2 center => new Vector2(pX + pWidth / 2f, pY + pHeight / 2f);
 		public float xMin => Math.Min(pX, pX + pWidth);
 		public float xMax => Math.Max(pX, pX + pWidth);
 		public float yMin => Math.Min(pY, pY + pHeight);
@@ -27,7 +24,6 @@ namespace UnityEngine
 		public Vector2 max => new Vector2(xMax, yMax);
 
 		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		public bool Contains(Vector3 point) => Contains((Vector2)point);
 
 		public static bool operator ==(Rect a, Rect b) => a.pX == b.pX && a.pY == b.pY && a.pWidth == b.pWidth && a.pHeight == b.pHeight;
 		public static bool operator !=(Rect a, Rect b) => !(a == b);
@@ -41,7 +37,6 @@ namespace UnityEngine
 	public class RectOffset
 	{
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 
 		public int left { get; set; }
 		public int right { get; set; }
@@ -55,7 +50,6 @@ namespace UnityEngine
 
 		public Vector3 center { get; set; }
 		public Vector3 extents { get; set; }
-		public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
 		public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
 		public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
 

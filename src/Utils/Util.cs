@@ -11,36 +11,6 @@ public static class Util
 {
 	#region EMPTINESS
 
-	public static bool isNullOrEmpty(string s)
-	{
-		return string.IsNullOrEmpty(s);
-	}
-
-	public static bool isNullOrEmpty(ICollection c)
-	{
-		return c == null || c.Count == 0;
-	}
-
-	public static bool isNullOrEmpty<T>(List<T> list)
-	{
-		return list == null || list.Count == 0;
-	}
-
-	public static bool isNullOrEmpty<T>(T[] array)
-	{
-		return array == null || array.Length == 0;
-	}
-
-	public static bool isNullOrEmpty<T>(HashSet<T> set)
-	{
-		return set == null || set.Count == 0;
-	}
-
-	public static bool isNullOrEmpty<T, U>(Dictionary<T, U> dict)
-	{
-		return dict == null || dict.Count == 0;
-	}
-
 	public static bool isNullOrEmpty<T>(IEnumerable<T> items)
 	{
 		if (items == null)

@@ -56,10 +56,6 @@ namespace UnityEngine
 
 		#region Coroutines
 		public Coroutine StartCoroutine(IEnumerator routine) { return startCoroutine(routine, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			return startCoroutine(callMessage(methodName, value, value != null) as IEnumerator, methodName);
-		}
 		Coroutine startCoroutine(IEnumerator routine, string methodName)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");

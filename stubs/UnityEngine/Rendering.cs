@@ -110,7 +110,6 @@ namespace UnityEngine
 	public class CanvasRenderer : Component
 	{
 		float pAlpha = 1f;
-		public Color color { get; private set; } = Color.white;
 		public void SetAlpha(float alpha) { pAlpha = alpha; }
 	}
 
@@ -148,7 +147,6 @@ namespace UnityEngine
 	{
 		bool pLoop = true;
 		float pStarted = -1f;
-		public float duration { get; set; } = 5f;
 
 		public struct MainModule
 		{
@@ -183,7 +181,6 @@ namespace UnityEngine
 
 		public void Play() { pStartedAt = Time.unscaledTime; pPlaying = true; pPaused = false; }
 		public void Stop() { pPlaying = false; pPaused = false; }
-		public void PlayOneShot(AudioClip oneShot, float volumeScale) { PlayClipAtPoint(oneShot, transform.position, volume * volumeScale); }
 
 		/// <summary>As Unity does: a temporary object with a source that plays the clip and is destroyed after it.</summary>
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }

@@ -68,8 +68,6 @@ namespace UnityEngine.SceneManagement
 			activeSceneData = d;
 			activeSceneChanged?.Invoke(previous, GetActiveScene());
 		}
-		/// <summary>As in Unity, the scene is loaded in the next frame.</summary>
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
 		/// <summary>The scene is loaded at the start of the next frame, as Unity integrates async loads over frames.</summary>
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{

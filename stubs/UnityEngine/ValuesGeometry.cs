@@ -40,8 +40,6 @@ namespace UnityEngine
 
 		public int left { get; set; }
 		public int right { get; set; }
-		public int top { get; set; }
-		public int bottom { get; set; }
 	}
 
 	public struct Bounds

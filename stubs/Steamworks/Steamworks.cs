@@ -19,9 +19,9 @@ namespace Steamworks
 		public static explicit operator ulong(CGameID id) { return id.m_GameID; }
 	}
 
-	public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
-	public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
-	public struct UserAchievementStored_t { public ulong m_nGameID; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
+	public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; }
+	public struct UserStatsStored_t { public EResult m_eResult; }
+	public struct UserAchievementStored_t { public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
 
 	/// <summary>A registered callback; Steam never dispatches one here.</summary>
 	public class Callback<T>

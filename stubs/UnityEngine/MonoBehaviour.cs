@@ -178,18 +178,11 @@ namespace UnityEngine
 	{
 		public bool isDone { get; private set; }
 		public float progress { get; private set; }
-		Action<AsyncOperation> pCompleted;
-		public event Action<AsyncOperation> completed
-		{
-			add { if (isDone) value(this); else pCompleted += value; }
-			remove { pCompleted -= value; }
-		}
 
 		internal void complete()
 		{
 			isDone = true;
 			progress = 1f;
-			pCompleted?.Invoke(this);
 		}
 	}
 }

@@ -177,12 +177,10 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }
-		public float progress { get; private set; }
 
 		internal void complete()
 		{
 			isDone = true;
-			progress = 1f;
 		}
 	}
 }

@@ -21,7 +21,6 @@ public class PathFinding
 	protected HashSet<Region> pIgnoredRegions = new HashSet<Region>();
 
 	// parametri (SetParameters)
-	protected bool pIgnoreOverstacking;
 	protected bool pIgnoreUnexploredCost;
 	protected bool pIgnoreExploredCost;
 	protected bool pForceNationSide;
@@ -98,7 +97,6 @@ public class PathFinding
 		List<DomainType> domainPriority = null, Func<Region, double> getEntryExtraCostFromRegion = null, float uFloatMaxValue = float.MaxValue,
 		bool forceNationSide = false, bool ignoreExploredCost = false)
 	{
-		pIgnoreOverstacking = ignoreOverstacking;
 		pIgnoreUnexploredCost = ignoreUnexploredCost;
 		pIgnoreExploredCost = ignoreExploredCost;
 		pForceNationSide = forceNationSide;

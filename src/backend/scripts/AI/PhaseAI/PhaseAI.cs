@@ -26,14 +26,6 @@ public class PhaseAI {
 	}
 
 	/// <summary>
-	/// True while an AI computation started by this phase AI runs.
-	/// </summary>
-	public bool isComputing {
-		get;
-		protected set;
-	}
-
-	/// <summary>
 	/// Loads the properties of the phase from the AI profile.
 	/// </summary>
 	/// <param name="phase">Phase.</param>
@@ -77,7 +69,6 @@ public class PhaseAI {
 		}
 
 		bool over = false;
-		isComputing = true;
 		AIComputationThread thread = new AIComputationThread (progress => {
 			try {
 				computation (progress);
@@ -90,7 +81,6 @@ public class PhaseAI {
 		OrderAI orderAI = OrderAI.Instance;
 		if (orderAI == null) {
 			computation (null);
-			isComputing = false;
 			onOver?.Invoke ();
 			return;
 		}
@@ -102,7 +92,6 @@ public class PhaseAI {
 		while (!isOver ()) {
 			yield return null;
 		}
-		isComputing = false;
 		onOver?.Invoke ();
 	}
 }

@@ -149,4 +149,57 @@ public class BattleTests : GameTest
 		Assert.NotNull(live<GUIBattleSummary>());
 		Assert.Equal(region("Ashmoor"), GM.gameScene.summaryBattle.region);
 	}
+
+	[Fact]
+	public void ARetreatClickedInARoundLosesTheBattleAndTheAttackerGoesBackWhereItCameFrom()
+	{
+		battleInAshmoor(5, 5);
+		act("BattleListEntry.launchBattle");
+		BattleController bc = battle;
+		Assert.True(act("GUIBattle.onRetreatAttackerClicked"));
+		Assert.True(bc.VoluntaryRetreat);
+		Assert.Equal(BattlePhaseType.Retreat, bc.CurrentBattlePhase);
+		Assert.Equal(BattleRole.Defender, bc.Winner());
+
+		fightToTheEnd();
+		Assert.Equal(region("Westmark"), at(unit("BlueFoot1")));
+		Assert.Equal(region("Westmark"), at(unit("Arden")));
+		Assert.Equal(region("Ashmoor"), at(unit("RedFoot1")));
+		Assert.NotEqual(GM.players.current.nationSide, region("Ashmoor").nationSide);
+	}
+
+	[Fact]
+	public void ASideWhoseUnitsAllPanicIsRoutedAndRetreatsWhereItCameFrom()
+	{
+		// round 1: only Red hits; BlueFoot1 fails its panic test (seeded roll): Blue is demoralized and routed
+		battleInAshmoor(5, 0, 5, 0);
+		SystemUtil.initRNG(1);
+		act("BattleListEntry.launchBattle");
+		BattleController bc = battle;
+		act("GUIBattle.onFightClicked");
+		Assert.True(unit("BlueFoot1").IsInPanic);
+		Assert.Equal(BattleRole.Attacker, bc.RoutedRole);
+		Assert.Equal(BattleRole.Defender, bc.Winner());
+
+		fightToTheEnd();
+		Assert.Equal(region("Westmark"), at(unit("BlueFoot1")));
+		Assert.Equal(1, unit("BlueFoot1").StepsCurrent);
+		Assert.False(unit("BlueFoot1").IsInPanic);
+		Assert.Equal(region("Ashmoor"), at(unit("RedFoot1")));
+	}
+
+	[Fact]
+	public void AnAttackerWithNoCombatUnitLeftIsEliminatedAndItsLeaderRetreats()
+	{
+		battleInAshmoor(5, 0, 5, 0);
+		SystemUtil.initRNG(3);		// no panic: BlueFoot1 stays to be killed in round 2
+		act("BattleListEntry.launchBattle");
+		BattleController bc = battle;
+		fightToTheEnd();
+		Assert.Equal(BattleRole.Attacker, bc.RoutedRole);
+		Assert.Equal(BattleRole.Defender, bc.Winner());
+		Assert.NotEqual(UnitStatusType.On_Map, unit("BlueFoot1").PoolStatus);
+		Assert.Equal(region("Westmark"), at(unit("Arden")));
+		Assert.Equal(region("Ashmoor"), at(unit("RedFoot1")));
+	}
 }

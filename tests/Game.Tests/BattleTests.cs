@@ -202,4 +202,69 @@ public class BattleTests : GameTest
 		Assert.Equal(region("Westmark"), at(unit("Arden")));
 		Assert.Equal(region("Ashmoor"), at(unit("RedFoot1")));
 	}
+
+	/// <summary>Red's RedFoot2 shuts itself in the Ironhold fortress and Blue's BlueFoot2 enters the region: the fortress is
+	/// besieged (as a move that ends in a siege marks it); the land movement ends, the fortress assault list comes up.</summary>
+	protected void fortressBesieged()
+	{
+		startIn(GamePhaseType.LandMovement);
+		place(unit("RedFoot2"), "Ironhold", true);
+		place(unit("BlueFoot2"), "Ironhold");
+		Region iron = region("Ironhold");
+		PhaseSiege.SetSiege(iron, SiegeRules.IsInSiege(iron, GM.sc));
+		Assert.True(PhaseSiege.hasSiege(iron, true));
+		SystemUtil.initRNG(1);
+		nextPhase();
+		Assert.Equal(GamePhaseType.PreGroundBattle, GM.phases.currentPhaseType);
+		Assert.NotNull(live<FortressAssaultListEntry>());
+	}
+
+	[Fact]
+	public void AFortressAssaultFightsTheGarrisonWithTheFortressModifiersAndTheFortressHoldsOnATie()
+	{
+		// the garrison's combat factor with the fortress (+1) and the hills hits on every roll: both units fall in round 2
+		fortressBesieged();
+		forceShots(0, 5, 0, 5);
+		Assert.True(act("FortressAssaultListEntry.LaunchBattleConfirmed"));
+		BattleController bc = battle;
+		Assert.True(bc.IsFortressAssault);
+		Assert.Equal(BattleType.FortressAssault, bc.CurrentBattleType);
+		Assert.Equal(new[] { unit("RedFoot2") }, bc.DefenderUnits.ToArray());
+
+		fightToTheEnd();
+		Assert.Equal(BattleRole.Defender, bc.Winner());
+		Assert.NotEqual(UnitStatusType.On_Map, unit("RedFoot2").PoolStatus);
+		Assert.NotEqual(UnitStatusType.On_Map, unit("BlueFoot2").PoolStatus);
+		Assert.NotEqual(GM.players.current.nationSide, region("Ironhold").structure.Side);
+		Assert.True(GM.structures.hadAssault(region("Ironhold").structure));
+		Assert.Null(GM.regions.possibleFortressAssaults(GM.sc));		// one assault a turn
+	}
+
+	[Fact]
+	public void J54_J55_J56_TheSiegeListLaunchesTheSiegeItsDiceDecideItAndTheDetailsShowIt()
+	{
+		fortressBesieged();
+		Assert.True(act("FortressAssaultListEntry.DiscardAssault"));
+		Assert.Equal(GamePhaseType.PreSiege, GM.phases.currentPhaseType);
+		Assert.NotNull(live<GUIPhasePreSiege>());
+
+		Assert.True(act("SiegeListEntry.launchSiege"));
+		EngineLoop.RunFrames(60);
+		PhaseSiege siege = GM.currentPhase as PhaseSiege;
+		Assert.NotNull(siege);
+		Assert.Equal(region("Ironhold").structure, siege.Siege.structure);
+		Assert.NotNull(live<GUIPhaseSiege>());
+
+		Assert.True(act("GUIPhaseSiege.launchDice"));
+		EngineLoop.RunFrames(120);
+		bool won = siege.attackerWon;
+		Assert.True(act("GUIPhaseSiege.onSiegeOver"));
+		EngineLoop.RunFrames(60);
+		StatisticSiege stat = StatisticManager.Instance.statisticSiege(GM.sc.CurrentTurn, GM.currentPlayer, region("Ironhold"));
+		Assert.NotNull(stat);
+		Assert.Equal(won, region("Ironhold").structure.Side == GM.players.current.nationSide);
+		Assert.Equal(GamePhaseType.SiegeDetails, GM.phases.currentPhaseType);
+		Assert.NotNull(live<GUISiegeDetails>());
+		Assert.NotNull(live<SiegeDetailsEntry>());
+	}
 }

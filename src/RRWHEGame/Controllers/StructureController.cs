@@ -73,6 +73,7 @@ public class StructureController : CoreController
         structures.reset();
         currentSelected = null;
         OnStructureNationChangedEvent = null;
+        resetAssaults();
     }
 
     public Structure withUnit(Unit unit)

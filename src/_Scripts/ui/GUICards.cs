@@ -1720,11 +1720,14 @@ public class GUICards : MonoBehaviour
 
 		int numCards			= source.CardCount;
 		List<CardView> views = source.toList();
+		int last				= views.FindLastIndex(v => getCard(v) != null && getCard(v).IsActive);
+		if(last < 0 && callback != null)
+			callback();
 		for(int i = 0; i < numCards; i++) {
 			CardView cv 			= views[i];
 			Card card				= getCard(cv);
 			if(card != null && card.IsActive) {
-				if(i == numCards - 1 && callback != null)
+				if(i == last && callback != null)
 					destination.TakeCard<CSNormalHoverable>(source, cv, false, () => { callback(); });
 				else
 					destination.TakeCard<CSNormalHoverable>(source, cv);

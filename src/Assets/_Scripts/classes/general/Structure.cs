@@ -842,7 +842,7 @@ public class Structure : CoreModel, IModifiable, IUnitContainer {
 	/// Id of the units that should/could be present in order for the Structure to have Garrison units.
 	/// The value is the units Steps when the siege ended.
 	/// </summary>
-	public Dictionary<Guid, int> GarrisonUnits;
+	public Dictionary<Guid, int> GarrisonUnits = new Dictionary<Guid, int>();
 
 	#region Backup
 

@@ -100,7 +100,7 @@ public class PhaseSiege : Phase
 
         MonoSingleton<StatisticManager>.Instance.addStatisticSiege(sc.Current.currentTurn,sc.Players.current, stat);
         var lstSiege = PhasePreSiege.siegeList(sc);
-        sc.Phases.overrideNextPhase = ListUtil.isNullOrEmpty(lstSiege) ? GamePhaseType.Summary : GamePhaseType.Siege;
+        sc.Phases.overrideNextPhase = ListUtil.isNullOrEmpty(lstSiege) ? GamePhaseType.SiegeDetails : GamePhaseType.Siege;
 
         return true;
     }

@@ -267,4 +267,34 @@ public class BattleTests : GameTest
 		Assert.NotNull(live<GUISiegeDetails>());
 		Assert.NotNull(live<SiegeDetailsEntry>());
 	}
+
+	[Fact]
+	public void J57_AStackSetToBombAnEnemyRegionBombsItInTheAerialBombingPhase()
+	{
+		startIn(GamePhaseType.AerialMovement);
+		Unit fighters = unit("BlueFighters");
+		RegionAnchorUnitView view = GSM.map.viewFor(fighters);
+		view.Split(new UnitStack(fighters), true);
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Ashmoor"));
+		Assert.Equal(region("Ashmoor"), at(fighters));
+
+		// the stack's bombing order, by the action button the stack viewer gives an air stack that can bomb
+		UnitStack stack = GSM.map.viewFor(fighters).units;
+		Assert.True(stack.canGoBombing());
+		GameObject buttonObject = MonoSingleton<AssetManager>.Instance.loadPrefab(PathGameData.PrefabsUnitActionButtonPath, false);
+		var button = buttonObject.AddComponent(typeof(StrategicBombingActionButton)) as StrategicBombingActionButton;
+		button.update(stack);
+		button.execute();
+		Assert.True(stack.isBombing);
+
+		while (GM.phases.currentPhaseType != GamePhaseType.PreSiege && GM.phases.currentPhaseType != GamePhaseType.LandMovement)
+			nextPhase();
+		SystemUtil.initRNG(1);		// the bombing's dice: a hit
+		for (int i = 0; i < 5 && GM.phases.currentPhaseType != GamePhaseType.AerialBombing; i++)
+			nextPhase();
+		Assert.Equal(GamePhaseType.AerialBombing, GM.phases.currentPhaseType);
+		EngineLoop.RunFrames(300);
+		Assert.True(region("Ashmoor").isBombed);
+		Assert.False(region("Westmark").isBombed);
+	}
 }

@@ -101,7 +101,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
+			// objects that OnDestroy/OnDisable create (a singleton asked for again) are destroyed in the next pass
+			for (int pass = 0; pass < 4 && sObjects.Count > 0; pass++)
+				foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
 			sObjects.Clear();
 			sBehaviours.Clear();
 			sPendingStart.Clear();
@@ -166,9 +168,13 @@ namespace UnityEngine
 				roots.Add(c);
 			}
 			foreach (Component c in roots) wire(c, 0);
+			sceneWired?.Invoke(scene.scene);
 			foreach (Component root in roots)
 				foreach (Component c in root.GetComponentsInChildren<Component>(true)) c.awaken();
 		}
+
+		/// <summary>Host: sets the references the editor wired that the generic wiring cannot tell (before Awake).</summary>
+		public static Action<Scene> sceneWired;
 
 		static bool isObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
@@ -177,6 +183,7 @@ namespace UnityEngine
 		/// a game component type gets the scene's one placeholder of that type (a child object carrying it), an engine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
 		/// arrays, lists and strings start empty, serializable classes are created and their fields filled the same way.
+		/// A second field of the same game type in one component is another object (its own placeholder).
 		/// Placeholders are wired in turn, to a bounded depth.
 		/// </summary>
 		internal static void wire(Component c, int depth)
@@ -188,6 +195,7 @@ namespace UnityEngine
 		static void wireFields(object target, Component c, int depth, int nesting)
 		{
 			SceneData scene = c.gameObject.sceneData;
+			var given = new HashSet<Type>();
 			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
@@ -197,14 +205,17 @@ namespace UnityEngine
 					f.SetValue(target, held = Activator.CreateInstance(t));
 				if (held != null)
 				{
-					if (isSerializableClass(t) && t.Assembly != typeof(object).Assembly && nesting < 2) wireFields(held, c, depth, nesting + 1);
+					Type h = held.GetType();
+					if (isObjectType(t)) given.Add(t);
+					else if (nesting < 2 && isSerializableClass(h) && !h.IsGenericType && h.Assembly != typeof(object).Assembly && h.Assembly != typeof(Object).Assembly)
+						wireFields(held, c, depth, nesting + 1);
 					continue;
 				}
 				object value = null;
 				if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
-					else value = placeholder(c, scene, t, f.Name, depth);
+					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));
 				}
 				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
 				else if (t == typeof(string)) value = "";
@@ -219,13 +230,18 @@ namespace UnityEngine
 				&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
-		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth)
+		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth, bool another = false)
 		{
-			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly;
+			// a prefab's references stay inside it: each instance gets its own
+			bool shared = !owner.gameObject.pAutoAdd && t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);
-			if (t == typeof(GameObject)) return go;
+			if (t == typeof(GameObject))
+			{
+				go.pAutoAdd = true;		// an editor object whose contents are not written, as a prefab's
+				return go;
+			}
 			Component c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.attach(t);
 			if (shared) scene.placeholders[t] = c;
 			wire(c, depth + 1);

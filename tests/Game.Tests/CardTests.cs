@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Cards and scenario events on a new game of the shipped scenario; test events are read from CardTests.json.</summary>
+public class CardTests : GameTest
+{
+	const string blueId = "00000000-0000-0000-0001-000000000001", redId = "00000000-0000-0000-0001-000000000002";
+	static readonly Guid warChest = new Guid("00000000-0000-0000-000c-000000000001");
+	static string dataFile([CallerFilePath] string here = "") { return Path.Combine(Path.GetDirectoryName(here), "CardTests.json"); }
+
+	/// <summary>A new game up to the human's cards drawn and collected (Return) in the first DrawCard phase.</summary>
+	void startAndCollect()
+	{
+		Assert.True(startNewGame());
+		EngineLoop.RunUntil(() => GM.sc.Phases.currentPhaseType == GamePhaseType.DrawCard && GM.sc.Players.current.cardsInHand.count == 2, 600);
+		EngineLoop.RunFrames(30);
+		act("key Return");
+		Assert.Equal(GamePhaseType.DrawCard, GM.sc.Phases.currentPhaseType);
+	}
+
+	/// <summary>Adds the events of CardTests.json's section to the live game as the scenario's events file would, then lets the
+	/// event controller process the current phase as the phase controller does; returns the events by name.</summary>
+	Dictionary<string, ScenarioEvent> fire(string section, string side = blueId, int frames = 60)
+	{
+		string text = File.ReadAllText(dataFile()).Replace("\"SIDE\"", "\"" + side + "\"");
+		string tmp = Path.Combine(userDir, section + ".json");
+		File.WriteAllText(tmp, System.Text.Json.JsonSerializer.Serialize(System.Text.Json.JsonDocument.Parse(text).RootElement.GetProperty(section)));
+		var ids = new HashSet<Guid>(((List<object>)ParserUtil.Load(tmp)["events"]).Select(e => CoreModel.idFromDictionary((Dictionary<string, object>)e)));
+		Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
+		GM.events.updateIdModels(GM.sc, false);
+		bool done = false;
+		GM.events.OnNewPhaseStarted(() => done = true);
+		EngineLoop.RunUntil(() => done, frames);
+		return GM.events.ToArray.Where(e => ids.Contains(e.id)).ToDictionary(e => e.name);
+	}
+
+	[Fact]
+	public void J65_ACardPlayedFromTheHandAppliesItsEffectAndLeavesTheHand()
+	{
+		startAndCollect();
+		Player blue = GM.sc.Players.current;
+		Card card = GM.sc.Cards[warChest], envoys = GM.sc.Cards[new Guid("00000000-0000-0000-000c-000000000002")];
+		Assert.True(card.IsPlayable, card.ReasonNotPlayable);
+		Assert.False(envoys.IsPlayable);	// its play phase is Purchase
+		int treasury = blue.treasury;
+		act("CardView#SK_Card_WarChest.OnPointerDown null");	// shows the hand
+		act("CardView#SK_Card_WarChest.OnPointerDown null");	// takes the card
+		act("CardView#SK_Card_WarChest.OnPointerUp null");	// drops it on the play zone
+		EngineLoop.RunFrames(60);
+		Assert.Equal(treasury + 3, blue.treasury);
+		Assert.False(blue.cardsInHand.contains(card));
+		Assert.False(blue.deck.contains(card));	// DiscOneShot: out of the game
+		Assert.True(blue.cardsInHand.contains(envoys));
+	}
+
+	[Fact]
+	public void J66_TheHumanChoosesAnEffectsTargetByClicks()
+	{
+		startAndCollect();
+		Assert.True(fire("J66", blueId, 30)["T_Annex"].IsActive);
+		Region ironhold = GM.sc.Regions["SK_Region_Ironhold"], redfield = GM.sc.Regions["SK_Region_Redfield"];
+		act("UserSelectionRequestManager.onRegionClicked SK_Region_Ironhold_View null");
+		act("UserSelectionRequestManager.initNextRequest");	// the confirm button
+		EngineLoop.RunFrames(30);
+		Assert.Equal(blueId, ironhold.nationSide.id.ToString());
+		Assert.Equal(redId, redfield.nationSide.id.ToString());
+		Assert.Empty(ironhold.unitsAllied(redfield.nationSide).ToList());	// its defenders killed, out of the region
+	}
+
+	[Fact]
+	public void J66_WhenTheComputerChoosesItsCardsAIAnswers()
+	{
+		startAndCollect();
+		fire("J66", redId, 200);
+		var sides = new[] { "SK_Region_Ironhold", "SK_Region_Redfield" }.Select(n => GM.sc.Regions[n].nationSide.id.ToString()).ToList();
+		Assert.Equal(1, sides.Count(s => s == blueId));
+	}
+
+	[Fact]
+	public void J67_TheShippedEventFiresWhenItsConditionHolds()
+	{
+		startAndCollect();
+		ScenarioEvent dispatch = GM.sc.Events[new Guid("00000000-0000-0000-000d-000000000001")];
+		Assert.True(dispatch.IsActive);
+		Assert.Equal(1, dispatch.LastPlayTurn);
+		Assert.Equal(3, GM.sc.Current.tensionIndex);	// 2 + its CE_TensionIndexChange
+		Assert.False(dispatch.UpdatePlayableState(GM.sc, null, GamePhaseType.DrawCard, true));	// fired once: not again
+	}
+
+	static Unit unit(string name) { return GM.sc.Units.ToList().First(u => u.name == name); }
+	static NationSide side(string id) { return GM.sc.NationSides[new Guid(id)]; }
+
+	[Fact]
+	public void J70_EconomyVictoryPointsTensionProductionAndSupplyEffects()
+	{
+		startAndCollect();
+		int vp = side(blueId).victoryPoints;
+		Assert.True(fire("J70")["T_Economy"].MainEffects.All(e => e.applied));
+		Region redfield = GM.sc.Regions["SK_Region_Redfield"];
+		Assert.Equal(vp + 2, side(blueId).victoryPoints);
+		Assert.Equal(7, GM.sc.Current.tensionIndex);
+		Assert.True(((RegionAnchorProduction)redfield.anchors.firstAnchorType(RegionAnchorType.Production)).canProduce(unit("SK_Unit_BlueReserve")));
+		Assert.NotEmpty(side(redId).GetModifiers().withEffect(ModificatorEffectType.SideBlockPortSupply).ToList());
+		Assert.True(redfield.supplySource.isAllowed(side(blueId)));
+		Assert.NotEmpty(unit("SK_Unit_BlueFoot1").GetModifiers().withEffect(ModificatorEffectType.SuppliedByCard).ToList());
+	}
+
+	[Fact]
+	public void J74_SkipPhaseVictoryConditionAndDurationEffects()
+	{
+		startAndCollect();
+		Assert.True(fire("J74")["T_Rules"].MainEffects.All(e => e.applied));
+		Assert.NotEmpty(GM.sc.Phases.getPhase(GamePhaseType.Purchase).GetModifiers().withEffect(ModificatorEffectType.SkipPhase).ToList());
+		Assert.False(GM.sc.Current.victoryCondition(new Guid("00000000-0000-0000-000e-000000000002")).enabled);
+		Assert.True(GM.sc.Current.victoryCondition(new Guid("00000000-0000-0000-000e-000000000001")).enabled);
+		Assert.Equal(9, GM.sc.Current.lastTurn);
+	}
+
+	static Structure structure(string name) { return GM.sc.Structures[name]; }
+
+	[Fact]
+	public void J68_SiegeModifiersOnStructuresAndOnlyInASiege()
+	{
+		startAndCollect();
+		var effects = fire("J68")["T_Siege"].MainEffects;
+		var mods = structure("SK_Structure_Ironhold").GetModifiers().withEffect(ModificatorEffectType.StructureSiegeModifier).ToList();
+		Assert.Equal(2, mods.Single().value);
+		Assert.Contains(new Guid(blueId), mods.Single().refIds);	// counts for the sieges the event's side leads
+		Assert.False(effects[1].applied);	// a siege roll modifier waits for a siege
+	}
+
+	[Fact]
+	public void J69_MovementPointsAndLockEffects()
+	{
+		startAndCollect();
+		Assert.True(fire("J69")["T_Moves"].MainEffects.All(e => e.applied));
+		Assert.NotEmpty(unit("SK_Unit_BlueFoot1").GetModifiers().withEffect(ModificatorEffectType.GenericMoveModifier).ToList());
+		Assert.NotEmpty(unit("SK_Unit_RedFoot1").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
+	}
+
+	[Fact]
+	public void J71_CardsRemovedAndCardPlayForbidden()
+	{
+		startAndCollect();
+		Card incident = GM.sc.Cards[new Guid("00000000-0000-0000-000c-000000000004")];
+		Assert.True(fire("J71")["T_Cards"].MainEffects.All(e => e.applied));
+		Assert.True(incident.isRemovedFromGame);
+		Assert.False(GM.sc.Players.with(side(redId)).deck.contains(incident));
+		Assert.NotEmpty(side(redId).GetModifiers().withEffect(ModificatorEffectType.ForbidCardPlay).ToList());
+	}
+
+	[Fact]
+	public void J72_UnitsRemovedWithTheirValueAndLossesOutsideBattle()
+	{
+		startAndCollect();
+		int vp = side(blueId).victoryPoints, steps = unit("SK_Unit_BlueFoot2").StepsCurrent;
+		Assert.True(fire("J72")["T_Units"].MainEffects.All(e => e.applied));
+		Assert.NotEqual(UnitStatusType.On_Map, unit("SK_Unit_RedFoot1").PoolStatus);
+		Assert.Null(GM.sc.Regions.regionWith(unit("SK_Unit_RedFoot1")));
+		Assert.Equal(vp + 1, side(blueId).victoryPoints);
+		Assert.Equal(steps - 1, unit("SK_Unit_BlueFoot2").StepsCurrent);
+	}
+
+	[Fact]
+	public void J73_StructureControlAndRemovedStructures()
+	{
+		startAndCollect();
+		Assert.True(fire("J73")["T_Map"].MainEffects.All(e => e.applied));
+		Assert.True(side(blueId).contains(structure("SK_Structure_Redfield").Nation));
+		Assert.Null(GM.sc.Regions["SK_Region_Ironhold"].structure);
+	}
+
+	/// <summary>Events named Y_… fire (their conditions hold on the game state), N_… stay unfired.</summary>
+	static void assertFiredAsNamed(Dictionary<string, ScenarioEvent> events)
+	{
+		Assert.Contains(events.Values, e => e.name.StartsWith("N_"));
+		Assert.All(events.Values, e => Assert.True(e.IsActive == e.name.StartsWith("Y_"), e.name + ": " + e.ReasonNotPlayable));
+	}
+
+	[Fact]
+	public void J75_MapUnitAndBattleConditions()
+	{
+		startAndCollect();
+		assertFiredAsNamed(fire("J75"));
+	}
+
+	[Fact]
+	public void J76_TurnRandomResourceTensionScoreAndHistoryConditions()
+	{
+		startAndCollect();
+		foreach (string m in new[] { "OnPointerDown", "OnPointerDown", "OnPointerUp" }) act("CardView#SK_Card_WarChest." + m + " null");
+		EngineLoop.RunFrames(60);
+		assertFiredAsNamed(fire("J76"));
+	}
+
+	[Fact]
+	public void J68_J74_EveryEffectTypeMapsToAnEffectClass()
+	{
+		foreach (GameEventEffectType t in Enum.GetValues<GameEventEffectType>().Where(t => t != GameEventEffectType.CE_None))
+			Assert.True(typeof(GameEventEffect).IsAssignableFrom(GameEventEffect.effectTypesClassMapping[t]), t.ToString());
+	}
+}

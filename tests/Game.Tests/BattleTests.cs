@@ -133,7 +133,7 @@ public class BattleTests : GameTest
 		Assert.Single(stats);
 		Assert.Equal(GM.players.current.nationSide, stats[0].winnerSide);
 		Assert.Contains(unit("RedFoot1"), stats[0].killedUnits);
-		Assert.Equal(GamePhaseType.BattleGroundDetails, GM.phases.currentPhaseType);
+		Assert.Equal(GamePhaseType.Breakthrough, GM.phases.currentPhaseType);		// BlueFoot1 breaks through (J53)
 	}
 
 	[Fact]
@@ -142,6 +142,8 @@ public class BattleTests : GameTest
 		battleInAshmoor(0, 0, 0, 6);
 		act("BattleListEntry.launchBattle");
 		fightToTheEnd();
+		GSM.map.onRegionSelected(region("Ashmoor"), null);		// no breakthrough: the unit stays
+		EngineLoop.RunFrames(300);
 		Assert.NotNull(live<GUIBattleGroundDetails>());
 		Assert.NotNull(live<BattleDetailsEntry>());
 
@@ -296,5 +298,23 @@ public class BattleTests : GameTest
 		EngineLoop.RunFrames(300);
 		Assert.True(region("Ashmoor").isBombed);
 		Assert.False(region("Westmark").isBombed);
+	}
+
+	[Fact]
+	public void J53_AfterAWonBattleTheBreakthroughUnitAdvancesIntoARegionChosenOnTheMap()
+	{
+		battleInAshmoor(0, 0, 0, 5);
+		act("BattleListEntry.launchBattle");
+		fightToTheEnd();
+		Assert.Equal(GamePhaseType.Breakthrough, GM.phases.currentPhaseType);
+		Assert.NotNull(live<GUIPhaseBreakthrough>());
+		PhaseBreakthrough phase = GM.currentPhase as PhaseBreakthrough;
+		Assert.Equal(new[] { unit("BlueFoot1") }, phase.breakthroughStack.ToArray());	// the one unit able to break through
+		Assert.Equal(new[] { region("Ashmoor"), region("Westmark") }, phase.validRegions);
+
+		GSM.map.onRegionSelected(region("Westmark"), null);		// the map's click on a region
+		EngineLoop.RunFrames(300);
+		Assert.Equal(region("Westmark"), at(unit("BlueFoot1")));
+		Assert.Equal(GamePhaseType.BattleGroundDetails, GM.phases.currentPhaseType);
 	}
 }

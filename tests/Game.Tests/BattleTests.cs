@@ -317,4 +317,24 @@ public class BattleTests : GameTest
 		Assert.Equal(region("Westmark"), at(unit("BlueFoot1")));
 		Assert.Equal(GamePhaseType.BattleGroundDetails, GM.phases.currentPhaseType);
 	}
+
+	[Fact]
+	public void J50_AFighterThatInterceptsEnemyAircraftFightsAnAerialBattleShownInTheAerialBattleDetails()
+	{
+		startIn(GamePhaseType.AerialMovement);
+		Unit fighters = unit("BlueFighters");
+		GSM.map.viewFor(fighters).Split(new UnitStack(fighters), true);
+		SystemUtil.initRNG(3);		// the interception test passes, both aircraft survive
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Ashmoor", "Redfield"));
+		List<StatisticBattle> stats = MonoSingleton<StatisticManager>.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Air);
+		Assert.Single(stats);
+		Assert.Equal(region("Redfield"), stats[0].region);
+		Assert.Contains(unit("RedBombers"), stats[0].engagedUnits);
+		Assert.Equal(region("Redfield"), at(fighters));
+
+		nextPhase();
+		Assert.Equal(GamePhaseType.BattleAerialDetails, GM.phases.currentPhaseType);
+		Assert.NotNull(live<GUIBattleAerialDetails>());
+		Assert.NotNull(live<BattleDetailsEntry>());
+	}
 }

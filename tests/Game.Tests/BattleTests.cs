@@ -337,4 +337,20 @@ public class BattleTests : GameTest
 		Assert.NotNull(live<GUIBattleAerialDetails>());
 		Assert.NotNull(live<BattleDetailsEntry>());
 	}
+
+	[Fact]
+	public void ARoutedDefenderRetreatsToItsOwnRegion()
+	{
+		// both hit in round 1; the defender's unit fails its panic test (seeded roll) and is routed; the pursuit misses
+		battleInAshmoor(0, 0, 5, 5);
+		SystemUtil.initRNG(5);
+		act("BattleListEntry.launchBattle");
+		BattleController bc = battle;
+		fightToTheEnd();
+		Assert.Equal(BattleRole.Defender, bc.RoutedRole);
+		Assert.Equal(BattleRole.Attacker, bc.Winner());
+		Assert.Equal(region("Redfield"), at(unit("RedFoot1")));		// not through Westmark, where the attack came from
+		Assert.Equal(UnitStatusType.On_Map, unit("RedFoot1").PoolStatus);
+		Assert.Equal(GM.players.current.nationSide, region("Ashmoor").nationSide);
+	}
 }

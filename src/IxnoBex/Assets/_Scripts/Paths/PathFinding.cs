@@ -81,7 +81,11 @@ public class PathFinding
 	public PathFinding(Region battleRegion, UnitStack stack, DomainType domain, Nation movableUnitNation) : this(battleRegion, stack, domain, (Region)null)
 	{
 		if (movableUnitNation != null) pSide = GM.nationSides.sideFor(movableUnitNation);
+		pFromBattle = true;
 	}
+
+	/// <summary>A retreat leaves the battle region: its enemies do not make the first step invalid</summary>
+	private readonly bool pFromBattle;
 	#endregion
 
 	#region parameters
@@ -217,7 +221,7 @@ public class PathFinding
 
 			StackPath path = new StackPath(regions, objective, pStack);
 			path.addAvoidedState(pStatesToAvoid);
-			path.updateStatesAndCost(false, keepRegionStates);
+			path.updateStatesAndCost(false, keepRegionStates, pFromBattle);
 			if (path.valid()) return path;
 
 			// la prossima ricerca ignora la regione che rende invalido il percorso

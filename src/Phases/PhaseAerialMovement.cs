@@ -137,6 +137,11 @@ public class PhaseAerialMovement : MovementPhase {
 		if(!base.endExecute(sController))
 			return false;
 
+		// the aerial battles of the phase are shown, even when they cost the player all its aircraft
+		if(!ListUtil.isNullOrEmpty(StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Air))) {
+			sController.Phases.overrideNextPhase = GamePhaseType.BattleAerialDetails;
+		}
+
 		UnitStack units;
 		units = sController.Units.WithDomain(DomainType.Air);
 		units = units.withStatus(UnitStatusType.On_Map);
@@ -151,10 +156,6 @@ public class PhaseAerialMovement : MovementPhase {
 
 		// Panics refresh and attribution
 		sController.Units.ResetPanics();
-		
-		if(!ListUtil.isNullOrEmpty(StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Air))) {
-			sController.Phases.overrideNextPhase = GamePhaseType.BattleAerialDetails;
-		}
 
 		// Clearing the executed orders
 		pInterceptionLog = null;

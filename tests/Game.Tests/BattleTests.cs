@@ -353,4 +353,19 @@ public class BattleTests : GameTest
 		Assert.Equal(UnitStatusType.On_Map, unit("RedFoot1").PoolStatus);
 		Assert.Equal(GM.players.current.nationSide, region("Ashmoor").nationSide);
 	}
+
+	[Fact]
+	public void AnAerialBattleThatCostsThePlayerItsAircraftIsShownInTheDetailsToo()
+	{
+		startIn(GamePhaseType.AerialMovement);
+		Unit fighters = unit("BlueFighters");
+		GSM.map.viewFor(fighters).Split(new UnitStack(fighters), true);
+		SystemUtil.initRNG(1);		// the interception test passes, the fighters are lost
+		drag(fighters, "Ashmoor", "Redfield");
+		Assert.Single(MonoSingleton<StatisticManager>.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Air));
+		Assert.NotEqual(UnitStatusType.On_Map, fighters.PoolStatus);
+
+		nextPhase();
+		Assert.Equal(GamePhaseType.BattleAerialDetails, GM.phases.currentPhaseType);
+	}
 }

@@ -368,4 +368,28 @@ public class BattleTests : GameTest
 		nextPhase();
 		Assert.Equal(GamePhaseType.BattleAerialDetails, GM.phases.currentPhaseType);
 	}
+
+	[Fact]
+	public void J49_J51_J52_AFleetThatEntersTheEnemyFleetsSeaFightsANavalBattleToItsDetails()
+	{
+		startIn(GamePhaseType.NavalMovement);
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFleet"), "EastSea"));
+		Assert.True(region("EastSea").isInBattle);
+		SystemUtil.initRNG(1);
+		forceShots(0, 0, 0, 5);
+		nextPhase();		// aerial movement
+		nextPhase();
+		Assert.Equal(GamePhaseType.PreNavalBattle, GM.phases.currentPhaseType);
+
+		Assert.True(act("BattleListEntry.launchBattle"));
+		BattleController bc = battle;
+		Assert.Equal(DomainType.Sea, bc.Domain);
+		fightToTheEnd();
+		Assert.Equal(BattleRole.Attacker, bc.Winner());
+		Assert.NotEqual(UnitStatusType.On_Map, unit("RedFleet").PoolStatus);
+		Assert.Equal(1, unit("BlueFleet").StepsCurrent);
+		Assert.Equal(region("EastSea"), at(unit("BlueFleet")));
+		Assert.Equal(GamePhaseType.BattleNavalDetails, GM.phases.currentPhaseType);
+		Assert.NotNull(live<GUIBattleNavalDetails>());
+	}
 }

@@ -23,7 +23,7 @@ namespace UnityEngine
 	{
 		public static float frameDelta = 1f / 30f;
 		public const string firstSceneName = "Boot";
-		const int maxWireDepth = 2;
+		const int maxWireDepth = 8;
 
 		static readonly Dictionary<string, Type[]> sScenes = new Dictionary<string, Type[]>();
 		static readonly List<string> sSceneOrder = new List<string>();

@@ -371,6 +371,23 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
+	public void J27_AClickedRegionStructureOrStackShowsItsInformation()
+	{
+		startIn(GamePhaseType.LandMovement);
+		InfoWindow info = GSM.hud.infoWindow;
+		// as Map.onClickUpAlternative on a region, then on a structure
+		GSM.hud.showInfoRegion(region("Highcrag"), true);
+		Assert.Equal(L.str("SK_Region_Highcrag"), info.inspector.title.title.text);
+		Structure fort = region("Westmark").structure;
+		GSM.hud.showInfoStructure(fort, true);
+		Assert.Equal(L.str(fort.name), info.inspector.title.title.text);
+
+		// as Map.onClickUpMain on a stack: the stack viewer lists its units
+		UnitStackViewer viewer = select(unit("BlueFoot1"));
+		Assert.Equal(new[] { "SK_Unit_Arden", "SK_Unit_BlueFoot1", "SK_Unit_BlueFighters" }, viewer.unitStackCtnrSelectedView.stack().ToList().Select(u => u.name));
+	}
+
+	[Fact]
 	public void Scratch()
 	{
 		startIn(GamePhaseType.LandMovement);

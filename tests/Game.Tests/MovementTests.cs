@@ -388,6 +388,20 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
+	public void J28_AnOwnedStructureOpensItsDetailsWindow()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Structure fort = region("Westmark").structure;
+		// as Map.onClickUpMain on a structure of the player's nation
+		Assert.True(GM.currentPlayer.owns(fort.Nation));
+		GM.structures.currentSelected = fort;
+		MonoSingleton<GlobalManager>.Instance.showStructureInfos();
+		Assert.True(EngineLoop.RunUntil(() => live<GUIStructureInfos>() != null, 100));
+		EngineLoop.RunFrames(5);
+		Assert.Equal(L.str(fort.name), live<GUIStructureInfos>().title.text);
+	}
+
+	[Fact]
 	public void Scratch()
 	{
 		startIn(GamePhaseType.LandMovement);

@@ -402,6 +402,26 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
+	public void J32_FogOfWarHidesTheEnemysRegionsAndLiftsWhereTheStackMoves()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Assert.False(GSM.map.hasFOW);		// the shipped scenario plays without fog
+		// the side sees its own regions, its stacks' regions and its structures' (range 0)
+		typeof(NationSide).GetProperty("fowType").SetValue(GM.currentSide, FOWType.StacksStructuresRegions);
+		GSM.map.updateFOW(false);
+		Assert.True(GSM.map.hasFOW);
+		Assert.False(region("Westmark").isUnderFOW);
+		Assert.False(region("WestSea").isUnderFOW);		// the fleet's
+		Assert.True(region("Ashmoor").isUnderFOW);
+		Assert.True(region("Ironhold").isUnderFOW);
+		Assert.False(GSM.map.viewFor(unit("RedFoot2")).visible);
+
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot1"), "Ashmoor"));
+		Assert.False(region("Ashmoor").isUnderFOW);
+		Assert.True(region("Ironhold").isUnderFOW);
+	}
+
+	[Fact]
 	public void Scratch()
 	{
 		startIn(GamePhaseType.LandMovement);

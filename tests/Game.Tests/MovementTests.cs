@@ -422,27 +422,28 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
-	public void Scratch()
+	public void J34_APlannedMoveDrawsItsArrowAndEffectsPlayOnTheMap()
 	{
 		startIn(GamePhaseType.LandMovement);
-		var cm = MonoSingleton<CameraManager>.Instance;
-		Console.WriteLine("DBG start " + cm.orthographicSize + " " + cm.localPosition);
-		act("key Plus");
-		Console.WriteLine("DBG plus " + cm.orthographicSize + " " + cm.localPosition);
-		act("key Minus");
-		Console.WriteLine("DBG minus " + cm.orthographicSize + " " + cm.localPosition);
-		act("Map.onZoom 1000");
-		Console.WriteLine("DBG zoom " + cm.orthographicSize + " " + cm.localPosition);
-		act("Map.onZoom -1000");
-		Console.WriteLine("DBG zoom " + cm.orthographicSize + " " + cm.localPosition);
-		var mini = UnityEngine.Object.FindObjectOfType<HUDMiniMap>();
-		foreach (var v in new[] { new Vector2(10, 10), new Vector2(200, 100), new Vector2(-300, -100) })
-		{
-		mini.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = v });
-		EngineLoop.RunFrames(60);
-		Console.WriteLine("DBG mini " + cm.orthographicSize + " " + cm.localPosition);
-		}
-		GSM.map.onDragMap(new Vector2(100, 0), new Vector3(960, 540), new Rect(0, 0, 1200, 750));
-		Console.WriteLine("DBG drag " + cm.orthographicSize + " " + cm.localPosition);
+		Map map = GSM.map;
+		RegionAnchorUnitView view = map.viewFor(unit("BlueFoot1"));
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(view, map.allowedMovingDomain, true, GM.phases.currentPhaseType);
+		mm.showPath = true;
+		mm.StartPlanningMove(true);
+		mm.Add(map.viewFor(region("Greenvale")));
+		Arrow arrow = GameObject.Find("PELVABEXMovementArrow").GetComponent<Arrow>();
+		Assert.Equal(2, arrow.count);		// from the stack to Greenvale
+		Assert.Contains(view.mapPosition, new[] { arrow.getAt(0), arrow.getAt(1) });
+		mm.EndPlanningMove(region("Greenvale"), SharedData.invalidVector3);
+		EngineLoop.RunFrames(2);
+		Assert.Null(GameObject.Find("PELVABEXMovementArrow"));
+
+		bool ended = false;
+		VisualEffectsManager.applyFX(view.gameObject, VisualFXType.Dust_A, new VisualFXParams(0.5f), () => ended = true);
+		Assert.Single(view.GetComponentsInChildren<VisualEffectDustA>());
+		EngineLoop.RunFrames(30);
+		Assert.True(ended);
+		Assert.Empty(view.GetComponentsInChildren<VisualEffectDustA>());		// destroyed once played
 	}
 }

@@ -22,6 +22,12 @@ namespace UnityEngine
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
+			for (Transform t = p; t != null; t = t.pParent)
+				if (t == this)
+				{
+					Debug.LogError("Cannot set the parent of " + name + " to itself or one of its children");
+					return;
+				}
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			bool wasActive = gameObject.activeInHierarchy;

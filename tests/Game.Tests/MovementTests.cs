@@ -60,7 +60,12 @@ public class MovementTests : GameTest
 		MovementManager mm = map.moveManager;
 		mm.UnitFocused(view, map.allowedMovingDomain, GM.currentPlayer.owns(view.units), GM.phases.currentPhaseType);
 		mm.showPath = mm.showMessage = true;
-		if (!mm.StartPlanningMove(true)) return null;
+		// Map.OnDrag starts planning only for the player's own stack that has the phase's domain
+		if (!mm.isFocusingUnit || !view.units.hasMoveDomain(map.allowedMovingDomain) || !mm.StartPlanningMove(true))
+		{
+			mm.UnitFocusedCancel();		// the pointer is released (Map.onClickUpMain)
+			return null;
+		}
 		foreach (string r in path) mm.Add(map.viewFor(region(r)));
 		lastState = region(path[path.Length - 1]).state;
 		lastMessage = message;
@@ -384,7 +389,7 @@ public class MovementTests : GameTest
 
 		// as Map.onClickUpMain on a stack: the stack viewer lists its units
 		UnitStackViewer viewer = select(unit("BlueFoot1"));
-		Assert.Equal(new[] { "SK_Unit_Arden", "SK_Unit_BlueFoot1", "SK_Unit_BlueFighters" }, viewer.unitStackCtnrSelectedView.stack().ToList().Select(u => u.name));
+		Assert.Equal(new[] { "SK_Unit_Arden", "SK_Unit_BlueFoot1" }, viewer.unitStackCtnrSelectedView.stack().ToList().Select(u => u.name));
 	}
 
 	[Fact]
@@ -440,10 +445,53 @@ public class MovementTests : GameTest
 		Assert.Null(GameObject.Find("PELVABEXMovementArrow"));
 
 		bool ended = false;
+		view = map.viewFor(unit("BlueFoot1"));
 		VisualEffectsManager.applyFX(view.gameObject, VisualFXType.Dust_A, new VisualFXParams(0.5f), () => ended = true);
 		Assert.Single(view.GetComponentsInChildren<VisualEffectDustA>());
 		EngineLoop.RunFrames(30);
 		Assert.True(ended);
 		Assert.Empty(view.GetComponentsInChildren<VisualEffectDustA>());		// destroyed once played
+	}
+
+	[Fact]
+	public void J63_ALandStackDroppedOnItsFleetAtSeaEmbarks()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1"), fleet = unit("BlueFleet");
+		Assert.Equal(MovementManager.NoMoveError, dragOnto(foot, fleet, "WestSea"));
+		Assert.Equal(region("WestSea"), at(foot));
+		Assert.True(foot.InsideHost);
+		Assert.Equal(fleet, foot.LastHost);
+		Assert.Equal(2, new UnitStack(fleet).transportedUnitsCount);		// with its leader
+		Assert.Equal(0, foot.MovePointsLeft);
+	}
+
+	[Fact]
+	public void J61_MovesTheRulesForbidAreRefused()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1");
+		Assert.Equal("C002", drag(foot, "Highcrag"));		// no border with Westmark
+		Assert.Equal(RegionState.MoveSelectedInvalidConnection, lastState);
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.Null(drag(unit("BlueFighters"), "Greenvale"));		// not a land unit: it cannot be taken in the land phase
+		Assert.Equal(region("Westmark"), at(unit("BlueFighters")));
+		Assert.Null(drag(unit("RedFoot2"), "Highcrag"));		// the enemy's
+		Assert.Equal(region("Ironhold"), at(unit("RedFoot2")));
+	}
+
+	[Fact]
+	public void Scratch()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1"), fleet = unit("BlueFleet");
+		string code = dragOnto(foot, fleet, "WestSea");
+		Console.WriteLine("DBG embark " + code + " at " + at(foot)?.name + " host " + foot.InsideHost + " " + foot.LastHost?.name + " transported " + new UnitStack(fleet).transportedUnitsCount + " mp " + foot.MovePointsLeft);
+		code = drag(unit("BlueFoot2"), "Ashmoor");
+		Console.WriteLine("DBG nolead " + code + " " + lastState);
+		code = drag(unit("BlueFighters"), "Greenvale");
+		Console.WriteLine("DBG air in land " + code + " " + lastState);
+		code = drag(unit("Arden"), "Greenvale", "Highcrag");
+		Console.WriteLine("DBG arden " + code + " " + lastState);
 	}
 }

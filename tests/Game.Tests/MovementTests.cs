@@ -249,7 +249,6 @@ public class MovementTests : GameTest
 		return null;
 	}
 
-	protected static void click(UnitActionButton b) { b.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); EngineLoop.RunFrames(5); }
 
 	[Fact]
 	public void J64_TheStackViewersEntrenchButtonEntrenchesTheStackOnce()
@@ -260,7 +259,7 @@ public class MovementTests : GameTest
 		var entrench = button<EntrenchedUnitActionButton>(viewer);
 		Assert.NotNull(entrench);
 		Assert.Null(button<SplitStackActionButton>(viewer));		// the whole stack is shown: nothing to split off
-		click(entrench);
+		Assert.True(act("EntrenchedUnitActionButton.OnPointerClick null"));
 		Assert.True(new UnitStack(foot).isEntrenched());
 		Assert.False(entrench.GetComponent<UnityEngine.UI.Button>().interactable);
 
@@ -284,7 +283,7 @@ public class MovementTests : GameTest
 		UnitStackViewer viewer = select(foot1, foot2);
 		var split = button<SplitStackActionButton>(viewer);
 		Assert.NotNull(split);
-		click(split);
+		Assert.True(act("SplitStackActionButton.OnPointerClick null"));
 		Assert.Equal(2, greenvale.unitViewsForSide(GM.currentSide).Count);
 		Assert.NotSame(GSM.map.viewFor(foot1), GSM.map.viewFor(foot2));
 		Assert.Equal(new[] { foot2 }, GSM.map.viewFor(foot2).units.ToList());
@@ -320,12 +319,11 @@ public class MovementTests : GameTest
 	public void J61_TheStackCycleButtonBringsEachStackThatCanStillMoveIntoView()
 	{
 		startIn(GamePhaseType.LandMovement);
-		StackCycleButton cycle = UnityEngine.Object.FindObjectOfType<StackCycleButton>();
 		Vector3 start = MonoSingleton<CameraManager>.Instance.localPosition;
-		cycle.onClick();
+		act("StackCycleButton.onClick");
 		EngineLoop.RunFrames(60);
 		Vector3 first = MonoSingleton<CameraManager>.Instance.localPosition;
-		cycle.onClick();
+		act("StackCycleButton.onClick");
 		EngineLoop.RunFrames(60);
 		Vector3 second = MonoSingleton<CameraManager>.Instance.localPosition;
 		// first the stack in the west (Westmark), then the one in the east (Highcrag)

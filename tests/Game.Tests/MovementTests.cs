@@ -492,4 +492,20 @@ public class MovementTests : GameTest
 		code = drag(unit("Arden"), "Greenvale", "Highcrag");
 		Console.WriteLine("DBG arden " + code + " " + lastState);
 	}
+
+	[Fact]
+	public void J47_InTheAirDefencePhaseFightersOnlyReachRegionsTheyCanDefend()
+	{
+		startIn(GamePhaseType.AerialDefenseMovement);
+		Assert.Equal(DomainType.Air, GSM.map.allowedMovingDomain);
+		Unit fighters = unit("BlueFighters");
+		Assert.Equal("C002", drag(fighters, "Greenvale"));		// own but with nothing to defend
+		Assert.Equal(RegionState.MoveSelectedFail, lastState);
+		Assert.Equal("C002", drag(fighters, "Ashmoor"));		// the enemy's
+		Assert.Equal(region("Westmark"), at(fighters));
+		// Highcrag holds an infantry: no border with Westmark, but the cheapest air path (2) is in range (4)
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Highcrag"));
+		Assert.Equal(RegionState.MoveSelectedPass, lastState);
+		Assert.Equal(region("Highcrag"), at(fighters));
+	}
 }

@@ -508,4 +508,19 @@ public class MovementTests : GameTest
 		Assert.Equal(RegionState.MoveSelectedPass, lastState);
 		Assert.Equal(region("Highcrag"), at(fighters));
 	}
+
+	[Fact]
+	public void J64_TheCamouflageButtonHidesTheStackAndRevealsItAgain()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot2");		// a unit that can camouflage
+		Assert.NotNull(button<CamouflageActionButton>(select(foot)));
+		Assert.Null(button<CamouflageActionButton>(select(unit("BlueFoot1"))));		// its stack cannot
+		select(foot);
+		Assert.True(act("CamouflageActionButton.OnPointerClick null"));
+		Assert.True(new UnitStack(foot).isHidden());
+		Assert.True(act("CamouflageActionButton.OnPointerClick null"));
+		Assert.False(new UnitStack(foot).isHidden());
+		Assert.False(region("Highcrag").isInBattle);		// no enemy there to fight
+	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -32,10 +31,6 @@ public class MovementTests : GameTest
 	protected static Region at(Unit u) { return GSM.map.regionFor(u); }
 	protected static string message => MonoSingleton<InGameMessageManager>.Instance.dynamicMessageWindow.text.text;
 
-	/// <summary>
-	/// The map's drag of a stack (Map.onClickDownMain/OnDrag/onClickUpMain): the stack is focused, each region the
-	/// pointer enters is added to the path, the release on the last region ends the move; returns the move's code.
-	/// </summary>
 	/// <summary>The drag released on another stack (Map.onClickUpMain → MovementManager.EndPlanningMove(RegionAnchorUnitView)).</summary>
 	protected string dragOnto(Unit u, Unit target, params string[] path)
 	{
@@ -53,6 +48,12 @@ public class MovementTests : GameTest
 
 	protected RegionState lastState;
 	protected string lastMessage;
+
+	/// <summary>
+	/// The map's drag of a stack (Map.onClickDownMain/OnDrag/onClickUpMain): the stack is focused, each region the
+	/// pointer enters is added to the path, the release on the last region ends the move (the map's end-of-move
+	/// handler is set as onClickUpMain sets it); returns the move's code, null when the drag cannot start.
+	/// </summary>
 	protected string drag(Unit u, params string[] path)
 	{
 		Map map = GSM.map;

@@ -480,21 +480,6 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
-	public void Scratch()
-	{
-		startIn(GamePhaseType.LandMovement);
-		Unit foot = unit("BlueFoot1"), fleet = unit("BlueFleet");
-		string code = dragOnto(foot, fleet, "WestSea");
-		Console.WriteLine("DBG embark " + code + " at " + at(foot)?.name + " host " + foot.InsideHost + " " + foot.LastHost?.name + " transported " + new UnitStack(fleet).transportedUnitsCount + " mp " + foot.MovePointsLeft);
-		code = drag(unit("BlueFoot2"), "Ashmoor");
-		Console.WriteLine("DBG nolead " + code + " " + lastState);
-		code = drag(unit("BlueFighters"), "Greenvale");
-		Console.WriteLine("DBG air in land " + code + " " + lastState);
-		code = drag(unit("Arden"), "Greenvale", "Highcrag");
-		Console.WriteLine("DBG arden " + code + " " + lastState);
-	}
-
-	[Fact]
 	public void J47_InTheAirDefencePhaseFightersOnlyReachRegionsTheyCanDefend()
 	{
 		startIn(GamePhaseType.AerialDefenseMovement);
@@ -523,5 +508,27 @@ public class MovementTests : GameTest
 		Assert.True(act("CamouflageActionButton.OnPointerClick null"));
 		Assert.False(new UnitStack(foot).isHidden());
 		Assert.False(region("Highcrag").isInBattle);		// no enemy there to fight
+	}
+
+	[Fact]
+	public void J61_AStackReleasedOnItsCityEntersTheStructure()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot2");
+		Structure city = region("Westmark").structure;
+		Assert.Equal(0, city.ToStack?.count ?? 0);
+		// the drag from Highcrag over Greenvale, released on Westmark's city (MovementManager.EndPlanningMove(structure view))
+		Map map = GSM.map;
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(map.viewFor(foot), map.allowedMovingDomain, true, GM.phases.currentPhaseType);
+		Assert.True(mm.StartPlanningMove(true));
+		mm.Add(map.viewFor(region("Greenvale")));
+		mm.Add(map.viewFor(region("Westmark")));
+		Assert.Equal(MovementManager.NoMoveError, mm.EndPlanningMove(map.viewFor(region("Westmark")).structureView()));
+		EngineLoop.RunUntil(() => mm.stackAtRest, 900);
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.True(foot.InsideHost);
+		Assert.Equal(city, foot.LastHost);
+		Assert.Equal(1, city.ToStack.count);
 	}
 }

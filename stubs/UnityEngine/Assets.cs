@@ -214,9 +214,12 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
+		Vector3[] pVertices = new Vector3[0];
+		public Vector3[] vertices { get { return pVertices; } set { pVertices = value ?? new Vector3[0]; RecalculateBounds(); } }
 		public Vector3[] normals { get; private set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
+		int[] pTriangles = new int[0];
+		/// <summary>As in Unity, assigning the triangles recalculates the bounding volume.</summary>
+		public int[] triangles { get { return pTriangles; } set { pTriangles = value ?? new int[0]; RecalculateBounds(); } }
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public Bounds bounds { get; set; }

@@ -7,8 +7,9 @@ using Xunit;
 public class MovementTests : GameTest
 {
 	/// <summary>
-	/// A new game of the shipped scenario, past its begin-turn screen, in the given phase: entered as
-	/// PhaseController.executeCurrentPhase enters it for a human player (the turn's own run to it is issue 6's).
+	/// A new game of the shipped scenario, past its begin-turn screen, straight in the given phase: entered as
+	/// PhaseController.executeCurrentPhase enters it for a human player (for the tests of what happens within a phase;
+	/// reach() runs the turn to it).
 	/// </summary>
 	protected void startIn(GamePhaseType type)
 	{
@@ -26,9 +27,28 @@ public class MovementTests : GameTest
 		EngineLoop.RunFrames(5);
 	}
 
+	/// <summary>A new game of the shipped scenario run by typed clicks to the given phase of the first player's turn:
+	/// each question, phase screen, card play or next-phase button answered as the player would.</summary>
+	protected void reach(GamePhaseType type)
+	{
+		Assert.True(startNewGame());
+		for (int i = 0; i < 60 && GM.phases.currentPhaseType != type; i++)
+		{
+			GUIScene screen = UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
+			if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+			else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+			else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
+			else if (GSM.hud.nextPhaseButton.gameObject.activeInHierarchy) GSM.hud.nextPhaseButton.OnPointerClick(null);
+			else act("key Return");
+			EngineLoop.RunFrames(10);
+		}
+		Assert.Equal(type, GM.phases.currentPhaseType);
+		EngineLoop.RunFrames(10);
+	}
+
 	protected static Region region(string name) { return GM.regions.toArray.First(r => r.name == "SK_Region_" + name); }
 	protected static Unit unit(string name) { return GM.units.First(u => u.name == "SK_Unit_" + name); }
-	protected static Region at(Unit u) { return GSM.map.regionFor(u); }
+	protected static Region at(Unit u) { return GM.regions.regionWith(u, true, true); }
 	protected static string message => MonoSingleton<InGameMessageManager>.Instance.dynamicMessageWindow.text.text;
 
 	/// <summary>The drag released on another stack (Map.onClickUpMain → MovementManager.EndPlanningMove(RegionAnchorUnitView)).</summary>
@@ -80,7 +100,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_J61_InTheLandMovementPhaseAStackMovesAlongALegalPathAndSpendsItsPoints()
 	{
-		startIn(GamePhaseType.LandMovement);
+		reach(GamePhaseType.LandMovement);
 		Unit foot = unit("BlueFoot1"), leader = unit("Arden");
 		Assert.Equal(DomainType.Land, GSM.map.allowedMovingDomain);
 		Assert.Equal(2, foot.MovePointsLeft);
@@ -158,7 +178,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_TheLandPhaseEndsWithItsMovedStacksMergedAndTheirPointsBack()
 	{
-		startIn(GamePhaseType.LandMovement);
+		reach(GamePhaseType.LandMovement);
 		int ended = 0;
 		GSM.map.onMoveEndedEvent += (v, d) => ended++;
 		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot1"), "Greenvale"));
@@ -193,7 +213,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_J61_InTheNavalPhaseAFleetEnteringTheEnemyFleetsSeaStartsABattle()
 	{
-		startIn(GamePhaseType.NavalMovement);
+		reach(GamePhaseType.NavalMovement);
 		Assert.Equal(DomainType.Sea, GSM.map.allowedMovingDomain);
 		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFleet"), "EastSea"));
 		Assert.Equal(RegionState.MoveSelectedBattle, lastState);
@@ -205,7 +225,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_J62_InTheAerialPhaseFightersInterceptedOnTheirPathDogfightTheEnemyBombers()
 	{
-		startIn(GamePhaseType.AerialMovement);
+		reach(GamePhaseType.AerialMovement);
 		Assert.Equal(DomainType.Air, GSM.map.allowedMovingDomain);
 		Unit fighters = unit("BlueFighters"), bombers = unit("RedBombers");
 		SystemUtil.initRNG(1);		// the interception test succeeds

@@ -142,6 +142,19 @@ namespace UnityEngine
 		}
 		#endregion
 
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			string[] path = name.TrimStart('/').Split('/');
+			foreach (GameObject go in EngineLoop.liveObjects())
+			{
+				if (go.transform.parent != null || go.name != path[0] || !go.activeInHierarchy) continue;
+				Transform t = path.Length == 1 ? go.transform : go.transform.Find(string.Join("/", path.Skip(1)));
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return EngineLoop.liveObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy && !name.Contains("/"));
+		}
+
 		internal override void destroyNow()
 		{
 			if (pDestroyed) return;

@@ -289,7 +289,7 @@ public class PhasePurchase : Phase
 			{
 				// only consider the unit as buyable if it CAN be bought
 				if (unit.CanBeBought &&
-				    (unit.PoolStatus == UnitStatusType.On_Map) &&
+				    (unit.PoolStatus == UnitStatusType.In_Force_Pool) &&
 				    rc.unitHasProductionPlaces(unit) &&
 				    !unit.IsLeader)
 				{

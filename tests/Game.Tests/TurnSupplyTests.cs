@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The turn's supply of units: aircraft back to base, reinforcements, a unit bought and delivered.</summary>
 public class TurnSupplyTests : GameTest
 {
-	readonly ITestOutputHelper o;
-	public TurnSupplyTests(ITestOutputHelper o) { this.o = o; }
 	static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
 	void startHotSeat()
 	{
@@ -80,5 +78,55 @@ public class TurnSupplyTests : GameTest
 		GM.currentPlayer.treasury = 3;
 		Assert.Empty(drop(reserve, "Westmark").BoughtUnitsList ?? new UnitStack());
 		Assert.False(reserve.IsInProduction);
+	}
+
+	[Fact]
+	public void J42_TheScheduledReinforcementArrivesInItsRegionAndIsListedOnTheScreen()
+	{
+		startHotSeat();
+		Unit guard = unit("BlueGuard");
+		Assert.Equal(UnitStatusType.Not_Available, guard.PoolStatus);
+		Assert.True(answerUntil(() => screen is GUIPhaseReinforcements));
+		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);
+		Assert.Equal("SK_Region_Westmark", GSM.map.regionFor(guard).name);
+		ReinforcementsSummaryStackEntry entry = Assert.Single(UnityEngine.Object.FindObjectsOfType<ReinforcementsSummaryStackEntry>());
+		Assert.Equal(new[] { guard }, entry.units);
+		act("GUIPhaseReinforcements.showReinforcementsDetails 0");
+		answer();
+		Assert.Equal(GamePhaseType.Income, GM.phases.currentPhaseType);
+	}
+
+	[Fact]
+	public void J41_AircraftThatFlewOutReturnToTheirBaseAfterTheMoves()
+	{
+		startHotSeat();
+		Unit fighters = unit("BlueFighters");
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.AerialMovement));
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Ashmoor"));
+		Assert.Equal("SK_Region_Ashmoor", GSM.map.regionFor(fighters).name);
+		Assert.True(fighters.MustReturnToBase);
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.AerialBackMovement));
+		var summary = ((PhaseAerialBackMovement)GM.phases.current).movementSummary;
+		Assert.Contains(fighters, Assert.Single(summary).Value);
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType != GamePhaseType.AerialBackMovement));
+		Assert.Equal("SK_Structure_Westmark", fighters.LastHost?.name);
+		Assert.True(fighters.InsideHost);
+		Assert.Equal("SK_Region_Westmark", GSM.map.regionFor(fighters).name);
+	}
+
+	/// <summary>The map's drag of a stack along regions (MovementManager, as the map drives it); returns the move's code.</summary>
+	protected string drag(Unit u, params string[] path)
+	{
+		Map map = GSM.map;
+		RegionAnchorUnitView view = map.viewFor(u);
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(view, map.allowedMovingDomain, GM.currentPlayer.owns(view.units), GM.phases.currentPhaseType);
+		if (!mm.StartPlanningMove(true)) return null;
+		foreach (string r in path) mm.Add(map.viewFor(GM.regions.toArray.First(x => x.name == "SK_Region_" + r)));
+		string code = mm.EndPlanningMove(GM.regions.toArray.First(x => x.name == "SK_Region_" + path[path.Length - 1]), SharedData.invalidVector3);
+		if (!mm.stackAtRest) mm.onEndMovement = (CommonDelegates.UnitRegionViewBoolDelegate)Delegate.CreateDelegate(typeof(CommonDelegates.UnitRegionViewBoolDelegate), map, "onEndMovement");
+		EngineLoop.RunUntil(() => mm.stackAtRest, 900);
+		EngineLoop.RunFrames(5);
+		return code;
 	}
 }

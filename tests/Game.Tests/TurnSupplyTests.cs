@@ -97,6 +97,17 @@ public class TurnSupplyTests : GameTest
 	}
 
 	[Fact]
+	public void J42_AReinforcementArrivesOnlyInItsTurnAndForItsSide()
+	{
+		startHotSeat();
+		var reinforced = new List<(int, string)>();
+		GM.sc.OnCurrentPhaseChangedEvent += () => { if (GM.phases.currentPhaseType == GamePhaseType.Reinforcements) reinforced.Add((GM.sc.CurrentTurn, GM.currentPlayer.name)); };
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2 && GM.phases.currentPhaseType == GamePhaseType.Income, 120));
+		Assert.Equal(new[] { (1, "SK_Player_Blue") }, reinforced);
+		Assert.Single(GM.units.Where(u => u.name == "SK_Unit_BlueGuard" && u.PoolStatus == UnitStatusType.On_Map));
+	}
+
+	[Fact]
 	public void J41_AircraftThatFlewOutReturnToTheirBaseAfterTheMoves()
 	{
 		startHotSeat();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,8 +7,9 @@ using Xunit;
 public class MovementTests : GameTest
 {
 	/// <summary>
-	/// A new game of the shipped scenario, past its begin-turn screen, in the given phase: entered as
-	/// PhaseController.executeCurrentPhase enters it for a human player (the turn's own run to it is issue 6's).
+	/// A new game of the shipped scenario, past its begin-turn screen, straight in the given phase: entered as
+	/// PhaseController.executeCurrentPhase enters it for a human player (for the tests of what happens within a phase;
+	/// reach() runs the turn to it).
 	/// </summary>
 	protected void startIn(GamePhaseType type)
 	{
@@ -27,15 +27,30 @@ public class MovementTests : GameTest
 		EngineLoop.RunFrames(5);
 	}
 
+	/// <summary>A new game of the shipped scenario run by typed clicks to the given phase of the first player's turn:
+	/// each question, phase screen, card play or next-phase button answered as the player would.</summary>
+	protected void reach(GamePhaseType type)
+	{
+		Assert.True(startNewGame());
+		for (int i = 0; i < 60 && GM.phases.currentPhaseType != type; i++)
+		{
+			GUIScene screen = UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
+			if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+			else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+			else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
+			else if (GSM.hud.nextPhaseButton.gameObject.activeInHierarchy) GSM.hud.nextPhaseButton.OnPointerClick(null);
+			else act("key Return");
+			EngineLoop.RunFrames(10);
+		}
+		Assert.Equal(type, GM.phases.currentPhaseType);
+		EngineLoop.RunFrames(10);
+	}
+
 	protected static Region region(string name) { return GM.regions.toArray.First(r => r.name == "SK_Region_" + name); }
 	protected static Unit unit(string name) { return GM.units.First(u => u.name == "SK_Unit_" + name); }
-	protected static Region at(Unit u) { return GSM.map.regionFor(u); }
+	protected static Region at(Unit u) { return GM.regions.regionWith(u, true, true); }
 	protected static string message => MonoSingleton<InGameMessageManager>.Instance.dynamicMessageWindow.text.text;
 
-	/// <summary>
-	/// The map's drag of a stack (Map.onClickDownMain/OnDrag/onClickUpMain): the stack is focused, each region the
-	/// pointer enters is added to the path, the release on the last region ends the move; returns the move's code.
-	/// </summary>
 	/// <summary>The drag released on another stack (Map.onClickUpMain → MovementManager.EndPlanningMove(RegionAnchorUnitView)).</summary>
 	protected string dragOnto(Unit u, Unit target, params string[] path)
 	{
@@ -53,6 +68,12 @@ public class MovementTests : GameTest
 
 	protected RegionState lastState;
 	protected string lastMessage;
+
+	/// <summary>
+	/// The map's drag of a stack (Map.onClickDownMain/OnDrag/onClickUpMain): the stack is focused, each region the
+	/// pointer enters is added to the path, the release on the last region ends the move (the map's end-of-move
+	/// handler is set as onClickUpMain sets it); returns the move's code, null when the drag cannot start.
+	/// </summary>
 	protected string drag(Unit u, params string[] path)
 	{
 		Map map = GSM.map;
@@ -60,7 +81,12 @@ public class MovementTests : GameTest
 		MovementManager mm = map.moveManager;
 		mm.UnitFocused(view, map.allowedMovingDomain, GM.currentPlayer.owns(view.units), GM.phases.currentPhaseType);
 		mm.showPath = mm.showMessage = true;
-		if (!mm.StartPlanningMove(true)) return null;
+		// Map.OnDrag starts planning only for the player's own stack that has the phase's domain
+		if (!mm.isFocusingUnit || !view.units.hasMoveDomain(map.allowedMovingDomain) || !mm.StartPlanningMove(true))
+		{
+			mm.UnitFocusedCancel();		// the pointer is released (Map.onClickUpMain)
+			return null;
+		}
 		foreach (string r in path) mm.Add(map.viewFor(region(r)));
 		lastState = region(path[path.Length - 1]).state;
 		lastMessage = message;
@@ -74,7 +100,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_J61_InTheLandMovementPhaseAStackMovesAlongALegalPathAndSpendsItsPoints()
 	{
-		startIn(GamePhaseType.LandMovement);
+		reach(GamePhaseType.LandMovement);
 		Unit foot = unit("BlueFoot1"), leader = unit("Arden");
 		Assert.Equal(DomainType.Land, GSM.map.allowedMovingDomain);
 		Assert.Equal(2, foot.MovePointsLeft);
@@ -152,7 +178,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_TheLandPhaseEndsWithItsMovedStacksMergedAndTheirPointsBack()
 	{
-		startIn(GamePhaseType.LandMovement);
+		reach(GamePhaseType.LandMovement);
 		int ended = 0;
 		GSM.map.onMoveEndedEvent += (v, d) => ended++;
 		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot1"), "Greenvale"));
@@ -187,7 +213,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_J61_InTheNavalPhaseAFleetEnteringTheEnemyFleetsSeaStartsABattle()
 	{
-		startIn(GamePhaseType.NavalMovement);
+		reach(GamePhaseType.NavalMovement);
 		Assert.Equal(DomainType.Sea, GSM.map.allowedMovingDomain);
 		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFleet"), "EastSea"));
 		Assert.Equal(RegionState.MoveSelectedBattle, lastState);
@@ -199,7 +225,7 @@ public class MovementTests : GameTest
 	[Fact]
 	public void J47_J62_InTheAerialPhaseFightersInterceptedOnTheirPathDogfightTheEnemyBombers()
 	{
-		startIn(GamePhaseType.AerialMovement);
+		reach(GamePhaseType.AerialMovement);
 		Assert.Equal(DomainType.Air, GSM.map.allowedMovingDomain);
 		Unit fighters = unit("BlueFighters"), bombers = unit("RedBombers");
 		SystemUtil.initRNG(1);		// the interception test succeeds
@@ -244,7 +270,6 @@ public class MovementTests : GameTest
 		return null;
 	}
 
-	protected static void click(UnitActionButton b) { b.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); EngineLoop.RunFrames(5); }
 
 	[Fact]
 	public void J64_TheStackViewersEntrenchButtonEntrenchesTheStackOnce()
@@ -255,7 +280,7 @@ public class MovementTests : GameTest
 		var entrench = button<EntrenchedUnitActionButton>(viewer);
 		Assert.NotNull(entrench);
 		Assert.Null(button<SplitStackActionButton>(viewer));		// the whole stack is shown: nothing to split off
-		click(entrench);
+		Assert.True(act("EntrenchedUnitActionButton.OnPointerClick null"));
 		Assert.True(new UnitStack(foot).isEntrenched());
 		Assert.False(entrench.GetComponent<UnityEngine.UI.Button>().interactable);
 
@@ -279,7 +304,7 @@ public class MovementTests : GameTest
 		UnitStackViewer viewer = select(foot1, foot2);
 		var split = button<SplitStackActionButton>(viewer);
 		Assert.NotNull(split);
-		click(split);
+		Assert.True(act("SplitStackActionButton.OnPointerClick null"));
 		Assert.Equal(2, greenvale.unitViewsForSide(GM.currentSide).Count);
 		Assert.NotSame(GSM.map.viewFor(foot1), GSM.map.viewFor(foot2));
 		Assert.Equal(new[] { foot2 }, GSM.map.viewFor(foot2).units.ToList());
@@ -315,12 +340,11 @@ public class MovementTests : GameTest
 	public void J61_TheStackCycleButtonBringsEachStackThatCanStillMoveIntoView()
 	{
 		startIn(GamePhaseType.LandMovement);
-		StackCycleButton cycle = UnityEngine.Object.FindObjectOfType<StackCycleButton>();
 		Vector3 start = MonoSingleton<CameraManager>.Instance.localPosition;
-		cycle.onClick();
+		act("StackCycleButton.onClick");
 		EngineLoop.RunFrames(60);
 		Vector3 first = MonoSingleton<CameraManager>.Instance.localPosition;
-		cycle.onClick();
+		act("StackCycleButton.onClick");
 		EngineLoop.RunFrames(60);
 		Vector3 second = MonoSingleton<CameraManager>.Instance.localPosition;
 		// first the stack in the west (Westmark), then the one in the east (Highcrag)
@@ -371,27 +395,160 @@ public class MovementTests : GameTest
 	}
 
 	[Fact]
-	public void Scratch()
+	public void J27_AClickedRegionStructureOrStackShowsItsInformation()
 	{
 		startIn(GamePhaseType.LandMovement);
-		var cm = MonoSingleton<CameraManager>.Instance;
-		Console.WriteLine("DBG start " + cm.orthographicSize + " " + cm.localPosition);
-		act("key Plus");
-		Console.WriteLine("DBG plus " + cm.orthographicSize + " " + cm.localPosition);
-		act("key Minus");
-		Console.WriteLine("DBG minus " + cm.orthographicSize + " " + cm.localPosition);
-		act("Map.onZoom 1000");
-		Console.WriteLine("DBG zoom " + cm.orthographicSize + " " + cm.localPosition);
-		act("Map.onZoom -1000");
-		Console.WriteLine("DBG zoom " + cm.orthographicSize + " " + cm.localPosition);
-		var mini = UnityEngine.Object.FindObjectOfType<HUDMiniMap>();
-		foreach (var v in new[] { new Vector2(10, 10), new Vector2(200, 100), new Vector2(-300, -100) })
-		{
-		mini.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = v });
-		EngineLoop.RunFrames(60);
-		Console.WriteLine("DBG mini " + cm.orthographicSize + " " + cm.localPosition);
-		}
-		GSM.map.onDragMap(new Vector2(100, 0), new Vector3(960, 540), new Rect(0, 0, 1200, 750));
-		Console.WriteLine("DBG drag " + cm.orthographicSize + " " + cm.localPosition);
+		InfoWindow info = GSM.hud.infoWindow;
+		// as Map.onClickUpAlternative on a region, then on a structure
+		GSM.hud.showInfoRegion(region("Highcrag"), true);
+		Assert.Equal(L.str("SK_Region_Highcrag"), info.inspector.title.title.text);
+		Structure fort = region("Westmark").structure;
+		GSM.hud.showInfoStructure(fort, true);
+		Assert.Equal(L.str(fort.name), info.inspector.title.title.text);
+
+		// as Map.onClickUpMain on a stack: the stack viewer lists its units
+		UnitStackViewer viewer = select(unit("BlueFoot1"));
+		Assert.Equal(new[] { "SK_Unit_Arden", "SK_Unit_BlueFoot1" }, viewer.unitStackCtnrSelectedView.stack().ToList().Select(u => u.name));
+	}
+
+	[Fact]
+	public void J28_AnOwnedStructureOpensItsDetailsWindow()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Structure fort = region("Westmark").structure;
+		// as Map.onClickUpMain on a structure of the player's nation
+		Assert.True(GM.currentPlayer.owns(fort.Nation));
+		GM.structures.currentSelected = fort;
+		MonoSingleton<GlobalManager>.Instance.showStructureInfos();
+		Assert.True(EngineLoop.RunUntil(() => live<GUIStructureInfos>() != null, 100));
+		EngineLoop.RunFrames(5);
+		Assert.Equal(L.str(fort.name), live<GUIStructureInfos>().title.text);
+	}
+
+	[Fact]
+	public void J32_FogOfWarHidesTheEnemysRegionsAndLiftsWhereTheStackMoves()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Assert.False(GSM.map.hasFOW);		// the shipped scenario plays without fog
+		// the side sees its own regions, its stacks' regions and its structures' (range 0)
+		typeof(NationSide).GetProperty("fowType").SetValue(GM.currentSide, FOWType.StacksStructuresRegions);
+		GSM.map.updateFOW(false);
+		Assert.True(GSM.map.hasFOW);
+		Assert.False(region("Westmark").isUnderFOW);
+		Assert.False(region("WestSea").isUnderFOW);		// the fleet's
+		Assert.True(region("Ashmoor").isUnderFOW);
+		Assert.True(region("Ironhold").isUnderFOW);
+		Assert.False(GSM.map.viewFor(unit("RedFoot2")).visible);
+
+		Assert.Equal(MovementManager.NoMoveError, drag(unit("BlueFoot1"), "Ashmoor"));
+		Assert.False(region("Ashmoor").isUnderFOW);
+		Assert.True(region("Ironhold").isUnderFOW);
+	}
+
+	[Fact]
+	public void J34_APlannedMoveDrawsItsArrowAndEffectsPlayOnTheMap()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Map map = GSM.map;
+		RegionAnchorUnitView view = map.viewFor(unit("BlueFoot1"));
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(view, map.allowedMovingDomain, true, GM.phases.currentPhaseType);
+		mm.showPath = true;
+		mm.StartPlanningMove(true);
+		mm.Add(map.viewFor(region("Greenvale")));
+		Arrow arrow = GameObject.Find("PELVABEXMovementArrow").GetComponent<Arrow>();
+		Assert.Equal(2, arrow.count);		// from the stack to Greenvale
+		Assert.Contains(view.mapPosition, new[] { arrow.getAt(0), arrow.getAt(1) });
+		mm.EndPlanningMove(region("Greenvale"), SharedData.invalidVector3);
+		EngineLoop.RunFrames(2);
+		Assert.Null(GameObject.Find("PELVABEXMovementArrow"));
+
+		bool ended = false;
+		view = map.viewFor(unit("BlueFoot1"));
+		VisualEffectsManager.applyFX(view.gameObject, VisualFXType.Dust_A, new VisualFXParams(0.5f), () => ended = true);
+		Assert.Single(view.GetComponentsInChildren<VisualEffectDustA>());
+		EngineLoop.RunFrames(30);
+		Assert.True(ended);
+		Assert.Empty(view.GetComponentsInChildren<VisualEffectDustA>());		// destroyed once played
+	}
+
+	[Fact]
+	public void J63_ALandStackDroppedOnItsFleetAtSeaEmbarks()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1"), fleet = unit("BlueFleet");
+		Assert.Equal(MovementManager.NoMoveError, dragOnto(foot, fleet, "WestSea"));
+		Assert.Equal(region("WestSea"), at(foot));
+		Assert.True(foot.InsideHost);
+		Assert.Equal(fleet, foot.LastHost);
+		Assert.Equal(2, new UnitStack(fleet).transportedUnitsCount);		// with its leader
+		Assert.Equal(0, foot.MovePointsLeft);
+	}
+
+	[Fact]
+	public void J61_MovesTheRulesForbidAreRefused()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1");
+		Assert.Equal("C002", drag(foot, "Highcrag"));		// no border with Westmark
+		Assert.Equal(RegionState.MoveSelectedInvalidConnection, lastState);
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.Null(drag(unit("BlueFighters"), "Greenvale"));		// not a land unit: it cannot be taken in the land phase
+		Assert.Equal(region("Westmark"), at(unit("BlueFighters")));
+		Assert.Null(drag(unit("RedFoot2"), "Highcrag"));		// the enemy's
+		Assert.Equal(region("Ironhold"), at(unit("RedFoot2")));
+	}
+
+	[Fact]
+	public void J47_InTheAirDefencePhaseFightersOnlyReachRegionsTheyCanDefend()
+	{
+		startIn(GamePhaseType.AerialDefenseMovement);
+		Assert.Equal(DomainType.Air, GSM.map.allowedMovingDomain);
+		Unit fighters = unit("BlueFighters");
+		Assert.Equal("C002", drag(fighters, "Greenvale"));		// own but with nothing to defend
+		Assert.Equal(RegionState.MoveSelectedFail, lastState);
+		Assert.Equal("C002", drag(fighters, "Ashmoor"));		// the enemy's
+		Assert.Equal(region("Westmark"), at(fighters));
+		// Highcrag holds an infantry: no border with Westmark, but the cheapest air path (2) is in range (4)
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Highcrag"));
+		Assert.Equal(RegionState.MoveSelectedPass, lastState);
+		Assert.Equal(region("Highcrag"), at(fighters));
+	}
+
+	[Fact]
+	public void J64_TheCamouflageButtonHidesTheStackAndRevealsItAgain()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot2");		// a unit that can camouflage
+		Assert.NotNull(button<CamouflageActionButton>(select(foot)));
+		Assert.Null(button<CamouflageActionButton>(select(unit("BlueFoot1"))));		// its stack cannot
+		select(foot);
+		Assert.True(act("CamouflageActionButton.OnPointerClick null"));
+		Assert.True(new UnitStack(foot).isHidden());
+		Assert.True(act("CamouflageActionButton.OnPointerClick null"));
+		Assert.False(new UnitStack(foot).isHidden());
+		Assert.False(region("Highcrag").isInBattle);		// no enemy there to fight
+	}
+
+	[Fact]
+	public void J61_AStackReleasedOnItsCityEntersTheStructure()
+	{
+		startIn(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot2");
+		Structure city = region("Westmark").structure;
+		Assert.Equal(0, city.ToStack?.count ?? 0);
+		// the drag from Highcrag over Greenvale, released on Westmark's city (MovementManager.EndPlanningMove(structure view))
+		Map map = GSM.map;
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(map.viewFor(foot), map.allowedMovingDomain, true, GM.phases.currentPhaseType);
+		Assert.True(mm.StartPlanningMove(true));
+		mm.Add(map.viewFor(region("Greenvale")));
+		mm.Add(map.viewFor(region("Westmark")));
+		Assert.Equal(MovementManager.NoMoveError, mm.EndPlanningMove(map.viewFor(region("Westmark")).structureView()));
+		EngineLoop.RunUntil(() => mm.stackAtRest, 900);
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.True(foot.InsideHost);
+		Assert.Equal(city, foot.LastHost);
+		Assert.Equal(1, city.ToStack.count);
 	}
 }

@@ -84,11 +84,12 @@ public class TurnSupplyTests : GameTest
 	public void J42_TheScheduledReinforcementArrivesInItsRegionAndIsListedOnTheScreen()
 	{
 		startHotSeat();
-		Unit guard = unit("BlueGuard");
+		Unit guard = unit("RedGuard");
 		Assert.Equal(UnitStatusType.Not_Available, guard.PoolStatus);
-		Assert.True(answerUntil(() => screen is GUIPhaseReinforcements));
+		Assert.True(answerUntil(() => screen is GUIPhaseReinforcements, 120));
+		Assert.Equal("SK_Player_Red", GM.currentPlayer.name);
 		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);
-		Assert.Equal("SK_Region_Westmark", GSM.map.regionFor(guard).name);
+		Assert.Equal("SK_Region_Redfield", GSM.map.regionFor(guard).name);
 		ReinforcementsSummaryStackEntry entry = Assert.Single(UnityEngine.Object.FindObjectsOfType<ReinforcementsSummaryStackEntry>());
 		Assert.Equal(new[] { guard }, entry.units);
 		act("GUIPhaseReinforcements.showReinforcementsDetails 0");
@@ -103,8 +104,8 @@ public class TurnSupplyTests : GameTest
 		var reinforced = new List<(int, string)>();
 		GM.sc.OnCurrentPhaseChangedEvent += () => { if (GM.phases.currentPhaseType == GamePhaseType.Reinforcements) reinforced.Add((GM.sc.CurrentTurn, GM.currentPlayer.name)); };
 		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2 && GM.phases.currentPhaseType == GamePhaseType.Income, 120));
-		Assert.Equal(new[] { (1, "SK_Player_Blue") }, reinforced);
-		Assert.Single(GM.units.Where(u => u.name == "SK_Unit_BlueGuard" && u.PoolStatus == UnitStatusType.On_Map));
+		Assert.Equal(new[] { (1, "SK_Player_Red") }, reinforced);
+		Assert.Single(GM.units.Where(u => u.name == "SK_Unit_RedGuard" && u.PoolStatus == UnitStatusType.On_Map));
 	}
 
 	[Fact]

@@ -212,7 +212,9 @@ namespace UnityEngine
 					continue;
 				}
 				object value = null;
-				if (isObjectType(t) && !t.IsAbstract)
+				if (t == typeof(UI.Graphic))	// as Unity's default controls: a control's own Image, a toggle's Checkmark Image
+					value = f.Name == "graphic" ? placeholder(c, scene, typeof(UI.Image), "Checkmark", depth) : c.gameObject.attach(typeof(UI.Image));
+				else if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
 					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));

@@ -212,8 +212,11 @@ namespace UnityEngine
 					continue;
 				}
 				object value = null;
-				if (t == typeof(UI.Graphic))	// as Unity's default controls: a control's own Image, a toggle's Checkmark Image
-					value = f.Name == "graphic" ? placeholder(c, scene, typeof(UI.Image), "Checkmark", depth) : c.gameObject.attach(typeof(UI.Image));
+				if (t == typeof(UI.Graphic))	// as Unity's default controls: on an Image, a toggle's Checkmark; a button's target is its label
+				{
+					if (c.GetComponent<UI.Image>() == null) c.gameObject.attach(typeof(UI.Image));
+					value = f.Name == "graphic" ? placeholder(c, scene, typeof(UI.Image), "Checkmark", depth) : placeholder(c, scene, typeof(UI.Text), "Text", depth);
+				}
 				else if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The turn's supply of units: aircraft back to base, reinforcements, a unit bought and delivered.</summary>
+public class TurnSupplyTests : GameTest
+{
+	static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
+	void startHotSeat()
+	{
+		Assert.True(startNewGame());
+		foreach (Player p in GM.players.players) p.playerType = PlayerType.Human;
+		EngineLoop.RunFrames(10);
+	}
+	void answer()
+	{
+		HUD hud = live<HUD>();
+		if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+		else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+		else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
+		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
+		else act("key Return");
+		EngineLoop.RunFrames(10);
+	}
+	bool answerUntil(Func<bool> cond, int max = 60)
+	{
+		for (int i = 0; i < max && !cond(); i++) answer();
+		return cond();
+	}
+	static Unit unit(string name) => GM.units.First(u => u.name == "SK_Unit_" + name);
+	static RegionView view(string name) => GSM.map.regionViews.First(r => r.region.name == "SK_Region_" + name);
+
+	/// <summary>Drags the unit from the purchase toolbar onto the region: the list's drag of its counter, the map's
+	/// pointer entering the region and its drop there, the drag's end. Returns the purchase phase.</summary>
+	PhasePurchase drop(Unit u, string region)
+	{
+		GUIUnitStack counter = live<GUIPhasePurchase>().toolbar.getUnitView(u);
+		RegionView target = view(region);
+		var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerDrag = counter.frontUnit.gameObject, dragging = true };
+		counter.frontUnit.OnBeginDrag(data);
+		target.onPointerEnter(GSM.hud.draggedStack, data);
+		counter.frontUnit.OnDrag(data);
+		GSM.hud.draggedStack.droppedOn(target, data);
+		counter.frontUnit.OnEndDrag(data);
+		EngineLoop.RunFrames(5);
+		return (PhasePurchase)GM.phases.current;
+	}
+
+	[Fact]
+	public void J45_J58_AUnitBoughtOnAProductionRegionIsPaidForAndStandsThereAfterUnitDelivery()
+	{
+		startHotSeat();
+		Unit reserve = unit("BlueReserve");
+		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
+		int treasury = GM.currentPlayer.treasury;
+		PhasePurchase purchase = drop(reserve, "Westmark");
+		Assert.Equal(new[] { reserve }, purchase.BoughtUnitsList);
+		Assert.Equal(treasury - 4, purchase.ProjectedTreasury());
+		Assert.True(reserve.IsInProduction);
+		answer();
+		Assert.Equal(treasury - 4, GM.currentPlayer.treasury);
+		Assert.True(answerUntil(() => screen is GUIPhaseUnitDelivery));
+		Assert.Equal("SK_Region_Westmark", GSM.map.regionFor(reserve).name);
+		Assert.Equal(UnitStatusType.On_Map, reserve.PoolStatus);
+		Assert.Contains(reserve, Assert.Single(((PhaseUnitDelivery)GM.phases.current).deliveryResults).acceptedUnits);
+	}
+
+	[Fact]
+	public void J45_AUnitIsRefusedOnARegionWithoutProductionAndWhenTheTreasuryCannotPay()
+	{
+		startHotSeat();
+		Unit reserve = unit("BlueReserve");
+		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
+		Assert.Empty(drop(reserve, "Greenvale").BoughtUnitsList ?? new UnitStack());
+		act("GUIMessageBox.onOkButton");
+		GM.currentPlayer.treasury = 3;
+		Assert.Empty(drop(reserve, "Westmark").BoughtUnitsList ?? new UnitStack());
+		Assert.False(reserve.IsInProduction);
+	}
+
+	[Fact]
+	public void J42_TheScheduledReinforcementArrivesInItsRegionAndIsListedOnTheScreen()
+	{
+		startHotSeat();
+		Unit guard = unit("RedGuard");
+		Assert.Equal(UnitStatusType.Not_Available, guard.PoolStatus);
+		Assert.True(answerUntil(() => screen is GUIPhaseReinforcements, 120));
+		Assert.Equal("SK_Player_Red", GM.currentPlayer.name);
+		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);
+		Assert.Equal("SK_Region_Redfield", GSM.map.regionFor(guard).name);
+		ReinforcementsSummaryStackEntry entry = Assert.Single(UnityEngine.Object.FindObjectsOfType<ReinforcementsSummaryStackEntry>());
+		Assert.Equal(new[] { guard }, entry.units);
+		act("GUIPhaseReinforcements.showReinforcementsDetails 0");
+		answer();
+		Assert.Equal(GamePhaseType.Income, GM.phases.currentPhaseType);
+	}
+
+	[Fact]
+	public void J42_AReinforcementArrivesOnlyInItsTurnAndForItsSide()
+	{
+		startHotSeat();
+		var reinforced = new List<(int, string)>();
+		GM.sc.OnCurrentPhaseChangedEvent += () => { if (GM.phases.currentPhaseType == GamePhaseType.Reinforcements) reinforced.Add((GM.sc.CurrentTurn, GM.currentPlayer.name)); };
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2 && GM.phases.currentPhaseType == GamePhaseType.Income, 120));
+		Assert.Equal(new[] { (1, "SK_Player_Red") }, reinforced);
+		Assert.Single(GM.units.Where(u => u.name == "SK_Unit_RedGuard" && u.PoolStatus == UnitStatusType.On_Map));
+	}
+
+	[Fact]
+	public void J41_AircraftThatFlewOutReturnToTheirBaseAfterTheMoves()
+	{
+		startHotSeat();
+		Unit fighters = unit("BlueFighters");
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.AerialMovement));
+		Assert.Equal(MovementManager.NoMoveError, drag(fighters, "Ashmoor"));
+		Assert.Equal("SK_Region_Ashmoor", GSM.map.regionFor(fighters).name);
+		Assert.True(fighters.MustReturnToBase);
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.AerialBackMovement));
+		var summary = ((PhaseAerialBackMovement)GM.phases.current).movementSummary;
+		Assert.Contains(fighters, Assert.Single(summary).Value);
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType != GamePhaseType.AerialBackMovement));
+		Assert.Equal("SK_Structure_Westmark", fighters.LastHost?.name);
+		Assert.True(fighters.InsideHost);
+		Assert.Equal("SK_Region_Westmark", GSM.map.regionFor(fighters).name);
+	}
+
+	/// <summary>The map's drag of a stack along regions (MovementManager, as the map drives it); returns the move's code.</summary>
+	protected string drag(Unit u, params string[] path)
+	{
+		Map map = GSM.map;
+		RegionAnchorUnitView view = map.viewFor(u);
+		MovementManager mm = map.moveManager;
+		mm.UnitFocused(view, map.allowedMovingDomain, GM.currentPlayer.owns(view.units), GM.phases.currentPhaseType);
+		if (!mm.StartPlanningMove(true)) return null;
+		foreach (string r in path) mm.Add(map.viewFor(GM.regions.toArray.First(x => x.name == "SK_Region_" + r)));
+		string code = mm.EndPlanningMove(GM.regions.toArray.First(x => x.name == "SK_Region_" + path[path.Length - 1]), SharedData.invalidVector3);
+		if (!mm.stackAtRest) mm.onEndMovement = (CommonDelegates.UnitRegionViewBoolDelegate)Delegate.CreateDelegate(typeof(CommonDelegates.UnitRegionViewBoolDelegate), map, "onEndMovement");
+		EngineLoop.RunUntil(() => mm.stackAtRest, 900);
+		EngineLoop.RunFrames(5);
+		return code;
+	}
+}

@@ -1,91 +1,11 @@
-using System.Collections.Generic;
-public class PhaseGroundBattleDetails : Phase
+/// <summary>The details of the turn's ground battles: the naval details' work, on the land domain.</summary>
+public class PhaseGroundBattleDetails : PhaseNavalBattleDetails
 {
-    protected List<StatisticBattle> pBattles { get; set; }
-
     public override void resetImpl(bool loading = false)
     {
-        initSceneName = SharedData.guiPhaseScenePrefix + base.GetType();
-        showNextPhaseButton = false;
+        base.resetImpl(loading);
         type = GamePhaseType.BattleGroundDetails;
         name = SharedData.phaseNames[type];
-        showTitle = false;
-    }
-
-    public override bool canExecute(ScenarioController sController)
-    {
-        if (!base.canExecute(sController))
-        {
-            return false;
-        }
-
-        pBattles = StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Land);
-        if (ListUtil.isNullOrEmpty(pBattles))
-        {
-            return false;
-        }
-
-        return true;
-    }
-
-    public override bool applyMapModification(Map map)
-    {
-        if (!base.applyMapModification(map))
-        {
-            return false;
-        }
-
-        map.setUserInteractions(false);
-
-        return true;
-    }
-
-    public override bool endExecute(ScenarioController sController)
-    {
-        if (!base.endExecute(sController))
-        {
-            return false;
-        }
-
-        if (pBattles != null)
-        {
-            pBattles.Clear();
-        }
-
-        return true;
-    }
-
-    public override bool endExecute(Map map)
-    {
-        if (!base.endExecute(map))
-        {
-            return false;
-        }
-
-        map.setUserInteractions();
-
-        if (GM.currentPlayer.isComputer)
-        {
-            map.resetCamera();
-        }
-
-        List<RegionView> regionViews = map.regionViews;
-        int index0 = regionViews?.Count ?? 0;
-        RegionView regionView = null;
-
-        for (int index = 0; index < index0; index++)
-        {
-            regionView = regionViews[index];
-            if (regionView == null || regionView.region == null)
-            {
-                continue;
-            }
-
-            regionView.hideAnchorsOut();
-            regionView.mergeAnchorUnitStacks(DomainType.Land);
-            regionView.updateUnitAnchorsView();
-        }
-
-        return true;
+        pDomain = DomainType.Land;
     }
 }

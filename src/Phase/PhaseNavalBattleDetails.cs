@@ -2,6 +2,7 @@ using System.Collections.Generic;
 public class PhaseNavalBattleDetails : Phase
 {
     protected List<StatisticBattle> pBattles { get; set; }
+    protected DomainType pDomain = DomainType.Sea;
 
     public override void resetImpl(bool loading = false)
     {
@@ -19,7 +20,7 @@ public class PhaseNavalBattleDetails : Phase
             return false;
         }
 
-        pBattles = StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Sea);
+        pBattles = StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, pDomain);
         if (ListUtil.isNullOrEmpty(pBattles))
         {
             return false;
@@ -82,7 +83,7 @@ public class PhaseNavalBattleDetails : Phase
             }
 
             regionView.hideAnchorsOut();
-            regionView.mergeAnchorUnitStacks(DomainType.Sea);
+            regionView.mergeAnchorUnitStacks(pDomain);
             regionView.updateUnitAnchorsView();
         }
 

@@ -81,6 +81,7 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray())
 				if (!c.done && c.waitsForEndOfFrame) c.step();
 			runDestroys();
+			Renderer.draw();
 			Input.endFrame();
 		}
 

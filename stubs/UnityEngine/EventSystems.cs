@@ -86,6 +86,11 @@ namespace UnityEngine.EventSystems
 		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
+		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
+		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
+		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag((PointerEventData)e);
+		public static EventFunction<IDragHandler> dragHandler { get; } = (h, e) => h.OnDrag((PointerEventData)e);
+		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag((PointerEventData)e);
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, e) => h.OnSelect(e);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, e) => h.OnDeselect(e);
 
@@ -110,10 +115,47 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsActive() => isActiveAndEnabled;
 	}
 
-	/// <summary>The scene's event system: keeps the selected object and sends select/deselect to it. One is made on first use.</summary>
+	/// <summary>
+	/// The scene's event system: keeps the selected object and sends select/deselect to it. One is made on first use.
+	/// Its input module reads the mouse (Input) each frame and sends pointer down, drag and up/click to the object
+	/// under the pointer; with no geometry to ray-cast, that object is what raycast (set by the host) returns.
+	/// </summary>
 	public class EventSystem : UIBehaviour
 	{
 		private static EventSystem sCurrent;
+		public static System.Func<Vector2, GameObject> raycast;
+		public int pixelDragThreshold { get; set; } = 10;
+		private readonly PointerEventData[] pPointers = new PointerEventData[3];
+
+		protected virtual void Update()
+		{
+			Vector2 position = Input.mousePosition;
+			for (int b = 0; b < pPointers.Length; b++)
+			{
+				PointerEventData p = pPointers[b];
+				if (Input.GetMouseButtonDown(b) && p == null && raycast?.Invoke(position) is GameObject target)
+				{
+					pPointers[b] = p = new PointerEventData(this) { button = (PointerEventData.InputButton)b, position = position, pressPosition = position, clickCount = 1, clickTime = Time.unscaledTime };
+					p.pointerPress = p.rawPointerPress = target;
+					ExecuteEvents.Execute(target, p, ExecuteEvents.pointerDownHandler);
+					p.pointerDrag = target;
+				}
+				if (p == null) continue;
+				p.delta = position - p.position;
+				p.position = position;
+				if (p.delta != Vector2.zero && !p.dragging && (position - p.pressPosition).magnitude >= pixelDragThreshold)
+				{
+					p.dragging = true;
+					ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.beginDragHandler);
+				}
+				if (p.delta != Vector2.zero && p.dragging) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
+				if (!Input.GetMouseButtonUp(b) && Input.GetMouseButton(b)) continue;
+				pPointers[b] = null;
+				ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
+				if (raycast?.Invoke(position) == p.pointerPress) ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerClickHandler);
+				if (p.dragging) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.endDragHandler);
+			}
+		}
 		private GameObject pSelected;
 		private bool pSelecting;
 

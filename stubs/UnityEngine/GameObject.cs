@@ -137,6 +137,7 @@ namespace UnityEngine
 			{
 				if (active) c.awaken();
 				else if (c is Behaviour b) b.deactivated();
+				else if (c is Renderer r) r.setVisible(false);
 			}
 			foreach (Transform child in transform) if (child.gameObject.pActiveSelf) child.gameObject.propagateActive(active);
 		}

@@ -35,12 +35,18 @@ namespace UnityEngine
 	/// </summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> sPressed = new HashSet<KeyCode>(), sDown = new HashSet<KeyCode>(), sHeld = new HashSet<KeyCode>(), sUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> sPressed = new HashSet<KeyCode>(), sDown = new HashSet<KeyCode>(), sHeld = new HashSet<KeyCode>(), sUp = new HashSet<KeyCode>(), sHostHeld = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
 
 		#region Host API
 		public static void PressKey(KeyCode key) { sPressed.Add(key); }
 		public static void PressMouseButton(int button) { PressKey(KeyCode.Mouse0 + button); }
+		/// <summary>Holds a mouse button down from the next frame until it is let go (then it is up during the frame after).</summary>
+		public static void SetMouseButton(int button, bool down)
+		{
+			if (down) { sHostHeld.Add(KeyCode.Mouse0 + button); PressKey(KeyCode.Mouse0 + button); }
+			else sHostHeld.Remove(KeyCode.Mouse0 + button);
+		}
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 		/// <summary>Holds an axis (e.g. "Mouse ScrollWheel") at a value during the next frame.</summary>
 		public static void SetAxis(string axisName, float value) { sAxes[axisName] = value; }
@@ -56,15 +62,16 @@ namespace UnityEngine
 		internal static void endFrame()
 		{
 			sUp.Clear();
-			sUp.UnionWith(sHeld.Except(sPressed));
+			sUp.UnionWith(sHeld.Except(sPressed).Except(sHostHeld));
 			sHeld.Clear();
+			sHeld.UnionWith(sHostHeld);
 			sDown.Clear();
 			sAxes.Clear();
 			beginIfNeeded();
 		}
 		internal static void reset()
 		{
-			sPressed.Clear(); sDown.Clear(); sHeld.Clear(); sUp.Clear(); sAxes.Clear();
+			sPressed.Clear(); sDown.Clear(); sHeld.Clear(); sUp.Clear(); sAxes.Clear(); sHostHeld.Clear();
 			mousePosition = Vector3.zero;
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity engine): cameras, canvases, renderers, colliders, particles, audio sources, IMGUI, gizmos (state only, no output).
 using System;
 using System.IO;
+using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
@@ -118,9 +119,26 @@ namespace UnityEngine
 		public Color GetColor() { return color; }
 	}
 
+	/// <summary>Every camera sees the whole scene: a renderer is visible while enabled on an active object; its object's
+	/// scripts get OnBecameVisible when it is first drawn so (at the frame's end) and OnBecameInvisible when that ends.</summary>
 	public class Renderer : Component
 	{
-		public bool enabled { get; set; } = true;
+		static readonly List<Renderer> sToDraw = new List<Renderer>();
+		bool pEnabled = true;
+		public bool isVisible { get; private set; }
+		public bool enabled { get { return pEnabled; } set { pEnabled = value; if (value) awaken(); else setVisible(false); } }
+		internal override void awaken() { base.awaken(); if (pAwoken && !sToDraw.Contains(this)) sToDraw.Add(this); }
+		internal static void draw()
+		{
+			foreach (Renderer r in sToDraw.ToArray()) r.setVisible(r.pEnabled && !r.pDestroyed && r.pGameObject.activeInHierarchy);
+			sToDraw.Clear();
+		}
+		internal void setVisible(bool visible)
+		{
+			if (visible == isVisible) return;
+			isVisible = visible;
+			foreach (MonoBehaviour mb in pGameObject.GetComponents<MonoBehaviour>()) mb.callMessage(visible ? "OnBecameVisible" : "OnBecameInvisible");
+		}
 		public Material material { get; set; } = new Material();
 		public bool receiveShadows { get; set; } = true;
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;

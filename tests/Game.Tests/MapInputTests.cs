@@ -1,0 +1,82 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The map by typed pointer lines (issue 7): `drag` and `click` go through the map's own input handlers.</summary>
+public class MapInputTests : GameTest
+{
+	/// <summary>A new game of the shipped scenario run by typed clicks to the given phase (as MovementTests.reach).</summary>
+	void reach(GamePhaseType type)
+	{
+		Assert.True(startNewGame());
+		for (int i = 0; i < 60 && GM.phases.currentPhaseType != type; i++)
+		{
+			GUIScene screen = Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
+			if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+			else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+			else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
+			else if (GSM.hud.nextPhaseButton.gameObject.activeInHierarchy) GSM.hud.nextPhaseButton.OnPointerClick(null);
+			else act("key Return");
+			EngineLoop.RunFrames(10);
+		}
+		Assert.Equal(type, GM.phases.currentPhaseType);
+		EngineLoop.RunFrames(10);
+	}
+
+	static Region region(string name) { return GM.regions.toArray.First(r => r.name == "SK_Region_" + name); }
+	static Unit unit(string name) { return GM.units.First(u => u.name == "SK_Unit_" + name); }
+	static Region at(Unit u) { return GM.regions.regionWith(u, true, true); }
+
+	void drag(string line)
+	{
+		Assert.True(act("drag " + line));
+		EngineLoop.RunUntil(() => GSM.map.moveManager.stackAtRest, 900);
+		EngineLoop.RunFrames(5);
+	}
+
+	[Fact]
+	public void J47_J61_ATypedDragMovesTheStackAlongALegalPathAndRefusesAnIllegalOne()
+	{
+		reach(GamePhaseType.LandMovement);
+		Unit foot = unit("BlueFoot1");
+		// over Greenvale (plains, 1) to Highcrag (hills, 2): 3 points for a stack that has 2
+		drag("BlueFoot1 Greenvale Highcrag");
+		Assert.Equal(region("Westmark"), at(foot));
+		Assert.Equal(2, foot.MovePointsLeft);
+		Assert.False(foot.HasMoved);
+
+		drag("BlueFoot1 Greenvale");
+		Assert.Equal(region("Greenvale"), at(foot));
+		Assert.Equal(region("Greenvale"), at(unit("Arden")));
+		Assert.Equal(region("Westmark"), at(unit("BlueFighters")));
+		Assert.Equal(1, foot.MovePointsLeft);
+		Assert.True(foot.HasMoved);
+	}
+
+	[Fact]
+	public void J27_ATypedRightClickOnARegionOrStructureShowsItsInformation()
+	{
+		reach(GamePhaseType.LandMovement);
+		InfoWindow info = GSM.hud.infoWindow;
+		act("click Highcrag Right");
+		Assert.Equal(L.str("SK_Region_Highcrag"), info.inspector.title.title.text);
+		Structure fort = region("Westmark").structure;
+		act("click " + fort.name + " Right");
+		Assert.Equal(L.str(fort.name), info.inspector.title.title.text);
+	}
+
+	[Fact]
+	public void J28_ATypedClickOnAnOwnedStructureOpensItsDetailsWindowAndOnTheEnemysDoesNot()
+	{
+		reach(GamePhaseType.LandMovement);
+		act("click " + region("Redfield").structure.name);
+		EngineLoop.RunFrames(10);
+		Assert.Null(live<GUIStructureInfos>());
+
+		Structure fort = region("Westmark").structure;
+		act("click " + fort.name);
+		Assert.True(EngineLoop.RunUntil(() => live<GUIStructureInfos>() != null, 100));
+		EngineLoop.RunFrames(5);
+		Assert.Equal(L.str(fort.name), live<GUIStructureInfos>().title.text);
+	}
+}

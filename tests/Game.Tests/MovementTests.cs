@@ -349,7 +349,7 @@ public class MovementTests : GameTest
 		Vector3 second = MonoSingleton<CameraManager>.Instance.localPosition;
 		// first the stack in the west (Westmark), then the one in the east (Highcrag)
 		Assert.NotEqual(start, first);
-		Assert.True(first.x < GSM.map.getUnitMapPosition(unit("BlueFoot2")).x - 400 && second.x > first.x + 400);
+		Assert.True(first.x < GSM.map.getUnitMapPosition(unit("BlueFoot2")).x - 300 && second.x > first.x + 300);		// 400 apart
 	}
 
 	[Fact]

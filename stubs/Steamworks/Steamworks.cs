@@ -19,9 +19,9 @@ namespace Steamworks
 		public static explicit operator ulong(CGameID id) { return id.m_GameID; }
 	}
 
-	public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
-	public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
-	public struct UserAchievementStored_t { public ulong m_nGameID; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
+	public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; }
+	public struct UserStatsStored_t { public EResult m_eResult; }
+	public struct UserAchievementStored_t { public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
 
 	/// <summary>A registered callback; Steam never dispatches one here.</summary>
 	public class Callback<T>
@@ -37,8 +37,6 @@ namespace Steamworks
 		/// <summary>Fails: the Steam client is not running.</summary>
 		public static bool Init() { return false; }
 		public static bool IsSteamRunning() { return false; }
-		public static void Shutdown() { }
-		public static void RunCallbacks() { }
 	}
 
 	public static class SteamUser
@@ -72,8 +70,6 @@ namespace Steamworks
 		public static bool GetAchievement(string pchName, out bool pbAchieved) { pbAchieved = false; return false; }
 		public static string GetAchievementDisplayAttribute(string pchName, string pchKey) { return ""; }
 		public static bool GetStat(string pchName, out int pData) { pData = 0; return false; }
-		public static bool GetStat(string pchName, out float pData) { pData = 0f; return false; }
 		public static bool SetStat(string pchName, int nData) { return false; }
-		public static bool SetStat(string pchName, float fData) { return false; }
 	}
 }

@@ -133,7 +133,8 @@ namespace UnityEngine.EventSystems
 			for (int b = 0; b < pPointers.Length; b++)
 			{
 				PointerEventData p = pPointers[b];
-				if (Input.GetMouseButtonDown(b) && p == null && raycast?.Invoke(position) is GameObject target)
+				bool held = Input.GetMouseButton(b);
+				if (held && p == null && raycast?.Invoke(position) is GameObject target)
 				{
 					pPointers[b] = p = new PointerEventData(this) { button = (PointerEventData.InputButton)b, position = position, pressPosition = position, clickCount = 1, clickTime = Time.unscaledTime };
 					p.pointerPress = p.rawPointerPress = target;
@@ -149,7 +150,7 @@ namespace UnityEngine.EventSystems
 					ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.beginDragHandler);
 				}
 				if (p.delta != Vector2.zero && p.dragging) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
-				if (!Input.GetMouseButtonUp(b) && Input.GetMouseButton(b)) continue;
+				if (held) continue;
 				pPointers[b] = null;
 				ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
 				if (raycast?.Invoke(position) == p.pointerPress) ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerClickHandler);

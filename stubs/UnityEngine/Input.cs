@@ -40,7 +40,6 @@ namespace UnityEngine
 
 		#region Host API
 		public static void PressKey(KeyCode key) { sPressed.Add(key); }
-		public static void PressMouseButton(int button) { PressKey(KeyCode.Mouse0 + button); }
 		/// <summary>Holds a mouse button down from the next frame until it is let go (then it is up during the frame after).</summary>
 		public static void SetMouseButton(int button, bool down)
 		{
@@ -80,14 +79,11 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { beginIfNeeded(); return sDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { beginIfNeeded(); return sUp.Contains(key); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static bool anyKey { get { beginIfNeeded(); return sHeld.Count > 0; } }
 		public static bool anyKeyDown { get { beginIfNeeded(); return sDown.Count > 0; } }
 		public static float GetAxis(string axisName) { return sAxes.TryGetValue(axisName, out float v) ? v : 0f; }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
 	}
 
 	public enum CursorMode { Auto, ForceSoftware }

@@ -106,37 +106,30 @@ namespace UnityEngine
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 
 	public class CanvasRenderer : Component
 	{
 		float pAlpha = 1f;
-		public Color color { get; private set; } = Color.white;
 		public void SetAlpha(float alpha) { pAlpha = alpha; }
-		public float GetAlpha() { return pAlpha; }
-		public void SetColor(Color c) { color = c; }
-		public Color GetColor() { return color; }
 	}
 
-	/// <summary>Every camera sees the whole scene: a renderer is visible while enabled on an active object; its object's
+	/// <summary>Every camera sees the whole scene: a renderer is visible while its object is active; its object's
 	/// scripts get OnBecameVisible when it is first drawn so (at the frame's end) and OnBecameInvisible when that ends.</summary>
 	public class Renderer : Component
 	{
 		static readonly List<Renderer> sToDraw = new List<Renderer>();
-		bool pEnabled = true;
-		public bool isVisible { get; private set; }
-		public bool enabled { get { return pEnabled; } set { pEnabled = value; if (value) awaken(); else setVisible(false); } }
+		bool pVisible;
 		internal override void awaken() { base.awaken(); if (pAwoken && !sToDraw.Contains(this)) sToDraw.Add(this); }
 		internal static void draw()
 		{
-			foreach (Renderer r in sToDraw.ToArray()) r.setVisible(r.pEnabled && !r.pDestroyed && r.pGameObject.activeInHierarchy);
+			foreach (Renderer r in sToDraw.ToArray()) r.setVisible(!r.pDestroyed && r.pGameObject.activeInHierarchy);
 			sToDraw.Clear();
 		}
 		internal void setVisible(bool visible)
 		{
-			if (visible == isVisible) return;
-			isVisible = visible;
+			if (visible == pVisible) return;
+			pVisible = visible;
 			foreach (MonoBehaviour mb in pGameObject.GetComponents<MonoBehaviour>()) mb.callMessage(visible ? "OnBecameVisible" : "OnBecameInvisible");
 		}
 		public Material material { get; set; } = new Material();
@@ -171,17 +164,14 @@ namespace UnityEngine
 	{
 		bool pLoop = true;
 		float pStarted = -1f;
-		public float duration { get; set; } = 5f;
 
 		public struct MainModule
 		{
 			readonly ParticleSystem pSystem;
 			internal MainModule(ParticleSystem system) { pSystem = system; }
 			public bool loop { get { return pSystem.pLoop; } set { pSystem.pLoop = value; } }
-			public float duration { get { return pSystem.duration; } set { pSystem.duration = value; } }
 		}
 		public MainModule main { get { return new MainModule(this); } }
-		public bool isPlaying { get { return pStarted >= 0f && (pLoop || Time.time - pStarted < duration); } }
 		public void Play() { pStarted = Time.time; }
 		public void Stop() { pStarted = -1f; }
 	}
@@ -191,7 +181,6 @@ namespace UnityEngine
 	{
 		float pStartedAt;
 		bool pPlaying, pPaused;
-		float pPausedAt;
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
@@ -209,20 +198,6 @@ namespace UnityEngine
 
 		public void Play() { pStartedAt = Time.unscaledTime; pPlaying = true; pPaused = false; }
 		public void Stop() { pPlaying = false; pPaused = false; }
-		public void Pause()
-		{
-			if (!pPlaying || pPaused) return;
-			pPaused = true;
-			pPausedAt = Time.unscaledTime;
-		}
-		public void UnPause()
-		{
-			if (!pPaused) return;
-			pStartedAt += Time.unscaledTime - pPausedAt;
-			pPaused = false;
-		}
-		public void PlayOneShot(AudioClip oneShot) { PlayOneShot(oneShot, 1f); }
-		public void PlayOneShot(AudioClip oneShot, float volumeScale) { PlayClipAtPoint(oneShot, transform.position, volume * volumeScale); }
 
 		/// <summary>As Unity does: a temporary object with a source that plays the clip and is destroyed after it.</summary>
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
@@ -241,7 +216,6 @@ namespace UnityEngine
 	/// <summary>Nothing is rendered: a capture writes a blank (transparent) PNG of the screen's size, scaled by superSize.</summary>
 	public static class ScreenCapture
 	{
-		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
 		public static void CaptureScreenshot(string filename, int superSize)
 		{
 			int s = Math.Max(1, superSize);

@@ -48,10 +48,6 @@ namespace UnityEngine
 			pParent = p;
 			p?.pChildren.Add(this);
 		}
-		public void DetachChildren()
-		{
-			foreach (Transform child in pChildren.ToArray()) child.SetParent(null, true);
-		}
 
 		public Transform Find(string n)
 		{
@@ -219,7 +215,6 @@ namespace UnityEngine
 			localPoint = rect.InverseTransformPoint(toWorld(rect, screenPoint, cam));
 			return true;
 		}
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
 			ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local);

@@ -213,7 +213,12 @@ namespace UnityEngine
 					continue;
 				}
 				object value = null;
-				if (isObjectType(t) && !t.IsAbstract)
+				if (t == typeof(UI.Graphic))	// as Unity's default controls: on an Image, a toggle's Checkmark; a button's target is its label
+				{
+					if (c.GetComponent<UI.Image>() == null) c.gameObject.attach(typeof(UI.Image));
+					value = f.Name == "graphic" ? placeholder(c, scene, typeof(UI.Image), "Checkmark", depth) : placeholder(c, scene, typeof(UI.Text), "Text", depth);
+				}
+				else if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
 					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));

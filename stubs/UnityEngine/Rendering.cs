@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity engine): cameras, canvases, renderers, colliders, particles, audio sources, IMGUI, gizmos (state only, no output).
 using System;
 using System.IO;
+using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
@@ -113,8 +114,24 @@ namespace UnityEngine
 		public void SetAlpha(float alpha) { pAlpha = alpha; }
 	}
 
+	/// <summary>Every camera sees the whole scene: a renderer is visible while its object is active; its object's
+	/// scripts get OnBecameVisible when it is first drawn so (at the frame's end) and OnBecameInvisible when that ends.</summary>
 	public class Renderer : Component
 	{
+		static readonly List<Renderer> sToDraw = new List<Renderer>();
+		bool pVisible;
+		internal override void awaken() { base.awaken(); if (pAwoken && !sToDraw.Contains(this)) sToDraw.Add(this); }
+		internal static void draw()
+		{
+			foreach (Renderer r in sToDraw.ToArray()) r.setVisible(!r.pDestroyed && r.pGameObject.activeInHierarchy);
+			sToDraw.Clear();
+		}
+		internal void setVisible(bool visible)
+		{
+			if (visible == pVisible) return;
+			pVisible = visible;
+			foreach (MonoBehaviour mb in pGameObject.GetComponents<MonoBehaviour>()) mb.callMessage(visible ? "OnBecameVisible" : "OnBecameInvisible");
+		}
 		public Material material { get; set; } = new Material();
 		public bool receiveShadows { get; set; } = true;
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;

@@ -355,7 +355,17 @@ public class BattleController
 			list.add(pAttackerModifiers);
 		if (role == BattleRole.Defender || role == BattleRole.Both)
 			list.add(pDefenderModifiers);
+		if (role == BattleRole.Attacker || role == BattleRole.Defender)
+			list.add(sideCards(role));
 		return list;
+	}
+
+	/// <summary>The side attack and morale changes of a side's cards that count in this battle (in their zone, if any).</summary>
+	private ModificatorList sideCards(BattleRole role)
+	{
+		List<ModificatorEffectType> types = new List<ModificatorEffectType>(role == BattleRole.Attacker ? Modificator.sideAttackModificatorsAttacker : Modificator.sideAttackModificatorsDefender);
+		types.AddRange(role == BattleRole.Attacker ? Modificator.sideMoraleModificatorsAttacker : Modificator.sideMoraleModificatorsDefender);
+		return NationSide(role)?.GetModifiers().with(m => types.Contains(m.effect) && (m.refIds == null || m.refIds.Contains(Region.id))) ?? new ModificatorList();
 	}
 
 	/// <summary>
@@ -536,7 +546,8 @@ public class BattleController
 		if (Util.isNullOrEmpty(targetsFor(opposite(role))))
 			return AttackResultType.Fail;
 
-		return BattleRules.attackResult(dice, shooter, role, Domain, mainRoundModifier(shooter));
+		int side = (int)sideCards(role).with(m => Modificator.getDomainForEffect(m.effect) == Domain).value();
+		return BattleRules.attackResult(dice, shooter, role, Domain, mainRoundModifier(shooter) + side);
 	}
 
 	public void AddCurrentShotAsHit(AttackResultType result)

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J68: battle modifier effects of scenario events (BattleEffectTests.json) that fire when a battle of the shipped
+/// scenario starts (Blue's BlueFoot1 and Arden attack Red's RedFoot1 in Ashmoor), and change that battle as they say.</summary>
+public class BattleEffectTests
+{
+	static string dataFile([CallerFilePath] string here = "") { return Path.Combine(Path.GetDirectoryName(here), "BattleEffectTests.json"); }
+
+	/// <summary>A battle of the battle tests, in its own user folder (not a test class of its own).</summary>
+	class Game : BattleTests
+	{
+		/// <summary>The battle in Ashmoor with these shots, the events of a section of the test file added as the scenario's
+		/// events file would add them; the battle is launched from the battle list and its events fire.</summary>
+		public BattleController launch(string section, params int[] dice)
+		{
+			battleInAshmoor(dice);
+			string tmp = Path.Combine(userDir, section + ".json");
+			var root = System.Text.Json.JsonDocument.Parse(File.ReadAllText(dataFile())).RootElement;
+			File.WriteAllText(tmp, root.GetProperty(section).GetRawText());
+			Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
+			GM.events.updateIdModels(GM.sc, false);
+			Assert.True(act("BattleListEntry.launchBattle"));
+			EngineLoop.RunFrames(60);
+			BattleController bc = battle;
+			Assert.Equal(region("Ashmoor"), bc.Region);
+			return bc;
+		}
+		public void fight() { act("GUIBattle.onFightClicked"); }
+		public void toTheEnd() { fightToTheEnd(); }
+		public static Unit u(string name) { return unit(name); }
+		public static Region where(Unit x) { return at(x); }
+	}
+
+	static Unit u(string name) { return Game.u(name); }
+
+	[Fact]
+	public void J68_AttackChangesOfAUnitAndOfASideChangeTheHitsOfTheSameDice()
+	{
+		// without the cards Blue's 5 misses (combat factor 3), Red's 3 hits (4 in the hills); Blue's unit +2 makes the 5 a
+		// hit, Red's side -2 on land makes the 3 a miss
+		using var g = new Game();
+		BattleController bc = g.launch("attack", 5, 3);
+		Assert.Equal(5, u("BlueFoot1").CombatFactor(DomainType.Land, BattleRole.Attacker));
+		g.fight();
+		Assert.Equal(1, u("RedFoot1").StepsCurrent);
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
+}

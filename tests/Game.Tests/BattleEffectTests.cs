@@ -34,6 +34,7 @@ public class BattleEffectTests
 		public void fight() { act("GUIBattle.onFightClicked"); }
 		public void toTheEnd() { fightToTheEnd(); }
 		public static Unit u(string name) { return unit(name); }
+		public static new Region region(string name) { return BattleTests.region(name); }
 		public static Region where(Unit x) { return at(x); }
 	}
 
@@ -49,6 +50,44 @@ public class BattleEffectTests
 		Assert.Equal(5, u("BlueFoot1").CombatFactor(DomainType.Land, BattleRole.Attacker));
 		g.fight();
 		Assert.Equal(1, u("RedFoot1").StepsCurrent);
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
+
+	[Fact]
+	public void J68_ARetreatEffectMakesItsSideLeaveTheBattleBeforeAShot()
+	{
+		using var g = new Game();
+		BattleController bc = g.launch("retreat", 0, 0);
+		Assert.True(bc.VoluntaryRetreat);
+		g.toTheEnd();
+		Assert.Equal(BattleRole.Defender, bc.Winner());
+		Assert.Empty(bc.Dices);
+		Assert.Equal(Game.region("Westmark"), Game.where(u("BlueFoot1")));
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
+
+	[Fact]
+	public void J68_TheOpponentShootsFirstAndTheBattleHasTheRoundsTheEffectSets()
+	{
+		// Red fires first: the 0 is Red's hit, the 6 Blue's miss; one round, where the battle would have a second (BattleTests)
+		using var g = new Game();
+		BattleController bc = g.launch("rounds", 0, 6);
+		SystemUtil.initRNG(3);		// no panic (BattleTests)
+		g.fight();
+		Assert.Equal(1, u("BlueFoot1").StepsCurrent);
+		Assert.Equal(2, u("RedFoot1").StepsCurrent);
+		Assert.Equal(1, bc.CurrentRound.number);
+		Assert.Equal(BattlePhaseType.Retreat, bc.CurrentBattlePhase);
+	}
+
+	[Fact]
+	public void J68_ExtraLossesOnTheOpponentAndCancelledLossesOfTheOwnSide()
+	{
+		// both hit: Red loses its step and one more (eliminated), Blue's loss is cancelled
+		using var g = new Game();
+		BattleController bc = g.launch("losses", 0, 0);
+		g.fight();
+		Assert.True(u("RedFoot1").IsDead || u("RedFoot1").PoolStatus != UnitStatusType.On_Map);
 		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
 	}
 }

@@ -139,6 +139,9 @@ public class GUIBattle : GUIScene
 	/// the round has nothing to do, null when no round is left.</summary>
 	protected bool? startNextRound()
 	{
+		ModificatorList rounds = pBattle.GetModifiers().withEffect(ModificatorEffectType.BattleSetNumberRounds);
+		if (rounds.count > 0)
+			pPhase.setNumberRoundsAfterMain(rounds.first().valueAsInt(), out _);
 		BattleRound round = pPhase.getNextRound();
 		if (round == null)
 			return null;

@@ -90,4 +90,28 @@ public class BattleEffectTests
 		Assert.True(u("RedFoot1").IsDead || u("RedFoot1").PoolStatus != UnitStatusType.On_Map);
 		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_MoraleChangesOfASideAndOfAUnit()
+	{
+		// both miss: only the side's -20 battle morale demoralizes Blue; RedFoot1's morale is 2 higher
+		using var g = new Game();
+		BattleController bc = g.launch("morale", 5, 5);
+		Assert.Equal(u("RedFoot1").Morale(false) + 2, u("RedFoot1").Morale(true));
+		SystemUtil.initRNG(3);
+		g.fight();
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+		Assert.Equal(BattleRole.Attacker, bc.DemoralizedRole);
+	}
+
+	[Fact]
+	public void J68_LossesInflictedBeforeTheBattleFallOnTheOpponentWithTheFirstShots()
+	{
+		using var g = new Game();
+		BattleController bc = g.launch("inflict", 5, 5);
+		SystemUtil.initRNG(3);
+		g.fight();
+		Assert.Equal(1, u("RedFoot1").StepsCurrent);
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
 }

@@ -114,4 +114,16 @@ public class BattleEffectTests
 		Assert.Equal(1, u("RedFoot1").StepsCurrent);
 		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_AnExtraBattleRollGivesAMissedShotASecondTry()
+	{
+		// Blue's 5 misses, its second try (0) hits, Red's 5 misses; without it the 0 would be Red's hit
+		using var g = new Game();
+		g.launch("rolls", 5, 0, 5);
+		SystemUtil.initRNG(3);
+		g.fight();
+		Assert.Equal(1, u("RedFoot1").StepsCurrent);
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
 }

@@ -126,4 +126,16 @@ public class BattleEffectTests
 		Assert.Equal(1, u("RedFoot1").StepsCurrent);
 		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_TheBattleVictoryPointsGetTheAddedValueThenTheMultiplier()
+	{
+		// Blue wins as in BattleTests.J51: Red lost one step more and was eliminated (2 VP), (2 + 1) x 2
+		using var g = new Game();
+		BattleController bc = g.launch("vp", 0, 0, 0, 6);
+		g.toTheEnd();
+		Assert.Equal(BattleRole.Attacker, bc.Winner());
+		Assert.Equal(6, bc.VictoryPoints(BattleRole.Attacker));
+		Assert.Equal(6, StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Land).Single().battleVP);
+	}
 }

@@ -765,7 +765,7 @@ public class BattleController
 		{
 			Unit u = StatEngagedUnits[i];
 			if (units.contains(u))
-				lost += StatEngagedUnitsInitialSteps[i] - (u.IsDead ? 0 : u.StepsCurrent);
+				lost += StatEngagedUnitsInitialSteps[i] - (u.IsDead || pKilledUnits.contains(u) ? 0 : u.StepsCurrent);
 		}
 		return Math.Max(0, lost);
 	}

@@ -20,16 +20,30 @@ public class BattleEffectTests
 		public BattleController launch(string section, params int[] dice)
 		{
 			battleInAshmoor(dice);
+			events(section);
+			Assert.True(act("BattleListEntry.launchBattle"));
+			EngineLoop.RunFrames(60);
+			Assert.Equal(region("Ashmoor"), battle.Region);
+			return battle;
+		}
+		/// <summary>The same for Blue's BlueFoot2 assaulting Red's RedFoot2 in the Ironhold fortress (hills).</summary>
+		public BattleController assault(string section, params int[] dice)
+		{
+			fortressBesieged();
+			forceShots(dice);
+			events(section);
+			Assert.True(act("FortressAssaultListEntry.LaunchBattleConfirmed"));
+			EngineLoop.RunFrames(60);
+			Assert.True(battle.IsFortressAssault);
+			return battle;
+		}
+		void events(string section)
+		{
 			string tmp = Path.Combine(userDir, section + ".json");
 			var root = System.Text.Json.JsonDocument.Parse(File.ReadAllText(dataFile())).RootElement;
 			File.WriteAllText(tmp, root.GetProperty(section).GetRawText());
 			Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
 			GM.events.updateIdModels(GM.sc, false);
-			Assert.True(act("BattleListEntry.launchBattle"));
-			EngineLoop.RunFrames(60);
-			BattleController bc = battle;
-			Assert.Equal(region("Ashmoor"), bc.Region);
-			return bc;
 		}
 		public void fight() { act("GUIBattle.onFightClicked"); }
 		public void toTheEnd() { fightToTheEnd(); }
@@ -137,5 +151,28 @@ public class BattleEffectTests
 		Assert.Equal(BattleRole.Attacker, bc.Winner());
 		Assert.Equal(6, bc.VictoryPoints(BattleRole.Attacker));
 		Assert.Equal(6, StatisticManager.Instance.statisticBattle(GM.sc.CurrentTurn, GM.currentPlayer, DomainType.Land).Single().battleVP);
+	}
+
+	[Fact]
+	public void J68_TheOpponentsZeroesHitItsOwnUnits()
+	{
+		// Blue's 5 misses, Red's 0 hits its own unit
+		using var g = new Game();
+		g.launch("friendly", 5, 0);
+		SystemUtil.initRNG(3);
+		g.fight();
+		Assert.Equal(1, u("RedFoot1").StepsCurrent);
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
+
+	[Fact]
+	public void J68_TheDefendersTerrainBonusIsIgnored()
+	{
+		// the garrison's 5 hits with the fortress and the hills (BattleTests), misses without the hills
+		using var g = new Game();
+		g.assault("terrain", 5, 5);
+		Assert.Equal(4, u("RedFoot2").CombatFactor(DomainType.Land, BattleRole.Defender));
+		g.fight();
+		Assert.Equal(2, u("BlueFoot2").StepsCurrent);
 	}
 }

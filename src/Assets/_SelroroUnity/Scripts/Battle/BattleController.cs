@@ -319,6 +319,9 @@ public class BattleController
 		else
 			pModifiers.Add(mod);
 
+		if (mod.effect == ModificatorEffectType.BattleIgnoreDefenderTerrainBonus || mod.effect == ModificatorEffectType.BattleIgnoreAttackerTerrainBonus)
+			CombatUnits(mod.effect == ModificatorEffectType.BattleIgnoreDefenderTerrainBonus ? BattleRole.Defender : BattleRole.Attacker, true).execute(u => u.RemoveModifiers(ModificatorEffectType.TerrainCFModifier, true));
+
 		if (mod.effect == ModificatorEffectType.BattleForceDices && mod.hasStrings())
 		{
 			for (int i = 0; i < mod.countStrings; i++)

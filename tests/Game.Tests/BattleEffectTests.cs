@@ -175,4 +175,16 @@ public class BattleEffectTests
 		g.fight();
 		Assert.Equal(2, u("BlueFoot2").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_TheRiverCrossedByTheAttackGivesTheDefenderNoBonus()
+	{
+		// Red's 4 hits with the river's +1 (first test), misses without it
+		using var g = new Game();
+		g.launch("river", 5, 4);
+		Assert.Equal(3, u("RedFoot1").CombatFactor(DomainType.Land, BattleRole.Defender));
+		SystemUtil.initRNG(3);
+		g.fight();
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
 }

@@ -187,4 +187,16 @@ public class BattleEffectTests
 		g.fight();
 		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_ForcedDiceAreTheShotsRolls()
+	{
+		using var g = new Game();
+		BattleController bc = g.launch("dice");
+		SystemUtil.initRNG(3);
+		g.fight();
+		Assert.Equal(new[] { 0, GM.sc.DiceMaxValue }, bc.Dices.Take(2));
+		Assert.Equal(1, u("RedFoot1").StepsCurrent);
+		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
+	}
 }

@@ -199,4 +199,14 @@ public class BattleEffectTests
 		Assert.Equal(1, u("RedFoot1").StepsCurrent);
 		Assert.Equal(2, u("BlueFoot1").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_ALeaderSurvivalRollModifierDecidesTheLeadersFate()
+	{
+		// Blue wins with a step lost (BattleTests.J51): its leader's survival rolls, 20 worse, fail both
+		using var g = new Game();
+		g.launch("leader", 0, 0, 0, 6);
+		g.toTheEnd();
+		Assert.NotEqual(UnitStatusType.On_Map, u("Arden").PoolStatus);
+	}
 }

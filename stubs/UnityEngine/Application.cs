@@ -52,10 +52,8 @@ namespace UnityEngine
 			RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
 			: RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isPlaying { get { return true; } }
 		public static string version { get; set; } = "1.0";
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
 		public static event LowMemoryCallback lowMemory;
@@ -73,8 +71,6 @@ namespace UnityEngine
 		}
 		/// <summary>No browser here: the URL is written to the log.</summary>
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		/// <summary>Host: tells the game memory runs low, as the OS would.</summary>
-		public static void RaiseLowMemory() { lowMemory?.Invoke(); }
 
 		internal static void reset()
 		{
@@ -85,26 +81,22 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static readonly System.Diagnostics.Stopwatch sClock = System.Diagnostics.Stopwatch.StartNew();
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
 
 		internal static void beginFrame(float unscaled)
 		{
 			frameCount++;
-			unscaledDeltaTime = unscaled;
 			deltaTime = unscaled * timeScale;
 			unscaledTime += unscaled;
 			time += deltaTime;
 		}
 		internal static void reset()
 		{
-			time = unscaledTime = deltaTime = unscaledDeltaTime = 0f;
+			time = unscaledTime = deltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}
@@ -124,16 +116,12 @@ namespace UnityEngine
 			Application.log(text, "", type);
 		}
 		public static void Log(object message) { write(LogType.Log, message, null); }
-		public static void Log(object message, Object context) { write(LogType.Log, message, context); }
 		public static void LogWarning(object message) { write(LogType.Warning, message, null); }
 		public static void LogWarning(object message, Object context) { write(LogType.Warning, message, context); }
 		public static void LogError(object message) { write(LogType.Error, message, null); }
-		public static void LogError(object message, Object context) { write(LogType.Error, message, context); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context) { write(LogType.Exception, exception, context); }
-		public static void Assert(bool condition) { if (!condition) write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) write(LogType.Assert, message, null); }
 		/// <summary>Debug lines are drawn in the editor's scene view only: nothing to draw here.</summary>
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 	}
@@ -157,24 +145,11 @@ namespace UnityEngine
 		internal static void reset() { sValues = null; }
 
 		static void set(string key, object value) { values[key] = JsonSerializer.SerializeToElement(value); }
-		public static void SetInt(string key, int value) { set(key, value); }
-		public static void SetFloat(string key, float value) { set(key, value); }
 		public static void SetString(string key, string value) { set(key, value); }
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-		}
 		public static string GetString(string key, string defaultValue = "")
 		{
 			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -196,7 +171,6 @@ namespace UnityEngine
 		public int width { get; set; }
 		public int height { get; set; }
 		public RefreshRate refreshRateRatio { get; set; }
-		public int refreshRate { get { return (int)Math.Round(refreshRateRatio.value); } }
 		public override string ToString() { return width + " x " + height + " @ " + refreshRateRatio.value + "Hz"; }
 	}
 

@@ -46,8 +46,6 @@ namespace UnityEngine
 			}
 			return sCache[(path, systemTypeInstance)] = asset;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { return new[] { Load<T>(path) }; }
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(GameObject)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
@@ -174,12 +172,11 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture?.name ?? "" };
 		}
 	}
 
@@ -188,13 +185,6 @@ namespace UnityEngine
 	{
 		readonly HashSet<string> pKeywords = new HashSet<string>();
 		readonly Dictionary<string, object> pProperties = new Dictionary<string, object>();
-
-		public Material(Material source)
-		{
-			pKeywords.UnionWith(source.pKeywords);
-			foreach (var p in source.pProperties) pProperties[p.Key] = p.Value;
-			name = source.name;
-		}
 		internal Material() { }
 
 		T get<T>(string property, T fallback) { return pProperties.TryGetValue(property, out object v) && v is T t ? t : fallback; }
@@ -247,8 +237,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	/// <summary>Holds what a clip would know: its name, length and load state (no samples are decoded).</summary>
@@ -256,7 +244,6 @@ namespace UnityEngine
 	{
 		public float length { get; internal set; }
 		public int frequency { get; internal set; } = 44100;
-		public int channels { get; internal set; } = 2;
 		public AudioDataLoadState loadState { get; internal set; } = AudioDataLoadState.Loaded;
 
 		/// <summary>Length read from a WAV or Ogg Vorbis file's headers; Failed when the bytes are neither.</summary>
@@ -266,7 +253,6 @@ namespace UnityEngine
 			string head = data.Length >= 4 ? Encoding.ASCII.GetString(data, 0, 4) : "";
 			if (head == "RIFF" && data.Length >= 44)
 			{
-				clip.channels = BitConverter.ToInt16(data, 22);
 				clip.frequency = BitConverter.ToInt32(data, 24);
 				int byteRate = BitConverter.ToInt32(data, 28);
 				clip.length = byteRate > 0 ? (data.Length - 44) / (float)byteRate : 0f;
@@ -277,7 +263,6 @@ namespace UnityEngine
 				int last = LastIndexOf(data, Encoding.ASCII.GetBytes("OggS"));
 				if (ident >= 0 && ident + 16 <= data.Length)
 				{
-					clip.channels = data[ident + 11];
 					clip.frequency = BitConverter.ToInt32(data, ident + 12);
 					long granule = BitConverter.ToInt64(data, last + 6);
 					clip.length = clip.frequency > 0 ? granule / (float)clip.frequency : 0f;

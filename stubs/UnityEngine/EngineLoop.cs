@@ -10,7 +10,7 @@
 //   EngineLoop.Reset()                    destroys everything, clears scenes, the table, timers, Time, Input, prefs cache
 //   EngineLoop.frameDelta                 unscaled seconds per frame (default 1/30)
 //   EngineLoop.firstSceneName             name of the scene that is active before any load ("Boot")
-// With Application.SetPaths(...), Input.PressKey/PressMouseButton/SetMousePosition/SetAxis and Application.quitRequested.
+// With Application.SetPaths(...), Input.PressKey/SetMousePosition/SetAxis and Application.quitRequested.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -212,7 +212,12 @@ namespace UnityEngine
 					continue;
 				}
 				object value = null;
-				if (isObjectType(t) && !t.IsAbstract)
+				if (t == typeof(UI.Graphic))	// as Unity's default controls: on an Image, a toggle's Checkmark; a button's target is its label
+				{
+					if (c.GetComponent<UI.Image>() == null) c.gameObject.attach(typeof(UI.Image));
+					value = f.Name == "graphic" ? placeholder(c, scene, typeof(UI.Image), "Checkmark", depth) : placeholder(c, scene, typeof(UI.Text), "Text", depth);
+				}
+				else if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
 					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));

@@ -175,8 +175,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return pGameObject; } }
 		public Transform transform { get { return pGameObject?.transform; } }
-
-		public Component GetComponent(Type type) { return pGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return pGameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return pGameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return pGameObject.GetComponentInChildren<T>(); }
@@ -185,7 +183,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return pGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return pGameObject.GetComponentInParent<T>(); }
 		public T[] GetComponentsInParent<T>() { return pGameObject.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return pGameObject.GetComponentsInParent<T>(includeInactive); }
 
 		/// <summary>Awake (once) then OnEnable, when the object is active in the hierarchy.</summary>
 		internal virtual void awaken() { pAwoken = pAwoken || (!pDestroyed && pGameObject.activeInHierarchy); }

@@ -209,4 +209,14 @@ public class BattleEffectTests
 		g.toTheEnd();
 		Assert.NotEqual(UnitStatusType.On_Map, u("Arden").PoolStatus);
 	}
+
+	[Fact]
+	public void J68_ALeaderWithoutSurvivalRollStaysWhateverTheModifier()
+	{
+		using var g = new Game();
+		g.launch("noroll", 0, 0, 0, 6);
+		g.toTheEnd();
+		Assert.Equal(UnitStatusType.On_Map, u("Arden").PoolStatus);
+		Assert.Equal(2, u("Arden").StepsCurrent);
+	}
 }

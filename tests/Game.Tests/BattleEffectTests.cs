@@ -57,7 +57,7 @@ public class BattleEffectTests
 	[Fact]
 	public void J68_AttackChangesOfAUnitAndOfASideChangeTheHitsOfTheSameDice()
 	{
-		// without the cards Blue's 5 misses (combat factor 3), Red's 3 hits (4 in the hills); Blue's unit +2 makes the 5 a
+		// without the cards Blue's 5 misses (combat factor 3), Red's 3 hits (4 behind the river); Blue's unit +2 makes the 5 a
 		// hit, Red's side -2 on land makes the 3 a miss
 		using var g = new Game();
 		BattleController bc = g.launch("attack", 5, 3);

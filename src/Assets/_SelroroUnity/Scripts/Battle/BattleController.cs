@@ -319,6 +319,9 @@ public class BattleController
 		else
 			pModifiers.Add(mod);
 
+		if (mod.effect == ModificatorEffectType.BattleIgnoreDefenderTerrainBonus || mod.effect == ModificatorEffectType.BattleIgnoreAttackerTerrainBonus)
+			CombatUnits(mod.effect == ModificatorEffectType.BattleIgnoreDefenderTerrainBonus ? BattleRole.Defender : BattleRole.Attacker, true).execute(u => u.RemoveModifiers(ModificatorEffectType.TerrainCFModifier, true));
+
 		if (mod.effect == ModificatorEffectType.BattleForceDices && mod.hasStrings())
 		{
 			for (int i = 0; i < mod.countStrings; i++)
@@ -355,7 +358,17 @@ public class BattleController
 			list.add(pAttackerModifiers);
 		if (role == BattleRole.Defender || role == BattleRole.Both)
 			list.add(pDefenderModifiers);
+		if (role == BattleRole.Attacker || role == BattleRole.Defender)
+			list.add(sideCards(role));
 		return list;
+	}
+
+	/// <summary>The side attack and morale changes of a side's cards that count in this battle (in their zone, if any).</summary>
+	private ModificatorList sideCards(BattleRole role)
+	{
+		List<ModificatorEffectType> types = new List<ModificatorEffectType>(role == BattleRole.Attacker ? Modificator.sideAttackModificatorsAttacker : Modificator.sideAttackModificatorsDefender);
+		types.AddRange(role == BattleRole.Attacker ? Modificator.sideMoraleModificatorsAttacker : Modificator.sideMoraleModificatorsDefender);
+		return NationSide(role)?.GetModifiers().with(m => types.Contains(m.effect) && (m.refIds == null || m.refIds.Contains(Region.id))) ?? new ModificatorList();
 	}
 
 	/// <summary>
@@ -536,7 +549,8 @@ public class BattleController
 		if (Util.isNullOrEmpty(targetsFor(opposite(role))))
 			return AttackResultType.Fail;
 
-		return BattleRules.attackResult(dice, shooter, role, Domain, mainRoundModifier(shooter));
+		int side = (int)sideCards(role).with(m => Modificator.getDomainForEffect(m.effect) == Domain).value();
+		return BattleRules.attackResult(dice, shooter, role, Domain, mainRoundModifier(shooter) + side);
 	}
 
 	public void AddCurrentShotAsHit(AttackResultType result)
@@ -754,7 +768,7 @@ public class BattleController
 		{
 			Unit u = StatEngagedUnits[i];
 			if (units.contains(u))
-				lost += StatEngagedUnitsInitialSteps[i] - (u.IsDead ? 0 : u.StepsCurrent);
+				lost += StatEngagedUnitsInitialSteps[i] - (u.IsDead || pKilledUnits.contains(u) ? 0 : u.StepsCurrent);
 		}
 		return Math.Max(0, lost);
 	}

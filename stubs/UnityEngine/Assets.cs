@@ -18,7 +18,13 @@ namespace UnityEngine
 
 		internal static GameObject newTemplate(string name)
 		{
-			return new GameObject(name, (SceneManagement.SceneData)null) { pActiveSelf = false, pTemplate = true, pAutoAdd = true };
+			var go = new GameObject(name, (SceneManagement.SceneData)null) { pActiveSelf = false, pTemplate = true, pAutoAdd = true };
+			if (EngineLoop.prefabs.TryGetValue(name, out Type[] carried))
+			{
+				foreach (Type t in carried) go.attach(t);
+				go.pAutoAdd = false; // its contents are known
+			}
+			return go;
 		}
 		internal static void clearCache() { sCache.Clear(); }
 

@@ -48,6 +48,10 @@ namespace UnityEngine
 			sScenes[sceneName] = rootComponentTypes;
 		}
 
+		/// <summary>What a prefab carries (the host's table, as for scenes): a loaded prefab of that name gets these components.</summary>
+		public static void RegisterPrefab(string prefabName, params Type[] componentTypes) { prefabs[prefabName] = componentTypes; }
+		internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
+
 		public static void RunFrame()
 		{
 			Time.beginFrame(frameDelta);
@@ -106,6 +110,7 @@ namespace UnityEngine
 			pendingSceneOps.Clear();
 			sScenes.Clear();
 			sSceneOrder.Clear();
+			prefabs.Clear();
 			SceneManager.reset(firstSceneName);
 			Resources.clearCache();
 			Time.reset();
@@ -172,13 +177,23 @@ namespace UnityEngine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
 		/// arrays, lists, strings and serializable classes start empty. Placeholders are wired in turn, to a bounded depth.
 		/// </summary>
-		internal static void wire(Component c, int depth)
+		internal static void wire(Component c, int depth) { wire(c, c, depth); }
+
+		/// <summary>Fills the fields of a component or of a serializable class it holds (whose references the editor wires too).</summary>
+		static void wire(object target, Component c, int depth, int nest = 0)
 		{
 			SceneData scene = c.gameObject.sceneData;
-			if (depth > maxWireDepth || scene == null) return;
-			foreach (FieldInfo f in Object.serializedFields(c.GetType()))
+			if (depth > maxWireDepth || nest > maxWireDepth || scene == null) return;
+			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+				object held = f.GetValue(target);
+				if (held != null)
+				{
+					if (held.GetType().IsClass && held.GetType().IsDefined(typeof(SerializableAttribute), false) && !(held is Object) && !(held is string)
+						&& held.GetType().Assembly != typeof(Object).Assembly && !(held is System.Collections.IEnumerable)) wire(held, c, depth, nest + 1);
+					continue;
+				}
 				Type t = f.FieldType;
 				object value = null;
 				if (isObjectType(t) && !t.IsAbstract)
@@ -191,8 +206,11 @@ namespace UnityEngine
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
 				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 					&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
 					value = Activator.CreateInstance(t);
-				if (value != null) f.SetValue(c, value);
+					if (t.Assembly != typeof(Object).Assembly) wire(value, c, depth, nest + 1);
+				}
+				if (value != null) f.SetValue(target, value);
 			}
 		}
 

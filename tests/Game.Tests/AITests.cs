@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The Computer player: both sides set to Computer in the side set-up, the game plays itself.</summary>
+public class AITests : GameTest
+{
+	/// <summary>Phases that do not run yet without a person (card drawing's animation): switched off through the profile's phase switches.</summary>
+	static readonly GamePhaseType[] sBlocked = { GamePhaseType.DrawCard };
+
+	/// <summary>Starts the shipped scenario with every side set to Computer, as the side set-up's Computer buttons do.</summary>
+	bool startComputerGame()
+	{
+		Assert.True(boot());
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		GM.sc.Current = scenario;
+		GM.sc.updateLocalization();
+		GM.sc.loadNewPlayersSides(true);
+		GM.sc.initCurrentPlayer();
+		for (int i = 0; i < GM.players.count; i++) GM.players[i].playerType = PlayerType.Computer;
+		foreach (GamePhaseType t in sBlocked) GM.userProfile.setEnabled(t, false);
+		SharedData.debugModeNoAirBattle = true; // air interceptions lead to the air battle screens, not yet run without a person
+		SharedData.debugRandomSeedString = "1805";
+		live<LoadingScreen>().launchGame(scenario);
+		return EngineLoop.RunUntil(() => live<GameSceneManager>() != null, 600);
+	}
+
+	public override void Dispose()
+	{
+		EngineLoop.RunUntil(() => !GlobalManager.Instance.aiIsComputing, 3000); // the AI thread reads the game: let it end first
+		SharedData.debugModeNoAirBattle = false;
+		SharedData.debugRandomSeedString = "";
+		base.Dispose();
+	}
+
+	/// <summary>Runs frames until the condition holds (true) or maxFrames pass (false); logs each phase the game enters.</summary>
+	static bool playUntil(Func<bool> done, int maxFrames = 3000)
+	{
+		string last = null;
+		for (int i = 0; i < maxFrames; i++)
+		{
+			string now = "turn " + GM.sc.CurrentTurn + ", " + GM.players.current?.name + ": " + GM.currentPhase?.type;
+			if (now != last) Console.WriteLine("test: " + now);
+			last = now;
+			if (done()) return true;
+			EngineLoop.RunFrames(1);
+		}
+		return done();
+	}
+
+	static bool inPhase(GamePhaseType t) { return GM.currentPhase != null && GM.currentPhase.type == t; }
+
+	/// <summary>True once the current side has gone past the phase t this turn.</summary>
+	static bool after(GamePhaseType t) { return GM.phases.currentIsAfter(t); }
+
+	static string regionsOf(NationSide side)
+	{
+		return string.Join(" ", GM.units.WithSide(side).ToList().Select(u => (u, r: GM.regions.withStack(new UnitStack(u), true, true))).Where(p => p.r != null).OrderBy(p => p.u.name).Select(p => p.u.name + "@" + p.r.name));
+	}
+
+	[Fact]
+	public void J48_TheComputerPlansItsTurnIntoMovementOrdersOnTheAIThread()
+	{
+		Assert.True(startComputerGame());
+		Assert.True(playUntil(() => inPhase(GamePhaseType.AIComputation)));
+		Assert.True(GlobalManager.Instance.aiIsComputing || OrderAI.Instance.initialized);
+		Assert.True(playUntil(() => !inPhase(GamePhaseType.AIComputation)));
+		Assert.False(GlobalManager.Instance.aiIsComputing);
+		var orders = AI.orders(GamePhaseType.LandMovement).Concat(AI.orders(GamePhaseType.NavalMovement)).ToList();
+		Assert.NotEmpty(orders);
+		Assert.All(orders, o => Assert.Equal(GM.players.current.nationSide, GM.nationSides[o.stack]));
+	}
+
+	[Fact]
+	public void J77_TheComputersOrdersMoveItsStacksInTheMovementPhases()
+	{
+		Assert.True(startComputerGame());
+		NationSide blue = GM.players.current.nationSide;
+		string before = regionsOf(blue);
+		Assert.True(playUntil(() => after(GamePhaseType.LandMovement) || inPhase(GamePhaseType.Battle)));
+		Console.WriteLine("test: before " + before + "\ntest: after  " + regionsOf(blue));
+		Assert.NotEqual(before, regionsOf(blue));
+	}
+
+	[Fact]
+	public void J78_TheComputerBuysAUnitWithItsPurchaseBudget()
+	{
+		Assert.True(startComputerGame());
+		Player blue = GM.players.current;
+		Assert.All(GM.regions.toRegionList.toList, r => Assert.True(Util.isNullOrEmpty(r.unitsInProduction())));
+		// Income, maintenance and purchase pass at once for the Computer (PhasePurchase.executeAI), before its AI computation.
+		Assert.True(playUntil(() => inPhase(GamePhaseType.AIComputation)));
+		Region producer = GM.regions.toRegionList.toList.Single(r => !Util.isNullOrEmpty(r.unitsInProduction()));
+		Assert.Equal("SK_Unit_BlueReserve", producer.unitsInProduction()[0].name);
+		Assert.Equal(blue.nationSide, producer.nationSide);
+	}
+}

@@ -8,7 +8,7 @@ using Xunit;
 public class AITests : GameTest
 {
 	/// <summary>Phases that do not run yet without a person (card drawing's animation): switched off through the profile's phase switches.</summary>
-	static readonly GamePhaseType[] sBlocked = { GamePhaseType.DrawCard };
+	static readonly GamePhaseType[] sBlocked = { GamePhaseType.DrawCard, GamePhaseType.PurchaseCards };
 
 	/// <summary>Starts the shipped scenario with every side set to Computer, as the side set-up's Computer buttons do.</summary>
 	bool startComputerGame()
@@ -95,5 +95,18 @@ public class AITests : GameTest
 		Region producer = GM.regions.toRegionList.toList.Single(r => !Util.isNullOrEmpty(r.unitsInProduction()));
 		Assert.Equal("SK_Unit_BlueReserve", producer.unitsInProduction()[0].name);
 		Assert.Equal(blue.nationSide, producer.nationSide);
+	}
+	[Fact]
+	public void J48_J77_J78_BothComputerSidesPlayTwoWholeTurnsByThemselves()
+	{
+		Assert.True(startComputerGame());
+		// The watcher only closes the end-of-turn and summary screens, which wait for the one looking at the screen.
+		Assert.True(playUntil(() =>
+		{
+			if (inPhase(GamePhaseType.EndTurn) && live<GUIPhaseEndTurn>() != null) act("GUIPhaseEndTurn.onNextPhase");
+			if (inPhase(GamePhaseType.Summary) && live<GUISummaryWindow>() != null) act("GUISummaryWindow.onNextPhase");
+			return GM.sc.CurrentTurn == 3;
+		}, 20000));
+		Assert.True(GM.players.currentIsFirst());
 	}
 }

@@ -184,17 +184,25 @@ public class CameraManager : MonoSingleton<CameraManager>
         {
             gameCamera.transform.localPosition = newPos;
             notifyMove();
+            notifyMoveComplete();
         }
         else
         {
-            gameCamera.transform.DOLocalMove(newPos, animationDuration).OnUpdate(notifyMove);
+            gameCamera.transform.DOLocalMove(newPos, animationDuration).OnUpdate(notifyMove).OnComplete(notifyMoveComplete);
         }
     }
 
     protected void notifyMove()
     {
         OnCameraMove?.Invoke();
-        onMoveCompleteCallback?.Invoke();
+    }
+
+    /// <summary> the move is over: its callback runs once </summary>
+    protected void notifyMoveComplete()
+    {
+        TweenCallback callback = onMoveCompleteCallback;
+        onMoveCompleteCallback = null;
+        callback?.Invoke();
     }
 
 

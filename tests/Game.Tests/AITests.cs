@@ -55,6 +55,8 @@ public class AITests : GameTest
 	/// <summary>True once the current side has gone past the phase t this turn.</summary>
 	static bool after(GamePhaseType t) { return GM.phases.currentIsAfter(t); }
 
+	static int onMap(Player p) { return GM.regions.regionsStacksFor(p.nationSide, true).ToUnitStack().count; }
+
 	static string regionsOf(NationSide side)
 	{
 		return string.Join(" ", GM.units.WithSide(side).ToList().Select(u => (u, r: GM.regions.withStack(new UnitStack(u), true, true))).Where(p => p.r != null).OrderBy(p => p.u.name).Select(p => p.u.name + "@" + p.r.name));
@@ -96,6 +98,31 @@ public class AITests : GameTest
 		Assert.Equal("SK_Unit_BlueReserve", producer.unitsInProduction()[0].name);
 		Assert.Equal(blue.nationSide, producer.nationSide);
 	}
+	[Fact]
+	public void J79_TheComputerPaysItsUpkeepAndDisbandsWhatItCannotPay()
+	{
+		Assert.True(startComputerGame());
+		Player blue = GM.players.current;
+		var maintenance = (PhaseMaintenance)GM.phases[GamePhaseType.Maintenance];
+		int units = onMap(blue);
+		blue.treasury = 100;
+		Assert.True(maintenance.isActive(GM.sc) && maintenance.Init(GM.sc) && maintenance.executeAI(GM.sc, GSM.map));
+		int cost = maintenance.stackMaintenanceCost(DomainType.All);
+		Console.WriteLine("test: upkeep " + cost + ", treasury " + blue.treasury);
+		Assert.True(cost > 0);
+		Assert.Equal(100 - cost, blue.treasury);
+		Assert.Equal(units, onMap(blue));
+
+		maintenance.endExecute(GSM.map);
+		blue.treasury = 0;
+		Assert.True(maintenance.isActive(GM.sc) && maintenance.Init(GM.sc) && maintenance.executeAI(GM.sc, GSM.map));
+		Assert.Equal(0, blue.treasury);
+		// Unpaid fleets and air units are disbanded: they lose their move (the land stacks here cost nothing).
+		Unit fleet = GM.units.WithSide(blue.nationSide).ToList().Single(u => u.name == "SK_Unit_BlueFleet");
+		Assert.NotEmpty(fleet.ModificatorsWithEffect(ModificatorEffectType.LockMoveModifier));
+		Assert.Equal(units, onMap(blue));
+	}
+
 	[Fact]
 	public void J48_J77_J78_BothComputerSidesPlayTwoWholeTurnsByThemselves()
 	{

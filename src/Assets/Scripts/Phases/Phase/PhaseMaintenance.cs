@@ -135,6 +135,7 @@ public class PhaseMaintenance : Phase
 
 		pPhaseAI = new PhaseMaintenanceAI(this);
 		pPhaseAI.computeMaintenanceAI();
+		applyMaintenanceCost();
 		currentMode = MaintenanceModeType.Summary;
 
 		return true;

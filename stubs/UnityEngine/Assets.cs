@@ -18,13 +18,7 @@ namespace UnityEngine
 
 		internal static GameObject newTemplate(string name)
 		{
-			var go = new GameObject(name, (SceneManagement.SceneData)null) { pActiveSelf = false, pTemplate = true, pAutoAdd = true };
-			if (EngineLoop.prefabs.TryGetValue(name, out Type[] carried))
-			{
-				foreach (Type t in carried) go.attach(t);
-				go.pAutoAdd = false; // its contents are known
-			}
-			return go;
+			return new GameObject(name, (SceneManagement.SceneData)null) { pActiveSelf = false, pTemplate = true, pAutoAdd = true };
 		}
 		internal static void clearCache() { sCache.Clear(); }
 
@@ -38,6 +32,8 @@ namespace UnityEngine
 			if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance))
 			{
 				GameObject template = newTemplate(name);
+				if (EngineLoop.prefabs.TryGetValue(name, out Type[] roots)) foreach (Type t in roots) template.attach(t);
+				if (roots != null && roots.Length == 0) template.pAutoAdd = false; // a prefab that carries no script (an effect)
 				asset = systemTypeInstance == typeof(GameObject) ? template : template.GetComponent(systemTypeInstance);
 			}
 			else

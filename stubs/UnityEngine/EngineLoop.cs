@@ -2,6 +2,7 @@
 //
 // Host API (everything else here is internal):
 //   EngineLoop.RegisterScene(string sceneName, params Type[] rootComponentTypes)  the scene table: what a scene holds
+//   EngineLoop.RegisterPrefab(string prefabName, params Type[] rootComponentTypes)  the prefab table: what a prefab's root carries
 //   EngineLoop.RunFrame()                 one frame: due scene loads/unloads, Start, Update, coroutines, Invoke timers,
 //                                         LateUpdate, end-of-frame coroutines, deferred Destroy; Time advances by frameDelta
 //   EngineLoop.RunFrames(int n)           n frames
@@ -26,6 +27,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<string, Type[]> sScenes = new Dictionary<string, Type[]>();
 		static readonly List<string> sSceneOrder = new List<string>();
+		internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
 		static readonly List<GameObject> sObjects = new List<GameObject>();
 		static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> sPendingStart = new List<MonoBehaviour>();
@@ -48,9 +50,8 @@ namespace UnityEngine
 			sScenes[sceneName] = rootComponentTypes;
 		}
 
-		/// <summary>What a prefab carries (the host's table, as for scenes): a loaded prefab of that name gets these components.</summary>
-		public static void RegisterPrefab(string prefabName, params Type[] componentTypes) { prefabs[prefabName] = componentTypes; }
-		internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
+		/// <summary>A Resources prefab (by its file name) whose root carries these components, as the editor made it.</summary>
+		public static void RegisterPrefab(string prefabName, params Type[] rootComponentTypes) { prefabs[prefabName] = rootComponentTypes; }
 
 		public static void RunFrame()
 		{
@@ -100,7 +101,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
+			// objects that OnDestroy/OnDisable create (a singleton asked for again) are destroyed in the next pass
+			for (int pass = 0; pass < 4 && sObjects.Count > 0; pass++)
+				foreach (GameObject go in liveObjects()) if (go.transform.parent == null) guard(go.destroyNow, null);
 			sObjects.Clear();
 			sBehaviours.Clear();
 			sPendingStart.Clear();
@@ -165,9 +168,13 @@ namespace UnityEngine
 				roots.Add(c);
 			}
 			foreach (Component c in roots) wire(c, 0);
+			sceneWired?.Invoke(scene.scene);
 			foreach (Component root in roots)
 				foreach (Component c in root.GetComponentsInChildren<Component>(true)) c.awaken();
 		}
+
+		/// <summary>Host: sets the references the editor wired that the generic wiring cannot tell (before Awake).</summary>
+		public static Action<Scene> sceneWired;
 
 		static bool isObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
@@ -175,52 +182,66 @@ namespace UnityEngine
 		/// Fills the null public and [SerializeField] fields of a component as the editor's references would:
 		/// a game component type gets the scene's one placeholder of that type (a child object carrying it), an engine
 		/// component or a GameObject gets its own child placeholder, a field named like a prefab an inactive template;
-		/// arrays, lists, strings and serializable classes start empty. Placeholders are wired in turn, to a bounded depth.
+		/// arrays, lists and strings start empty, serializable classes are created and their fields filled the same way.
+		/// A second field of the same game type in one component is another object (its own placeholder).
+		/// Placeholders are wired in turn, to a bounded depth.
 		/// </summary>
-		internal static void wire(Component c, int depth) { wire(c, c, depth); }
+		internal static void wire(Component c, int depth)
+		{
+			if (depth <= maxWireDepth && c.gameObject.sceneData != null) wireFields(c, c, depth, 0);
+		}
 
-		/// <summary>Fills the fields of a component or of a serializable class it holds (whose references the editor wires too).</summary>
-		static void wire(object target, Component c, int depth, int nest = 0)
+		/// <summary>The fields of a component or of a serializable class it holds (whose references the editor fills too).</summary>
+		static void wireFields(object target, Component c, int depth, int nesting)
 		{
 			SceneData scene = c.gameObject.sceneData;
-			if (depth > maxWireDepth || nest > maxWireDepth || scene == null) return;
+			var given = new HashSet<Type>();
 			foreach (FieldInfo f in Object.serializedFields(target.GetType()))
 			{
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+				Type t = f.FieldType;
 				object held = f.GetValue(target);
+				if (held == null && isSerializableClass(t) && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+					f.SetValue(target, held = Activator.CreateInstance(t));
 				if (held != null)
 				{
-					if (held.GetType().IsClass && held.GetType().IsDefined(typeof(SerializableAttribute), false) && !(held is Object) && !(held is string)
-						&& held.GetType().Assembly != typeof(Object).Assembly && !(held is System.Collections.IEnumerable)) wire(held, c, depth, nest + 1);
+					Type h = held.GetType();
+					if (isObjectType(t)) given.Add(t);
+					else if (nesting < 2 && isSerializableClass(h) && !h.IsGenericType && h.Assembly != typeof(object).Assembly && h.Assembly != typeof(Object).Assembly)
+						wireFields(held, c, depth, nesting + 1);
 					continue;
 				}
-				Type t = f.FieldType;
 				object value = null;
 				if (isObjectType(t) && !t.IsAbstract)
 				{
 					if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) value = template(scene, t);
-					else value = placeholder(c, scene, t, f.Name, depth);
+					else value = placeholder(c, scene, t, f.Name, depth, !given.Add(t));
 				}
 				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
 				else if (t == typeof(string)) value = "";
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
-				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-					&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null)
-				{
-					value = Activator.CreateInstance(t);
-					if (t.Assembly != typeof(Object).Assembly) wire(value, c, depth, nest + 1);
-				}
 				if (value != null) f.SetValue(target, value);
 			}
 		}
 
-		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth)
+		static bool isSerializableClass(Type t)
 		{
-			bool shared = t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly;
+			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly) && t.GetConstructor(Type.EmptyTypes) != null;
+		}
+
+		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth, bool another = false)
+		{
+			// a prefab's references stay inside it: each instance gets its own
+			bool shared = !owner.gameObject.pAutoAdd && t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);
-			if (t == typeof(GameObject)) return go;
+			if (t == typeof(GameObject))
+			{
+				go.pAutoAdd = true;		// an editor object whose contents are not written, as a prefab's
+				return go;
+			}
 			Component c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.attach(t);
 			if (shared) scene.placeholders[t] = c;
 			wire(c, depth + 1);

@@ -66,9 +66,10 @@ public class AITests : GameTest
 	public void J48_TheComputerPlansItsTurnIntoMovementOrdersOnTheAIThread()
 	{
 		Assert.True(startComputerGame());
-		Assert.True(playUntil(() => inPhase(GamePhaseType.AIComputation)));
-		Assert.True(GlobalManager.Instance.aiIsComputing || OrderAI.Instance.initialized);
-		Assert.True(playUntil(() => !inPhase(GamePhaseType.AIComputation)));
+		Assert.Empty(AI.orders(GamePhaseType.LandMovement));
+		// The computation may end within the frame it starts in: wait until the turn has gone past it.
+		Assert.True(playUntil(() => after(GamePhaseType.AIComputation)));
+		Assert.True(OrderAI.Instance.initialized);
 		Assert.False(GlobalManager.Instance.aiIsComputing);
 		var orders = AI.orders(GamePhaseType.LandMovement).Concat(AI.orders(GamePhaseType.NavalMovement)).ToList();
 		Assert.NotEmpty(orders);

@@ -184,25 +184,17 @@ public class CameraManager : MonoSingleton<CameraManager>
         {
             gameCamera.transform.localPosition = newPos;
             notifyMove();
-            notifyMoveComplete();
         }
         else
         {
-            gameCamera.transform.DOLocalMove(newPos, animationDuration).OnUpdate(notifyMove).OnComplete(notifyMoveComplete);
+            gameCamera.transform.DOLocalMove(newPos, animationDuration).OnUpdate(notifyMove);
         }
     }
 
     protected void notifyMove()
     {
         OnCameraMove?.Invoke();
-    }
-
-    /// <summary> the move is over: its callback runs once </summary>
-    protected void notifyMoveComplete()
-    {
-        TweenCallback callback = onMoveCompleteCallback;
-        onMoveCompleteCallback = null;
-        callback?.Invoke();
+        onMoveCompleteCallback?.Invoke();
     }
 
 

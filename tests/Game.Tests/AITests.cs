@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,21 +11,25 @@ public class AITests : GameTest
 	/// <summary>Phases that do not run yet without a person (card drawing's animation): switched off through the profile's phase switches.</summary>
 	static readonly GamePhaseType[] sBlocked = { GamePhaseType.DrawCard, GamePhaseType.PurchaseCards };
 
-	/// <summary>Starts the shipped scenario with every side set to Computer, as the side set-up's Computer buttons do.</summary>
+	/// <summary>
+	/// Starts the shipped scenario with every side set to Computer in the side set-up (its Computer buttons), behind the
+	/// licence check: the scenario chosen as a click on its entry would (loaded by its path).
+	/// </summary>
 	bool startComputerGame()
 	{
 		Assert.True(boot());
+		Assert.True(act("MainMenu.onNewGame"));
+		ScenarioMainMenu menu = live<ScenarioMainMenu>();
 		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
-		GM.sc.Current = scenario;
-		GM.sc.updateLocalization();
-		GM.sc.loadNewPlayersSides(true);
-		GM.sc.initCurrentPlayer();
-		for (int i = 0; i < GM.players.count; i++) GM.players[i].playerType = PlayerType.Computer;
+		typeof(ScenarioMainMenu).GetMethod("onScenarioSelected", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(menu, new object[] { scenario });
+		foreach (NationEntry side in menu.sides) side.aiSelected(true);
 		foreach (GamePhaseType t in sBlocked) GM.userProfile.setEnabled(t, false);
 		SharedData.debugModeNoAirBattle = true; // air interceptions lead to the air battle screens, not yet run without a person
 		SharedData.debugRandomSeedString = "1805";
-		live<LoadingScreen>().launchGame(scenario);
-		return EngineLoop.RunUntil(() => live<GameSceneManager>() != null, 600);
+		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
+		Assert.True(EngineLoop.RunUntil(() => live<GameSceneManager>() != null && GM.currentPhase != null, 600));
+		Assert.True(GM.players[0].isComputer && GM.players[1].isComputer);
+		return true;
 	}
 
 	public override void Dispose()

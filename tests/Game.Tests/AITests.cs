@@ -130,6 +130,29 @@ public class AITests : GameTest
 	}
 
 	[Fact]
+	public void J81_TheComputerRetreatsFromABattleItCannotWin()
+	{
+		Assert.True(startComputerGame());
+		Player blue = GM.players[0], red = GM.players[1];
+		// Blue's lone foot stack has marched into the region of Red's strongest land stack.
+		Region from = GM.regions.withStack(new UnitStack(GM.units.WithSide(blue.nationSide).ToList().Single(u => u.name == "SK_Unit_BlueFoot2")));
+		UnitStack foot = from.unitsAllied(blue.nationSide).withMainMoveDomain(DomainType.Land);
+		Region battle = GM.regions.toRegionList.toList.Where(r => r.domain == DomainType.Land && !Util.isNullOrEmpty(r.unitsAllied(red.nationSide)))
+			.OrderByDescending(r => r.unitsAllied(red.nationSide).count).First();
+		from.removeStack(foot);
+		if (battle.addStack(GM.units, foot, blue.nationSide) == null) battle.addAnchor(new RegionAnchorUnit(battle, GM.units, foot));
+		Assert.True(BattleController.TryCreateBattleController(battle, blue.nationSide, out BattleController bc));
+		Assert.Equal(BattleRole.Attacker, bc.BattleRoleFor(blue));
+		Assert.False(PhaseBattleAI.decideRetreat(bc, blue));	// 14 against 21: it fights on
+		GM.units.HitUnit(foot[0], UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
+		Console.WriteLine("test: " + battle.name + " attacker " + bc.RolePower(BattleRole.Attacker) + " defender " + bc.RolePower(BattleRole.Defender));
+		Assert.True(bc.RolePower(BattleRole.Attacker) < PhaseBattleAI.retreatPowerRatio * bc.RolePower(BattleRole.Defender));
+		Assert.True(PhaseBattleAI.decideRetreat(bc, blue));	// worn down below half the enemy's power: it retreats
+		Assert.False(PhaseBattleAI.decideRetreat(bc, red));
+		Assert.False(PhaseBattleAI.decideRetreat(bc, null));
+	}
+
+	[Fact]
 	public void J48_J77_J78_BothComputerSidesPlayTwoWholeTurnsByThemselves()
 	{
 		Assert.True(startComputerGame());

@@ -130,6 +130,19 @@ public class AITests : GameTest
 	}
 
 	[Fact]
+	public void J80_TheComputerPlaysItsPlayableCardBeforeThePhase()
+	{
+		Assert.True(startComputerGame());
+		Player blue = GM.players.current;
+		Card warChest = GM.sc.Cards[new Guid("00000000-0000-0000-000c-000000000001")];	// +3 income, playable at BeginTurn and Purchase
+		Assert.True(blue.cardsInHand.contains(warChest));
+		Assert.True(playUntil(() => after(GamePhaseType.Purchase)));
+		Assert.Equal(1, warChest.LastPlayTurn);
+		Assert.False(blue.cardsInHand.contains(warChest));
+		Assert.False(blue.deck.contains(warChest));	// played once: out of the game
+	}
+
+	[Fact]
 	public void J81_TheComputerRetreatsFromABattleItCannotWin()
 	{
 		Assert.True(startComputerGame());

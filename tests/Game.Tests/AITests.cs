@@ -55,6 +55,25 @@ public class AITests : GameTest
 		return done();
 	}
 
+	/// <summary>
+	/// The one looking at the screen closes the screens that wait for them (end of turn, summary, a battle's result and
+	/// its details) with their next-phase button; the Computer does everything else.
+	/// </summary>
+	void watch()
+	{
+		if (inPhase(GamePhaseType.EndTurn) && live<GUIPhaseEndTurn>() != null) act("GUIPhaseEndTurn.onNextPhase");
+		if (inPhase(GamePhaseType.Summary) && live<GUISummaryWindow>() != null) act("GUISummaryWindow.onNextPhase");
+		if (inPhase(GamePhaseType.Battle) && battleOver()) act("GUIBattle.onNextPhase");
+		if (live<GUIBattleDetails>() != null) act("GUIBattleDetails.onNextPhase");
+	}
+
+	/// <summary>The battle screen shows its result and its next-phase button.</summary>
+	static bool battleOver()
+	{
+		GUIBattle g = live<GUIBattle>();
+		return g != null && (bool)typeof(GUIBattle).GetField("pOver", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g);
+	}
+
 	static bool inPhase(GamePhaseType t) { return GM.currentPhase != null && GM.currentPhase.type == t; }
 
 	/// <summary>True once the current side has gone past the phase t this turn.</summary>
@@ -166,16 +185,19 @@ public class AITests : GameTest
 	}
 
 	[Fact]
-	public void J48_J77_J78_BothComputerSidesPlayTwoWholeTurnsByThemselves()
+	public void J48_J77_J78_J81_BothComputerSidesPlayFourWholeTurnsByThemselves()
 	{
 		Assert.True(startComputerGame());
-		// The watcher only closes the end-of-turn and summary screens, which wait for the one looking at the screen.
+		int battles = 0;
+		bool inBattle = false;
 		Assert.True(playUntil(() =>
 		{
-			if (inPhase(GamePhaseType.EndTurn) && live<GUIPhaseEndTurn>() != null) act("GUIPhaseEndTurn.onNextPhase");
-			if (inPhase(GamePhaseType.Summary) && live<GUISummaryWindow>() != null) act("GUISummaryWindow.onNextPhase");
-			return GM.sc.CurrentTurn == 3;
-		}, 20000));
+			if (inPhase(GamePhaseType.Battle) && !inBattle) battles++;
+			inBattle = inPhase(GamePhaseType.Battle);
+			watch();
+			return GM.sc.CurrentTurn == 5;
+		}, 60000));
 		Assert.True(GM.players.currentIsFirst());
+		Assert.True(battles > 0);
 	}
 }

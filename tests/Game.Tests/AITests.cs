@@ -24,7 +24,6 @@ public class AITests : GameTest
 		typeof(ScenarioMainMenu).GetMethod("onScenarioSelected", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(menu, new object[] { scenario });
 		foreach (NationEntry side in menu.sides) side.aiSelected(true);
 		foreach (GamePhaseType t in sBlocked) GM.userProfile.setEnabled(t, false);
-		SharedData.debugModeNoAirBattle = true; // air interceptions lead to the air battle screens, not yet run without a person
 		SharedData.debugRandomSeedString = "1805";
 		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
 		Assert.True(EngineLoop.RunUntil(() => live<GameSceneManager>() != null && GM.currentPhase != null, 600));
@@ -35,7 +34,6 @@ public class AITests : GameTest
 	public override void Dispose()
 	{
 		EngineLoop.RunUntil(() => !GlobalManager.Instance.aiIsComputing, 3000); // the AI thread reads the game: let it end first
-		SharedData.debugModeNoAirBattle = false;
 		SharedData.debugRandomSeedString = "";
 		base.Dispose();
 	}
@@ -106,7 +104,7 @@ public class AITests : GameTest
 		Assert.True(startComputerGame());
 		NationSide blue = GM.players.current.nationSide;
 		string before = regionsOf(blue);
-		Assert.True(playUntil(() => after(GamePhaseType.LandMovement) || inPhase(GamePhaseType.Battle)));
+		Assert.True(playUntil(() => { watch(); return after(GamePhaseType.LandMovement) || inPhase(GamePhaseType.Battle); }));
 		Console.WriteLine("test: before " + before + "\ntest: after  " + regionsOf(blue));
 		Assert.NotEqual(before, regionsOf(blue));
 	}

@@ -55,15 +55,23 @@ public class AITests : GameTest
 
 	/// <summary>
 	/// The one looking at the screen closes the screens that wait for them (end of turn, summary, a battle's result and
-	/// its details) with their next-phase button; the Computer does everything else.
+	/// its details) with their next-phase button, or the HUD's; the Computer does everything else.
 	/// </summary>
 	void watch()
 	{
-		if (inPhase(GamePhaseType.EndTurn) && live<GUIPhaseEndTurn>() != null) act("GUIPhaseEndTurn.onNextPhase");
-		if (inPhase(GamePhaseType.Summary) && live<GUISummaryWindow>() != null) act("GUISummaryWindow.onNextPhase");
-		if (inPhase(GamePhaseType.Battle) && battleOver()) act("GUIBattle.onNextPhase");
-		if (live<GUIBattleDetails>() != null) act("GUIBattleDetails.onNextPhase");
+		string screen = inPhase(GamePhaseType.EndTurn) && live<GUIPhaseEndTurn>() != null ? "GUIPhaseEndTurn"
+			: inPhase(GamePhaseType.Summary) && live<GUISummaryWindow>() != null ? "GUISummaryWindow"
+			: inPhase(GamePhaseType.Battle) && battleOver() ? "GUIBattle"
+			: UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g is GUIBattleDetails)?.GetType().Name
+			?? (inPhase(GamePhaseType.EndTurn) && live<HUD>().nextPhaseButton.gameObject.activeInHierarchy ? "HUD" : null);
+		pWatched = screen == null || screen != pScreen ? 0 : pWatched + 1;
+		pScreen = screen;
+		if (pWatched != 30) return;	// once it has been up a second, as a person would
+		if (screen == "HUD") live<HUD>().nextPhaseButton.OnPointerClick(null);	// the end of a turn that shows no screen
+		else act(screen + ".onNextPhase");
 	}
+	int pWatched;
+	string pScreen;
 
 	/// <summary>The battle screen shows its result and its next-phase button.</summary>
 	static bool battleOver()
@@ -183,18 +191,12 @@ public class AITests : GameTest
 	}
 
 	[Fact]
-	public void J48_J77_J78_J81_BothComputerSidesPlayFourWholeTurnsByThemselves()
+	public void J48_J77_J78_J81_BothComputerSidesPlayFourWholeTurnsWithTheirBattles()
 	{
 		Assert.True(startComputerGame());
 		int battles = 0;
-		bool inBattle = false;
-		Assert.True(playUntil(() =>
-		{
-			if (inPhase(GamePhaseType.Battle) && !inBattle) battles++;
-			inBattle = inPhase(GamePhaseType.Battle);
-			watch();
-			return GM.sc.CurrentTurn == 5;
-		}, 60000));
+		Assert.True(playUntil(() => { if (battleOver() && pWatched == 0) battles++; watch(); return GM.sc.CurrentTurn == 5; }, 60000),
+			"outcome " + GM.currentScenario.outcomeType + ", screens: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<GUIScene>().Select(g => g.GetType().Name)));
 		Assert.True(GM.players.currentIsFirst());
 		Assert.True(battles > 0);
 	}

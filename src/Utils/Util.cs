@@ -11,36 +11,6 @@ public static class Util
 {
 	#region EMPTINESS
 
-	public static bool isNullOrEmpty(string s)
-	{
-		return string.IsNullOrEmpty(s);
-	}
-
-	public static bool isNullOrEmpty(ICollection c)
-	{
-		return c == null || c.Count == 0;
-	}
-
-	public static bool isNullOrEmpty<T>(List<T> list)
-	{
-		return list == null || list.Count == 0;
-	}
-
-	public static bool isNullOrEmpty<T>(T[] array)
-	{
-		return array == null || array.Length == 0;
-	}
-
-	public static bool isNullOrEmpty<T>(HashSet<T> set)
-	{
-		return set == null || set.Count == 0;
-	}
-
-	public static bool isNullOrEmpty<T, U>(Dictionary<T, U> dict)
-	{
-		return dict == null || dict.Count == 0;
-	}
-
 	public static bool isNullOrEmpty<T>(IEnumerable<T> items)
 	{
 		if (items == null)
@@ -102,36 +72,6 @@ public static class Util
 	public static bool isNullOrEmpty(GUIDraggedUnitStack view)
 	{
 		return view == null || view.count == 0;
-	}
-
-	public static bool isNotEmpty(string s)
-	{
-		return !isNullOrEmpty(s);
-	}
-
-	public static bool isNotEmpty(ICollection c)
-	{
-		return !isNullOrEmpty(c);
-	}
-
-	public static bool isNotEmpty<T>(List<T> list)
-	{
-		return !isNullOrEmpty(list);
-	}
-
-	public static bool isNotEmpty<T>(T[] array)
-	{
-		return !isNullOrEmpty(array);
-	}
-
-	public static bool isNotEmpty<T>(HashSet<T> set)
-	{
-		return !isNullOrEmpty(set);
-	}
-
-	public static bool isNotEmpty<T, U>(Dictionary<T, U> dict)
-	{
-		return !isNullOrEmpty(dict);
 	}
 
 	public static bool isNotEmpty<T>(IEnumerable<T> items)

@@ -56,11 +56,6 @@ namespace UnityEngine
 
 		#region Coroutines
 		public Coroutine StartCoroutine(IEnumerator routine) { return startCoroutine(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			return startCoroutine(callMessage(methodName, value, value != null) as IEnumerator, methodName);
-		}
 		Coroutine startCoroutine(IEnumerator routine, string methodName)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
@@ -76,7 +71,6 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(IEnumerator routine) { stopWhere(c => c.root == routine); }
 		public void StopCoroutine(Coroutine routine) { stopWhere(c => c == routine); }
-		public void StopCoroutine(string methodName) { stopWhere(c => c.methodName == methodName); }
 		public void StopAllCoroutines() { stopWhere(c => true); }
 		void stopWhere(Func<Coroutine, bool> match)
 		{
@@ -93,8 +87,6 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { EngineLoop.invocations.RemoveAll(i => i.owner == (object)this); }
 		public void CancelInvoke(string methodName) { EngineLoop.invocations.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-		public bool IsInvoking() { return EngineLoop.invocations.Any(i => i.owner == (object)this); }
-		public bool IsInvoking(string methodName) { return EngineLoop.invocations.Any(i => i.owner == (object)this && i.method == methodName); }
 		#endregion
 	}
 
@@ -185,21 +177,10 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }
-		public float progress { get; private set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-		Action<AsyncOperation> pCompleted;
-		public event Action<AsyncOperation> completed
-		{
-			add { if (isDone) value(this); else pCompleted += value; }
-			remove { pCompleted -= value; }
-		}
 
 		internal void complete()
 		{
 			isDone = true;
-			progress = 1f;
-			pCompleted?.Invoke(this);
 		}
 	}
 }

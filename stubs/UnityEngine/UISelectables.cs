@@ -196,7 +196,6 @@ namespace UnityEngine.UI
 		}
 
 		public bool AnyTogglesOn() => pToggles.Any(t => t.isOn);
-		public IEnumerable<Toggle> ActiveToggles() => pToggles.Where(t => t.isOn);
 
 		public void SetAllTogglesOff(bool sendCallback = true)
 		{
@@ -222,12 +221,8 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_WholeNumbers;
 		[SerializeField] private float m_Value;
 		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-		public float minValue { get => m_MinValue; set { m_MinValue = value; set(m_Value); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; set(m_Value); } }
-		public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; set(m_Value); } }
 		public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => set(value); }
-		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
 		private void set(float input)
 		{
@@ -280,20 +275,6 @@ namespace UnityEngine.UI
 		public void DeactivateInputField() { pFocused = false; }
 		public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
 
-		/// <summary>Typing at the caret while focused: each character passes onValidateInput; '\0' drops it.</summary>
-		public void Append(string input)
-		{
-			if (!pFocused || input == null) return;
-			foreach (char c in input)
-			{
-				char accepted = onValidateInput != null ? onValidateInput(m_Text, caretPosition, c) : c;
-				if (accepted == '\0') continue;
-				m_Text = m_Text.Insert(caretPosition, accepted.ToString());
-				caretPosition++;
-			}
-			updateLabel();
-		}
-
 		public override void OnDeselect(BaseEventData eventData)
 		{
 			DeactivateInputField();
@@ -307,7 +288,6 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class OptionData
 		{
-			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
 
 			public string text { get; set; }
@@ -321,9 +301,7 @@ namespace UnityEngine.UI
 		[SerializeField] private int m_Value;
 		[SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-		public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
 		public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
-		public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
 		public int value
 		{

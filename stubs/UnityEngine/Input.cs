@@ -64,12 +64,10 @@ namespace UnityEngine
 		internal static void reset()
 		{
 			sPressed.Clear(); sDown.Clear(); sHeld.Clear(); sUp.Clear(); sAxes.Clear();
-			mousePosition = offWindow;
+			mousePosition = Vector3.zero;
 		}
 
-		/// <summary>No pointer rests on the window (a pointer in a corner would pan the map's border zones).</summary>
-		static readonly Vector3 offWindow = new Vector3(-1f, -1f, 0f);
-		public static Vector3 mousePosition { get; private set; } = offWindow;
+		public static Vector3 mousePosition { get; private set; }
 		public static bool GetKey(KeyCode key) { beginIfNeeded(); return sHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { beginIfNeeded(); return sDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { beginIfNeeded(); return sUp.Contains(key); }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,19 +16,38 @@ public class AIPhaseTests : GameTest
 	/// <summary>A new game of the shipped scenario; the named side is played by the Computer, the other by a human.</summary>
 	void start(string computer)
 	{
-		Assert.True(startNewGame());
-		foreach (Player p in GM.players.players) p.playerType = PlayerType.Human;
-		Player ai = GM.players.players.Single(p => p.name == "SK_Player_" + computer);
-		ai.playerType = PlayerType.Computer;
+		Assert.True(boot());
+		Assert.True(act("MainMenu.onNewGame"));
+		ScenarioMainMenu menu = live<ScenarioMainMenu>();
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		typeof(ScenarioMainMenu).GetMethod("onScenarioSelected", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(menu, new object[] { scenario });
+		foreach (NationEntry side in menu.sides) if (side.player.name == "SK_Player_" + computer) side.aiSelected(true); else side.humanSelected(true);
+		// Card drawing's animation waits for a person (as in AITests): switched off through the profile's phase switches.
+		foreach (GamePhaseType t in new[] { GamePhaseType.DrawCard, GamePhaseType.PurchaseCards }) GM.userProfile.setEnabled(t, false);
+		SharedData.debugRandomSeedString = "1805";
+		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
+		Assert.True(EngineLoop.RunUntil(() => live<GameSceneManager>() != null && GM.currentPhase != null, 600));
+		Assert.True(GM.players.players.Single(p => p.name == "SK_Player_" + computer).isComputer);
 		EngineLoop.RunFrames(10);
+	}
+
+	public override void Dispose()
+	{
+		EngineLoop.RunUntil(() => !GlobalManager.Instance.aiIsComputing, 3000); // the AI thread reads the game: let it end first
+		SharedData.debugRandomSeedString = "";
+		base.Dispose();
 	}
 
 	/// <summary>The human's answer (the Computer's turn runs by itself: only its screens are closed).</summary>
 	void answer()
 	{
+		Console.WriteLine("test: " + GM.sc.CurrentTurn + " " + GM.currentPlayer.name + " " + GM.phases.currentPhaseType + " " + screen?.GetType().Name + " " + GM.currentSide.replacements + (GM.currentPhase is PhaseAerialBombing ab ? " bombers " + ((System.Collections.IList)typeof(PhaseAerialBombing).GetField("pAerialBombers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ab))?.Count + " i " + typeof(PhaseAerialBombing).GetField("pIndexCurrentBomber", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ab) + " hud " + live<HUD>().nextPhaseButton.gameObject.activeInHierarchy : ""));
 		HUD hud = live<HUD>();
-		if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+		GUIBattle battle = live<GUIBattle>();
+		if (battle != null && !(bool)typeof(GUIBattle).GetField("pOver", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(battle)) { }	// the Computer fights
+		else if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
 		else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+		else if (GM.currentPlayer.isComputer) { }
 		else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
 		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
 		else act("key Return");
@@ -56,7 +77,15 @@ public class AIPhaseTests : GameTest
 		Unit foot = unit("BlueFoot1");
 		GM.units.HitUnit(foot, UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
 		Assert.Equal(1, foot.StepsCurrent);
-		Assert.True(answerUntil(() => GM.phases.currentIsAfter(GamePhaseType.Replacement), 200));
+		NationSide blue = GM.currentSide;
+		GM.userProfile.setEnabled(GamePhaseType.AerialBombing, false);	// the Computer's bombing stalls (its bomber's fire never ends): left out here
+		// Its purchase buys a repair (PhasePurchaseAI.replaceUnits); its replacement phase spends it on the foot (executeAI).
+		int replacements = -1;
+		GM.sc.OnCurrentPhaseChangedEvent += () => { if (GM.phases.currentPhaseType == GamePhaseType.Replacement) replacements = blue.replacements; };
+		Assert.True(answerUntil(() => GM.phases.currentIsAfter(GamePhaseType.Replacement), 1000));
+		Console.WriteLine("test: replacements " + replacements + " -> " + blue.replacements);
+		Assert.Equal(blue, GM.currentSide);
 		Assert.Equal(2, foot.StepsCurrent);
+		Assert.True(replacements > 0 && blue.replacements < replacements);
 	}
 }

@@ -41,7 +41,6 @@ public class AIPhaseTests : GameTest
 	/// <summary>The human's answer (the Computer's turn runs by itself: only its screens are closed).</summary>
 	void answer()
 	{
-		Console.WriteLine("test: " + GM.sc.CurrentTurn + " " + GM.currentPlayer.name + " " + GM.phases.currentPhaseType + " " + screen?.GetType().Name + " " + GM.currentSide.replacements + (GM.currentPhase is PhaseAerialBombing ab ? " bombers " + ((System.Collections.IList)typeof(PhaseAerialBombing).GetField("pAerialBombers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ab))?.Count + " i " + typeof(PhaseAerialBombing).GetField("pIndexCurrentBomber", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ab) + " hud " + live<HUD>().nextPhaseButton.gameObject.activeInHierarchy : ""));
 		HUD hud = live<HUD>();
 		GUIBattle battle = live<GUIBattle>();
 		if (battle != null && !(bool)typeof(GUIBattle).GetField("pOver", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(battle)) { }	// the Computer fights
@@ -87,5 +86,35 @@ public class AIPhaseTests : GameTest
 		Assert.Equal(blue, GM.currentSide);
 		Assert.Equal(2, foot.StepsCurrent);
 		Assert.True(replacements > 0 && blue.replacements < replacements);
+	}
+
+	/// <summary>BattleTests' won battle in Ashmoor (hot seat), run to the battle screen's end.</summary>
+	class WonBattle : BattleTests
+	{
+		public void fight()
+		{
+			battleInAshmoor(0, 0, 0, 5);
+			act("BattleListEntry.launchBattle");
+			for (int i = 0; i < 10 && battle.CurrentBattlePhase != BattlePhaseType.Retreat; i++) Assert.True(act("GUIBattle.onFightClicked"));
+		}
+	}
+
+	[Fact]
+	public void J81_AfterAWonBattleTheComputerBreaksThroughIntoARegionItChooses()
+	{
+		using WonBattle b = new WonBattle();
+		b.fight();
+		// From here Blue is played by the Computer: the breakthrough is its choice (PhaseBreakthroughAI), not a click.
+		GM.currentPlayer.playerType = PlayerType.Computer;
+		// It never breaks through back along its own move (Westmark, the one region open): as if it had come by another way.
+		unit("BlueFoot1").ResetLastMovementPath();
+		AI_Mind mind = GM.currentPlayer.aiMind;	// its units' profiles, as its AI computation sets them (AI_Mind.update's first steps)
+		mind.behaviour.updateAIProfilesFromDictionary();
+		mind.operation.updateUnits();
+		Assert.True(act("GUIBattle.onNextPhase"));
+		EngineLoop.RunFrames(300);
+		Assert.Null(live<GUIPhaseBreakthrough>());
+		Assert.Equal(region("Westmark"), GSM.map.regionFor(unit("BlueFoot1")));
+		Assert.Equal(GamePhaseType.BattleGroundDetails, GM.phases.currentPhaseType);
 	}
 }

@@ -117,4 +117,21 @@ public class AIPhaseTests : GameTest
 		Assert.Equal(region("Westmark"), GSM.map.regionFor(unit("BlueFoot1")));
 		Assert.Equal(GamePhaseType.BattleGroundDetails, GM.phases.currentPhaseType);
 	}
+
+	[Fact]
+	public void J80_TheComputerChoosesACardEffectsTargetRegion()
+	{
+		start("Blue");
+		// CardTests.json's T_Annex (Blue takes Ashmoor or Ironhold, Blue's choice) in Blue's Income: as the scenario's events file adds it.
+		string json = File.ReadAllText(Path.Combine(Path.GetDirectoryName(scenarioDir), "..", "..", "tests", "Game.Tests", "CardTests.json"));
+		json = System.Text.Json.JsonDocument.Parse(json.Replace("\"SIDE\"", "\"00000000-0000-0000-0001-000000000001\"").Replace("\"DrawCard\"", "\"Income\"")).RootElement.GetProperty("J66").GetRawText();
+		string tmp = Path.Combine(userDir, "J80.json");
+		File.WriteAllText(tmp, json);
+		Assert.True(GM.events.fromDictionary(ParserUtil.Load(tmp), false));
+		GM.events.updateIdModels(GM.sc, false);
+		// No click: the phase's events ask the Computer (UserSelectionRequestManager.sendRequestToAI, CardsAI.selectRegions).
+		Assert.True(answerUntil(() => GM.phases.currentIsAfter(GamePhaseType.Income), 100));
+		Region ashmoor = GM.sc.Regions["SK_Region_Ashmoor"], ironhold = GM.sc.Regions["SK_Region_Ironhold"];
+		Assert.Single(new[] { ashmoor, ironhold }, r => r.nationSide == GM.currentSide);
+	}
 }

@@ -247,6 +247,8 @@ public class TurnTests : GameTest
 		Assert.True(answerUntil(() => screen is GUIPhaseSupply));
 		PhaseSupply supply = (PhaseSupply)GM.phases.current;
 		Assert.Equal("SK_Region_Highcrag", Assert.Single(supply.unsuppliedRegions()).region.name);
+		SupplyStackEntry entry = Assert.Single(((GUIPhaseSupply)screen).listRoot.GetComponentsInChildren<SupplyStackEntry>());
+		Assert.Equal(L.str("SK_Region_Highcrag"), entry.regionButton.targetGraphic.GetComponent<UnityEngine.UI.Text>().text);
 		Assert.False(cutOff.IsSupplied());
 		Assert.True(cutOff.GetModifiers().hasEffect(ModificatorEffectType.SupplyAttackCFPenalty));
 		Assert.True(home.IsSupplied());

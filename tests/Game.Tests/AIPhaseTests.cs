@@ -14,12 +14,13 @@ public class AIPhaseTests : GameTest
 	static Region region(string name) => GM.regions.toArray.First(r => r.name == "SK_Region_" + name);
 
 	/// <summary>A new game of the shipped scenario; the named side is played by the Computer, the other by a human.</summary>
-	void start(string computer)
+	void start(string computer, Func<string> copy = null)
 	{
 		Assert.True(boot());
 		Assert.True(act("MainMenu.onNewGame"));
+		string dir = copy?.Invoke();
 		ScenarioMainMenu menu = live<ScenarioMainMenu>();
-		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(dir ?? scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
 		typeof(ScenarioMainMenu).GetMethod("onScenarioSelected", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(menu, new object[] { scenario });
 		foreach (NationEntry side in menu.sides) if (side.player.name == "SK_Player_" + computer) side.aiSelected(true); else side.humanSelected(true);
 		// Card drawing's animation waits for a person (as in AITests): switched off through the profile's phase switches.
@@ -59,14 +60,27 @@ public class AIPhaseTests : GameTest
 	}
 
 	[Fact]
-	public void J79_TheComputersScheduledReinforcementArrivesInItsTurn()
+	public void J79_TheComputerChoosesWhereAReinforcementArrives()
 	{
-		start("Red");
+		start("Red", () =>
+		{
+			// The shipped scenario with Red's reinforcement arriving in a region of Red's choice (Redfield or Ironhold).
+			string dir = Path.Combine(userDir, "Scenario");
+			foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			string phases = Path.Combine(dir, "phases.json");
+			File.WriteAllText(phases, File.ReadAllText(phases).Replace("\"destinationType\": \"OnSpecifiedRegion\", \"destinationRegion\": \"00000000-0000-0000-0006-000000000005\"",
+				"\"destinationType\": \"OnUserChoosenRegion\", \"regionChoiceType\": \"PlayerChoice\", \"destinationRegions\": [\"00000000-0000-0000-0006-000000000005\", \"00000000-0000-0000-0006-000000000004\"]"));
+			return dir;
+		});
 		Unit guard = unit("RedGuard");
-		Assert.Equal(UnitStatusType.Not_Available, guard.PoolStatus);
 		Assert.True(answerUntil(() => GM.currentPlayer.name == "SK_Player_Red" && GM.phases.currentIsAfter(GamePhaseType.Reinforcements), 200));
-		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);
-		Assert.Equal("SK_Region_Redfield", GSM.map.regionFor(guard).name);
+		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);	// PhaseReinforcementAI chose its region: no click
+		Assert.Contains(GSM.map.regionFor(guard).name, new[] { "SK_Region_Redfield", "SK_Region_Ironhold" });
 	}
 
 	[Fact]

@@ -71,10 +71,12 @@ namespace UnityEngine
 		internal static void reset()
 		{
 			sPressed.Clear(); sDown.Clear(); sHeld.Clear(); sUp.Clear(); sAxes.Clear(); sHostHeld.Clear();
-			mousePosition = Vector3.zero;
+			mousePosition = sOffScreen;
 		}
 
-		public static Vector3 mousePosition { get; private set; }
+		/// <summary>No pointer over the window until the host moves it (at a corner it would pan the map at its border).</summary>
+		static readonly Vector3 sOffScreen = new Vector3(-1, -1, 0);
+		public static Vector3 mousePosition { get; private set; } = sOffScreen;
 		public static bool GetKey(KeyCode key) { beginIfNeeded(); return sHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { beginIfNeeded(); return sDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { beginIfNeeded(); return sUp.Contains(key); }

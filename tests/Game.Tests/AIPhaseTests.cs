@@ -91,7 +91,6 @@ public class AIPhaseTests : GameTest
 		GM.units.HitUnit(foot, UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
 		Assert.Equal(1, foot.StepsCurrent);
 		NationSide blue = GM.currentSide;
-		GM.userProfile.setEnabled(GamePhaseType.AerialBombing, false);	// the Computer's bombing stalls (its bomber's fire never ends): left out here
 		// Its purchase buys a repair (PhasePurchaseAI.replaceUnits); its replacement phase spends it on the foot (executeAI).
 		int replacements = -1;
 		GM.sc.OnCurrentPhaseChangedEvent += () => { if (GM.phases.currentPhaseType == GamePhaseType.Replacement) replacements = blue.replacements; };

@@ -91,7 +91,7 @@ public class AIPhaseTests : GameTest
 		GM.units.HitUnit(foot, UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
 		Assert.Equal(1, foot.StepsCurrent);
 		NationSide blue = GM.currentSide;
-		// Its purchase buys a repair (PhasePurchaseAI.replaceUnits); its replacement phase spends it on the foot (executeAI).
+		// Its replacements (its own and those its purchase buys) are spent on the depleted foot in its replacement phase (executeAI).
 		int replacements = -1;
 		GM.sc.OnCurrentPhaseChangedEvent += () => { if (GM.phases.currentPhaseType == GamePhaseType.Replacement) replacements = blue.replacements; };
 		Assert.True(answerUntil(() => GM.phases.currentIsAfter(GamePhaseType.Replacement), 1000));

@@ -10,6 +10,9 @@ public class GUIBattle : GUIScene
 	public GUIBattleHUD hud;
 	public GUIBattleSettings settings;
 	public GUIBattleDiceButton diceButton;
+	public RectTransform playZoneRoot;
+	public RectTransform attackerCardsRoot;
+	public RectTransform defenderCardsRoot;
 
 	protected PhaseBattle pPhase;
 	protected BattleController pBattle;
@@ -42,6 +45,7 @@ public class GUIBattle : GUIScene
 			nextPhaseButton.gameObject.SetActive(false);
 
 		pPhase.revealHiddenUnits();
+		GSM.guiCards.configureForBattle(pBattle, playZoneRoot, attackerCardsRoot, defenderCardsRoot, null);
 		continueBattle();
 	}
 	#endregion
@@ -94,6 +98,12 @@ public class GUIBattle : GUIScene
 	}
 	#endregion
 
+	public override void onNextPhase()
+	{
+		GSM.guiCards.onBattleOver();
+		base.onNextPhase();
+	}
+
 	#region battle flow
 	/// <summary>Runs the battle's phases until a round waits for its fight click or the battle is over.</summary>
 	protected void continueBattle()
@@ -122,8 +132,9 @@ public class GUIBattle : GUIScene
 					routTest();
 					break;
 				case BattlePhaseType.Pursuit:
-					pursuit();
-					break;
+					// the pursuer's cards, then the routed side's, then the pursuit
+					playCards(true, LocalTypes.oppositeBattleRole(pBattle.RoutedRole), () => { pursuit(); continueBattle(); });
+					return;
 				case BattlePhaseType.LeaderLoss:
 					leaderLoss(BattleRole.Attacker);
 					leaderLoss(BattleRole.Defender);
@@ -153,6 +164,38 @@ public class GUIBattle : GUIScene
 			return false;
 		}
 
+		if (pBattle.CanPlayNonPursuitCards)
+		{
+			// the attacker's cards, then the defender's, before the round's first shots
+			playCards(false, BattleRole.Attacker, () => { round.cardsDone = true; showRound(round); });
+			return true;
+		}
+		showRound(round);
+		return true;
+	}
+
+	/// <summary>The cards of a side, then of the other; then the callback.</summary>
+	protected void playCards(bool pursuit, BattleRole first, CommonDelegates.VoidDelegate callback)
+	{
+		BattleRole second = LocalTypes.oppositeBattleRole(first);
+		play(pursuit, first, () => play(pursuit, second, callback));
+	}
+
+	protected void play(bool pursuit, BattleRole role, CommonDelegates.VoidDelegate callback)
+	{
+		if (pursuit)
+		{
+			GSM.guiCards.playPursuitCards(role, callback);
+			return;
+		}
+		CardsAI ai = GSM.guiCards.getCardsAI((role == BattleRole.Attacker ? pBattle.Attacker : pBattle.Defender).nationSide);
+		ai?.initSession(pPhase, pBattle);
+		GSM.guiCards.playBattleCards(role, callback, ai?.selectCardToPlay());
+	}
+
+	/// <summary>The round's fight and retreat buttons; without a human, the fight starts after the pause.</summary>
+	protected void showRound(BattleRound round)
+	{
 		if (hud != null)
 		{
 			hud.onPhaseStarted(pBattle, pBattle.Logger);
@@ -166,11 +209,10 @@ public class GUIBattle : GUIScene
 			if (PhaseBattleAI.decideRetreat(pBattle, pBattle.Defender) && canRetreat(round, BattleRole.Defender, true))
 			{
 				onRetreat(BattleRole.Defender);
-				return true;
+				return;
 			}
 			Invoke("onFightClicked", pPauseDuration == float.MaxValue ? 0f : pPauseDuration);
 		}
-		return true;
 	}
 
 	protected bool canRetreat(BattleRound round, BattleRole role, bool anyPlayer = false)

@@ -132,7 +132,8 @@ public class GUIBattle : GUIScene
 					routTest();
 					break;
 				case BattlePhaseType.Pursuit:
-					// the pursuer's cards, then the routed side's, then the pursuit
+					// no shooter yet: the pursuer's cards, then the routed side's, then the pursuit
+					pBattle.SetShootingUnits(null);
 					playCards(true, LocalTypes.oppositeBattleRole(pBattle.RoutedRole), () => { pursuit(); continueBattle(); });
 					return;
 				case BattlePhaseType.LeaderLoss:

@@ -122,6 +122,7 @@ public class NextPhaseButton : MonoBehaviour, IPointerClickHandler {
 	}
 
 	protected void autoPass(){
+		autoPassInvoked = false;	// passed: the next show or enable passes again
 		InputManager.activateObject(gameObject);
     }
 

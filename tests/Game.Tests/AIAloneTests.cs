@@ -10,13 +10,17 @@ public class AIAloneTests : GameTest
 {
 	public override void Dispose()
 	{
-		EngineLoop.RunUntil(() => !GlobalManager.Instance.aiIsComputing, 3000);
+		EngineLoop.RunUntil(() => !GlobalManager.Instance.aiIsComputing, 3000);	// the AI thread reads the game: let it end first
 		SharedData.debugRandomSeedString = "";
 		base.Dispose();
 	}
 
+	/// <summary>
+	/// Every side set to Computer in the side set-up, the card phases left on; no screen is clicked: the next-phase
+	/// buttons pass by themselves for the Computer (the profile's AI auto pass), the drawn cards are collected by the AI.
+	/// </summary>
 	[Fact]
-	public void J48_J78_J80_J81_BothComputerSidesPlayWholeTurnsAloneWithCardsDrawnAndBought()
+	public void J48_J77_J81_BothComputerSidesPlayFourTurnsAloneDrawingCardsAndFighting()
 	{
 		Assert.True(boot());
 		Assert.True(act("MainMenu.onNewGame"));
@@ -28,23 +32,25 @@ public class AIAloneTests : GameTest
 		SharedData.debugRandomSeedString = "1805";
 		Assert.True(act("ScenarioMainMenu.onStartGamePressed"));
 		string last = null;
-		var seen = new System.Collections.Generic.HashSet<GamePhaseType>();
-		int battles = 0, drawn = 0, bought = 0;
-		bool inBattle = false;
+		int battles = 0, draws = 0;
+		int[] hands = { -1, -1 };
 		for (int i = 0; i < 60000 && GM.sc.CurrentTurn < 5; i++)
 		{
-			if (GM.currentPhase is PhasePurchaseCards pc && pc.cardsToBuy > 0) bought++;
-			if (live<GUIBattle>() != null && !inBattle) battles++;
-			inBattle = live<GUIBattle>() != null;
 			string now = "turn " + GM.sc?.CurrentTurn + ", " + GM.players?.current?.name + ": " + GM.currentPhase?.type;
 			if (now != last) Console.WriteLine("test: " + now);
+			if (now != last && GM.currentPhase?.type == GamePhaseType.Battle) battles++;
 			last = now;
-			if (GM.currentPhase != null) seen.Add(GM.currentPhase.type);
+			for (int p = 0; GM.currentPhase != null && p < 2; p++)
+			{
+				int hand = GM.players[p].cardsInHand.count;
+				if (hands[p] >= 0 && hand > hands[p] && GM.currentPhase.type == GamePhaseType.DrawCard) draws++;
+				hands[p] = hand;
+			}
 			EngineLoop.RunFrames(1);
 		}
-
-		Console.WriteLine("test: battles " + battles + " bought " + bought + " hands " + GM.players[0].cardsInHand.count + " " + GM.players[1].cardsInHand.count);
 		Assert.True(GM.sc.CurrentTurn == 5, last + ", screens: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<GUIScene>().Select(g => g.GetType().Name)));
-		Assert.Contains(GamePhaseType.DrawCard, seen);
+		Assert.True(GM.players.currentIsFirst());
+		Assert.True(battles > 0);
+		Assert.True(draws >= 2, "draws " + draws);	// each side drew its deck's card on turn 1
 	}
 }

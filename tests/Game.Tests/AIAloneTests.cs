@@ -53,4 +53,25 @@ public class AIAloneTests : GameTest
 		Assert.True(battles > 0);
 		Assert.True(draws >= 2, "draws " + draws);	// each side drew its deck's card on turn 1
 	}
+
+	/// <summary>The auto pass is the Computer's only: a human's screen waits for their click, however long.</summary>
+	[Fact]
+	public void AHumansScreenDoesNotPassByItself()
+	{
+		Assert.True(startNewGame());
+		Assert.True(GM.players.current.isHuman);
+		Assert.True(EngineLoop.RunUntil(() => GM.phases.currentPhaseType == GamePhaseType.DrawCard, 300));	// its begin-turn screen passes by itself
+		for (int i = 0; i < 10 && !live<HUD>().nextPhaseButton.gameObject.activeInHierarchy; i++)
+		{
+			EngineLoop.RunFrames(30);
+			if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");	// its card kept
+			else act("key Return");	// the drawn card collected
+		}
+		EngineLoop.RunFrames(10);
+		Assert.True(live<HUD>().nextPhaseButton.gameObject.activeInHierarchy);
+		GamePhaseType phase = GM.phases.currentPhaseType;
+		EngineLoop.RunFrames(600);	// twenty seconds, four times the auto pass delay
+		Assert.Equal(phase, GM.phases.currentPhaseType);
+		Assert.True(live<HUD>().nextPhaseButton.gameObject.activeInHierarchy);
+	}
 }

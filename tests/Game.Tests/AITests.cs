@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>The Computer player: both sides set to Computer in the side set-up, the game plays itself.</summary>
 public class AITests : GameTest
 {
-	/// <summary>Phases that do not run yet without a person (card drawing's animation): switched off through the profile's phase switches.</summary>
+	/// <summary>The card phases, switched off through the profile's phase switches so that each test reaches its phase sooner (AIAloneTests plays with them).</summary>
 	static readonly GamePhaseType[] sBlocked = { GamePhaseType.DrawCard, GamePhaseType.PurchaseCards };
 
 	/// <summary>
@@ -188,16 +188,5 @@ public class AITests : GameTest
 		Assert.True(PhaseBattleAI.decideRetreat(bc, blue));	// worn down below half the enemy's power: it retreats
 		Assert.False(PhaseBattleAI.decideRetreat(bc, red));
 		Assert.False(PhaseBattleAI.decideRetreat(bc, null));
-	}
-
-	[Fact]
-	public void J48_J77_J78_J81_BothComputerSidesPlayFourWholeTurnsWithTheirBattles()
-	{
-		Assert.True(startComputerGame());
-		int battles = 0;
-		Assert.True(playUntil(() => { if (battleOver() && pWatched == 0) battles++; watch(); return GM.sc.CurrentTurn == 5; }, 60000),
-			"outcome " + GM.currentScenario.outcomeType + ", screens: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<GUIScene>().Select(g => g.GetType().Name)));
-		Assert.True(GM.players.currentIsFirst());
-		Assert.True(battles > 0);
 	}
 }

@@ -693,8 +693,9 @@ public class ScenarioController
     }
 
     /// <summary>
-    /// Puts the region in battle when units of two sides stand in it (hidden ones apart); a region held by the units of one
-    /// side only passes to that side, unless onlyBattleState. Returns the resource changes, for the caller to apply.
+    /// Puts the region in battle when units of two sides stand in it (hidden ones apart); when its battle ends this way (the
+    /// units of one side only are left), the region passes to that side, unless onlyBattleState. Control itself is changed by
+    /// moves, battles and effects: a region out of battle keeps its side. Returns the resource changes, for the caller to apply.
     /// </summary>
     public List<SideResourcesTension> updateBattleStatus(Region region, bool onlyBattleState = false)
     {
@@ -714,9 +715,10 @@ public class ScenarioController
             else
                 battle = true;
         }
+        bool battleEnded = region.isInBattle && !battle;
         if (region.isInBattle != battle)
             region.setInBattle(battle);
-        if (!battle && !onlyBattleState && occupant != null && region.nationSide != occupant)
+        if (battleEnded && !onlyBattleState && occupant != null && region.nationSide != occupant)
         {
             changes = this.Regions.changeNationality(this, region, occupant, this.Current.currentDate.date.Year, false, false);
         }

@@ -9,7 +9,6 @@ using Xunit;
 /// <summary>The Computer's own phases: reinforcements, replacements, card targets, breakthrough.</summary>
 public class AIPhaseTests : GameTest
 {
-	static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
 	static Unit unit(string name) => GM.units.First(u => u.name == "SK_Unit_" + name);
 	static Region region(string name) => GM.regions.toArray.First(r => r.name == "SK_Region_" + name);
 
@@ -40,7 +39,7 @@ public class AIPhaseTests : GameTest
 	}
 
 	/// <summary>The human's answer (the Computer's turn runs by itself: only its screens are closed).</summary>
-	void answer()
+	protected override void answer()
 	{
 		HUD hud = live<HUD>();
 		GUIBattle battle = live<GUIBattle>();
@@ -52,11 +51,6 @@ public class AIPhaseTests : GameTest
 		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
 		else act("key Return");
 		EngineLoop.RunFrames(10);
-	}
-	bool answerUntil(Func<bool> cond, int max = 60)
-	{
-		for (int i = 0; i < max && !cond(); i++) answer();
-		return cond();
 	}
 
 	[Fact]

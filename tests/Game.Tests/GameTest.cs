@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +42,29 @@ public abstract class GameTest : IDisposable
 		GM.sc.initCurrentPlayer();
 		live<LoadingScreen>().launchGame(scenario);
 		return EngineLoop.RunUntil(() => live<GameSceneManager>() != null, 600);
+	}
+
+	/// <summary>The phase screen that is up, or null.</summary>
+	protected static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
+
+	/// <summary>The human's answer to what the game shows: the question asked, the phase's screen, the cards to play,
+	/// the drawn cards to collect (Return), or the HUD's next phase button.</summary>
+	protected virtual void answer()
+	{
+		HUD hud = live<HUD>();
+		if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
+		else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
+		else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
+		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
+		else act("key Return");
+		EngineLoop.RunFrames(10);
+	}
+
+	/// <summary>Answers until cond holds (true) or too many answers were given (false).</summary>
+	protected bool answerUntil(Func<bool> cond, int max = 60)
+	{
+		for (int i = 0; i < max && !cond(); i++) answer();
+		return cond();
 	}
 
 	public virtual void Dispose()

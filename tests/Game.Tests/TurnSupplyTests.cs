@@ -7,27 +7,11 @@ using Xunit;
 /// <summary>The turn's supply of units: aircraft back to base, reinforcements, a unit bought and delivered.</summary>
 public class TurnSupplyTests : GameTest
 {
-	static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
 	void startHotSeat()
 	{
 		Assert.True(startNewGame());
 		foreach (Player p in GM.players.players) p.playerType = PlayerType.Human;
 		EngineLoop.RunFrames(10);
-	}
-	void answer()
-	{
-		HUD hud = live<HUD>();
-		if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
-		else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
-		else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
-		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
-		else act("key Return");
-		EngineLoop.RunFrames(10);
-	}
-	bool answerUntil(Func<bool> cond, int max = 60)
-	{
-		for (int i = 0; i < max && !cond(); i++) answer();
-		return cond();
 	}
 	static Unit unit(string name) => GM.units.First(u => u.name == "SK_Unit_" + name);
 	static RegionView view(string name) => GSM.map.regionViews.First(r => r.region.name == "SK_Region_" + name);

@@ -18,28 +18,6 @@ public class TurnTests : GameTest
 		EngineLoop.RunFrames(10);
 	}
 
-	static GUIScene screen => UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
-
-	/// <summary>The human's answer to what the game shows: the question asked, the phase's screen, the cards to play,
-	/// the drawn cards to collect (Return), or the HUD's next phase button.</summary>
-	void answer()
-	{
-		HUD hud = live<HUD>();
-		if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
-		else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
-		else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
-		else if (hud.nextPhaseButton.gameObject.activeInHierarchy) hud.nextPhaseButton.OnPointerClick(null);
-		else act("key Return");
-		EngineLoop.RunFrames(10);
-	}
-
-	/// <summary>Answers until cond holds (true) or too many answers were given (false).</summary>
-	bool answerUntil(Func<bool> cond, int max = 60)
-	{
-		for (int i = 0; i < max && !cond(); i++) answer();
-		return cond();
-	}
-
 	bool at(GamePhaseType phase, string player = null) =>
 		GM.phases.currentPhaseType == phase && (player == null || GM.currentPlayer.name == player) && (phase != GamePhaseType.EndTurn || screen is GUIPhaseEndTurn || !GM.sc.currentPlayerIsLast());
 

@@ -34,6 +34,7 @@ namespace UnityEngine
 				GameObject template = newTemplate(name);
 				if (EngineLoop.prefabs.TryGetValue(name, out Type[] roots)) foreach (Type t in roots) template.attach(t);
 				if (roots != null && roots.Length == 0) template.pAutoAdd = false; // a prefab that carries no script (an effect)
+				EngineLoop.prefabWired?.Invoke(template);
 				asset = systemTypeInstance == typeof(GameObject) ? template : template.GetComponent(systemTypeInstance);
 			}
 			else

@@ -3,6 +3,7 @@
 // Host API (everything else here is internal):
 //   EngineLoop.RegisterScene(string sceneName, params Type[] rootComponentTypes)  the scene table: what a scene holds
 //   EngineLoop.RegisterPrefab(string prefabName, params Type[] rootComponentTypes)  the prefab table: what a prefab's root carries
+//   EngineLoop.sceneWired / prefabWired   the host's hooks for what the editor set on a scene's objects or in a prefab
 //   EngineLoop.RunFrame()                 one frame: due scene loads/unloads, Start, Update, coroutines, Invoke timers,
 //                                         LateUpdate, end-of-frame coroutines, deferred Destroy; Time advances by frameDelta
 //   EngineLoop.RunFrames(int n)           n frames
@@ -176,6 +177,8 @@ namespace UnityEngine
 
 		/// <summary>Host: sets the references the editor wired that the generic wiring cannot tell (before Awake).</summary>
 		public static Action<Scene> sceneWired;
+		/// <summary>Host: sets what the editor saved in a prefab, when Resources loads it.</summary>
+		public static Action<GameObject> prefabWired;
 
 		static bool isObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 

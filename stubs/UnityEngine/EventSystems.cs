@@ -55,6 +55,7 @@ namespace UnityEngine.EventSystems
 		public GameObject lastPress { get; private set; }
 		public GameObject rawPointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
+		public GameObject pointerClick { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
@@ -88,9 +89,13 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
 		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
 		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
+		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, e) => h.OnPointerEnter((PointerEventData)e);
+		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, e) => h.OnPointerExit((PointerEventData)e);
 		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag((PointerEventData)e);
 		public static EventFunction<IDragHandler> dragHandler { get; } = (h, e) => h.OnDrag((PointerEventData)e);
 		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag((PointerEventData)e);
+		public static EventFunction<IDropHandler> dropHandler { get; } = (h, e) => h.OnDrop((PointerEventData)e);
+		public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, e) => h.OnScroll((PointerEventData)e);
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, e) => h.OnSelect(e);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, e) => h.OnDeselect(e);
 
@@ -102,6 +107,23 @@ namespace UnityEngine.EventSystems
 				if (c is T h && (!(c is Behaviour b) || (b.enabled && c.gameObject.activeInHierarchy))) handlers.Add(h);
 			foreach (T h in handlers) functor(h, eventData);
 			return handlers.Count > 0;
+		}
+
+		/// <summary>The first object from root up through its parents that handles T, or null.</summary>
+		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+		{
+			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+				foreach (Component c in t.GetComponents<Component>())
+					if (c is T && (!(c is Behaviour b) || (b.enabled && c.gameObject.activeInHierarchy))) return t.gameObject;
+			return null;
+		}
+
+		/// <summary>Sends the event to the first object from root up that handles it; returns that object.</summary>
+		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+		{
+			GameObject handler = GetEventHandler<T>(root);
+			Execute(handler, eventData, callbackFunction);
+			return handler;
 		}
 	}
 
@@ -117,8 +139,9 @@ namespace UnityEngine.EventSystems
 
 	/// <summary>
 	/// The scene's event system: keeps the selected object and sends select/deselect to it. One is made on first use.
-	/// Its input module reads the mouse (Input) each frame and sends pointer down, drag and up/click to the object
-	/// under the pointer; with no geometry to ray-cast, that object is what raycast (set by the host) returns.
+	/// Its input module reads the mouse (Input) each frame, as Unity's does, on the object under the pointer (what
+	/// raycast, set by the host, returns: the stand-in has no geometry to ray-cast): pointer enter and exit as the
+	/// pointer moves, down, drag, drop and up/click on the handlers from that object up through its parents, the wheel.
 	/// </summary>
 	public class EventSystem : UIBehaviour
 	{
@@ -126,25 +149,32 @@ namespace UnityEngine.EventSystems
 		public static System.Func<Vector2, GameObject> raycast;
 		public int pixelDragThreshold { get; set; } = 10;
 		private readonly PointerEventData[] pPointers = new PointerEventData[3];
+		private GameObject pHovered;
 
 		protected virtual void Update()
 		{
 			Vector2 position = Input.mousePosition;
+			GameObject over = raycast?.Invoke(position);
+			hover(over, position);
+			if (over != null && Input.mouseScrollDelta != Vector2.zero)
+				ExecuteEvents.ExecuteHierarchy(over, new PointerEventData(this) { position = position, scrollDelta = Input.mouseScrollDelta }, ExecuteEvents.scrollHandler);
 			for (int b = 0; b < pPointers.Length; b++)
 			{
 				PointerEventData p = pPointers[b];
 				bool held = Input.GetMouseButton(b);
-				if (held && p == null && raycast?.Invoke(position) is GameObject target)
+				if (held && p == null && over != null)
 				{
-					pPointers[b] = p = new PointerEventData(this) { button = (PointerEventData.InputButton)b, position = position, pressPosition = position, clickCount = 1, clickTime = Time.unscaledTime };
-					p.pointerPress = p.rawPointerPress = target;
-					ExecuteEvents.Execute(target, p, ExecuteEvents.pointerDownHandler);
-					p.pointerDrag = target;
+					pPointers[b] = p = new PointerEventData(this) { button = (PointerEventData.InputButton)b, position = position, pressPosition = position, clickCount = 1, clickTime = Time.unscaledTime, pointerEnter = over };
+					p.rawPointerPress = over;
+					p.pointerClick = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+					p.pointerPress = ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerDownHandler) ?? p.pointerClick;
+					p.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
 				}
 				if (p == null) continue;
 				p.delta = position - p.position;
 				p.position = position;
-				if (p.delta != Vector2.zero && !p.dragging && (position - p.pressPosition).magnitude >= pixelDragThreshold)
+				p.pointerEnter = over;
+				if (p.delta != Vector2.zero && !p.dragging && p.pointerDrag != null && (position - p.pressPosition).magnitude >= pixelDragThreshold)
 				{
 					p.dragging = true;
 					ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.beginDragHandler);
@@ -153,9 +183,29 @@ namespace UnityEngine.EventSystems
 				if (held) continue;
 				pPointers[b] = null;
 				ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
-				if (raycast?.Invoke(position) == p.pointerPress) ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerClickHandler);
+				if (p.pointerClick != null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(over) == p.pointerClick) ExecuteEvents.Execute(p.pointerClick, p, ExecuteEvents.pointerClickHandler);
+				if (p.dragging) ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.dropHandler);
 				if (p.dragging) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.endDragHandler);
 			}
+		}
+
+		/// <summary>Pointer exit to the objects the pointer left, enter to those it is now over (their common parents keep it).</summary>
+		private void hover(GameObject over, Vector2 position)
+		{
+			if (over == pHovered) return;
+			List<GameObject> left = chain(pHovered), entered = chain(over);
+			var data = new PointerEventData(this) { position = position, pointerEnter = over };
+			pHovered = over;
+			foreach (GameObject go in left) if (!entered.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+			foreach (GameObject go in entered) if (!left.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+		}
+
+		/// <summary>The object and its parents.</summary>
+		private static List<GameObject> chain(GameObject go)
+		{
+			var list = new List<GameObject>();
+			for (Transform t = go != null ? go.transform : null; t != null; t = t.parent) list.Add(t.gameObject);
+			return list;
 		}
 		private GameObject pSelected;
 		private bool pSelecting;

@@ -84,6 +84,8 @@ namespace UnityEngine
 		public static bool anyKey { get { beginIfNeeded(); return sHeld.Count > 0; } }
 		public static bool anyKeyDown { get { beginIfNeeded(); return sDown.Count > 0; } }
 		public static float GetAxis(string axisName) { return sAxes.TryGetValue(axisName, out float v) ? v : 0f; }
+		/// <summary>The wheel's turn this frame, in notches: the "Mouse ScrollWheel" axis the host sets.</summary>
+		public static Vector2 mouseScrollDelta { get { return new Vector2(0f, GetAxis("Mouse ScrollWheel")); } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 	}

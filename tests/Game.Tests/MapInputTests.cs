@@ -79,4 +79,37 @@ public class MapInputTests : GameTest
 		EngineLoop.RunFrames(5);
 		Assert.Equal(L.str(fort.name), live<GUIStructureInfos>().title.text);
 	}
+
+	[Fact]
+	public void J27_HoveringAStackShowsItsTooltipOrContextWindowAndLeavingItHidesThem()
+	{
+		reach(GamePhaseType.LandMovement);
+		act("hover BlueFoot1");
+		EngineLoop.RunFrames(30);		// the context window's delay
+		StackContextInfo window = Assert.Single(Object.FindObjectsOfType<StackContextInfo>());
+		Assert.Equal(2, window.GetComponentsInChildren<GUIUnit>().Length);	// Arden and BlueFoot1
+		act("hover RedFoot1");		// the enemy's stack: its side in the tooltip, no context window
+		EngineLoop.RunFrames(30);
+		Assert.Empty(Object.FindObjectsOfType<StackContextInfo>());
+		Assert.Equal(L.str(GM.nationSides.sideFor(unit("RedFoot1")).DisplayName), MonoSingleton<TooltipManager>.Instance.text);
+		act("hover Greenvale");
+		Assert.Equal("", MonoSingleton<TooltipManager>.Instance.text);
+	}
+
+	[Fact]
+	public void J25_TheWheelZoomsAndAClickOnTheMinimapMovesTheCameraThereAndItsFrameFollows()
+	{
+		reach(GamePhaseType.LandMovement);
+		CameraManager cam = MonoSingleton<CameraManager>.Instance;
+		float size = cam.orthographicSize;
+		act("scroll 1 BlueFoot1");
+		Assert.Equal(size - SharedData.zoomMouseSensibility, cam.orthographicSize, 0.01f);
+		act("Map.onZoom 1000");
+		act("click 1900 20");		// the minimap (300 by 200 for a 1200 by 800 map) in the screen's bottom-right corner
+		EngineLoop.RunFrames(30);
+		Assert.Equal(new Vector3(520, -320, cam.localPosition.z), cam.localPosition);
+		HUDMiniMap minimap = live<HUDMiniMap>();
+		Assert.Equal(0.25f, minimap.mainToMiniScale);
+		Assert.Equal(new Vector3(130, -80), minimap.GetComponentsInChildren<RectTransform>().Single(r => r.name == "mainCamIndicator").localPosition with { z = 0 });
+	}
 }

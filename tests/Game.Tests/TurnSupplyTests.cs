@@ -16,19 +16,10 @@ public class TurnSupplyTests : GameTest
 	static Unit unit(string name) => GM.units.First(u => u.name == "SK_Unit_" + name);
 	static RegionView view(string name) => GSM.map.regionViews.First(r => r.region.name == "SK_Region_" + name);
 
-	/// <summary>Drags the unit from the purchase toolbar onto the region: the list's drag of its counter, the map's
-	/// pointer entering the region and its drop there, the drag's end. Returns the purchase phase.</summary>
-	PhasePurchase drop(Unit u, string region)
+	/// <summary>A typed drag of the unit's counter (shown by its name) from the purchase toolbar onto the region. Returns the purchase phase.</summary>
+	PhasePurchase drop(string shownName, string region)
 	{
-		GUIUnitStack counter = live<GUIPhasePurchase>().toolbar.getUnitView(u);
-		RegionView target = view(region);
-		var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerDrag = counter.frontUnit.gameObject, dragging = true };
-		counter.frontUnit.OnBeginDrag(data);
-		target.onPointerEnter(GSM.hud.draggedStack, data);
-		counter.frontUnit.OnDrag(data);
-		GSM.hud.draggedStack.droppedOn(target, data);
-		counter.frontUnit.OnEndDrag(data);
-		EngineLoop.RunFrames(5);
+		act("drag GUIUnit#" + shownName + " " + region);
 		return (PhasePurchase)GM.phases.current;
 	}
 
@@ -39,7 +30,7 @@ public class TurnSupplyTests : GameTest
 		Unit reserve = unit("BlueReserve");
 		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
 		int treasury = GM.currentPlayer.treasury;
-		PhasePurchase purchase = drop(reserve, "Westmark");
+		PhasePurchase purchase = drop("Reserve", "Westmark");
 		Assert.Equal(new[] { reserve }, purchase.BoughtUnitsList);
 		Assert.Equal(treasury - 4, purchase.ProjectedTreasury());
 		Assert.True(reserve.IsInProduction);
@@ -57,10 +48,10 @@ public class TurnSupplyTests : GameTest
 		startHotSeat();
 		Unit reserve = unit("BlueReserve");
 		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
-		Assert.Empty(drop(reserve, "Greenvale").BoughtUnitsList ?? new UnitStack());
+		Assert.Empty(drop("Reserve", "Greenvale").BoughtUnitsList ?? new UnitStack());
 		act("GUIMessageBox.onOkButton");
 		GM.currentPlayer.treasury = 3;
-		Assert.Empty(drop(reserve, "Westmark").BoughtUnitsList ?? new UnitStack());
+		Assert.Empty(drop("Reserve", "Westmark").BoughtUnitsList ?? new UnitStack());
 		Assert.False(reserve.IsInProduction);
 	}
 

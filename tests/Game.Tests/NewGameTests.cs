@@ -233,7 +233,17 @@ public class NewGameTests : GameTest
 	[Fact]
 	public void J06_ANewPBEMMatchIsPlayedAgainstTheChosenOpponent()
 	{
-		startPBEMMatch();
+		pbemWindow();
+		foreach (string[] opponent in new[] { new[] { "Friend", "friend@near.example" }, new[] { "Rival", rival } })
+		{
+			Assert.True(act("set NewPBEMGameWindow.newOpponentName " + opponent[0]));
+			Assert.True(act("set NewPBEMGameWindow.newOpponentEmail " + opponent[1]));
+			Assert.True(act("NewPBEMGameWindow.onNewOpponentAdded"));
+		}
+		Assert.True(act("PBEMOpponentListEntry#Rival.select"));		// the second of the list
+		Assert.True(act("set NewPBEMGameWindow.matchNameInput Duel"));
+		Assert.True(act("NewPBEMGameWindow.onOpponentValidated"));
+		Assert.True(gameSceneUp());
 		Assert.Equal(MatchType.Email, GM.currentScenario.match.type);
 		Assert.Equal("Duel", GM.currentScenario.match.name);
 		Assert.Equal(rival, GM.players.with(GM.nationSides[GM.currentScenario.sideOrder[1]]).matchIdentifier);

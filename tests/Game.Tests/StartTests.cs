@@ -198,7 +198,7 @@ public class StartTests : GameTest
 		TutorialVideosMenu menu = live<TutorialVideosMenu>();
 		VideoTutorialEntry[] entries = menu.listRoot.GetComponentsInChildren<VideoTutorialEntry>();
 		Assert.Equal(new[] { "Moving your armies", "Fighting battles" }, System.Array.ConvertAll(entries, e => e.entryName.text));
-		entries[1].onClick();
+		act("\"VideoTutorialEntry#Fighting battles.onClick\"");
 		Assert.Equal("Tutorials/Battles.mp4", menu.player.url);
 	}
 

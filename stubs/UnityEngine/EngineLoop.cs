@@ -238,8 +238,10 @@ namespace UnityEngine
 
 		static Object placeholder(Component owner, SceneData scene, Type t, string fieldName, int depth, bool another = false)
 		{
-			// a prefab's references stay inside it: each instance gets its own
-			bool shared = !owner.gameObject.pAutoAdd && t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
+			// a prefab's references stay inside it, its placeholders' too: each instance gets its own
+			bool inPrefab = false;
+			for (Transform p = owner.transform; p != null; p = p.parent) inPrefab |= p.gameObject.pAutoAdd;
+			bool shared = !inPrefab && t != typeof(GameObject) && t.Assembly != typeof(Object).Assembly && !another;
 			if (shared && scene.placeholders.TryGetValue(t, out Component existing) && existing != null) return existing;
 			var go = new GameObject(shared ? t.Name : fieldName, scene);
 			go.transform.setParentRaw(owner.transform);

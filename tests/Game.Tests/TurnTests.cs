@@ -148,7 +148,8 @@ public class TurnTests : GameTest
 	[Fact]
 	public void J45_J59_ARepairBoughtInPurchaseIsSpentInReplacementOnTheDepletedUnit()
 	{
-		Unit foot = startWithDepletedFoot();
+		Unit first = startWithDepletedFoot(), foot = GM.units.WithSide(GM.currentSide).First(u => u.name == "SK_Unit_BlueFoot2");
+		GM.units.HitUnit(foot, UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
 		Player blue = GM.currentPlayer;
 		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
 		PhasePurchase purchase = (PhasePurchase)GM.phases.current;
@@ -160,13 +161,13 @@ public class TurnTests : GameTest
 		Assert.Equal(treasury - purchase.RepairUnitCost, blue.treasury);
 		Assert.Equal(replacements + 1, GM.currentSide.replacements);
 
-		// Replacement: the depleted foot is on the screen; a click gives it a replacement, restored when the phase ends.
+		// Replacement: the depleted feet are on the screen; a click on the second gives it a replacement, restored when the phase ends.
 		Assert.True(answerUntil(() => screen is GUIPhaseReplacement));
-		GUIUnitStack entry = UnityEngine.Object.FindObjectsOfType<GUIUnitStack>().Single(g => g.stack != null && g.stack.contains(foot));
-		act("GUIPhaseReplacement.onUnitLeftClicked " + entry.name);
+		act("GUIPhaseReplacement.onUnitLeftClicked \"2nd Foot\"");
 		Assert.Equal(replacements, GM.currentSide.replacements);
 		Assert.True(answerUntil(() => GM.phases.currentPhaseType == GamePhaseType.EndTurn));
 		Assert.Equal(2, foot.StepsCurrent);
+		Assert.Equal(1, first.StepsCurrent);
 	}
 
 	[Fact]

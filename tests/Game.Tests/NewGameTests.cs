@@ -104,6 +104,13 @@ public class NewGameTests : GameTest
 			.Select(l => l.Trim().TrimEnd(',').Replace("\"inactiveTurns\": null", "\"inactiveTurns\": []")).OrderBy(l => l, System.StringComparer.Ordinal))).ToArray();
 	}
 
+	/// <summary>The in-game options' load menu, which lists the saves.</summary>
+	void inGameLoadMenu()
+	{
+		Assert.True(act("HUD.onOptionButton"));
+		Assert.True(act("InGameMenu.onLoadGameMenu"));
+	}
+
 	/// <summary>The in-game options' save menu.</summary>
 	MenuSaveLoadGame inGameSaveMenu()
 	{
@@ -127,6 +134,10 @@ public class NewGameTests : GameTest
 		Assert.Equal("First", GM.userProfile.lastSave);
 		GlobalManager.Instance.backToMainMenu();
 		EngineLoop.RunFrames(10);
+		Assert.True(act("MenuSaveLoadGame.onLoad"));	// the main menu's Load menu (its button waits for a listed scenario)
+		Assert.True(act("SaveLoadListEntry#First.onClick"));
+		Assert.NotNull(live<GUIMessageBox>());	// behind the licence check the save's scenario is not listed: it cannot be loaded
+		Assert.True(act("GUIMessageBox.onOkButton"));
 		Assert.True(loadSave(first));
 		Assert.Equal(GamePhaseType.DrawCard, GM.currentPhase.type);
 		Assert.Equal(treasury, GM.players[0].treasury);
@@ -188,9 +199,7 @@ public class NewGameTests : GameTest
 	{
 		Assert.True(startNewGame());
 		GlobalManager.Instance.save(saveDir("Old"));
-		MenuSaveLoadGame menu = inGameSaveMenu();
-		menu.loadMode = true;
-		Assert.True(act("MenuSaveLoadGame.onLoad"));
+		inGameLoadMenu();
 		Assert.Equal("Old", live<SaveLoadListEntry>().saveName.text);
 		Assert.True(act("SaveLoadListEntry.delete"));
 		Assert.True(Directory.Exists(saveDir("Old")));
@@ -287,7 +296,6 @@ public class NewGameTests : GameTest
 		File.Move(zip, Path.Combine(root, Path.GetFileName(zip)));
 		foreach (string dir in Directory.GetDirectories(root)) Directory.Delete(dir, true);
 		GM.userProfile.userEmail = rival;
-		live<MenuSaveLoadGame>().loadMode = true;
 		Assert.True(act("MenuSaveLoadGame.onTabEmail"));
 		Assert.True(act("MenuSaveLoadGame.onRefreshPBEMList"));
 		MatchListEntry entry = live<MatchListEntry>();
@@ -303,10 +311,10 @@ public class NewGameTests : GameTest
 	public void J14_TheSendSaveScreenMailsTheZippedSaveToTheDevelopers()
 	{
 		Assert.True(startNewGame());
+		GlobalManager.Instance.save(saveDir("Even"));
 		GlobalManager.Instance.save(saveDir("Odd"));
-		inGameSaveMenu().loadMode = true;
-		Assert.True(act("MenuSaveLoadGame.onLoad"));	// the list as the load menu shows it
-		Assert.True(act("SaveLoadListEntry.emailSave"));
+		inGameLoadMenu();
+		Assert.True(act("SaveLoadListEntry#Odd.emailSave"));
 		GUISendSave screen = live<GUISendSave>();
 		screen.userNameField.text = "Me";
 		screen.userEmailField.text = me;
@@ -438,10 +446,12 @@ public class NewGameTests : GameTest
 		GM.currentScenario.nextTurn();
 		GM.players[1].addTreasury(9);
 		string[] before = canonical(saveDir("Start"));
-		inGameSaveMenu().loadMode = true;
-		Assert.True(act("MenuSaveLoadGame.onLoad"));
-		Assert.Equal("Start", live<SaveLoadListEntry>().saveName.text);
-		// Behind the licence check the entry does not know the scenario's folder: what its load does, with it.
+		Assert.Contains(before, f => f.StartsWith(PathGameData.StatisticsDataFileName));	// the statistics, read back below
+		inGameLoadMenu();
+		Assert.True(act("SaveLoadListEntry#Start.onClick"));
+		Assert.NotNull(live<GUIMessageBox>());	// behind the licence check the save's scenario is not listed: it cannot be loaded
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		// The entry does not know the scenario's folder: what its load does, with it.
 		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(saveDir("Start"), PathGameData.ScenarioDataFileName), true, out ScenarioModel save));
 		save.baseDirPath = scenarioDir;
 		GlobalManager.Instance.launchSavedGame(save);

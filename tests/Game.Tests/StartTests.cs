@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using PELSARA;
 using ZalviVan.FeedReader;
 using UnityEngine;
@@ -130,14 +131,18 @@ public class StartTests : GameTest
 	public void J16_TheFileBrowserListsFoldersAndHandsTheChosenOneBack()
 	{
 		Assert.True(boot());
-		string saves = Directory.CreateDirectory(Path.Combine(userDir, "PBEM")).FullName;
-		GM.userProfile.pathToPBEMSavesDir = userDir;
+		string pbem = Directory.CreateDirectory(Path.Combine(userDir, "PBEM")).FullName, saves = Directory.CreateDirectory(Path.Combine(pbem, "Saves")).FullName;
+		Directory.CreateDirectory(Path.Combine(pbem, "Old"));
+		File.WriteAllText(Path.Combine(pbem, "notes.txt"), "");
+		GM.userProfile.pathToPBEMSavesDir = pbem;
 		act("MainMenu.onOptionsMenu");
 		OptionsMainMenu options = live<OptionsMainMenu>();
 		act("OptionsMainMenu.onChangePBEMSavesPath");
-		GUIFileBrowser browser = live<GUIFileBrowser>();
-		Assert.Contains(browser.m_contentGO.GetComponentsInChildren<FileSelector>(), f => f.itemName == "PBEM" && f.isFolder);
-		act("set GUIFileBrowser.m_itemNameInput PBEM");
+		Assert.Single(Object.FindObjectsOfType<GUIFileBrowser>());
+		FileSelector[] items = live<GUIFileBrowser>().m_contentGO.GetComponentsInChildren<FileSelector>();
+		Assert.Equal(new[] { "Old", "Saves", "notes.txt" }, items.Select(f => f.itemName).OrderBy(n => n, System.StringComparer.Ordinal));
+		Assert.Equal(2, items.Count(f => f.isFolder));
+		act("FileSelector#Saves.Select");
 		act("GUIFileBrowser.onInputFieldChanged m_itemNameInput");
 		act("GUIFileBrowser.TryExecuteCallback");
 		Assert.Null(live<GUIFileBrowser>());

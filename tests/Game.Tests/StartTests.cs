@@ -247,6 +247,28 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void Host_AMistypedActionIsAnsweredInOneLineAndTheProgramGoesOn()
+	{
+		Assert.True(boot());
+		string[] mistyped = { "key Sideways", "frames many", "MainMenu#nobody.onQuitMenu", "OptionsMainMenu.onChangeMusicVolume loud", "ScenarioMainMenu.selectScenario first" };
+		var errors = new StringWriter();
+		TextWriter stderr = System.Console.Error;
+		System.Console.SetError(errors);
+		try
+		{
+			foreach (string line in mistyped) Assert.True(act(line));
+		}
+		finally
+		{
+			System.Console.SetError(stderr);
+		}
+		Assert.All(errors.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries), l => Assert.StartsWith("host: ", l));
+		Assert.Equal(mistyped.Length, errors.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
+		act("MainMenu.onQuitMenu");
+		Assert.NotNull(live<GUIMessageBox>());
+	}
+
+	[Fact]
 	public void J21_QuitFromTheGameAlsoAsksFirst()
 	{
 		Assert.True(startNewGame());

@@ -187,7 +187,7 @@ public class CameraManager : MonoSingleton<CameraManager>
         }
         else
         {
-            gameCamera.transform.DOLocalMove(newPos, animationDuration).OnUpdate(notifyMove);
+            gameCamera.transform.DOLocalMove(newPos, animationDuration).OnUpdate(() => OnCameraMove?.Invoke()).OnComplete(notifyMove);
         }
     }
 

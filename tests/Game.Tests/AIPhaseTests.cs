@@ -104,6 +104,17 @@ public class AIPhaseTests : GameTest
 			act("BattleListEntry.launchBattle");
 			for (int i = 0; i < 10 && battle.CurrentBattlePhase != BattlePhaseType.Retreat; i++) Assert.True(act("GUIBattle.onFightClicked"));
 		}
+
+		/// <summary>The battle launched with Red, the defender, played by the Computer: its one step of RedFoot1 against BlueFoot1, BlueFoot2 and Arden.</summary>
+		public BattleController fightAComputer()
+		{
+			battleInAshmoor();
+			GM.players.players.Single(p => p.name == "SK_Player_Red").playerType = PlayerType.Computer;
+			GM.units.HitUnit(unit("RedFoot1"), UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
+			place(unit("BlueFoot2"), "Ashmoor");
+			act("BattleListEntry.launchBattle");
+			return battle;
+		}
 	}
 
 	[Fact]
@@ -123,6 +134,16 @@ public class AIPhaseTests : GameTest
 		Assert.Null(live<GUIPhaseBreakthrough>());
 		Assert.Equal(region("Westmark"), GSM.map.regionFor(unit("BlueFoot1")));
 		Assert.Equal(GamePhaseType.BattleGroundDetails, GM.phases.currentPhaseType);
+	}
+
+	[Fact]
+	public void J81_AComputerDefenderRetreatsFromAHumansBattleItCannotWin()
+	{
+		using WonBattle b = new WonBattle();
+		BattleController bc = b.fightAComputer();
+		Assert.True(PhaseBattleAI.decideRetreat(bc, bc.Defender));
+		Assert.True(bc.VoluntaryRetreat);	// asked at the round's start (GUIBattle.showRound), no click
+		Assert.Equal(BattleRole.Attacker, bc.Winner());
 	}
 
 	[Fact]

@@ -205,15 +205,13 @@ public class GUIBattle : GUIScene
 			hud.activateRetreatButton(BattleRole.Defender, canRetreat(round, BattleRole.Defender));
 		}
 
-		if (!pBattle.Attacker.isHuman && !pBattle.Defender.isHuman)
+		if (pBattle.Defender.isComputer && PhaseBattleAI.decideRetreat(pBattle, pBattle.Defender) && canRetreat(round, BattleRole.Defender, true))
 		{
-			if (PhaseBattleAI.decideRetreat(pBattle, pBattle.Defender) && canRetreat(round, BattleRole.Defender, true))
-			{
-				onRetreat(BattleRole.Defender);
-				return;
-			}
-			Invoke("onFightClicked", pPauseDuration == float.MaxValue ? 0f : pPauseDuration);
+			onRetreat(BattleRole.Defender);
+			return;
 		}
+		if (!pBattle.Attacker.isHuman && !pBattle.Defender.isHuman)
+			Invoke("onFightClicked", pPauseDuration == float.MaxValue ? 0f : pPauseDuration);
 	}
 
 	protected bool canRetreat(BattleRound round, BattleRole role, bool anyPlayer = false)

@@ -198,6 +198,22 @@ public class NewGameTests : GameTest
 		Assert.False(Directory.Exists(saveDir("Old")));
 	}
 
+	[Fact]
+	public void J11_DeletingASaveJustMadeRemovesItsOwnFolder()
+	{
+		Assert.True(startNewGame());
+		MenuSaveLoadGame menu = inGameSaveMenu();
+		menu.inputField.text = "Keep";
+		Assert.True(act("MenuSaveLoadGame.onSave"));
+		menu.inputField.text = "Drop";
+		Assert.True(act("MenuSaveLoadGame.onSave"));
+		UnityEngine.Object.FindObjectsOfType<SaveLoadListEntry>().Single(e => e.saveName.text == "Keep").delete();
+		EngineLoop.RunFrames(5);
+		Assert.True(act("GUIMessageBox.onOkButton"));
+		Assert.False(Directory.Exists(saveDir("Keep")));
+		Assert.True(Directory.Exists(saveDir("Drop")));
+	}
+
 	/// <summary>Behind the licence check, the new-game menu set for a play-by-email match: the rival's side played by e-mail, the window asking for its opponent.</summary>
 	NewPBEMGameWindow pbemWindow()
 	{

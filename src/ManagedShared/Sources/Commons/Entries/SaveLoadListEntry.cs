@@ -30,6 +30,7 @@ public class SaveLoadListEntry : MonoBehaviour, IPointerEnterHandler, IPointerEx
 	
 	// -- Istanza dello scenario --
 	protected ScenarioModel scenario = null;
+	protected string savePath = null; // La sua cartella: lo scenario di un salvataggio appena fatto e' quello in corso, che i salvataggi seguenti spostano
 
 	private void Awake()
 	{
@@ -44,6 +45,7 @@ public class SaveLoadListEntry : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			return;
 
 		this.scenario = s;
+		this.savePath = s.savePath;
 		this.loadMode = loadMode;
 		this.playable = playable;
 
@@ -186,7 +188,7 @@ public class SaveLoadListEntry : MonoBehaviour, IPointerEnterHandler, IPointerEx
 	{
 		if (force)
 		{
-			SystemUtil.deleteDir(scenario.savePath, true);
+			SystemUtil.deleteDir(savePath, true);
 			Destroy(gameObject);
 			return;
 		}

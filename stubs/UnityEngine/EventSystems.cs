@@ -104,17 +104,20 @@ namespace UnityEngine.EventSystems
 			if (target == null) return false;
 			var handlers = new List<T>();
 			foreach (Component c in target.GetComponents<Component>())
-				if (c is T h && (!(c is Behaviour b) || (b.enabled && c.gameObject.activeInHierarchy))) handlers.Add(h);
+				if (c is T h && handles(c)) handlers.Add(h);
 			foreach (T h in handlers) functor(h, eventData);
 			return handlers.Count > 0;
 		}
+
+		/// <summary>A component takes events unless it is a disabled behaviour or its object is inactive.</summary>
+		static bool handles(Component c) { return !(c is Behaviour b) || (b.enabled && c.gameObject.activeInHierarchy); }
 
 		/// <summary>The first object from root up through its parents that handles T, or null.</summary>
 		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
 		{
 			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
 				foreach (Component c in t.GetComponents<Component>())
-					if (c is T && (!(c is Behaviour b) || (b.enabled && c.gameObject.activeInHierarchy))) return t.gameObject;
+					if (c is T && handles(c)) return t.gameObject;
 			return null;
 		}
 

@@ -32,17 +32,7 @@ public class MovementTests : GameTest
 	protected void reach(GamePhaseType type)
 	{
 		Assert.True(startNewGame());
-		for (int i = 0; i < 60 && GM.phases.currentPhaseType != type; i++)
-		{
-			GUIScene screen = UnityEngine.Object.FindObjectsOfType<GUIScene>().FirstOrDefault(g => g.isPhaseScene);
-			if (live<GUIMessageBox>() != null) act("GUIMessageBox.onOkButton");
-			else if (screen != null) act(screen.GetType().Name + ".onNextPhase");
-			else if (live<GUICards>().prePhaseCardPlay) act("GUICards.stopPrePhaseCardPlay");
-			else if (GSM.hud.nextPhaseButton.gameObject.activeInHierarchy) GSM.hud.nextPhaseButton.OnPointerClick(null);
-			else act("key Return");
-			EngineLoop.RunFrames(10);
-		}
-		Assert.Equal(type, GM.phases.currentPhaseType);
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == type));
 		EngineLoop.RunFrames(10);
 	}
 

@@ -8,13 +8,6 @@ public class DebugTests : GameTest
 {
 	const string debugParams = "{\"debugParams\": {\"pelvabexDebugMode\": true}}";
 
-	/// <summary>The debug mode read from debugParams.json lives in a static: the next start, in a new process, is without it.</summary>
-	public override void Dispose()
-	{
-		SharedData.debugMode = false;
-		base.Dispose();
-	}
-
 	/// <summary>A new game with the user's debug parameters on (the game's own debugParams.json in the user folder), then its console key.</summary>
 	DebugCommand openConsole(GamePhaseType phase = GamePhaseType.None)
 	{

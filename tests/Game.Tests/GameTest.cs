@@ -71,5 +71,8 @@ public abstract class GameTest : IDisposable
 	{
 		EngineLoop.Reset();
 		try { Directory.Delete(userDir, true); } catch (IOException) { }
+		// Read from the user's debugParams.json into statics, again by a singleton that the reset asks for: the next
+		// start, a new process in play, begins without them.
+		SharedData.debugMode = SharedData.debugNoRailroad = false;
 	}
 }

@@ -216,8 +216,8 @@ public class NewGameTests : GameTest
 		Assert.True(act("MenuSaveLoadGame.onSave"));
 		menu.inputField.text = "Drop";
 		Assert.True(act("MenuSaveLoadGame.onSave"));
-		UnityEngine.Object.FindObjectsOfType<SaveLoadListEntry>().Single(e => e.saveName.text == "Keep").delete();
-		EngineLoop.RunFrames(5);
+		Assert.True(act("SaveLoadListEntry#Keep.delete"));
+		Assert.NotNull(live<GUIMessageBox>());		// the question, on the first press
 		Assert.True(act("GUIMessageBox.onOkButton"));
 		Assert.False(Directory.Exists(saveDir("Keep")));
 		Assert.True(Directory.Exists(saveDir("Drop")));
@@ -274,6 +274,30 @@ public class NewGameTests : GameTest
 		Assert.Equal(rival, GM.players.with(GM.nationSides[GM.currentScenario.sideOrder[1]]).matchIdentifier);
 		Assert.True(GM.userProfile.hasPBEMOpponentWithEmail(rival));
 		Assert.True(GM.sc.isLocalPlayer(GM.currentPlayer));
+	}
+
+	[Fact]
+	public void J47_InANewPBEMMatchEachMovementPhaseWhereNothingMovedPassesOnItsConfirmedQuestion()
+	{
+		startPBEMMatch();
+		var exceptions = new System.Collections.Generic.List<string>();
+		Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+		Application.logMessageReceived += onLog;
+		var passed = new System.Collections.Generic.List<GamePhaseType>();
+		try
+		{
+			while (answerUntil(() => GM.currentPhase.type == GamePhaseType.EndTurn || GM.phases.currentIsMovePhase && live<HUD>().nextPhaseButton.gameObject.activeInHierarchy) && GM.phases.currentIsMovePhase)
+			{
+				GamePhaseType phase = GM.currentPhase.type;
+				Assert.True(act("NextPhaseButton.OnPointerClick null"));
+				Assert.True(act("GUIMessageBox.onOkButton"));		// continue without moving
+				Assert.NotEqual(phase, GM.currentPhase.type);
+				passed.Add(phase);
+			}
+		}
+		finally { Application.logMessageReceived -= onLog; }
+		Assert.Equal(new[] { GamePhaseType.NavalMovement, GamePhaseType.AerialMovement, GamePhaseType.LandMovement, GamePhaseType.AerialDefenseMovement }, passed);
+		Assert.Empty(exceptions);
 	}
 
 	/// <summary>The first player ends the turn of a new match: the end-turn screen's Send button. Returns the mail written.</summary>

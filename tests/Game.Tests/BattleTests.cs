@@ -303,12 +303,7 @@ public class BattleTests : GameTest
 	[Fact]
 	public void J57_TheBomberFiresOnceTheCameraHasReachedItWithNoExceptionLogged()
 	{
-		var exceptions = new List<string>();	// thrown by the game, or in a tween's callback (DOTween kills the tween with a warning)
-		Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Exception || message.StartsWith("DOTween: tween killed")) exceptions.Add(message); };
-		Application.logMessageReceived += onLog;
-		try { J57_AStackSetToBombAnEnemyRegionBombsItInTheAerialBombingPhase(); }
-		finally { Application.logMessageReceived -= onLog; }
-		Assert.Empty(exceptions);
+		Assert.Empty(exceptionsLogged(J57_AStackSetToBombAnEnemyRegionBombsItInTheAerialBombingPhase));
 	}
 
 	[Fact]

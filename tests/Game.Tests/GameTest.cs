@@ -67,6 +67,17 @@ public abstract class GameTest : IDisposable
 		return cond();
 	}
 
+	/// <summary>The exceptions logged while run runs: thrown by the game, or in a tween's callback (DOTween kills the tween with a warning).</summary>
+	protected static System.Collections.Generic.List<string> exceptionsLogged(Action run)
+	{
+		var exceptions = new System.Collections.Generic.List<string>();
+		Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Exception || message.StartsWith("DOTween: tween killed")) exceptions.Add(message); };
+		Application.logMessageReceived += onLog;
+		try { run(); }
+		finally { Application.logMessageReceived -= onLog; }
+		return exceptions;
+	}
+
 	public virtual void Dispose()
 	{
 		EngineLoop.Reset();

@@ -280,11 +280,8 @@ public class NewGameTests : GameTest
 	public void J47_InANewPBEMMatchEachMovementPhaseWhereNothingMovedPassesOnItsConfirmedQuestion()
 	{
 		startPBEMMatch();
-		var exceptions = new System.Collections.Generic.List<string>();
-		Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-		Application.logMessageReceived += onLog;
 		var passed = new System.Collections.Generic.List<GamePhaseType>();
-		try
+		Assert.Empty(exceptionsLogged(() =>
 		{
 			while (answerUntil(() => GM.currentPhase.type == GamePhaseType.EndTurn || GM.phases.currentIsMovePhase && live<HUD>().nextPhaseButton.gameObject.activeInHierarchy) && GM.phases.currentIsMovePhase)
 			{
@@ -294,10 +291,8 @@ public class NewGameTests : GameTest
 				Assert.NotEqual(phase, GM.currentPhase.type);
 				passed.Add(phase);
 			}
-		}
-		finally { Application.logMessageReceived -= onLog; }
+		}));
 		Assert.Equal(new[] { GamePhaseType.NavalMovement, GamePhaseType.AerialMovement, GamePhaseType.LandMovement, GamePhaseType.AerialDefenseMovement }, passed);
-		Assert.Empty(exceptions);
 	}
 
 	/// <summary>The first player ends the turn of a new match: the end-turn screen's Send button. Returns the mail written.</summary>

@@ -761,7 +761,7 @@ public class RegionAnchorStructureView : RegionAnchorView, IDropHandler, IToolti
         }
 
         // make sure a structure matching the color of the moving stack is here
-        if(!GM.nationSides[structure.Nation].owns(mm.movingStack)) { return false; }
+        if(structure.Nation == null || GM.nationSides[structure.Nation]?.owns(mm.movingStack) != true) { return false; }
 
         // if the state allows it to be moved, perform further checks
         if(MovementRules.MovementPossible(regionView.region.state)) {

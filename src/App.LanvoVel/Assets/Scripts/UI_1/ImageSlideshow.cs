@@ -300,7 +300,7 @@ public class ImageSlideshow : MonoBehaviour
     protected Texture2D getCurrentImage()
     {
         // Prevent empty and overreach.
-        if(ListUtil.isNullOrEmpty(substTexts)
+        if(ListUtil.isNullOrEmpty(srcImgPaths)
                                         || curIndex < 0 || curIndex >= srcImgPaths.Count)
         {
             return null;
@@ -347,11 +347,8 @@ public class ImageSlideshow : MonoBehaviour
 
         curIndex    = 0;
         rotating    = true;
-        if(srcImgPaths.Count == 1)
-        {
-            // Loads the first image right away.
-            loadCurrentImage();
-        }
+        // Loads the first image right away.
+        loadCurrentImage();
         coroutine   = StartCoroutine(rotationCoroutine());
     }
 
@@ -364,6 +361,8 @@ public class ImageSlideshow : MonoBehaviour
     /// </summary>
     protected IEnumerator rotationCoroutine()
     {
+        yield return new WaitForSeconds(displayDuration);
+
         while (rotating)
         {            
             if(srcImgPaths.Count > 1)

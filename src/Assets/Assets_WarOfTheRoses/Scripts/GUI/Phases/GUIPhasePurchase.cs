@@ -38,8 +38,8 @@ public class GUIPhasePurchase: GUIScene {
             sortByPriceButton.onClickLastCheaper = onSortByPriceCheaperLast;
         }
         if (sortByNationDomainButton != null) {
-            sortByNationDomainButton.onClickSortDomain = onSortByNation;
-            sortByNationDomainButton.onClickSortNation = onSortByDomain;
+            sortByNationDomainButton.onClickSortDomain = onSortByDomain;
+            sortByNationDomainButton.onClickSortNation = onSortByNation;
         }
         if (nextPhaseTAButton != null) {
             nextPhaseTAButton.configure(L.str("Purchase_End_Purchases"), true, true, onNextPhase);

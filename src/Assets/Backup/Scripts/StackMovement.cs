@@ -56,6 +56,7 @@ public class StackMovement {
         lastMoveCostMsg     = orig.lastMoveCostMsg;
         lastDebugMoveCost   = orig.lastDebugMoveCost;
         NoMoveCost          = orig.NoMoveCost;
+        NoInterceptions     = orig.NoInterceptions;
         finalPosition       = orig.finalPosition;
     }
     
@@ -588,7 +589,7 @@ public class StackMovement {
                 var allowRailroad = allowRr && movingSide.canTakeRailroad;
                 var func = !noStringUpdate && GM.sc.isLocalHuman(GM.currentPlayer);
                 cost = conn.crossCost (movingStack, allowRailroad, func, movingSide, movingStack.mainMoveDomain);
-                ignoreTerrainCost = conn.cancelTerrainCost (movingStack, movingSide.canTakeRailroad, movingSide);
+                ignoreTerrainCost = conn.cancelTerrainCost (movingStack, allowRailroad, movingSide);
             }
             
             if (movingStack.mainMoveDomain == DomainType.Land) {
@@ -664,7 +665,7 @@ public class StackMovement {
                 }
             }
         }
-        return !(pLastRegionPosValid = lastIndex == count - 1);
+        return (pLastRegionPosValid = lastIndex == count - 1);
     }
     
     /// <summary>

@@ -56,7 +56,7 @@ public class GUISummaryCards : GUISummaryComponent
         }
 
         if (cards == null)
-            return;
+            cards = new List<Card>();
         
         if (cardsRoot != null)
         {

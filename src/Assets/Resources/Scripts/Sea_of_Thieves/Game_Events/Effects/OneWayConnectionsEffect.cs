@@ -34,7 +34,8 @@ public class OneWayConnectionsEffect : GameEventEffect
 			return null;
 
 		RegionList regions = sc.Regions.regionsForArea(this.area);
-		this.modifiedModels = new List<RegionConnection>();
+		List<RegionConnection> modifiedConnections = new List<RegionConnection>();
+		this.modifiedModels = modifiedConnections;
 
 		bool enable = this.action == EnableAction.Enable ? true : false;
 		ModificatorEffectType modType = enable ? ModificatorEffectType.ToggleOneWay : ModificatorEffectType.ToggleTwoWays;
@@ -56,7 +57,10 @@ public class OneWayConnectionsEffect : GameEventEffect
 				{
 					RegionConnection conn = connections[j];
 					if (conn != null && conn.connectionDirection != ConnectionDirectionType.None)
+					{
 						conn.AddModifier(modifier);
+						modifiedConnections.Add(conn);
+					}
 				}
 		}
 

@@ -94,7 +94,9 @@ public class SetAreaVariantEffect : GameEventEffect
 					region.updateVariant();
 
 					// Signal the views to be updated
-					sc.Regions.viewForRegion(region).updateTextureOnNextFrame();
+					RegionView view = sc.Regions.viewForRegion(region);
+					if (view != null)
+						view.updateTextureOnNextFrame();
 				}
 		}
 

@@ -88,7 +88,7 @@ public class SetLocationControlEffect : GameEventEffect
 			// B- Perform a manual selection request
 			else if (this.targetChoiceType == ChoiceType.UserChoice)
 			{
-				this.structureRequest = new StructureSelectionRequest(this, this.possibleTargets as StructureList,
+				this.structureRequest = new StructureSelectionRequest(this, new StructureList(this.possibleTargets as List<Structure>),
 					this.targetChoice.choosingSide, this.targetChoice.minNumber, this.targetChoice.maxNumber,
 					getRequestMessage("CardsGUI_SelectTargetStructures"));
 				this.selectionRequests.Add(this.structureRequest);

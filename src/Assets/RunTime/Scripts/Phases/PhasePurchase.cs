@@ -332,8 +332,9 @@ public class PhasePurchase : Phase
 			? BuyableUnitsList.OrderBy(u => u.ProductionCost.gold)
 			: BuyableUnitsList.OrderByDescending(u => u.ProductionCost.gold);
 
+		var sortedUnits = orderedList.ToList();
 		BuyableUnitsList.clear();
-		BuyableUnitsList.AddUnits(orderedList);
+		BuyableUnitsList.AddUnits(sortedUnits);
 	}
 
 	public void SortBuyableByNation()

@@ -29,6 +29,11 @@ public class CardsAIParameters
 
 	public bool isValid  {
 		get {
+			if (battlePlayProbabilities == null || battlePlayProbabilitiesIndices == null)
+			{
+				return false;
+			}
+
 			if (battlePlayProbabilities.Length != Math.Pow (battlePlayProbabilitiesSize, 2))
 			{
 				return false;

@@ -429,6 +429,11 @@ public class GUIStackViewer : MonoBehaviour, IPointerEnterHandler, IPointerExitH
         }
       }
       unitView.setParent(unitListRoot, false);
+      unitView.onClickStackCallback = onUnitClickedLocal;
+      unitView.onClickStackAltCallback = onUnitClickedAltLocal;
+      unitView.onBeginDraggedCallback = onUnitsBeginDrag;
+      unitView.onDraggedCallback = onUnitsDrag;
+      unitView.onEndDraggedCallback = onUnitsEndDrag;
     }
     update();
   }

@@ -45,7 +45,7 @@ public class GUISiegeRoundTitle : MonoBehaviour, IPointerClickHandler {
 
     if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) {
       CancelInvoke("hide");
-      if (!isHiding) {
+      if (!isHiding && pCG.interactable) {
         hide();
       }
     }
@@ -98,6 +98,7 @@ public class GUISiegeRoundTitle : MonoBehaviour, IPointerClickHandler {
 
     tweenSequence.Play();
 
+    CancelInvoke("hide");
     Invoke("hide", showTitleDelay);
   }
 

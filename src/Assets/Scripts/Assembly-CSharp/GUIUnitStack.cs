@@ -255,6 +255,10 @@ public class GUIUnitStack : MonoBehaviour, IDropHandler
         UnitStack unitStack = this.stack.transportedUnits();
         if (this.pGuiUnitLoaded != null)
         {
+            for (int j = this.pGuiUnitLoaded.Count - 1; j >= 0; j--)
+            {
+                this.pGuiUnitLoaded[j].destroy();
+            }
             this.pGuiUnitLoaded.Clear();
         }
         int count = unitStack.count;

@@ -141,7 +141,7 @@ public class UnitsRemovedEffect : GameEventEffect
                     removedUnits.Add(unit);
                     if (removedUnitsHaveValue)
                     {
-                        if (counter % everyNUnits == 0)
+                        if (everyNUnits == 0 || counter % everyNUnits == 0)
                         {
                             beneficiarySide.resources.victoryPoints += unitsVPValue;
                             beneficiarySide.resources.gold += unitsIncomeValue;

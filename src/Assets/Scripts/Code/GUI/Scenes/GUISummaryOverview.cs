@@ -108,7 +108,7 @@ public class GUISummaryOverview : GUISummaryComponent
                 strEntry.Add(aux);
             }
             strEntry = strEntry.OrderBy(s => s).ToList();
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < strEntry.Count; i++)
             {
                 sb.AppendLine(strEntry[i]);
             }
@@ -131,7 +131,7 @@ public class GUISummaryOverview : GUISummaryComponent
                 strEntry.Add(aux);
             }
             strEntry = strEntry.OrderBy(s => s).ToList();
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < strEntry.Count; i++)
             {
                 sb.AppendLine(strEntry[i]);
             }

@@ -144,7 +144,8 @@ public class AIRolesController : CoreController
             return false;
 
         List<object> aiList = null;
-        idToRoleDict = new Dictionary<System.Guid, AI_Role>();
+        if (idToRoleDict == null)
+            idToRoleDict = new Dictionary<System.Guid, AI_Role>();
 
         if (parser.ContainsKey("aiRoles"))
             aiList = parser["aiRoles"] as List<object>;

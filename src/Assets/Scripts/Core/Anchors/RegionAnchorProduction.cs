@@ -27,7 +27,13 @@ public class RegionAnchorProduction : RegionAnchor
    /// Copy constructor. Creates a new instance of a NationFlagAnchor from and existing model
    /// </summary>
    /// <param name="anchor">The existing anchor to be used to fill this instance of the anchor</param>
-   public RegionAnchorProduction(RegionAnchor anchor) : base(anchor) { }
+   public RegionAnchorProduction(RegionAnchor anchor) : base(anchor) {
+      RegionAnchorProduction production = anchor as RegionAnchorProduction;
+      if (production != null) {
+         allowedProductionUnits = production.allowedProductionUnits;
+         unitsInProduction = production.unitsInProduction;
+      }
+   }
 
    /// <summary>
    /// Checks if the given unit is included in the list of allowed units
@@ -156,7 +162,7 @@ public class RegionAnchorProduction : RegionAnchor
       if (!Util.isNullOrEmpty(unitsInProduction)) {
          result["unitInProduction"] = unitsInProduction.toList();
       }
-      result["enabled"] = true;
+      result["enabled"] = enabled;
       return result;
    }
    /// <summary>

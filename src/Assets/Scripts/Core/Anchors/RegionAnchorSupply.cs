@@ -18,7 +18,12 @@ public class RegionAnchorSupply : RegionAnchor
     /// Copy constructor. Creates a new instance of a NationFlagAnchor from and existing model
     /// </summary>
     /// <param name="anchor">The existing anchor to be used to fill this instance of the anchor</param>
-    public RegionAnchorSupply (RegionAnchor anchor) : base(anchor) {}
+    public RegionAnchorSupply (RegionAnchor anchor) : base(anchor) {
+        RegionAnchorSupply supply = anchor as RegionAnchorSupply;
+        if (supply != null && supply.allowedSides != null) {
+            allowedSides = new List<NationSide>(supply.allowedSides);
+        }
+    }
     
     /// <summary>
     /// Adds the given side to the list of allowed provider for this anchor
@@ -92,7 +97,7 @@ public class RegionAnchorSupply : RegionAnchor
          return false;
       }
       if (!parser.ContainsKey("suppliedSides")) {
-         return false;//it s up to the anchor base class to determine if its empty
+         return true;//it s up to the anchor base class to determine if its empty
       }
 
       List<object> suppliedSides = parser["suppliedSides"] as List<object>;

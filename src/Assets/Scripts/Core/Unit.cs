@@ -1294,7 +1294,7 @@ public class Unit : CoreModel, IModifiable, IUnitContainer
 		}
 		set
 		{
-			if (!value && ModificatorsWithEffect(ModificatorEffectType.FlyPenalty) == null)
+			if (!value && ModificatorsWithEffect(ModificatorEffectType.FlyPenalty).count == 0)
 				AddModifier(new Modificator(ModificatorEffectType.FlyPenalty, ModificatorType.Malus, ModificatorDurationType.Permanent, "FlyPenalty", 0, GamePhaseType.Maintenance, false));
 			else if (value)
 				RemoveModifiers(ModificatorEffectType.FlyPenalty);
@@ -3045,9 +3045,10 @@ public class Unit : CoreModel, IModifiable, IUnitContainer
 			uc.SetUnitStatus(unit, UnitStatusType.On_Map);
 			
 			TransportedUnits.addUnit(unit);
+			return true;
 		}
 		
-		return true;
+		return false;
 	}
 
 	public void AddScheduledLoad(UnitStack load)

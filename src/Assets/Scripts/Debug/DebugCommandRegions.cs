@@ -374,7 +374,7 @@ public static class DebugCommandRegions
 			return new DebugCommandDefs.CommandResult("Region name is not valid", LogType.Warning, string.Empty);
 		}
 
-		return new DebugCommandDefs.CommandResult("Nation for region " + region.name + " is " + parameters[2], LogType.Log, string.Empty);
+		return new DebugCommandDefs.CommandResult("Nation for region " + region.name + " is " + (parameters.Length > 2 ? parameters[2] : region.nationSide?.DisplayName), LogType.Log, string.Empty);
 	}
 
 	#endregion

@@ -132,7 +132,7 @@ public class EliminatedUnitsVictoryCondition : VictoryCondition
             numElimComparer = this.numEliminatedNations;
             minEliminations = this.minEliminatedNations;
             maxEliminations = this.maxEliminatedNations;
-            victoryCondObjCount = this.eliminatedNations.Count;
+            victoryCondObjCount = this.eliminatedNations == null ? 0 : this.eliminatedNations.Count;
 
             if (this.eliminatedNations.isNullOrEmpty())
             {
@@ -179,7 +179,7 @@ public class EliminatedUnitsVictoryCondition : VictoryCondition
             numElimComparer = this.numEliminatedUnits;
             minEliminations = this.minEliminatedUnits;
             maxEliminations = this.maxEliminatedUnits;
-            victoryCondObjCount = this.eliminatedUnits.Count;
+            victoryCondObjCount = this.eliminatedUnits == null ? 0 : this.eliminatedUnits.Count;
 
             if (this.eliminatedUnits.isNullOrEmpty())
             {

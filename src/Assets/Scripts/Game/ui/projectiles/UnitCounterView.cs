@@ -456,7 +456,7 @@ public class UnitCounterView : MonoBehaviour
         {
             var path = GM.currentScenario.pathToUnitsGraphx(unit.MainPicture);
             unitFace.texture = MonoSingleton<AssetManager>.Instance.loadTexture(path);
-            if (unitFace.texture.width < 150)
+            if (unitFace.texture != null && unitFace.texture.width < 150)
                 unitFace.transform.localScale = Vector3.one * (unitFace.texture.width / 150.0f);
             else
                 unitFace.transform.localScale = Vector3.one;

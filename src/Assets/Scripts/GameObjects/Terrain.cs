@@ -237,7 +237,7 @@ public class Terrain : CoreModel
         reconModifier = ParserUtil.GetInt32(parser, "reconModifier",
                                             reconModifier);
         siegeModifier = -1 * ParserUtil.GetInt32(parser, "siegeModifier",
-                                                 siegeModifier);
+                                                 -1 * siegeModifier);
         moveCost = ParserUtil.GetInt32(parser, "moveCost", moveCost);
         domain = EnumTypes.str2EnumType<DomainType>(
             ParserUtil.GetString(parser, "domain", domain.ToString()),

@@ -131,7 +131,7 @@ public class Theater : CoreModel
     public List<string> areasWith(Region region)
     {
         List<string> list = new List<string>();
-        if (region == null || region.areas == null || !regions.contains(region)
+        if (region == null || region.areas == null || !contains(region)
             || areas == null)
             return list;
 

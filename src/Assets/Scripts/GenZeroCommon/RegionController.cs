@@ -282,7 +282,7 @@ public class RegionController : CoreController
 
         // get view for region
         RegionView regionView;
-        if (pRegionViews.TryGetValue(region.id, out regionView))
+        if (pRegionViews != null && pRegionViews.TryGetValue(region.id, out regionView))
             return regionView;
 
         return null;
@@ -358,7 +358,7 @@ public class RegionController : CoreController
     /// <param name="region"></param>
     public void updateViewForRegion(Region region, bool anchorView = false, bool connectionView = false)
     {
-        if (!pRegionViews.ContainsKey(region.id))
+        if (pRegionViews == null || !pRegionViews.ContainsKey(region.id))
             return;
 
         RegionView view = pRegionViews[region.id];
@@ -400,7 +400,7 @@ public class RegionController : CoreController
             }
             else if (r.hasUnits(side))
             {
-                GM.regions.viewForRegion(r).setInBattle(false);
+                GM.regions.viewForRegion(r)?.setInBattle(false);
             }
         }
 

@@ -22,7 +22,7 @@ public class BesiegedStructureCond : GameEventCondition
 			return false;
 		}
 		base.fromDictionary(parser);
-		this.structureStatus = EnumTypes.str2EnumType<SiegeStatus>(ParserUtil.GetString(parser, "structIds", ""), SiegeStatus.MustBeBesieged);
+		this.structureStatus = EnumTypes.str2EnumType<SiegeStatus>(ParserUtil.GetString(parser, "structStatus", ""), SiegeStatus.MustBeBesieged);
 		this.op = EnumTypes.str2EnumType<ConditionOptionsOperator>(ParserUtil.GetString(parser, "operator", ""), ConditionOptionsOperator.AllOptions);
 		List<Guid> guidList = ParserUtil.GetGuidList(parser, "structIds", new List<Guid>());
 		this.structures = new List<Structure>();
@@ -72,7 +72,7 @@ public class BesiegedStructureCond : GameEventCondition
 
 	public override bool evaluate(NationSide cardSide, ScenarioController sc, BattleController bc)
 	{
-		if (this.besiegers == null)
+		if (this.structureStatus == SiegeStatus.MustBeBesieged && this.besiegers == null)
 		{
 			return false;
 		}

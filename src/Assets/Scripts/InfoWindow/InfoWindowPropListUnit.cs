@@ -49,10 +49,10 @@ public class InfoWindowPropListUnit : MonoBehaviour
             moveDomains.set(L.str("Unit_Prop_Move_Domains"), builder.ToString());
         }
 
-        List<DomainType> domainsToShow = null;
+        List<DomainType> domainsToShow = new List<DomainType>();
 
-        if (unit.IsCombat) domainsToShow = unit.CombatDomains();
-        else if (unit.IsLeader) domainsToShow = unit.LeadingDomains();
+        if (unit.IsCombat) domainsToShow = unit.CombatDomains() ?? domainsToShow;
+        else if (unit.IsLeader) domainsToShow = unit.LeadingDomains() ?? domainsToShow;
 
         if (domainsToShow != null)
         {

@@ -687,7 +687,7 @@ public class PhaseBattle : Phase {
             }
         }
 
-        RegionAnchorUnitView? retreatRegionView = GM.sc.Regions.viewForRegion(retreatRegion).unitViewFor(retreatTo);
+        RegionAnchorUnitView? retreatRegionView = GM.sc.Regions.viewForRegion(retreatRegion)?.unitViewFor(retreatTo);
         if (retreatTo != null) {
             retreatMove(retreatAnchorView, retreatRegionView, path);
         }
@@ -704,6 +704,10 @@ public class PhaseBattle : Phase {
         List<RegionAnchorUnit>? retreatingAnchors = retreatingRole == BattleRole.Attacker
             ? battleCtlr.Region.getAlliedUnitAnchors(battleCtlr.Attacker)
             : battleCtlr.Region.getAlliedUnitAnchors(battleCtlr.Defender);
+
+        if (retreatingAnchors == null) {
+            return;
+        }
 
         List<RegionAnchorUnit> combatAnchors = retreatingAnchors.Where(a =>
             a.mainMoveDomain != DomainType.Air &&

@@ -365,10 +365,21 @@ public class AttackChangeEffect : GameEventEffect
 				modType = ModificatorType.Alteration;
 			}
 			
+			List<Unit> targetUnits = targets as List<Unit>;
+			if (targetUnits == null)
+			{
+				IList models = getModelsToModify();
+				if (models == null)
+				{
+					return null;
+				}
+				targetUnits = new UnitStack(models as List<Unit>).withoutCategory(UnitCategoryType.Support).withCombatDomain(combatDomains).ToList();
+			}
+
 			Modificator firstRoundMod = new Modificator(ModificatorEffectType.BattleMainRoundAttackChange, 
 														modType,
 														ModificatorDurationType.Permanent,
-														getModificatorDesc("CardModificator_BattleFirstRoundAttackChange"), Util.coreModelsToGuidList<Unit>(targets as List<Unit>), GamePhaseType.None, this, false);
+														getModificatorDesc("CardModificator_BattleFirstRoundAttackChange"), Util.coreModelsToGuidList<Unit>(targetUnits), GamePhaseType.None, this, false);
 
 			firstRoundMod.removable = false;
 			

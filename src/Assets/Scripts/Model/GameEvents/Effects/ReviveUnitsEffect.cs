@@ -75,7 +75,7 @@ public class ReviveUnitsEffect : GameEventEffect
         }
         UnitStack unitStack = this.unitSelection.units().reconstructibleUnits().withSide(this.evt.Side);
         if (this.putReducedUnitsFaceUp)
-            unitStack.AddStack(this.unitSelection.units().weakened().withCategory(UnitCategoryType.Combat));
+            unitStack.AddStack(this.unitSelection.units().weakened().withCategory(UnitCategoryType.Combat).withSide(this.evt.Side));
         this.possibleTargets = unitStack.ToList();
         return this.duration.spansSeveralTurns || this.possibleTargets.Count > 0;
     }

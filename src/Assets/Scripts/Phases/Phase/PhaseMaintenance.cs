@@ -285,7 +285,7 @@ public class PhaseMaintenance : Phase
 		if(ms == null)
 			return;
 
-		if(apply) projectedPlayerTreasury -= ms.cost;
+		if(apply && !ms.paid) projectedPlayerTreasury -= ms.cost;
 
 		ms.paid = true;
 
@@ -306,8 +306,8 @@ public class PhaseMaintenance : Phase
 			List<DomainType> keys = new List<DomainType>(pStacks.Keys);
 			for(int i = 0, ic = keys.Count; i < ic; i++)
 			{
+				if(apply) projectedPlayerTreasury -= pStacks[keys[i]].totalUnpaid();
 				pStacks[keys[i]].setPaid();
-				if(apply) projectedPlayerTreasury -= pStacks[keys[i]].totalCost();
 			}
 			updateMinCost();
 			return;
@@ -315,8 +315,8 @@ public class PhaseMaintenance : Phase
 
 		if(pStacks.ContainsKey(domain))
 		{
+			if(apply) projectedPlayerTreasury -= pStacks[domain].totalUnpaid();
 			pStacks[domain].setPaid();
-			if(apply) projectedPlayerTreasury -= pStacks[domain].totalCost();
 			updateMinCost();
 		}
 	}

@@ -1637,9 +1637,9 @@ public class Reinforcement
                     this.destRegion = new Region(ParserUtil.GetGuid(parser, "destinationRegion", new Guid()));
                     break;
                 case ReinforcementDestination.OnSpecifiedStructure:
-                    Structure s = new Structure(ParserUtil.GetGuid(parser, "destinationStructure", new Guid()));
                     this.destStructures = new StructureList();
-                    this.destStructures += s;
+                    foreach (Structure s in Util.createModelListFromDict<Structure>(parser, "destinationStructure", new List<Structure>()))
+                        this.destStructures += s;
                     break;
                 case ReinforcementDestination.OnUserChoosenRegion:
                     this.destArea = ParserUtil.GetString(parser, "destinationArea", "");

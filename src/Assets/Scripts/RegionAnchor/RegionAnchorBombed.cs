@@ -27,6 +27,8 @@ public class RegionAnchorBombed:RegionAnchor
             this.bombedCountStructure = Mathf.Min(region.structure.ProductionIncome, count);
             count -= this.bombedCountStructure;
         }
+        else
+            this.bombedCountStructure = 0;
         this.bombedCountRegion = Mathf.Min(region.income, count);
     }
     public void add(Region region, int count)
@@ -37,6 +39,8 @@ public class RegionAnchorBombed:RegionAnchor
             this.bombedCountStructure = Mathf.Min(region.structure.ProductionIncome, count);
             count -= this.bombedCountStructure;
         }
+        else
+            this.bombedCountStructure = 0;
         this.bombedCountRegion = Mathf.Min(region.income, count);
 
     }

@@ -10,7 +10,7 @@ public static class Easing {
             case EasingFunction.EaseOutQuint:   result = Mathf.Pow(flatValue, 0.2f);            break;
             case EasingFunction.EaseInQuad:    result = Mathf.Pow(flatValue, 4);               break;
             case EasingFunction.EaseOutQuad:   result = Mathf.Pow(flatValue, 0.25f);           break;
-            case EasingFunction.EaseInOutSine: result = Mathf.Sin((Mathf.PI * flatValue) - (Mathf.PI / 2f)) + 1f; break;
+            case EasingFunction.EaseInOutSine: result = (Mathf.Sin((Mathf.PI * flatValue) - (Mathf.PI / 2f)) + 1f) / 2f; break;
         }
         return result;
     }

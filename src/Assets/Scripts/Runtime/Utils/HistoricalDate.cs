@@ -37,7 +37,7 @@ public class HistoricalDate : IComparable {
     }
 
     public void setYear(int year) {
-        this.setDate(year, this.date.Month, this.date.Day, year<0?HistoricalDateEraType.BC:HistoricalDateEraType.AD);
+        this.setDate(Math.Abs(year), this.date.Month, this.date.Day, year<0?HistoricalDateEraType.BC:HistoricalDateEraType.AD);
     }
 
     public string toDateString() {
@@ -63,13 +63,12 @@ public class HistoricalDate : IComparable {
     }
 
     public void addYear(int increment) {
-        DateTime newDate = this.date.AddYears(increment);
-        if (era == HistoricalDateEraType.AD) {
-            date = newDate;
-        } else {
-            //case BC Date is going to AD or stay in BC
-            this.newDateInBCEra(newDate);
-        }
+        //No year 0 : BC year y is counted as 1 - y, so the era can change in either direction
+        int signedYear = (era == HistoricalDateEraType.AD ? this.date.Year : 1 - this.date.Year) + increment;
+        int newYear = signedYear >= 1 ? signedYear : 1 - signedYear;
+        int newDay = Math.Min(this.date.Day, DateTime.DaysInMonth(newYear, this.date.Month));
+        this.date = new DateTime(newYear, this.date.Month, newDay, this.date.Hour, this.date.Minute, this.date.Second, this.date.Millisecond);
+        this.era = signedYear >= 1 ? HistoricalDateEraType.AD : HistoricalDateEraType.BC;
     }
 
     public void addMonth(int increment) {

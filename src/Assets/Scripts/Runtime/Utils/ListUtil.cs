@@ -35,9 +35,8 @@ public static class ListUtil {
             return false;
         }
         if (!type1.IsGenericType) {
-            return true;
-        }//not a list
-        if (type1.GetGenericArguments()[0] != type2.GetGenericArguments()[0]) {
+            //not a generic list: no element type to compare
+        } else if (type1.GetGenericArguments()[0] != type2.GetGenericArguments()[0]) {
             return false;
         }
         if (l1.Count != l2.Count) {
@@ -61,9 +60,8 @@ public static class ListUtil {
             return false;
         }
         if (!type1.IsGenericType) {
-            return true;
-        }//not a list
-        if (type1.GetGenericArguments()[0] != type2.GetGenericArguments()[0]) {
+            //not a generic list: no element type to compare
+        } else if (type1.GetGenericArguments()[0] != type2.GetGenericArguments()[0]) {
             return false;
         }
         for (int i = 0; i < l1.Count; i++) {

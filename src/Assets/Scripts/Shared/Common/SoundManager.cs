@@ -337,7 +337,7 @@ public class SoundManager : MonoSingleton<SoundManager> {
 			if(isFadingOutMusic) {
 				float currentVolume = pMusicSource.volume;
 				currentVolume -= Time.deltaTime * musicVolume / fadeOutDuration;
-				if(currentVolume < 0f) {
+				if(currentVolume <= 0f) {
 					isFadingOutMusic = false;
 					stop(AudioType.SOUND_MUSIC, clearLoadedMusicAfterFade);
 				} else {
@@ -348,7 +348,7 @@ public class SoundManager : MonoSingleton<SoundManager> {
 			if(isFadingOutAmbientSnd) {
 				float currentVolume = pAmbientSndSource.volume;
 				currentVolume -= Time.deltaTime * ambientSndVolume / fadeOutDuration;
-				if(currentVolume < 0f) {
+				if(currentVolume <= 0f) {
 					currentVolume = 0f;
 					isFadingOutAmbientSnd = false;
 					stop(AudioType.SOUND_AMBIENT, clearLoadedAmbientSndAfterFade);
@@ -362,7 +362,7 @@ public class SoundManager : MonoSingleton<SoundManager> {
 					if(fxFadingSource.Contains(i)) {
 						float currentVolume = pFxSources[i].volume;
 						currentVolume -= Time.deltaTime * fxVolume / fadeOutDuration;
-						if(currentVolume < 0f) {
+						if(currentVolume <= 0f) {
 							fxFadingSource.Remove(i);
 							pFxSources[i].Stop();
 							pFxSources[i].volume = fxVolume;
@@ -583,6 +583,9 @@ public class SoundManager : MonoSingleton<SoundManager> {
 			if(randomFX) {
 				return pFxClips[rng.Next(0, pFxClips.Count)];
 			}
+			if(pLastFxIndex >= pFxClips.Count) {
+				pLastFxIndex = 0;
+			}
 			ret = pFxClips[pLastFxIndex];
 			pLastFxIndex++;
 			if(pLastFxIndex == pFxClips.Count) {
@@ -592,6 +595,9 @@ public class SoundManager : MonoSingleton<SoundManager> {
 			if(randomMusic) {
 				return pMusicClips[rng.Next(0, pMusicClips.Count)];
 			}
+			if(pLastMusicIndex >= pMusicClips.Count) {
+				pLastMusicIndex = 0;
+			}
 			ret = pMusicClips[pLastMusicIndex];
 			pLastMusicIndex++;
 			if(pLastMusicIndex == pMusicClips.Count) {
@@ -600,6 +606,9 @@ public class SoundManager : MonoSingleton<SoundManager> {
 		} else {
 			if(randomAmbientSnd) {
 				return pAmbientSndClips[rng.Next(0, pAmbientSndClips.Count)];
+			}
+			if(pLastAmbientSndIndex >= pAmbientSndClips.Count) {
+				pLastAmbientSndIndex = 0;
 			}
 			ret = pAmbientSndClips[pLastAmbientSndIndex];
 			pLastAmbientSndIndex++;
@@ -889,21 +898,21 @@ public class SoundManager : MonoSingleton<SoundManager> {
 			} else if(clearPrevious && !ListUtil.isNullOrEmpty(pAmbientSndClips)) {
 				pAmbientSndClips.Clear();
 			}
-			pAmbientSndClips.Capacity = clipName.Count;
+			pAmbientSndClips.Capacity = pAmbientSndClips.Count + clipName.Count;
 		} else if(type == AudioType.SOUND_FX) {
 			if(pFxClips == null) {
 				pFxClips = new List<AudioClip>();
 			} else if(clearPrevious && !ListUtil.isNullOrEmpty(pFxClips)) {
 				pFxClips.Clear();
 			}
-			pFxClips.Capacity = clipName.Count;
+			pFxClips.Capacity = pFxClips.Count + clipName.Count;
 		} else if(type == AudioType.SOUND_MUSIC) {
 			if(pMusicClips == null) {
 				pMusicClips = new List<AudioClip>();
 			} else if(clearPrevious && !ListUtil.isNullOrEmpty(pMusicClips)) {
 				pMusicClips.Clear();
 			}
-			pMusicClips.Capacity = clipName.Count;
+			pMusicClips.Capacity = pMusicClips.Count + clipName.Count;
 		} else {
 			return;
 		}
@@ -1042,6 +1051,9 @@ public class SoundManager : MonoSingleton<SoundManager> {
 	// Callback called when a clip from a preload list finished loading
 
 	protected void onClipLoaded(AudioClip clip, AudioType type) {
+		if(clip == null) {
+			return;
+		}
 		if(!isPlaying(type) || type == AudioType.SOUND_UI || type == AudioType.SOUND_FX) {
 			if(playOnFirstLoaded || percentLoaded(type) == 100f) {
 				play(next(type), type);

@@ -80,6 +80,7 @@ public class FLog : MonoSingleton<FLog> {
     public void closeLogFile() {
         if (logFile != null) {
             logFile.Close();
+            logFile = null;
         }
     }
 
@@ -110,8 +111,8 @@ public static class LOG {
         switch(l) {
             case LogType.Log:       FLog.Instance.log(msg);   break;
             case LogType.Exception: FLog.Instance.logEx(msg); break;
-            case LogType.Warning:   FLog.Instance.logEx(msg); break;
-            case LogType.Error:     FLog.Instance.logEx(msg); break;
+            case LogType.Warning:   FLog.Instance.logWarn(msg); break;
+            case LogType.Error:     FLog.Instance.logErr(msg); break;
             default: FLog.Instance.log(msg);                break;
         }
     }

@@ -177,7 +177,7 @@ public class GameEventEffectDuration
 
             case GameEventEffectDurationType.ThisPlayerTurn:
             case GameEventEffectDurationType.ThisTurn1stRounds:
-                return (evt.LastPlayCurrentPlayer != null && side != evt.LastPlayCurrentPlayer.nationSide && turn == evt.LastPlayTurn);
+                return (evt.LastPlayCurrentPlayer != null && (side != evt.LastPlayCurrentPlayer.nationSide || turn != evt.LastPlayTurn));
 
             default:
                 return true;

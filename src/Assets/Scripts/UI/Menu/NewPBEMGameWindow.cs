@@ -77,6 +77,7 @@ public class NewPBEMGameWindow : MonoBehaviour {
 		}
 
 		// reset all for next time
+		this.entries.Clear();
 		this.playersToAssign = null;
 		this.currentPlayer = null;
 		this.currentPlayerIndex = 0;

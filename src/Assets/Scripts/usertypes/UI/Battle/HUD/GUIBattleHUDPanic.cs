@@ -38,7 +38,7 @@ public class GUIBattleHUDPanic : MonoBehaviour
 
     public void set(int count, bool withAnim = true)
     {
-        changeValue(value, count, withAnim, tweener);
+        tweener = changeValue(value, count, withAnim, tweener) ?? tweener;
     }
     public void higlight(bool state = true)
     {

@@ -137,7 +137,7 @@ public class TeleportManager : MonoBehaviour
             if (structure != null)
             {
                 destStructure = structure;
-                TeleportToStructureRec();
+                TeleportToStructure();
             }
             else
             {
@@ -147,7 +147,7 @@ public class TeleportManager : MonoBehaviour
                 else
                 {
                     destRegion = region;
-                    TeleportToRegionRec();
+                    TeleportToRegion();
                 }
             }
         }
@@ -165,7 +165,7 @@ public class TeleportManager : MonoBehaviour
             if (structure != null)
             {
                 destStructure = structure;
-                TeleportToStructureRec();
+                TeleportToStructure();
             }
             else
             {
@@ -175,7 +175,7 @@ public class TeleportManager : MonoBehaviour
                 else
                 {
                     destRegion = region;
-                    TeleportToRegionRec();
+                    TeleportToRegion();
                 }
             }
         }

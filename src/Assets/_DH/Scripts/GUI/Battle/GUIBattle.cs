@@ -210,8 +210,8 @@ public class GUIBattle : GUIScene
 			onRetreat(BattleRole.Defender);
 			return;
 		}
-		if (!pBattle.Attacker.isHuman && !pBattle.Defender.isHuman)
-			Invoke("onFightClicked", pPauseDuration == float.MaxValue ? 0f : pPauseDuration);
+		if (!pBattle.Attacker.isHuman && !pBattle.Defender.isHuman && pPauseDuration != float.MaxValue)
+			Invoke("onFightClicked", pPauseDuration);
 	}
 
 	protected bool canRetreat(BattleRound round, BattleRole role, bool anyPlayer = false)
@@ -335,8 +335,10 @@ public class GUIBattle : GUIScene
 			Modificator wounded = new Modificator(ModificatorEffectType.JustWounded, ModificatorType.Malus, ModificatorDurationType.Permanent, L.str("Modificator_JustWounded"), 0);
 			wounded.removable = false;
 			leader.AddModifier(wounded);
+			pBattle.OnUnitWounded(leader);
 		}
-		pBattle.OnUnitWounded(leader);
+		else
+			pBattle.OnUnitKilled(leader);
 	}
 
 	protected void updateCounts()

@@ -79,6 +79,7 @@ public class GUIBattlePhaseTitle : MonoBehaviour, IPointerClickHandler
         setVisible(true);
         tweenSequence.Play();
 
+        CancelInvoke("hide");
         Invoke("hide", showTitleDelay);
     }
 

@@ -75,8 +75,11 @@ public class UserSelectionRequestManager : MonoBehaviour
 		m.onStructureClicked = onStructureClicked;
 		m.onUnitStackClicked = onStackClicked;
 
-		stackContainer.onUnitClicked = onUnitClicked;
-		stackContainer.multiSelectionAllowed = true;
+		if (stackContainer != null)
+		{
+			stackContainer.onUnitClicked = onUnitClicked;
+			stackContainer.multiSelectionAllowed = true;
+		}
 
 		confirmButton.removeAllListeners();
 		confirmButton.addListener(initNextRequest);	// Just use the same callback... heh
@@ -122,7 +125,10 @@ public class UserSelectionRequestManager : MonoBehaviour
 		if (forceFinish || selectionRequests == null || requestIndex == selectionRequests.Count || stackContainer == null)
 		{
 			// Request end
-			stackContainer.onUnitClicked = null;
+			if (stackContainer != null)
+			{
+				stackContainer.onUnitClicked = null;
+			}
 			previousSelection = null;
 			confirmButton.removeAllListeners();
 			confirmButton.show(false, true);

@@ -21,7 +21,8 @@ public class VisualEffectBlink : VisualEffect
             {
                 Renderer.material.EnableKeyword("_ColorEmission");
             }
-            pTween = Renderer.material.DOColor(param.color, "_ColorEmission", param.duration).SetLoops(param.loop, LoopType.Yoyo);
+            pTween = Renderer.material.DOColor(param.color, "_ColorEmission", param.duration).SetLoops(param.loop, LoopType.Yoyo)
+                .OnComplete(() => { if (Renderer != null) Renderer.material.SetColor("_ColorEmission", Color.black); });
         }
 
         base.play(param);

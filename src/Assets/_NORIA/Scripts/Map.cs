@@ -626,23 +626,23 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
                     rv = viewFor(movePath[i]);
                     if (rv != null)
                         path.Add(rv.transform.position.toDefaultMoveZ());
-                    if (i == movePath.Count - 1 && endPointType != UIHighlightPathEndpoint.NoAnchor)
+                    if (rv != null && i == movePath.Count - 1 && endPointType != UIHighlightPathEndpoint.NoAnchor)
                     {
                         if (endPointType == UIHighlightPathEndpoint.FreeStackAnchor || endPointUnit == null)
                         {
                             // Compute an open anchor
                             var freeAnchorUnit = rv.region.firstFreeAnchorUnit();
                             if (freeAnchorUnit != null)
-                                path[i] = freeAnchorUnit.mapPosition.toDefaultMoveZ();
+                                path[path.Count - 1] = freeAnchorUnit.mapPosition.toDefaultMoveZ();
                         }
                         else
                         {
                             var endPointView = viewFor(endPointUnit);
                             var offset = 7f;
-                            if (endPointView != null)
+                            if (endPointView != null && path.Count > 1)
                             {
                                 var currUnitPos = endPointView.transform.position;
-                                var prevRegionPos = path[i - 1];
+                                var prevRegionPos = path[path.Count - 2];
 
                                 // Push the unit out of its Stack, to not hide the Movepath arrow tip
                                 if (currUnitPos.x > prevRegionPos.x)
@@ -654,7 +654,7 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
                                 else
                                     currUnitPos += new Vector3(0.0f, offset, 0.0f);
 
-                                path[i] = currUnitPos.toDefaultMoveZ();
+                                path[path.Count - 1] = currUnitPos.toDefaultMoveZ();
                             }
                         }
                     }
@@ -1702,6 +1702,7 @@ public class Map : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrol
             if (highlightArrow != null)
             {
                 highlightArrow.destroy();
+                highlightArrow = null;
             }
             if (hoveredAlliedViewsDuringMove != null)
             {

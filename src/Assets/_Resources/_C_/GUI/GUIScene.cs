@@ -136,6 +136,7 @@ public class GUIScene : MonoBehaviour
 					g.alpha = 0.0f;
 				}
 				window.transform.localPosition = dest;
+				hideShowComplete();
 			}
 		}
 	}

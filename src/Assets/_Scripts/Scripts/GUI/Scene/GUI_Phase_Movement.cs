@@ -65,12 +65,12 @@ public class GUIPhaseMovement : MonoBehaviour {
 
     protected void closeScene() {
         GM.gameScene.map.setUserInteractions( true , true );
-        if ( pPhase.showNextPhaseButton ) {
+        if ( ! pPhase.showNextPhaseButton ) {
             MonoSingleton<GlobalManager>.Instance.sceneLoader.popScene();
-        }
 
-        if ( GM.sc.Phases.current.onAutoPass != null) {
-            GM.sc.Phases.current.onAutoPass ();
+            if ( GM.sc.Phases.current.onAutoPass != null) {
+                GM.sc.Phases.current.onAutoPass ();
+            }
         }
     }
 

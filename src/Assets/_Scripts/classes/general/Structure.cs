@@ -644,7 +644,7 @@ public class Structure : CoreModel, IModifiable, IUnitContainer {
 				Dictionary<string, object> garrisonHealth = parser["garrisonHealth"] as Dictionary<string, object>;
 				if (garrisonHealth != null) {
                     foreach (var kp in garrisonHealth) {
-						if (Guid.TryParse(kp.Key, out Guid unitId) && int.TryParse(kp.Value as string, out int val)){
+						if (Guid.TryParse(kp.Key, out Guid unitId) && int.TryParse(Convert.ToString(kp.Value, System.Globalization.CultureInfo.InvariantCulture), out int val)){
 							if (GarrisonUnits.ContainsKey(unitId)) {
 								GarrisonUnits[unitId] = val;
 							}

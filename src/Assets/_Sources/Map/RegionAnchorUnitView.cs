@@ -669,7 +669,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         if (unitFace != null)
         {
             unitFace.texture = MonoSingleton<AssetManager>.Instance.loadTexture(path);
-            if (unitFace.texture.width < 150)
+            if (unitFace.texture != null && unitFace.texture.width < 150)
             {
                 unitFace.transform.localScale = Vector3.one*(unitFace.texture.width/150f);
             }
@@ -1344,6 +1344,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
                 var rw = GM.regions.viewForRegion(haiut);
                 var targW = this.regionView;
                 var movingStack = Split(killing, false);
+                aux = new List<RegionView>();
                 aux.Add(targW);
                 aux.Add(rw);
                 if (GM.isDebugging) Debug.Log($"HOST IS {host} ({rw})".toColor());
@@ -1582,7 +1583,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
             {
                 if (stacks[i].mainMoveDomain != mainMoveDomain) continue;
                 if (stacks[i].isHosted) continue;
-                if (stacks[i] == gameObject) continue;
+                if (stacks[i] == this) continue;
                 return Move(regionPath, stacks[i], onEndMove);
             }
         }
@@ -1622,7 +1623,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         {
             return OnMoveCannotStart(onEndMove, "J002");
         }
-        var regionList = allowedPath.ToRegionList;
+        var regionList = allowedPath?.ToRegionList;
         if (regionList == null)
         {
             return OnMoveCannotStart(onEndMove, "J003");

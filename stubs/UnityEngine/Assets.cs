@@ -215,6 +215,8 @@ namespace UnityEngine
 		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public Bounds bounds { get; set; }
 
+		public void Clear() { pVertices = new Vector3[0]; pTriangles = new int[0]; normals = new Vector3[0]; uv = new Vector2[0]; uv2 = new Vector2[0]; bounds = new Bounds(); }
+
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0) { bounds = new Bounds(); return; }

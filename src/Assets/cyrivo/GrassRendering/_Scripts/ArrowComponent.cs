@@ -21,6 +21,7 @@ public class Arrow : MonoBehaviour
     protected Transform pCenter { get; set; } = null;
 
     protected List<Vector3> pControlPointsList { get; set; } = null;
+    private Mesh pArrowMesh = null;
 
     public ArrowModel model
     {
@@ -62,6 +63,7 @@ public class Arrow : MonoBehaviour
             initComponents();
         }
 
+        pControlPointsList.Reverse();
         pControlPointsList.Add( point );
         pControlPointsList.Reverse();
     }
@@ -126,7 +128,12 @@ public class Arrow : MonoBehaviour
         }
         pCenter.transform.position = pControlPointsList[ 0 ];
 
-        Mesh mesh = new Mesh();
+        if( pArrowMesh == null )
+        {
+            pArrowMesh = new Mesh();
+        }
+        Mesh mesh = pArrowMesh;
+        mesh.Clear();
         mesh.name = ARROW_MESH_NAME;
         pMeshFilter.mesh = mesh;
         buildMesh();
@@ -147,8 +154,8 @@ public class Arrow : MonoBehaviour
                 
         for( int i2 = 0; i2 < pMeshModel.array_vertices.Count; i2 += 2 )
         {
-            pMeshModel.array_uv.Add( new Vector2( 0f, 1f - ( i2 * bodyFactor ) ) );
-            pMeshModel.array_uv.Add( new Vector2( 1f, 1f - ( i2 * bodyFactor ) ) );
+            fakeUv.Add( new Vector2( 0f, 1f - ( i2 * bodyFactor ) ) );
+            fakeUv.Add( new Vector2( 1f, 1f - ( i2 * bodyFactor ) ) );
         }
         pMeshFilter.mesh.uv2 = fakeUv.ToArray();
 

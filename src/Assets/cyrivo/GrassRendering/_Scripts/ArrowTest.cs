@@ -49,7 +49,7 @@ public class ArrowTest : MonoBehaviour
 
         Plane plane = new Plane( normal, Vector3.zero );
 
-        if( plane.Raycast( ray, out float enter ) ) 
+        if( arrow != null && plane.Raycast( ray, out float enter ) ) 
         {
             List<Vector3> l = createListPos();
             l.Add( ray.GetPoint( enter ) );

@@ -314,6 +314,9 @@ public class AssetManager : MonoSingleton<AssetManager>
         if (!loader.isDone || !string.IsNullOrEmpty(loader.error))
         {
             Debugger.LogError("Downloading failed (" + loader.error + ") for file " + url);
+
+            if (callback != null)
+                callback(url, null);
             yield break;
         }
 

@@ -36,7 +36,7 @@ public class EscapeKeyButton : MonoBehaviour
         else if (keyDownRegistered && Input.GetKeyUp(KeyCode.Escape))
         {
             keyDownRegistered = false;
-            if (!(disableIfOverlay && GM.gameScene.HasOverlay))
+            if (!(disableIfOverlay && GM.gameScene != null && GM.gameScene.HasOverlay))
             {
                 var pointer = new PointerEventData(EventSystem.current);
                 ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerClickHandler);

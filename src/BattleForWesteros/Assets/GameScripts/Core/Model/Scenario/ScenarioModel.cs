@@ -682,7 +682,10 @@ public class ScenarioModel : CoreModel, IModifiable {
 		if (!fromSave) this.loadingScreen = ParserUtil.GetString(parser, "loadingScreen", this.loadingScreen);
 		if (parser.ContainsKey("startDate")) this.startDate.fromDictionary(parser["startDate"] as Dictionary<string, object>);
 		if (parser.ContainsKey("currentDate")) this.currentDate.fromDictionary(parser["currentDate"] as Dictionary<string, object>);
-		else this.currentDate = startDate;
+		else {
+			this.currentDate = new HistoricalDate();
+			this.currentDate.fromDictionary(this.startDate.toDictionary() as Dictionary<string, object>);
+		}
 		if (parser.ContainsKey("endDate")) this.endDate.fromDictionary(parser["endDate"] as Dictionary<string, object>);
 		this.longDescription = ParserUtil.GetString(parser, "longDescription", this.longDescription);
 		this.shortDescription = ParserUtil.GetString(parser, "shortDescription", this.shortDescription);
@@ -999,7 +1002,6 @@ public class ScenarioModel : CoreModel, IModifiable {
 				b.AppendFormat("\nEra Years ................. {0} / {1}", eraYears[i], this.pEraYears[eraYears[i]].ToString());
 			}
 		}
-		this.pEraYears = null; // clear data
 		return b.ToString();
 	}
 

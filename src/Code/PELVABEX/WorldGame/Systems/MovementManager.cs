@@ -1977,7 +1977,7 @@ public class MovementManager
 
     protected void DogfightTerminated(RegionAnchorUnitView unit)
     {
-        if (pLastBattleStats == null)
+        if (pLastBattleStats == null && pStackMovement == null)
             return;
 
         if (unit != null)
@@ -2291,6 +2291,7 @@ public class MovementManager
         if (pMovementArrow != null)
         {
             pMovementArrow.destroy();
+            pMovementArrow = null;
         }
     }
     #endregion

@@ -85,7 +85,7 @@ public class UnitSetsController : CoreController, IEnumerable<UnitSet> {
 
 		UnitSet uSet = null;
 		var l = new List<UnitSet>();
-		idToSetDict = new Dictionary<Guid, UnitSet>();
+		if (idToSetDict == null) idToSetDict = new Dictionary<Guid, UnitSet>();
 		foreach (Dictionary<string, object> dict in list) {
 			var id = CoreModel.idFromDictionary(dict);
 

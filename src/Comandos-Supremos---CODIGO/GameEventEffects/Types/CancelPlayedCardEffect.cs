@@ -42,7 +42,7 @@ public class CancelPlayedCardEffect : GameEventEffect
 
         feedbacks.AddRange(GameEventActivator.Instance.DeactivateEffects(sc, bc));
 
-        return new List<GEEFeedback>() { feedback };
+        return feedbacks;
     }
     #endregion
 }

@@ -805,7 +805,7 @@ public class UnitStackViewer: MonoBehaviour, IPointerEnterHandler, IPointerExitH
 		{
 			if (GM.phases.currentPhaseType == GamePhaseType.AerialMovement || GM.phases.currentPhaseType == GamePhaseType.AerialDefenseMovement) 
 			{
-				if (!(sameStack || nullSelectedStack) && !hasImmobile && !r.isInBattle) 
+				if (!(sameStack || nullSelectedStack) && !hasImmobile && r != null && !r.isInBattle) 
 				{
 					addButton (typeof(SplitStackActionButton), selectedStack);
 				}
@@ -824,7 +824,7 @@ public class UnitStackViewer: MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
 			if (GM.phases.currentPhaseType == GamePhaseType.AerialMovement || GM.phases.currentPhaseType == GamePhaseType.AerialDefenseMovement)
 			{
-				if (r.domain == DomainType.Land)
+				if (r != null && r.domain == DomainType.Land)
 				{
 					if (nullSelectedStack && stack.isHelicopterStack()) 
 					{

@@ -55,7 +55,7 @@ public static class BattleRules
 		if (diceValue > cf)
 			return AttackResultType.Fail;
 
-		if (cf == 0)
+		if (diceValue == 0)
 			return AttackResultType.CriticalHit;
 
 		return AttackResultType.Hit;
@@ -182,7 +182,7 @@ public static class BattleRules
 				}
 			}
 		}
-		return new UnitStack(); // critical test don't have effects in steps loss
+		return panicUnits; // critical test don't have effects in steps loss
 	}
 
 	private static UnitStack panicTest(UnitStack target, ref Dictionary<Unit, int> tests)

@@ -243,7 +243,7 @@ public class ForbidDomainMovesEffect : GameEventEffect
                 }
             }
             var restrLocoList = ParserUtil.GetStringList(paramsDict, "restrLocoType");
-            if (domains.Contains(DomainType.Land) && restrLocoList != null)
+            if (domains != null && domains.Contains(DomainType.Land) && restrLocoList != null)
             {
                 forbiddenLocomotionTypes = new List<LocomotionType>();
                 for (var i = 0; i < restrLocoList.Count; i++)

@@ -215,7 +215,17 @@ public class TeleportUnitsEffect : GameEventEffect
 			return null;
 		List<GEEFeedback> feedback = new List<GEEFeedback>();
 
-		UnitStack units = new UnitStack(targets as List<Unit>);
+		List<Unit> targetUnits = targets as List<Unit>;
+		List<UnitStackList> targetStacks = targets as List<UnitStackList>;
+		if (targetStacks != null) {
+			targetUnits = new List<Unit>();
+			for (int s = 0; s < targetStacks.Count; s++) {
+				if (targetStacks[s] != null) {
+					targetUnits.AddRange(targetStacks[s].ToUnitList());
+				}
+			}
+		}
+		UnitStack units = new UnitStack(targetUnits);
 		if (Util.isNullOrEmpty(units)) {
 			return null;
 		}

@@ -115,7 +115,7 @@ public class GameResolution : MonoBehaviour
     bool isSupported(Resolution res)
     {
         supportedResolutions = Screen.resolutions;
-        return Array.IndexOf(supportedResolutions, res) >= 0;
+        return Array.Exists(supportedResolutions, r => r.width == res.width && r.height == res.height);
     }
 
     void onNewResolutionConfirmed()
@@ -126,7 +126,7 @@ public class GameResolution : MonoBehaviour
 
     void onNewResolutionCancelled()
     {
-        var res = getResolution(currentResolutionIndex);
+        var res = currentResolutionIndex < 0 ? initialResolution : getResolution(currentResolutionIndex);
         displayResolution(res);
         setResolution(res);
         resolutionIndex = currentResolutionIndex;

@@ -127,7 +127,7 @@ public class GUICardTargetWindow : MonoBehaviour
 		else
 			launchButton.glow (true, 0.7f);
 			
-		return false;
+		return true;
 	}
 
 	protected void commonInit(CommonDelegates.VoidDelegate onDoneCallback, AbstractGameEvent evt)

@@ -120,7 +120,7 @@ public class StackPath
 	}
 
 	/// <summary>Restituisce true se l'ultima regione raggiungibile con lo stack attuale è quella di partenza</summary>
-	public bool reachableIsStart()		{ return start == furthestReachableRegion(); }
+	public bool reachableIsStart()		{ Region f = furthestReachableRegion(); return f == null || start == f; }
 
 	/// <summary>True se il percorso è valido per essere utilizzato con lo stack attuale, 
 	/// incluso il cambiamento di tutti gli stati in AttackMustPass e objective contenuto </summary>
@@ -771,7 +771,7 @@ public class StackPath
 		// se ALL, bisogna guardare il valore in uno dei domini attivi (che e' uguale in tutti i domini attivi)
 		if (domain == DomainType.All)
 		{
-			if (pObjectiveValue.Count == 1)	return new List<int>(pObjectiveValue.Values)[0];
+			if (pObjectiveValue.Count > 0)	return new List<int>(pObjectiveValue.Values)[0];
 			else							return 0;
 		}
 		else

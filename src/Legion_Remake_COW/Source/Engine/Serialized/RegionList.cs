@@ -501,7 +501,7 @@ public class RegionList : IEnumerable
 		int region_count = Count;
 		for( int i=0; i<region_count; i++ )
 		{
-			if( pRegions[ i ].nationSide.id != nation.id ) regionList.add( pRegions[ i ] );
+			if( pRegions[ i ].nation != nation ) regionList.add( pRegions[ i ] );
 		}
 
 		return regionList;

@@ -248,7 +248,7 @@ public class MoraleChangeEffect : GameEventEffect
         for (int i = 0; i < modifiedModels.Count; i++)
         {
             Unit u = modifiedModels[i] as Unit;
-            if (u != null && !restrictedToZone)
+            if (u != null)
             {
                 ModificatorEffectType mofEffType = ModificatorEffectType.MoraleModifier;
                 string mofDesc = "CardModificator_MF";

@@ -515,13 +515,13 @@ namespace CardsAnim
                 {
                     rank++;
                     cv.CurrentState = new CSWaitForDrawChoose(cv);
+                    placer.getCardPosition(cv, rank, drawPool != null ? drawPool.count : cards.Count, false, out pos, out localScale, out rot);
+                    cv.SetDestination(pos, localScale, rot, true);
                 }
                 else
                     cv.CurrentState = new CSInactive(cv);
 
                 cv.Flip();
-                placer.getCardPosition(cv, rank, drawPool != null ? drawPool.count : cards.Count, false, out pos, out localScale, out rot);
-                cv.SetDestination(pos, localScale, rot, true);
             }
 
             isChoosingDrawnCards = true;
@@ -1346,7 +1346,7 @@ namespace CardsAnim
                 if (cv == c)
                     continue;
 
-                placer.getCardPosition(cv, i - 1, CardCount - 1, false, out pos, out localScale, out rot);
+                placer.getCardPosition(cv, i < getRank(c) ? i : i - 1, CardCount - 1, false, out pos, out localScale, out rot);
 
                 if (i != cards.Count - 1)
                     cv.SetDestination(pos, localScale, rot, true);
@@ -1473,6 +1473,7 @@ namespace CardsAnim
 
                 isHidden = true;
                 setAllCardsNormal();
+                onHideDoneCallback = null;
                 placeAllCards(onHideDone);
 
                 sendEvent(CARD_EVENT.FOLD, null);

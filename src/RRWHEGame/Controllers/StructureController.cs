@@ -436,7 +436,10 @@ public class StructureController : CoreController
             UnitStack naval = s.ToStack.withMoveDomain(DomainType.Sea);
             int nval = naval.count;
             if (nval == 0)
+            {
+                s.Stacks.Clear();
                 return;
+            }
             if (!hasBlockade)
             {
                 int percent = siegeOrAssault ? 25 : 50;
@@ -743,6 +746,7 @@ public class StructureList
 
     public StructureList(StructureList structures)
     {
+        pStructures = new List<Structure>();
         if (structures)
         {
             pStructures = new List<Structure>(structures.count);

@@ -464,7 +464,7 @@ public class Region : CoreModel, IModifiable
 
 	public bool stackingLimitReachedFor(NationSide side, DomainType domain)
     {
-		return stackingValueFor(side, domain) >= stackingLimit;
+		return stackingValueFor(side, domain) >= GetStackingLimit;
     }
 
 	/// <summary>
@@ -772,7 +772,7 @@ public class Region : CoreModel, IModifiable
 	public void removeDeadUnits(UnitController uc)
 	{
 		List<RegionAnchorUnit> gAAUOList = anchors.anchorUnitsOccupied();
-		if(gAAUOList.Count == 0) { return; }
+		if(gAAUOList.Count == 0) { structure?.RemoveDeadUnits(uc); return; }
 		
 		int tCount = gAAUOList.Count;
 		for (int i = 0; i < tCount; i++)
@@ -2178,7 +2178,7 @@ public class Region : CoreModel, IModifiable
 			if (rC != null)
 			{
 				r = rC.connectedRegion(this);
-				if (r != null && !(r == null) && r.nationSide.id == nation.id)
+				if (r != null && !(r == null) && r.nation != null && r.nation.id == nation.id)
 				{
 					return true;
 				}

@@ -221,7 +221,7 @@ public class AI_Operation
         stackPath.setObjective(stackPath.start);
       else if (regionObj != stackPath.objective)
         stackPath.setObjective(regionObj);
-      if (stackPath.stack.hasCamouflage() && !stackPath.stack.canAttackHidden() && regionObj.hasEnemyUnits(this.mind.nationSide, false, false))
+      if (regionObj != null && stackPath.stack.hasCamouflage() && !stackPath.stack.canAttackHidden() && regionObj.hasEnemyUnits(this.mind.nationSide, false, false))
         stackPath.setHideOnMoveEnd(false);
       if (stackPath.Count > 1)
         AI.addOrder(stackPath, gamePhaseType, aiProfileName);

@@ -45,6 +45,8 @@ namespace ZalviVan.FeedReader
 
 		void OnEnable()
 		{
+			this.items = new();
+			this.feedsToReceive = 0;
 			foreach (var feed in this.feeds)
 			{
 				this.feedsToReceive++;

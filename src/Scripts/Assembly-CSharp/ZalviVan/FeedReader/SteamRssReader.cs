@@ -60,17 +60,17 @@ namespace ZalviVan.FeedReader
 						this.nodeItem = this.nodeChannel.ChildNodes[i];
 						RssItem item = new();
 
-						if (this.nodeItem.InnerXml.Contains("title"))
+						if (this.nodeItem["title"] is not null)
 							item.title = this.nodeItem["title"].InnerText;
-						if (this.nodeItem.InnerXml.Contains("link"))
+						if (this.nodeItem["link"] is not null)
 							item.link = this.nodeItem["link"].InnerText;
-						if (this.nodeItem.InnerXml.Contains("guid"))
+						if (this.nodeItem["guid"] is not null)
 							item.guid = this.nodeItem["guid"].InnerText;
-						if (this.nodeItem.InnerXml.Contains("pubDate"))
+						if (this.nodeItem["pubDate"] is not null)
 							item.pubDate = System.DateTime.ParseExact(this.nodeItem["pubDate"].InnerText, DateFormat, CultureInfo.InvariantCulture);
-						if (this.nodeItem.InnerXml.Contains("description"))
+						if (this.nodeItem["description"] is not null)
 							item.description = this.nodeItem["description"].InnerText;
-						if (this.nodeItem.InnerXml.Contains("enclosure"))
+						if (this.nodeItem["enclosure"] is not null)
 							item.image = this.nodeItem["enclosure"].GetAttribute("url");
 
 						this.rowNews.items.Add(item);

@@ -104,7 +104,7 @@ public class AI_Strategy {
         if (aiRegions.TryGetValue(region, out ramd))
             ramd.scoreAttractorUnitedFront = 1f;
 
-        foreach (Region rLink in region.connectedRegions) {
+        foreach (Region rLink in influenceRegions.Keys) {
             if (i >= limit)
                 break;
 

@@ -1298,8 +1298,8 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 		if (leaders != null)
 		{
 			Unit leader = this.leader();
-			leaders.remove(leader);
-			parser.addUnit(leader);
+			if (leaders.remove(leader))
+				parser.addUnit(leader);
 			parser.AddStack(leaders);
 		}
 		if (supports != null)
@@ -1492,6 +1492,8 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 	{
 		get
 		{
+			if (this.count == 0)
+				return 0;
 			if (pUnits[0].LastMovementPath != null)
 				return pUnits[0].LastMovementPath.Count;
 			else
@@ -3206,7 +3208,7 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 			l.RemoveModifiers(ModificatorEffectType.GradePenalty);
 		else
 		{
-			if (!l.GetModifiers().hasEffect(ModificatorEffectType.GradePenalty))
+			l.RemoveModifiers(ModificatorEffectType.GradePenalty);
 			{
 				var m = new Modificator(ModificatorEffectType.GradePenalty,
 												 ModificatorType.Malus,

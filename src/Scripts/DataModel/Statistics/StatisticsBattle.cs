@@ -592,6 +592,8 @@ public class StatisticBattle
 
         if (region != null)
             region = sc.Regions[region.id];
+        if (battleType == BattleType.FortressAssault && region != null)
+            assaultedFortress = region.structure;
 
         if (leaderAtk != null)
             leaderAtk = sc.Units[leaderAtk.id];

@@ -13,6 +13,7 @@ public class DiceButton : GlowButton
     public CommonDelegates.VoidDelegate onLaunchTerminated;
     protected bool launched;
     protected float scrambleDuration;
+    private Coroutine scrambleRoutine;
 
     // INITIAL SETUP
     protected void Awake()
@@ -129,7 +130,7 @@ public class DiceButton : GlowButton
     {
         if (diceValue != null)
         {
-            StartCoroutine(diceValue.Scramble(0, GM.sc.DiceMaxValue, result, scrambleDuration, showResult));
+            scrambleRoutine = StartCoroutine(diceValue.Scramble(0, GM.sc.DiceMaxValue, result, scrambleDuration, showResult));
         }
         else
         {
@@ -140,9 +141,10 @@ public class DiceButton : GlowButton
     // stops a scramble animation
     protected void stopScramble()
     {
-        if (diceValue != null)
+        if (scrambleRoutine != null)
         {
-            StopCoroutine(diceValue.Scramble(0, 0, 0, 0));
+            StopCoroutine(scrambleRoutine);
+            scrambleRoutine = null;
         }
     }
 }

@@ -121,6 +121,11 @@ public class GUIAIConfigPath : GUIScene
             pToRegions.Clear();
         }
 
+        if(regionStack == null)
+        {
+            return;
+        }
+
         NationSide lSide = GM.nationSides.sideFor(regionStack.units);
 
         Modificator? lModificator;
@@ -214,7 +219,8 @@ public class GUIAIConfigPath : GUIScene
                 return null;
             }
 
-            return pFromRegions[regionFromChoice.value];
+            Region lRegion;
+            return pFromRegions.TryGetValue(regionFromChoice.value, out lRegion) ? lRegion : null;
         }
     }
 
@@ -227,7 +233,8 @@ public class GUIAIConfigPath : GUIScene
                 return null;
             }
 
-            return pToRegions[regionToChoice.value];
+            Region lRegion;
+            return pToRegions.TryGetValue(regionToChoice.value, out lRegion) ? lRegion : null;
         }
     }
 
@@ -255,7 +262,8 @@ public class GUIAIConfigPath : GUIScene
                 return null;
             }
 
-            return pStackRegions[regionStackChoice.value];
+            RegionAnchorUnitView lView;
+            return pStackRegions.TryGetValue(regionStackChoice.value, out lView) ? lView : null;
 
         }
     }
@@ -269,6 +277,10 @@ public class GUIAIConfigPath : GUIScene
         Region lTo = regionTo;
         DomainType lDomain = regionDomain;
         RegionAnchorUnitView lStack = regionStack;
+        if(lStack == null)
+        {
+            return;
+        }
         List<RegionState> lAvoids = avoidSelectStateList();
 
         bool lSelectPath = modeChoice != null && modeChoice.value == 0;
@@ -317,7 +329,8 @@ public class GUIAIConfigPath : GUIScene
 
         if(!lSelectPath) // the algo to use
         {
-            lP.TriesPerPath = triesInput != null ? int.Parse(triesInput.text) : 50;
+            int lTries;
+            lP.TriesPerPath = triesInput != null && int.TryParse(triesInput.text, out lTries) ? lTries : 50;
 
             if(lP.GetCheapestPath(false) == null)
             {

@@ -292,11 +292,11 @@ public class LocationSelection
 	{
 		if (!inList)
 			return null;
-		if (mustBeSupplied || mustBeControlled) {
+		if (mustBeSupplied || mustBeControlled || mustBeEnnemyFree) {
 			if (side == null)
 				return null;
 		}
-		if (mustBeSupplied && rc == null) 
+		if ((mustBeSupplied || mustBeEnnemyFree) && rc == null) 
 			return null;
 		if (!mustBeSupplied && !mustBeControlled && !mustBeEnnemyFree)
 			return new StructureList(inList);
@@ -319,6 +319,11 @@ public class LocationSelection
 			}
 			if (mustBeControlled && !side.contains(s.Nation))
 				continue;
+			if (mustBeEnnemyFree) {
+				Region pos = rc.withStructure(s);
+				if (pos == null || pos.hasEnemyUnits(side))
+					continue;
+			}
 			result += s;
 		}
 		return result;

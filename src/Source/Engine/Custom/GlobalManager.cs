@@ -137,8 +137,8 @@ public class GlobalManager : MonoSingleton<GlobalManager>
         this.model.loadingGame = true;
         bool result = this.scenarioCtrl.loadNewScenario(s.baseDirPath);
         this.scenarioCtrl.updateLocalization();
-        result |= this.scenarioCtrl.loadNewPlayersSides(false);
-        result |= this.scenarioCtrl.loadNewGame();
+        result &= this.scenarioCtrl.loadNewPlayersSides(false);
+        result &= this.scenarioCtrl.loadNewGame();
 
         this.scenarioCtrl.loadSavedGame(s.savePath);
 

@@ -141,8 +141,8 @@ public abstract class AbstractGameEvent : CoreModel {
     }
 
     public bool HasNoEffectOfType(GameEventEffectType effectType, bool onlyActive) {
-        if (onlyActive && this.EffectsToApply != null) {
-            for (int i = 0; i < this.EffectsToApply.Count; i++) {
+        if (onlyActive) {
+            for (int i = 0; this.EffectsToApply != null && i < this.EffectsToApply.Count; i++) {
                 GameEventEffect gee = this.EffectsToApply[i];
                 if (gee.type == effectType && gee.active)
                     return false;
@@ -479,10 +479,10 @@ public abstract class AbstractGameEvent : CoreModel {
             for (int i = AltEffects.Count, ii = 0; ii < i; ii++) {
                 GameEventEffect gee = AltEffects[ii];
                 if (gee != null) {
-                    gee.reset();
                     if (gee.active) {
                         increaseSpaceCostEffects.Add(gee);
                     }
+                    gee.reset();
                 }
             }
         }

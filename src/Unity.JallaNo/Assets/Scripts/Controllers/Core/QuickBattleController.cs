@@ -502,7 +502,7 @@ public class QuickBattleController : BattleController
 			AddModifier(new Modificator(ModificatorEffectType.AACFModifier, ModificatorType.Malus,
 					ModificatorDurationType.NextPhase, L.str("Battle_Modificator_Is_Stealth"), -3,
 					GamePhaseType.Battle),
-				BattleRole.Defender);
+				BattleRole.Attacker);
 		}
 	}
 

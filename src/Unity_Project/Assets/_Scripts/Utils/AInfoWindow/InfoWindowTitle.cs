@@ -67,6 +67,7 @@ public class InfoWindowTitle : MonoBehaviour {
 		this.UpdateUnitStamp();
 
 		if(this.title != null) { 
+			this.title.gameObject.SetActive(true);
 			this.title.text = L.str(unit.name); 
 		}
 	}
@@ -108,6 +109,7 @@ public class InfoWindowTitle : MonoBehaviour {
 			stackCounter.gameObject.SetActive(false);
 		}
 		if(this.title != null) { 
+			this.title.gameObject.SetActive(true);
 			this.title.text = L.str(region.name); 
 		}
 	}
@@ -137,12 +139,16 @@ public class InfoWindowTitle : MonoBehaviour {
 		if(this.stackCounter != null) { stackCounter.gameObject.SetActive(false); }
 
 		if(this.title != null) { 
+			this.title.gameObject.SetActive(true);
 			this.title.text = L.str(structure.name); 
 		}
 	}
 
 	public void hideAll() {
 		if(title != null)  title.gameObject.SetActive(false);
+		if(flag != null)  flag.gameObject.SetActive(false);
+		if(stackCounter != null)  stackCounter.gameObject.SetActive(false);
+		if(unitStamp != null)  unitStamp.gameObject.SetActive(false);
 	}
 
 	public void animate() {

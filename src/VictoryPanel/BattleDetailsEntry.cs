@@ -50,8 +50,8 @@ public class BattleDetailsEntry : MonoBehaviour, IPointerClickHandler
         bool atkResourceChange = (sBattle.atkSRTRegion.goldChange == 0 && sBattle.atkSRTStructure.goldChange == 0) ? (sBattle.atkKilledUnitsGains.resources.gold != 0) : true;
         bool defResourceChange = (sBattle.defSRTRegion.goldChange == 0 && sBattle.defSRTStructure.goldChange == 0) ? (sBattle.defKilledUnitsGains.resources.gold != 0) : true;
 
-        bool atkVictoryPointChange = (sBattle.atkSRTRegion.vpChange == 0 && sBattle.atkSRTStructure.vpChange == 0) ? (sBattle.atkKilledUnitsGains.resources.victoryPoints != 0) : true;
-        bool defVictoryPointChange = (sBattle.defSRTRegion.vpChange == 0 && sBattle.defSRTStructure.vpChange == 0) ? (sBattle.defKilledUnitsGains.resources.victoryPoints != 0) : true;
+        bool atkVictoryPointChange = (atkBattleVP == 0 && sBattle.atkSRTRegion.vpChange == 0 && sBattle.atkSRTStructure.vpChange == 0) ? (sBattle.atkKilledUnitsGains.resources.victoryPoints != 0) : true;
+        bool defVictoryPointChange = (defBattleVP == 0 && sBattle.defSRTRegion.vpChange == 0 && sBattle.defSRTStructure.vpChange == 0) ? (sBattle.defKilledUnitsGains.resources.victoryPoints != 0) : true;
 
         var atkVictoryPointGains = sBattle.atkSRTRegion.vpChange + sBattle.atkSRTStructure.vpChange;
         var defVictoryPointGains = sBattle.defSRTRegion.vpChange + sBattle.defSRTStructure.vpChange;

@@ -103,8 +103,8 @@ public class RegionAnchorView : MonoBehaviour, IPointerEnterHandler, IPointerExi
         get {return pAnchor.mapPosition.z;}
         set
         {
-            mapPosition.Set(mapPosition.x, mapPosition.y, value);
-            regionPosition.Set(regionPosition.x, regionPosition.y, value);
+            mapPosition = new Vector3(mapPosition.x, mapPosition.y, value);
+            regionPosition = new Vector3(regionPosition.x, regionPosition.y, value);
         }
     }
 
@@ -129,7 +129,7 @@ public class RegionAnchorView : MonoBehaviour, IPointerEnterHandler, IPointerExi
 	{
 		if (pAnchor == null)
 			return;
-		Vector3 tempPos = new Vector3(transform.position.x, transform.position.y, 0f);
+		Vector3 tempPos = new Vector3(transform.localPosition.x, transform.localPosition.y, pAnchor.regionPosition.z);
 		pAnchor.regionPosition = tempPos;
 	}
 
@@ -160,7 +160,7 @@ public class RegionAnchorView : MonoBehaviour, IPointerEnterHandler, IPointerExi
             if (aboveGotTouched != null)
                 return aboveGotTouched;
         }
-        float presetNegativeScale = touchedRoot == null ? 1f : touchedRoot.localScale.x;
+        float presetNegativeScale = touchedRoot == null ? 1f : Mathf.Abs(touchedRoot.localScale.x);
         left  = transform.position.x - this.zone.x/2f * presetNegativeScale;
 		right = transform.position.x + this.zone.x/2f * presetNegativeScale;
 		down  = transform.position.y - this.zone.y/2f * presetNegativeScale;
@@ -189,8 +189,10 @@ public class RegionAnchorView : MonoBehaviour, IPointerEnterHandler, IPointerExi
 
         newRegionView.region.addAnchor(getAnchor());
         if(getAnchor() != null)
+        {
             pAnchor.mapPosition = transform.position;
-        pAnchor.regionPosition = transform.localPosition;
+            pAnchor.regionPosition = transform.localPosition;
+        }
     }
 
     public void clearAnchorAbove()

@@ -386,11 +386,15 @@ public class GEEFeedbackManager : MonoSingleton<GEEFeedbackManager> {
 
             // Update the battle and siege status
             sc.updateBattleStatus(r, false);
-            view.setInBattle(r.isInBattle);
+            if (view != null) {
+                view.setInBattle(r.isInBattle);
+            }
             PhaseSiege.SetSiege(r, SiegeRules.IsInSiege(r, sc));
 
             // Update the structure anchors
-            view.updateAnchorsView(RegionAnchorType.Structure, false);
+            if (view != null) {
+                view.updateAnchorsView(RegionAnchorType.Structure, false);
+            }
         }
     }
 

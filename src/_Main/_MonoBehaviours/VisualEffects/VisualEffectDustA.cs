@@ -60,6 +60,7 @@ public class VisualEffectDustA : VisualEffect
             return;
         }
 
+        pParticle.Play();
         Invoke("loopPlay", pFXParams.duration);
     }
 

@@ -330,7 +330,7 @@ public class GameEventActivator : MonoSingleton<GameEventActivator>
 		}
 		else
 		{
-			ApplyNextEffect();	
+			OnEffectApplied();
 		}
 	}
 

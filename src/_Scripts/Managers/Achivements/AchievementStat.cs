@@ -31,7 +31,7 @@ public class AchievementStat
     #region Serialization
     public bool fromDictionary(Dictionary<string, object> parser)
     {
-        type = EnumTypes.str2EnumType<AchievementStatType>(ParserUtil.GetString(parser, "type", ""), type);
+        type = EnumTypes.str2EnumType<AchievementStatType>(ParserUtil.GetString(parser, "stat", ""), type);
         value = ParserUtil.GetInt32(parser, "value", value);
         return true;
     }

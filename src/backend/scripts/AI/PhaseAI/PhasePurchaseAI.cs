@@ -168,6 +168,7 @@ public class PhasePurchaseAI : PhaseAI {
 		
 		DomainType currentDomain = sController.Players.current.nationSide.mainNation.preferedDomain;
 		List<DomainType> domainList = new List<DomainType> (EnumTypes.enum2ValuesArray<DomainType> ());
+		domainList.Remove (DomainType.All);	// All takes every unit: the other domains already cover them
 		
 		UnitStack replaceableUnits = null;
 		if (unitsToReplace == null) {
@@ -181,6 +182,10 @@ public class PhasePurchaseAI : PhaseAI {
 		for (int i = 0 ; i < domainCount ; i ++) {
 			replaceableUnits = unitsWounded.withMainMoveDomain (currentDomain).sortByPowerIndex (DomainType.None, BattleRole.Attacker, false);
 			if (Util.isNullOrEmpty (replaceableUnits)) {
+				domainList.Remove (currentDomain);
+				if (domainList.Count > 0) {
+					currentDomain = domainList [0];
+				}
 				continue;
 			}
 			
@@ -214,7 +219,9 @@ public class PhasePurchaseAI : PhaseAI {
 				}
 			}
 			
-			currentDomain = domainList [0];
+			if (domainList.Count > 0) {
+				currentDomain = domainList [0];
+			}
 		}
 
 		log ("\tFinal Replacement Budget " + (currentBudget - cost).ToString ());

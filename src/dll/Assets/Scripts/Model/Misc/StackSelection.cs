@@ -126,7 +126,7 @@ public class StackSelection
           }
         }
         int unitCount = stack.unitCount;
-        if (unitCount < minSize || unitCount > maxSize)
+        if (unitCount < minSize || (maxSize > 0 && unitCount > maxSize))
           continue;
         if (suppliedStacks && !stack.isSupplied())
           continue;

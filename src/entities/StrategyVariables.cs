@@ -159,12 +159,13 @@ public class Siege {
     public UnitStack defenderSiegeLeaders => defenders?.withCategory(UnitCategoryType.Leader).siegeUnits();
 
     public void updateBonus() {
+        var cardModifiers = new ModificatorList(modifiers.withEffect(ModificatorEffectType.SiegeCardModifier));
         modifiers.clear();
         surrenderModificator = 0;
         cardSurrenderModificator = 0;
-        foreach (var mod in modifiers) {
-            if(mod.effect == ModificatorEffectType.SiegeCardModifier)
-                cardSurrenderModificator += mod.valueAsInt();
+        foreach (var mod in cardModifiers) {
+            cardSurrenderModificator += mod.valueAsInt();
+            modifiers.Add(mod);
         }
 
         var sModifiers = structure.GetModifiers().withEffect(ModificatorEffectType.StructureSiegeModifier);
@@ -231,6 +232,7 @@ public class Siege {
         // Applying sdm penalty.
         if (structure.EnableSdm && structure.SiegeDuration > 0) {
             var sdmPenalty = structure.Sdm * structure.SiegeDuration / structure.SdmFrequency;
+            surrenderModificator += sdmPenalty;
             var sdm = new Modificator(ModificatorEffectType.SiegeDurationModifier, ModificatorType.Malus, ModificatorDurationType.NextPhase, L.str("SiegeBonus_DurationModifier"), sdmPenalty,
                 GamePhaseType.Siege, false);
             modifiers.Add(sdm);
@@ -242,6 +244,7 @@ public class Siege {
                 var defLandOvercrowding = defLand.stackingValue - structure.MaxStackingLand;
                 if (defLandOvercrowding > 0) {
                     var applyMalus = (int)(1f + (defLandOvercrowding / (0.5f * structure.MaxStackingLand)));
+                    surrenderModificator += applyMalus;
                     modifiers.Add(new Modificator(ModificatorEffectType.SiegeOvercrowding, ModificatorType.Bonus, ModificatorDurationType.NextPhase, L.str("SiegeBonus_Overcrowding"), applyMalus, GamePhaseType.Siege, false));
                 }
             }

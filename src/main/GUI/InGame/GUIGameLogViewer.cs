@@ -154,7 +154,8 @@ public class GUIGameLogViewer :
 
 	public void restore()
 	{
-		minimizeRestore.enabled = false;
+		if (minimizeRestore != null)
+			minimizeRestore.enabled = false;
 		RectTransform rt = GetComponent<RectTransform>();
 		if (rt == null)
 			return;

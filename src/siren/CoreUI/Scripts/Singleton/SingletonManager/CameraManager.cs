@@ -219,7 +219,10 @@ public class CameraManager : MonoSingleton<CameraManager>
     public void backToOrigin(bool withAnim = true)
     {
         moveTo(originPos, withAnim);
-        lookAt(originLookAt, withAnim);
+        if (!withAnim)
+            gameCamera.transform.eulerAngles = originLookAt;
+        else
+            gameCamera.transform.DORotate(originLookAt, animationDuration);
     }
 
     /// <summary> 화면 크기 </summary>

@@ -38,7 +38,7 @@ public class CloseStructureAccessEffect : GameEventEffect
 		}
 		else if (this.targetChoiceType == ChoiceType.UserChoice)
 		{
-			this.structureRequest = new StructureSelectionRequest(this, this.possibleTargets as StructureList,
+			this.structureRequest = new StructureSelectionRequest(this, new StructureList(this.possibleTargets as List<Structure>),
 				this.evt.Side,
 				this.targetChoice.minNumber, this.targetChoice.maxNumber,
 				this.getRequestMessage("CardsGUI_SelectTargetStructures"));

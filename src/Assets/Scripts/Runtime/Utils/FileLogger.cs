@@ -48,6 +48,7 @@ public class FileLogger {
         }
         if (file != null) {
             file.Close();
+            file = null;
         }
     }
 

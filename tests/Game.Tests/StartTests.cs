@@ -105,10 +105,15 @@ public class StartTests : GameTest
 		Assert.Equal(0.1f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
 		act("set OptionsMainMenu.fullscreenToggle false");
 		Assert.False(Screen.fullScreen);
+		act("GameResolution.onNextResolution");
+		act("GameResolution.applyChange");
+		act("GUIMessageBox.onOkButton");
+		Assert.Equal(2560, Screen.width);
 		act("MainMenu.onCancel");
 		Assert.Equal(SystemLanguage.English, L.currentLocale);
 		Assert.Equal(0.6f, MonoSingleton<SoundManager>.Instance.volume(AudioType.SOUND_MUSIC));
 		Assert.True(Screen.fullScreen);
+		Assert.Equal((1920, 1080), (Screen.width, Screen.height));
 	}
 
 	[Fact]

@@ -56,6 +56,22 @@ public class TurnSupplyTests : GameTest
 	}
 
 	[Fact]
+	public void J45_TheBuyableUnitsSortedByPriceEitherWayAreAllStillListedAndOneIsBought()
+	{
+		startHotSeat();
+		Unit reserve = unit("BlueReserve");
+		Assert.True(answerUntil(() => screen is GUIPhasePurchase));
+		PhasePurchase purchase = (PhasePurchase)GM.phases.current;
+		Assert.Equal(new[] { reserve }, purchase.BuyableUnitsList);
+		act("GUIPhasePurchase.onSortByPriceCheaperLast");
+		Assert.Equal(new[] { reserve }, purchase.BuyableUnitsList);
+		act("GUIPhasePurchase.onSortByPriceCheaperFirst");
+		Assert.Equal(new[] { reserve }, purchase.BuyableUnitsList);
+		Assert.Equal(new[] { reserve }, drop("Reserve", "Westmark").BoughtUnitsList);
+		Assert.True(reserve.IsInProduction);
+	}
+
+	[Fact]
 	public void J42_TheScheduledReinforcementArrivesInItsRegionAndIsListedOnTheScreen()
 	{
 		startHotSeat();

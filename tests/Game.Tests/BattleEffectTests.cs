@@ -219,4 +219,24 @@ public class BattleEffectTests
 		Assert.Equal(UnitStatusType.On_Map, u("Arden").PoolStatus);
 		Assert.Equal(2, u("Arden").StepsCurrent);
 	}
+
+	[Fact]
+	public void J68_AZeroRolledByAFightingUnitIsACriticalHitWhosePanicTestCanBreakAOneStepUnitOfLowMorale()
+	{
+		// BlueFoot1, down to one step, has morale 1 in this battle; round 1: both miss and it holds; round 2: Red's 0 is a
+		// critical hit, its loss cancelled, and BlueFoot1 fails the critical hit's panic test (seeded roll)
+		using var g = new Game();
+		BattleController bc = g.launch("critical", 5, 5, 5, 0);
+		Unit foot = u("BlueFoot1");
+		GM.units.HitUnit(foot, UnitDamageCause.DisbandPenalty, Guid.Empty, 1, false);
+		Assert.Equal(1, foot.Morale(true));
+		Assert.Equal(4, u("RedFoot1").CombatFactor(DomainType.Land, BattleRole.Defender));
+		SystemUtil.initRNG(7);
+		g.fight();
+		Assert.False(foot.IsInPanic);
+		g.fight();
+		Assert.Equal(new[] { 5, 5, 5, 0 }, bc.Dices.Take(4));
+		Assert.Equal(1, foot.StepsCurrent);
+		Assert.True(foot.IsInPanic);
+	}
 }

@@ -66,6 +66,27 @@ public class CardTests : GameTest
 	}
 
 	[Fact]
+	public void J65_ACardEffectForThePlayersTurnEndsWhenTheSideThatPlaysLastPlayedIt()
+	{
+		startAndCollect();
+		Assert.True(answerUntil(() => GM.sc.Players.current.nationSide == side(redId) && GM.sc.Phases.currentPhaseType == GamePhaseType.DrawCard, 200));
+		Assert.True(GM.cards.fromDictionary(section("J65turn", redId), false));
+		GM.cards.updateIdModels(GM.sc, false);
+		Card searchlights = GM.sc.Cards[new Guid("00000000-0000-0000-000c-00000000e651")];
+		GM.sc.Players.current.cardsInHand.addCard(searchlights);
+		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { searchlights }), false);
+		Assert.True(searchlights.UpdatePlayableState(GM.sc), searchlights.ReasonNotPlayable);
+		act("GUICards.OnPlayerHandEvent PLAYED T_Searchlights");
+		EngineLoop.RunFrames(60);
+		Region highcrag = GM.sc.Regions.regionWith(unit("SK_Unit_BlueFoot2"));
+		Assert.NotEmpty(highcrag.GetModifiers().withEffect(ModificatorEffectType.RegionForbidCamouflage).ToList());
+		// Red plays last in the turn: its turn ends with the turn, and Blue's next turn is free of the effect.
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2 && GM.sc.Phases.currentIsAfter(GamePhaseType.DrawCard), 200));
+		Assert.Empty(highcrag.GetModifiers().withEffect(ModificatorEffectType.RegionForbidCamouflage).ToList());
+		Assert.False(searchlights.IsActive);
+	}
+
+	[Fact]
 	public void J66_TheHumanChoosesAnEffectsTargetByClicks()
 	{
 		startAndCollect();

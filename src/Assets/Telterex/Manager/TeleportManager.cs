@@ -334,16 +334,16 @@ public class TeleportManager : MonoBehaviour
     };
         typeList.Remove(GM.phases.currentMoveDomain);
         NationSide currentSide = GM.currentSide;
-        int count1 = GM.nationSides.count;
+        int sideCount = GM.nationSides.count;
         List<RegionView> regionViews = map.regionViews;
-        int num1 = regionViews == null ? 0 : regionViews.Count;
+        int regionViewCount = regionViews == null ? 0 : regionViews.Count;
         RegionView regionView = null;
-        for (int index = 0; index < num1; ++index)
+        for (int index = 0; index < regionViewCount; ++index)
         {
             regionView = regionViews[index];
             if (!(regionView == null))
             {
-                for (int idx = 0; idx < count1; ++idx)
+                for (int idx = 0; idx < sideCount; ++idx)
                 {
                     NationSide nation = GM.nationSides[idx];
                     if (nation != currentSide)
@@ -363,32 +363,32 @@ public class TeleportManager : MonoBehaviour
         for (int index = 0; index < regionsToUpdate.Count; ++index)
         {
             Region region = regionsToUpdate[index];
-            RegionView regionView1 = map.viewFor(region);
-            if (!(regionView1 == null))
+            RegionView updatedRegionView = map.viewFor(region);
+            if (!(updatedRegionView == null))
             {
-                if (regionView1.sideColorOn)
-                    regionView1.showSideColor(true);
+                if (updatedRegionView.sideColorOn)
+                    updatedRegionView.showSideColor(true);
                 stiList.AddRange(sc.updateBattleStatus(region, false));
-                regionView1.setInBattle(region.isInBattle);
-                regionView1.updateAnchorsView(RegionAnchorType.NationFlag, false);
-                regionView1.updateColor();
-                regionView1.region.RemoveModifiers(ModificatorEffectType.ReconTestDone, false);
+                updatedRegionView.setInBattle(region.isInBattle);
+                updatedRegionView.updateAnchorsView(RegionAnchorType.NationFlag, false);
+                updatedRegionView.updateColor();
+                updatedRegionView.region.RemoveModifiers(ModificatorEffectType.ReconTestDone, false);
                 PhaseSiege.SetSiege(region, SiegeRules.IsInSiege(region, sc));
-                regionView1.updateAnchorsView(RegionAnchorType.Structure, false);
+                updatedRegionView.updateAnchorsView(RegionAnchorType.Structure, false);
             }
         }
         if (stiList.Count > 0)
         {
-            bool result = GM.sc.Players.updateTreasury(stiList);
-            bool flag1 = GM.sc.Players.updateVPs(stiList);
-            bool flag2 = false;
-            int num2 = SideResourcesTension.sumTIChanges(stiList);
-            if (num2 != 0)
+            bool treasuryChanged = GM.sc.Players.updateTreasury(stiList);
+            bool vpsChanged = GM.sc.Players.updateVPs(stiList);
+            bool tensionChanged = false;
+            int tensionChange = SideResourcesTension.sumTIChanges(stiList);
+            if (tensionChange != 0)
             {
-                GM.sc.Current.tensionIndex += num2;
-                flag2 = true;
+                GM.sc.Current.tensionIndex += tensionChange;
+                tensionChanged = true;
             }
-            if (result | flag1 | flag2)
+            if (treasuryChanged | vpsChanged | tensionChanged)
                 GSM.hud.updateHUDInfos();
         }
         if (completionCallback == null)
@@ -406,15 +406,15 @@ public class TeleportManager : MonoBehaviour
         if (map == null)
             map = GM.gameScene.map;
         UnitStack tpUnits = GetTeleportedUnits();
-        UnitStack unitStack = new UnitStack();
+        UnitStack gatheredUnits = new UnitStack();
         Stack<RegionAnchorUnitView> stack = new Stack<RegionAnchorUnitView>();
         if (Util.isNullOrEmpty(tpUnits))
             return stack;
         for (int index = 0; index < tpUnits.count; ++index)
         {
-            UnitStack unitStack1 = null;
+            UnitStack anchorUnits = null;
             Unit unit = tpUnits[index];
-            if (!unitStack.contains(unit) && !AlreadyInDestination(unit))
+            if (!gatheredUnits.contains(unit) && !AlreadyInDestination(unit))
             {
                 Region region = sc.Regions.regionWith(unit);
                 if (!(region == null))
@@ -430,25 +430,25 @@ public class TeleportManager : MonoBehaviour
                             RegionAnchorStructure regionAnchorStructure = region.anchors.anchorStructure();
                             if (regionAnchorStructure == null || regionAnchorStructure.structure == null || regionAnchorStructure.structure.Stacks == null || !regionAnchorStructure.structure.Stacks.contains(unit))
                                 continue;
-                            unitStack1 = regionAnchorStructure.structure.Stacks.ToUnitStack();
+                            anchorUnits = regionAnchorStructure.structure.Stacks.ToUnitStack();
                             regionAnchorUnitView = regionView.outOfStructure();
                             forceRefreshAnchor = true;
                         }
                         else
                         {
                             regionAnchorUnitView = regionView.unitViewFor(unit);
-                            unitStack1 = anchor.stacks.ToUnitStack();
+                            anchorUnits = anchor.stacks.ToUnitStack();
                         }
-                        if (!tpUnits.contains(unitStack1))
+                        if (!tpUnits.contains(anchorUnits))
                         {
-                            unitStack1 = unitStack1.commonUnits(tpUnits);
+                            anchorUnits = anchorUnits.commonUnits(tpUnits);
                             if (forceRefreshAnchor)
                             {
                                 if (regionWithStructureStacks == null)
                                     regionWithStructureStacks = new List<RegionView>();
                                 regionWithStructureStacks.Add(regionView);
                             }
-                            regionAnchorUnitView = regionAnchorUnitView.Split(unitStack1);
+                            regionAnchorUnitView = regionAnchorUnitView.Split(anchorUnits);
                             regionAnchorUnitView.MoveGameObject(regionAnchorUnitView.mapPosition + splitDelta);
                         }
                         if (regionAnchorUnitView != null)
@@ -456,8 +456,8 @@ public class TeleportManager : MonoBehaviour
                             stack.Push(regionAnchorUnitView);
                             regionsToUpdate.Add(region);
                         }
-                        if (unitStack1 != null)
-                            unitStack.AddStack(unitStack1);
+                        if (anchorUnits != null)
+                            gatheredUnits.AddStack(anchorUnits);
                     }
                 }
             }

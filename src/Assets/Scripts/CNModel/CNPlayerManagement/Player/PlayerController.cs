@@ -278,7 +278,7 @@ public class PlayerController : CoreController
     {
         get
         {
-            List<Player> aLois = new List<Player>();
+            List<Player> losers = new List<Player>();
             int nbPlayer = count;
             Player currentPlayer = null;
             for(int i = 0; i < nbPlayer; i++)
@@ -288,11 +288,11 @@ public class PlayerController : CoreController
                 {
                     if(currentPlayer.hasLost)
                     {
-                        aLois.Add(currentPlayer);
+                        losers.Add(currentPlayer);
                     }
                 }
             }
-            return aLois.ToArray();
+            return losers.ToArray();
         }
     }
     public Player[] winners

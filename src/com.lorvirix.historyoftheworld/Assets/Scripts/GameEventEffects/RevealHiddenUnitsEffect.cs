@@ -82,13 +82,13 @@ public class RevealHiddenUnitsEffect : GameEventEffect
         }
         if (resTen.Count > 0)
         {
-            bool changeVPs = sc.Players.updateTreasury(resTen);
-            bool changeInd = sc.Players.updateVPs(resTen);
-            if (changeVPs)
+            bool changedTreasury = sc.Players.updateTreasury(resTen);
+            bool changedVPs = sc.Players.updateVPs(resTen);
+            if (changedTreasury)
             {
                 fbs.Add(new GEEFeedback(GEEFeedbackType.TreasuryChange, this));
             }
-            if (changeInd)
+            if (changedVPs)
             {
                 fbs.Add(new GEEFeedback(GEEFeedbackType.VPChange, this));
             }

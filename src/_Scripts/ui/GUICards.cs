@@ -2936,16 +2936,16 @@ public class GUICards : MonoBehaviour
 		if(hand == null || type == PlayerType.Disabled)
 			return;
 
-		bool interactable = false;
+		bool nonInteractable = false;
 		if(type == PlayerType.Human && !isEmailPlayer) {
 			hand.Placer.invertAngles(false);
 		}
 		else {
 			hand.Placer.invertAngles(true);
-			interactable = true;
+			nonInteractable = true;
 		}
 
-		hand.setInteractable(!interactable);
+		hand.setInteractable(!nonInteractable);
 	}
 
 	public void clearDeck()	{

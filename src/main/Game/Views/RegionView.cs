@@ -1597,31 +1597,31 @@ public class RegionView : MonoBehaviour
 	#region merge stacks
 	public void mergeAnchorUnitStacks(NationSide side, DomainType moveDomain)
 	{
-		var anchightViews = unitViewsForSide(side);
+		var sideUnitViews = unitViewsForSide(side);
 
-		if (ListUtil.isNullOrEmpty(anchightViews))
+		if (ListUtil.isNullOrEmpty(sideUnitViews))
 			return;
-		if (anchightViews.Count == 1)
+		if (sideUnitViews.Count == 1)
 			return;
 
 		RegionAnchorUnitView one = null;
 
-		var total = anchightViews.Count;
+		var total = sideUnitViews.Count;
 		for(var i = 0; i < total; i ++)
 		{
-			if(anchightViews[i].HasMoveDomain(moveDomain))
+			if(sideUnitViews[i].HasMoveDomain(moveDomain))
 			{
-				if (anchightViews[i].insideStructure)
+				if (sideUnitViews[i].insideStructure)
 					continue;
 
 				if(one == null)
 				{
-					one = anchightViews[i];
+					one = sideUnitViews[i];
 				}
 				else
 				{
-					anchightViews[i].destroyOnEndMove = true;
-					anchightViews[i].MoveGameObject(one);
+					sideUnitViews[i].destroyOnEndMove = true;
+					sideUnitViews[i].MoveGameObject(one);
 				}
 			}
 		}

@@ -340,18 +340,18 @@ public class GUIPhaseEndTurn : GUIScene
 		// Special case for WonLastSurvivor
 		if (sc.Current.outcomeType == GameOutcomeType.WonLastSurvivor)
 		{
-			Player[] punctualPlayers = sc.Players.notLoosingPlayers;
-			Player punctualPlayer = null;
-			if (punctualPlayers.Length == 1)
+			Player[] survivors = sc.Players.notLoosingPlayers;
+			Player survivor = null;
+			if (survivors.Length == 1)
 			{
-				punctualPlayer = punctualPlayers[0];
+				survivor = survivors[0];
 			}
 			else
 			{
 				return;
 			}
 
-			NationSide side = punctualPlayer.nationSide;
+			NationSide side = survivor.nationSide;
 
 			GameObject prefab = AssetManager.Instance.loadPrefab(PathGameData.PrefabsSideVictoryEntry);
 			if (prefab == null)
@@ -365,7 +365,7 @@ public class GUIPhaseEndTurn : GUIScene
 				return;
 			}
 
-			res.setSideName(L.str(punctualPlayer.DisplayName));
+			res.setSideName(L.str(survivor.DisplayName));
 			res.setDescription("VictoryCondition_WonLastSurvivor");
 			res.setFlag(side.flag);
 

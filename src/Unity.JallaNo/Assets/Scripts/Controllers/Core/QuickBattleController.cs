@@ -304,10 +304,10 @@ public class QuickBattleController : BattleController
 			return;
 		}
 
-		bool swallow = CurrentRound?.type.affectBattleMorale ?? true;
+		bool countsForMorale = CurrentRound?.type.affectBattleMorale ?? true;
 		foreach (var unit in dmgDic.Keys)
 		{
-			GM.units.HitUnit(unit, UnitDamageCause.Combat, Region.id, dmgDic[unit], !swallow);
+			GM.units.HitUnit(unit, UnitDamageCause.Combat, Region.id, dmgDic[unit], !countsForMorale);
 			if (unit.IsDead)
 			{
 				OnUnitKilled(unit);

@@ -137,8 +137,8 @@ public class PhaseSummary : Phase
 
             // Lost/Won regions
             if (originalOwners != null && originalOwners.ContainsKey(currPlayer.id)){
-                List<System.Guid> lostRegions                           = originalOwners[currPlayer.id];
-                RegionList rList                                        = GM.regions.getRegionListFromGuidList(lostRegions);
+                List<System.Guid> ownedRegionIds                        = originalOwners[currPlayer.id];
+                RegionList rList                                        = GM.regions.getRegionListFromGuidList(ownedRegionIds);
                 RegionList currenRegions                                = GM.regions.regionsFor(currPlayer);
                 this.lostRegions[currPlayer]                            = rList - currenRegions;
                 this.wonRegions[currPlayer]                             = currenRegions - rList;

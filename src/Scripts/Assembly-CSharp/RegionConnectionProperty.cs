@@ -15,8 +15,7 @@ public class RegionConnectionProperty
     }
     public Dictionary<String, object> toDictionary()
     {
-        Dictionary<String, object> dict = new Dictionary<String, object>();
-        return dict;
+        return new Dictionary<String, object>();
     }
     public bool fromDictionary(Dictionary<String, object> parser)
     {

@@ -189,8 +189,7 @@ public class Terrain : CoreModel
     /// </summary>
     public override Dictionary<string, object> toDictionary()
     {
-        Dictionary<string, object> dict = base.toDictionary();
-        return dict;
+        return base.toDictionary();
     }
 
     /// <summary>

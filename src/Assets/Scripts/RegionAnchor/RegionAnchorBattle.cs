@@ -17,8 +17,7 @@ public class RegionAnchorBattle : RegionAnchor
 
     public override Dictionary<string, object> toDictionary()
     {
-        Dictionary<string, object> output = base.toDictionary();
-        return output;
+        return base.toDictionary();
     }
     public override bool fromDictionary(Dictionary<string, object> parser, bool fromSave)
     {

@@ -5314,8 +5314,7 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 
 	public IEnumerator<Unit> GetEnumerator()
 	{
-		var s = this.pUnits.GetEnumerator();
-		return s;
+		return this.pUnits.GetEnumerator();
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()

@@ -633,8 +633,7 @@ public class PhasePurchase : Phase
 
 	public override System.Collections.Generic.Dictionary<string, object> toDictionary()
 	{
-		var parser = base.toDictionary();
-		return parser;
+		return base.toDictionary();
 	}
 
 	public override bool fromDictionary(System.Collections.Generic.Dictionary<string, object> parser, bool fromSave)

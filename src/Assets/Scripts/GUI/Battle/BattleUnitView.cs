@@ -637,8 +637,7 @@ public class BattleUnitView : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
     //-------------------------------------------------------------------------
     protected string tooltipText() {
-        var s = string.Empty;
-        return s;
+        return string.Empty;
     }
 
     //-------------------------------------------------------------------------

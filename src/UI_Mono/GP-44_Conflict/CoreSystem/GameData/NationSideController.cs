@@ -478,8 +478,7 @@ public class NationSideController : CoreController
                             side.addNation(nation);
                             nations.Remove(nation);//assegurando que não tenha duplicados na lista.
                         }
-                        int num = j;
-                        j = num + 1;
+                        j++;
                     }
                     side.clearNationsFromSave();
                 }

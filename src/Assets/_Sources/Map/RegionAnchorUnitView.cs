@@ -1278,72 +1278,72 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         var result = new Dictionary<RegionView, UnitStack>();
         if (destroyed || unitCount == 0)
             return result;
-        var eiu = units.groupByLastHost();
-        Region haiut = null;
+        var hostGroups = units.groupByLastHost();
+        Region hostRegion = null;
         var aux = new List<RegionView>();
-        for (int esisti1 = eiu.stackCount - 1; esisti1 >= 0; esisti1--)
+        for (int i = hostGroups.stackCount - 1; i >= 0; i--)
         {
-            Dictionary<CoreModel, UnitStack> host1 = null;
-            var eisat1 = eiu[esisti1];
+            Dictionary<CoreModel, UnitStack> hosts = null;
+            var hostGroup = hostGroups[i];
             var unitStatus = "H001";
-            if (eisat1 == null) continue;
-            UnitStack net = null;
-            if (!HostAcceptsStack(eisat1, DomainType.Air, out var error))
+            if (hostGroup == null) continue;
+            UnitStack notHosted = null;
+            if (!HostAcceptsStack(hostGroup, DomainType.Air, out var error))
             {
-                Debug.Log($"LAST HOST {eisat1[0].LastHost?.name} DOES NOT ACCEPT STACK {eisat1} : {error}".toColor(TextUtil.TextColorType.orange));
-                host1 = FindNewHosts(eisat1, nationSide, out net);
-                if (GM.isDebugging) { if (host1 != null) Debug.Log(("FOUND NEW HOST " + host1.ToStringForEach()).toColor()); else Debug.Log("COULD NOT FIND NEW HOST".toColor(TextUtil.TextColorType.red)); }                
+                Debug.Log($"LAST HOST {hostGroup[0].LastHost?.name} DOES NOT ACCEPT STACK {hostGroup} : {error}".toColor(TextUtil.TextColorType.orange));
+                hosts = FindNewHosts(hostGroup, nationSide, out notHosted);
+                if (GM.isDebugging) { if (hosts != null) Debug.Log(("FOUND NEW HOST " + hosts.ToStringForEach()).toColor()); else Debug.Log("COULD NOT FIND NEW HOST".toColor(TextUtil.TextColorType.red)); }                
             }
             else
             {
-                var lastHost = eisat1.lastHost;
-                if (GM.isDebugging) Debug.Log($"LAST HOST {lastHost} ({((Core.Units.IUnitContainer)lastHost).CountAllUnits(DomainType.Air)}) accepts stack {eisat1}".toColor());
-                host1 = new Dictionary<CoreModel, UnitStack>()
+                var lastHost = hostGroup.lastHost;
+                if (GM.isDebugging) Debug.Log($"LAST HOST {lastHost} ({((Core.Units.IUnitContainer)lastHost).CountAllUnits(DomainType.Air)}) accepts stack {hostGroup}".toColor());
+                hosts = new Dictionary<CoreModel, UnitStack>()
                 {
-                    [lastHost] = eisat1
+                    [lastHost] = hostGroup
                 };
                 if (lastHost is Unit)
                 {
-                    ((Unit)lastHost).AddScheduledLoad(eisat1);
+                    ((Unit)lastHost).AddScheduledLoad(hostGroup);
                 }
                 else if (lastHost is Structure)
                 {
-                    ((Structure)lastHost).AddScheduledStack(eisat1);
+                    ((Structure)lastHost).AddScheduledStack(hostGroup);
                 }
             }
             if (autoResetVirtualLoads){
                 GM.units.ClearScheduledLoads();
                 GM.structures.resetVirtualStackingValue();
             }
-            if (host1.isNullOrEmpty())
+            if (hosts.isNullOrEmpty())
             {
-                GM.units.KillStack(eisat1, UnitDamageCause.CannotMoveToOrigin, this.region.id);
+                GM.units.KillStack(hostGroup, UnitDamageCause.CannotMoveToOrigin, this.region.id);
                 continue;
             }
-            if (Util.isNotEmpty(net))
+            if (Util.isNotEmpty(notHosted))
             {
-                GM.units.KillStack(net, UnitDamageCause.CannotMoveToOrigin, this.region.id);
+                GM.units.KillStack(notHosted, UnitDamageCause.CannotMoveToOrigin, this.region.id);
             }
-            foreach (var host in host1.Keys)
+            foreach (var host in hosts.Keys)
             {
-                UnitStack killing = host1[host];
-                if (killing == null) continue;
+                UnitStack hostedStack = hosts[host];
+                if (hostedStack == null) continue;
                 if (host is Structure)
                 {
-                    haiut = GM.regions.withStructure((Structure)host);
+                    hostRegion = GM.regions.withStructure((Structure)host);
                 }
                 else if (host is Unit)
                 {
-                    haiut = GM.regions.regionWith((Unit)host);
+                    hostRegion = GM.regions.regionWith((Unit)host);
                 }
-                if (haiut == null)
+                if (hostRegion == null)
                 {
-                    GM.units.KillStack(host1[host], UnitDamageCause.CannotMoveToOrigin, this.region.id);
+                    GM.units.KillStack(hosts[host], UnitDamageCause.CannotMoveToOrigin, this.region.id);
                     continue;
                 }
-                var rw = GM.regions.viewForRegion(haiut);
+                var rw = GM.regions.viewForRegion(hostRegion);
                 var targW = this.regionView;
-                var movingStack = Split(killing, false);
+                var movingStack = Split(hostedStack, false);
                 aux = new List<RegionView>();
                 aux.Add(targW);
                 aux.Add(rw);
@@ -1356,7 +1356,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
                         movingStack.forceMove = true;
                         unitStatus = movingStack.Move(aux, unit, onEndMove);
                     }
-                    else GM.units.KillStack(killing, UnitDamageCause.CannotMoveToOrigin, this.region.id);
+                    else GM.units.KillStack(hostedStack, UnitDamageCause.CannotMoveToOrigin, this.region.id);
                 }
                 else if (host is Structure)
                 {
@@ -1365,12 +1365,12 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
                 }
                 if (unitStatus == "0000")
                 {
-                    if (result.ContainsKey(rw)) result[rw].AddStack(killing);
-                    else result[rw] = new UnitStack(killing);
+                    if (result.ContainsKey(rw)) result[rw].AddStack(hostedStack);
+                    else result[rw] = new UnitStack(hostedStack);
                 }
                 else
                 {
-                    GM.units.KillStack(host1[host], UnitDamageCause.CannotMoveToOrigin, this.region.id);
+                    GM.units.KillStack(hosts[host], UnitDamageCause.CannotMoveToOrigin, this.region.id);
                 }
             }
         }
@@ -1485,7 +1485,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         notHosted = new UnitStack();
         if (Util.isNullOrEmpty(stack) || side == null) return null;
         var c = stack.count;
-        var ass = new Dictionary<CoreModel, UnitStack>();
+        var hosts = new Dictionary<CoreModel, UnitStack>();
         for (var i = 0; i < c; i++)
         {
             var unit = stack[i];
@@ -1514,8 +1514,8 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
             }
             if (host != null)
             {
-                if (ass.ContainsKey(host)) ass[host].addUnit(unit);
-                else ass[host] = new UnitStack(unit);
+                if (hosts.ContainsKey(host)) hosts[host].addUnit(unit);
+                else hosts[host] = new UnitStack(unit);
                 var u = new UnitStack(unit);
                 if (host is Unit)
                 {
@@ -1531,7 +1531,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
                 notHosted.addUnit(unit);
             }
         }
-        return ass;
+        return hosts;
     }
 
     public Unit FindNewUnitHost(Unit unit, NationSide side)
@@ -1637,7 +1637,7 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
             return OnMoveCannotStart(onEndMove, "J004 (unsupplied)");
         }
 
-        var ref4 = units.commonUnits(stackPath.stack);
+        var movingUnits = units.commonUnits(stackPath.stack);
         RegionAnchorStructureView structureView = null;
         RegionAnchorUnitView unitView = null;
         if (stackPath.enterStructure)
@@ -1653,20 +1653,20 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         }
         else if (stackPath.enterTransport)
         {
-            var ls = regionList.last.getAlliedUnitAnchors(GM.nationSides.sideFor(ref4));
+            var ls = regionList.last.getAlliedUnitAnchors(GM.nationSides.sideFor(movingUnits));
             for (var i = 0; i < ls.Count; i++)
             {
-                if (ls[i].toStack.canTransport(ref4) != TransportCasesType.Ok) continue;
+                if (ls[i].toStack.canTransport(movingUnits) != TransportCasesType.Ok) continue;
                 unitView = GM.regions.viewForRegion(regionList.last)?.unitViewFor(ls[i]);
             }
         }
-        if (ref4.count == units.count)
+        if (movingUnits.count == units.count)
         {
             if (structureView != null) return Move(regionList, structureView, onEndMove);
             if (unitView != null) return Move(regionList, unitView, onEndMove);
             return Move(regionList, tryFusion, onEndMove: onEndMove);
         }       
-        var movingView = Split(ref4, false);
+        var movingView = Split(movingUnits, false);
         animate(false);
         if (structureView != null) return movingView.Move(regionList, structureView, onEndMove);
         if (unitView != null) return movingView.Move(regionList, unitView, onEndMove);
@@ -1686,8 +1686,8 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
             return OnMoveCannotStart(onEndMove, "K002");
         }
         var idx = SystemUtil.randomRange(0, disembarkRegions.Count - 1);
-        var myStructureIndex = disembarkRegions[idx];
-        return Move(myStructureIndex, true, onEndMove : onEndMove);
+        var disembarkRegion = disembarkRegions[idx];
+        return Move(disembarkRegion, true, onEndMove : onEndMove);
     }
 
     public string OnMoveCannotStart( CommonDelegates.UnitRegionViewBoolDelegate callback, string errorCode)

@@ -324,9 +324,9 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 		if (u == null)
 			return false;
 
-		UnitStack tosa = (UnitStack)u;
+		UnitStack other = (UnitStack)u;
 
-		return this.pUnits == tosa;
+		return this.pUnits == other;
 	}
 	public override int GetHashCode()
 	{
@@ -384,14 +384,14 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 		UnitStack cavalry = this.withRole(UnitRoleType.Cavalry);
 		UnitStack artillery = this.withRole(UnitRoleType.Artillery);
 
-		float undergroundMix = 0;
+		float cavalryMix = 0;
 		// a mix means bonus
 		if (cavalry.count > 1)
 		{
-			undergroundMix = (cavalry.count - 1) * cavalry.sumPowerIndexes(battleRole, extraCF, extraMorale) * 0.2f;
+			cavalryMix = (cavalry.count - 1) * cavalry.sumPowerIndexes(battleRole, extraCF, extraMorale) * 0.2f;
 		}
 
-		float cavalryMix = artillery.count * artillery.sumPowerIndexes(battleRole, extraCF, extraMorale) * 0.2f;
+		float artilleryMix = artillery.count * artillery.sumPowerIndexes(battleRole, extraCF, extraMorale) * 0.2f;
 
 		int sumPower = 0;
 		Unit curUnit;
@@ -402,13 +402,13 @@ public class UnitStack : IModifiable, IEnumerable<Unit>, IEnumerable, Core.Units
 			{ continue; }
 			sumPower += curUnit.PowerIndex(curDomain, battleRole, extraCF, extraMorale);
 		}
-		result = undergroundMix + cavalryMix + sumPower;
+		result = cavalryMix + artilleryMix + sumPower;
 
 		if (computeDetails)
 		{
 			details = string.Format("(cavalryMix={0} " +
 				"\n+ artilleryMix={1} \n+ sumPowerIndexes={2}) \n* (1 + {3}/10)",
-				undergroundMix, cavalryMix, sumPower, leaderValue);
+				cavalryMix, artilleryMix, sumPower, leaderValue);
 		}
 		return (int)(result * (1 + leaderValue / 10f));
 	}

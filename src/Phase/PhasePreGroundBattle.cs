@@ -108,9 +108,9 @@ public class PhasePreGroundBattle : Phase
 
         var nationSide = sc.Players.current.nationSide;
 
-        var defenders = region.unitsAllied(nationSide, false);
+        var besiegers = region.unitsAllied(nationSide, false);
 
-        if ((structure.MinStepsToBesiege > 0) && (defenders.stepsCurrent < structure.MinStepsToBesiege * 1.5f))
+        if ((structure.MinStepsToBesiege > 0) && (besiegers.stepsCurrent < structure.MinStepsToBesiege * 1.5f))
         {
             addDiscardedAssault(region);
             return null;
@@ -125,11 +125,11 @@ public class PhasePreGroundBattle : Phase
 
         if (structure.MinStepsToBesiege > 0)
         {
-            defBonus = Math.Min(2 * (defenders.stepsCurrent - structure.MinStepsToBesiege), 50);
+            defBonus = Math.Min(2 * (besiegers.stepsCurrent - structure.MinStepsToBesiege), 50);
         }
 
         float diceScale = GM.sc.DiceScale;
-        Unit atkLeader = defenders?.leader(false, false, true, DomainType.Land);
+        Unit atkLeader = besiegers?.leader(false, false, true, DomainType.Land);
         Unit defLeader = structure.ToStack?.leader(false, false, true, DomainType.Land);
 
         int atkCF = atkLeader?.CombatFactor(DomainType.Land, BattleRole.Attacker, true) ?? 0;

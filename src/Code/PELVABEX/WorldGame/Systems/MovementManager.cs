@@ -914,10 +914,10 @@ public class MovementManager
         {
             if (!ForceMove)
             {
-                NationSide nationY = GM.nationSides.sideFor(movingStack);
+                NationSide mine = GM.nationSides.sideFor(movingStack);
 
                 // enemies of my army
-                UnitStack enemyStack0 = pLastOccupiedRegion.unitsEnemy(nationY, false);
+                UnitStack enemyStack0 = pLastOccupiedRegion.unitsEnemy(mine, false);
                 if (MovementRules.SuperiorityCrush(movingStack, enemyStack0))
                 {
                     Overrun(pLastOccupiedRegion);

@@ -90,8 +90,8 @@ public class AI_Strategy {
 
         if (influenceRegions.Count > limit) {
             foreach (Region rLink in region.connectedRegions) {
-                foreach (Region ren in unitedFrontRegions) {
-                    if (ren.connectedRegions.Contains(rLink) && influenceRegions.ContainsKey(rLink)) {
+                foreach (Region frontRegion in unitedFrontRegions) {
+                    if (frontRegion.connectedRegions.Contains(rLink) && influenceRegions.ContainsKey(rLink)) {
                         influenceRegions.Remove(rLink);
                         break;
                     }
@@ -100,9 +100,9 @@ public class AI_Strategy {
         }
 
         int i = 0;
-        AI_Region ramd;
-        if (aiRegions.TryGetValue(region, out ramd))
-            ramd.scoreAttractorUnitedFront = 1f;
+        AI_Region ownAiRegion;
+        if (aiRegions.TryGetValue(region, out ownAiRegion))
+            ownAiRegion.scoreAttractorUnitedFront = 1f;
 
         foreach (Region rLink in influenceRegions.Keys) {
             if (i >= limit)

@@ -43,7 +43,7 @@ public class GUIPhasePreSiege : GUIRegionListScene {
 
         // update siege list
         Region r = null;
-        SiegeListEntry ble = null;
+        SiegeListEntry sle = null;
         GameObject prefab = null;
 
         List<Region> siegeRegionList = PhasePreSiege.siegeList( GM.sc );
@@ -55,14 +55,14 @@ public class GUIPhasePreSiege : GUIRegionListScene {
             prefab = MonoSingleton< AssetManager >.Instance.loadPrefab( PathGameData.PrefabsSiegeListEntryPath );
             if( prefab == null ) continue;
 
-            ble = prefab.GetComponent< SiegeListEntry >();
-            if( ble == null ) continue;
+            sle = prefab.GetComponent< SiegeListEntry >();
+            if( sle == null ) continue;
 
-            ble.setRegionInSiege( r );
-            ble.transform.SetParent( this.siegeListRoot.transform );
-            ble.transform.localScale = Vector3.one;
-            ble.onChooseSiege = onNextPhase;
-            ble.onClickOnSiege = onRegionEntryClicked;
+            sle.setRegionInSiege( r );
+            sle.transform.SetParent( this.siegeListRoot.transform );
+            sle.transform.localScale = Vector3.one;
+            sle.onChooseSiege = onNextPhase;
+            sle.onClickOnSiege = onRegionEntryClicked;
         }
     }
 }

@@ -139,7 +139,7 @@ public class PhasePreGroundBattle : Phase
 
         int fortModifier = (int)(5.0f * diceScale * (structure.AssaultDefCfMod - structure.AssaultAtkCfMod));
 
-        int chances = (int)(baseAssaultChances + defBonus + combatModifier - fortModifier);
+        int chances = baseAssaultChances + defBonus + combatModifier - fortModifier;
         if (SystemUtil.randomRange(0, 100) <= chances)
         {
             return region;

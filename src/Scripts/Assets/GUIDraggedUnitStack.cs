@@ -294,7 +294,7 @@ public class GUIDraggedUnitStack : MonoBehaviour
         else
         {
             anchor.regionView.setRegionState(RegionState.None, true);
-            anchorFrom.Split(this.stack, true).Move(new List<RegionView> { (RegionView)anchor.regionView }, anchor);
+            anchorFrom.Split(this.stack, true).Move(new List<RegionView> { anchor.regionView }, anchor);
         }
         shouldBeRemoved = true;
     }
@@ -329,7 +329,7 @@ public class GUIDraggedUnitStack : MonoBehaviour
         {
             structure.regionView.setRegionState(RegionState.None, true);
 			anchor = anchorFrom.Split(this.stack, true);
-			anchor.Move(new List<RegionView> { (RegionView) structure.regionView }, structure);
+			anchor.Move(new List<RegionView> { structure.regionView }, structure);
         }
         if (anchor != null)
         {

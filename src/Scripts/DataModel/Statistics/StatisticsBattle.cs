@@ -356,8 +356,8 @@ public class StatisticBattle
 
         stat.attacker = bc.Attacker != null ? bc.Attacker.nationSide : null;
         stat.defender = bc.Defender != null ? bc.Defender.nationSide : null;
-        stat.leaderAtk = bc.CombatLeader(BattleRole.Attacker, true, true) as Unit;
-        stat.leaderDef = bc.CombatLeader(BattleRole.Defender, true, true) as Unit;
+        stat.leaderAtk = bc.CombatLeader(BattleRole.Attacker, true, true);
+        stat.leaderDef = bc.CombatLeader(BattleRole.Defender, true, true);
 
         stat.winner = bc.Winner();
         stat.battleVP = bc.VictoryPoints(stat.winner);

@@ -33,7 +33,7 @@ public class ContextInfoWindowHandler : MonoBehaviour,
 	#region protected virtual methods
 	protected virtual ContextInfoWindow InitContextWindow()
 	{
-		var ctw = (ContextInfoWindow)Instantiate(prefab);
+		var ctw = Instantiate(prefab);
 		ctw.Init(null);
 		return ctw;
 	}

@@ -39,7 +39,7 @@ public class EventsContextInfo : ContextInfoWindow
 				continue;
 			}
 			
-			var entry = (EventContextInfoEntry)Instantiate(evtPrefab);
+			var entry = Instantiate(evtPrefab);
 	        entry.Init(evt);
 
 	        entry.transform.SetParent(listRoot, false);

@@ -684,7 +684,7 @@ public class ScenarioModel : CoreModel, IModifiable {
 		if (parser.ContainsKey("currentDate")) this.currentDate.fromDictionary(parser["currentDate"] as Dictionary<string, object>);
 		else {
 			this.currentDate = new HistoricalDate();
-			this.currentDate.fromDictionary(this.startDate.toDictionary() as Dictionary<string, object>);
+			this.currentDate.fromDictionary(this.startDate.toDictionary());
 		}
 		if (parser.ContainsKey("endDate")) this.endDate.fromDictionary(parser["endDate"] as Dictionary<string, object>);
 		this.longDescription = ParserUtil.GetString(parser, "longDescription", this.longDescription);

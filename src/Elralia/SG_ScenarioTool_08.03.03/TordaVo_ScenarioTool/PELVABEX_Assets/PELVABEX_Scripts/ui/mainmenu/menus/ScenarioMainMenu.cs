@@ -105,7 +105,7 @@ public class ScenarioMainMenu : PELVABEXMenu {
     public void addScenario(ScenarioModel scenario, bool isNew) {
         if (scenario == null) return;
 
-        ScenarioEntry entry = Instantiate(prefabScenarioListEntry) as ScenarioEntry;
+        ScenarioEntry entry = Instantiate(prefabScenarioListEntry);
         if (entry == null) return;
 
         entry.setScenario(scenario);

@@ -669,9 +669,9 @@ public class RegionAnchorUnitView : RegionAnchorView, IBeginDragHandler, IEventS
         if (unitFace != null)
         {
             unitFace.texture = MonoSingleton<AssetManager>.Instance.loadTexture(path);
-            if (unitFace.texture != null && unitFace.texture.width < 150)
+            if (unitFace.texture != null && unitFace.texture.width < SharedData.unitPicturePixelSize)
             {
-                unitFace.transform.localScale = Vector3.one*(unitFace.texture.width/150f);
+                unitFace.transform.localScale = Vector3.one*(unitFace.texture.width/(float)SharedData.unitPicturePixelSize);
             }
             else
             {

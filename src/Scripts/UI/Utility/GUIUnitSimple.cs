@@ -91,8 +91,8 @@ public class GUIUnitSimple : MonoBehaviour
             unitFace.texture = MonoSingleton<AssetManager>.Instance.loadTexture(path, false, true);
             if (unitFace.texture == null)
                 unitFace.enabled = false;
-            else if (unitFace.texture.width < 150)
-                unitFace.transform.localScale = Vector3.one * (unitFace.texture.width / 150f);
+            else if (unitFace.texture.width < SharedData.unitPicturePixelSize)
+                unitFace.transform.localScale = Vector3.one * (unitFace.texture.width / (float)SharedData.unitPicturePixelSize);
             else
                 unitFace.transform.localScale = Vector3.one;
         }

@@ -456,8 +456,8 @@ public class UnitCounterView : MonoBehaviour
         {
             var path = GM.currentScenario.pathToUnitsGraphx(unit.MainPicture);
             unitFace.texture = MonoSingleton<AssetManager>.Instance.loadTexture(path);
-            if (unitFace.texture != null && unitFace.texture.width < 150)
-                unitFace.transform.localScale = Vector3.one * (unitFace.texture.width / 150.0f);
+            if (unitFace.texture != null && unitFace.texture.width < SharedData.unitPicturePixelSize)
+                unitFace.transform.localScale = Vector3.one * (unitFace.texture.width / (float)SharedData.unitPicturePixelSize);
             else
                 unitFace.transform.localScale = Vector3.one;
 

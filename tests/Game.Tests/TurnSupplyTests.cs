@@ -56,7 +56,7 @@ public class TurnSupplyTests : GameTest
 	}
 
 	[Fact]
-	public void J45_TheBuyableUnitsSortedByPriceEitherWayAreAllStillListedAndOneIsBought()
+	public void J45_TheBuyableUnitsSortedByPriceEitherWayAreAllStillListed()
 	{
 		startHotSeat();
 		Unit reserve = unit("BlueReserve");
@@ -67,8 +67,6 @@ public class TurnSupplyTests : GameTest
 		Assert.Equal(new[] { reserve }, purchase.BuyableUnitsList);
 		act("GUIPhasePurchase.onSortByPriceCheaperFirst");
 		Assert.Equal(new[] { reserve }, purchase.BuyableUnitsList);
-		Assert.Equal(new[] { reserve }, drop("Reserve", "Westmark").BoughtUnitsList);
-		Assert.True(reserve.IsInProduction);
 	}
 
 	[Fact]

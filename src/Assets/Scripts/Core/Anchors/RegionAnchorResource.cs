@@ -53,13 +53,8 @@ public class RegionAnchorResource : RegionAnchor {
    /// <returns>True if the model was deserialized successfully</returns>
    public override bool fromDictionary (Dictionary<string, object> parser, bool fromSave) {
       base.fromDictionary (parser, fromSave);
-      object value;
-      if (parser.TryGetValue("resourceTreasury", out value) && value != null) {
-         treasury = System.Convert.ToInt32(value);
-      }
-      if (parser.TryGetValue("resourceVP", out value) && value != null) {
-         victoryPoints = System.Convert.ToInt32(value);
-      }
+      treasury = ParserUtil.GetInt32(parser, "resourceTreasury", treasury);
+      victoryPoints = ParserUtil.GetInt32(parser, "resourceVP", victoryPoints);
       return true;
    }
 }

@@ -131,13 +131,7 @@ public class TeleportUnitsEffect : GameEventEffect
 					if (tpsl == null)
 						return null;
 
-					List<Unit> tpUnitsFromStacks = new List<Unit>();
-					for (int i = 0, max = tpsl.Count; i < max; i++) {
-						if (tpsl[i] != null) {
-							tpUnitsFromStacks.AddRange(tpsl[i].ToUnitList());
-						}
-					}
-					targets = tpUnitsFromStacks;
+					targets = unitsOf(tpsl);
 				} else {
 					return null;
 				}
@@ -159,14 +153,7 @@ public class TeleportUnitsEffect : GameEventEffect
 						                                           getRequestMessage("CardsGUI_SelectTargetStacks", "CardsGUI_TP"), false);
 						selectionRequests.Add(tpStackRequest);
 					} else {
-						List<UnitStackList> stacks = targetChoice.selectRandomItems<UnitStackList>(possibleTargets as List<UnitStackList>);
-						List<Unit> tpUnitsFromStacks = new List<Unit>();
-						for (int i = 0; i < stacks.Count; i++) {
-							if (stacks[i] != null) {
-								tpUnitsFromStacks.AddRange(stacks[i].ToUnitList());
-							}
-						}
-						targets = tpUnitsFromStacks;
+						targets = unitsOf(targetChoice.selectRandomItems<UnitStackList>(possibleTargets as List<UnitStackList>));
 					}
 
 				} else {
@@ -210,22 +197,24 @@ public class TeleportUnitsEffect : GameEventEffect
 		return false;
 	}
 
+	// The units of the given stacks, in order
+	private static List<Unit> unitsOf(List<UnitStackList> stacks) {
+		List<Unit> units = new List<Unit>();
+		for (int i = 0; i < stacks.Count; i++) {
+			if (stacks[i] != null) {
+				units.AddRange(stacks[i].ToUnitList());
+			}
+		}
+		return units;
+	}
+
 	protected override List<GEEFeedback> applyImpl(ScenarioController sc, BattleController bc) {
 		if (sc == null)
 			return null;
 		List<GEEFeedback> feedback = new List<GEEFeedback>();
 
-		List<Unit> targetUnits = targets as List<Unit>;
 		List<UnitStackList> targetStacks = targets as List<UnitStackList>;
-		if (targetStacks != null) {
-			targetUnits = new List<Unit>();
-			for (int s = 0; s < targetStacks.Count; s++) {
-				if (targetStacks[s] != null) {
-					targetUnits.AddRange(targetStacks[s].ToUnitList());
-				}
-			}
-		}
-		UnitStack units = new UnitStack(targetUnits);
+		UnitStack units = new UnitStack(targetStacks != null ? unitsOf(targetStacks) : targets as List<Unit>);
 		if (Util.isNullOrEmpty(units)) {
 			return null;
 		}

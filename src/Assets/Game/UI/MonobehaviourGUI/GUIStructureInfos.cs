@@ -143,7 +143,7 @@ public class GUIStructureInfos : GUIScene
 
         if (this.blockade != null)
         {
-            if (structure.HasSiege())
+            if (structure.HasBlockade)
             {
                 texturePath = scenario.pathToScenarioGraphx(scenario.iconStructureBlockade);
                 this.blockade.texture = MonoSingleton<AssetManager>.Instance.loadTexture(texturePath, false, true);

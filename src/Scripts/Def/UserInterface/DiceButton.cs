@@ -16,8 +16,9 @@ public class DiceButton : GlowButton
     private Coroutine scrambleRoutine;
 
     // INITIAL SETUP
-    protected void Awake()
+    protected new void Awake()
     {
+        base.Awake();
         result = 0;
         if (glowImage != null)
             glowImage.color = new Color(glowImage.color.r, glowImage.color.g, glowImage.color.b, 0f);

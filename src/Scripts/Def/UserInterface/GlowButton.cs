@@ -22,7 +22,7 @@ public class GlowButton : MonoBehaviour
     protected Tweener glowTweener;
 
     // INITIAL SETUP
-    private void Awake()
+    protected void Awake()
     {
         if (!colorsInitialized)
         {

@@ -72,8 +72,8 @@ public class InfoWindowResources : MonoBehaviour {
 		}
 		if(this.infoSides.Count > 0) {
 			this.setBaseIcons();
-			this.setForCurrentSide();
 			this.setCommon();
+			this.setForCurrentSide();
 		} else {
 			this.gameObject.SetActive(false);
 		}
@@ -113,8 +113,8 @@ public class InfoWindowResources : MonoBehaviour {
 		}
 		if(this.infoSides.Count > 0) {
 			this.setBaseIcons();
-			this.setForCurrentSide();
 			this.setCommon();
+			this.setForCurrentSide();
 		} else {
 			this.gameObject.SetActive(false);
 		}
@@ -154,8 +154,8 @@ public class InfoWindowResources : MonoBehaviour {
 		}
 		if(this.infoSides.Count > 0) {
 			this.setBaseIcons();
-			this.setForCurrentSide();
 			this.setCommon();
+			this.setForCurrentSide();
 		} else {
 			this.gameObject.SetActive(false);
 		}

@@ -35,6 +35,10 @@ public class UnitSelection
       result.removeAll(u => !this.nations.Contains(u.Nation));
     if (this.side != null)
       result.removeAll(u => !this.side.contains(u.Nation));
+    if (this.domains != null)
+      result.removeAll(u => !this.domains.Contains(u.MainMoveDomain));
+    if (this.roles != null)
+      result.removeAll(u => !this.roles.Contains(u.Role));
     if(this.mapStatus == UnitMapStatus.OnMap)
       result.removeAll(u => u.PoolStatus != UnitStatusType.On_Map);
     if (this.mapStatus == UnitMapStatus.NotOnMap)

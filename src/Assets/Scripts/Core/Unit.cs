@@ -2074,14 +2074,14 @@ public class Unit : CoreModel, IModifiable, IUnitContainer
 	}
 
 	/// <summary>
-	/// Sets the unit current step number to its alteration state (half the max steps value, rounded up).
+	/// Sets the unit current step number to its alteration state (the most steps below half the max steps value, at least one).
 	/// </summary>
 	public void SetAltered()
 	{
 		if (IsDead)
 			return;
 
-		StepsCurrent = Mathf.CeilToInt(StepsMax / 2f);
+		StepsCurrent = Mathf.Max(1, Mathf.CeilToInt(StepsMax / 2f) - 1);
 	}
 
 	/// <summary>

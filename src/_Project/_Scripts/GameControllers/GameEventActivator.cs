@@ -43,6 +43,7 @@ public class GameEventActivator : MonoSingleton<GameEventActivator>
 	public void ActivateEvent(AbstractGameEvent evt, BattleController currentBattle, CommonDelegates.GameEventDelegate callback)
 	{
 		currentEvent = evt ?? throw new ArgumentNullException(nameof(evt));
+		currentEventPlayer = GM.players.with(evt.Side);
 		battleController = currentBattle;
 		onEventActivated = callback;
 		ApplyNextEffect();

@@ -26,7 +26,8 @@ public static class ParserUtil
 		try
 		{
 			var options = new JsonReaderOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
-			var reader = new Utf8JsonReader(File.ReadAllBytes(path), options);
+			ReadOnlySpan<byte> bytes = File.ReadAllBytes(path);
+			var reader = new Utf8JsonReader(bytes.StartsWith(System.Text.Encoding.UTF8.Preamble) ? bytes.Slice(3) : bytes, options);
 			if (!reader.Read())
 			{
 				return null;

@@ -9,6 +9,8 @@ public class SetSuppliedSidesEffect : GameEventEffect
 
     /// supply sources opened by this effect, and the sides added to each
     protected Dictionary<RegionAnchorSupply, List<NationSide>> pAddedSides;
+    /// as read from a save: the ids of the sides added, by the id of the source's region
+    protected Dictionary<string, object> pSavedAddedSides;
 
     public SetSuppliedSidesEffect()
     {
@@ -60,9 +62,22 @@ public class SetSuppliedSidesEffect : GameEventEffect
     protected override bool fromDictionaryImpl(Dictionary<string, object> paramsDict, bool fromSave)
     {
         if (fromSave)
+        {
+            pSavedAddedSides = ParserUtil.GetGeneric<Dictionary<string, object>>(paramsDict, "addedSides");
             return true;
+        }
         targetSides = Util.createModelListFromDict<NationSide>(paramsDict, "sideIds", null);
         return true;
+    }
+
+    protected override void toDictionaryImpl(Dictionary<string, object> paramsDict)
+    {
+        if (pAddedSides == null)
+            return;
+        Dictionary<string, object> added = new Dictionary<string, object>();
+        foreach (KeyValuePair<RegionAnchorSupply, List<NationSide>> pair in pAddedSides)
+            added[pair.Key.region.id.ToString()] = Util.coreModelsToGuidList(pair.Value);
+        paramsDict["addedSides"] = added;
     }
 
     protected override void updateIdModelsImpl(ScenarioController sc)
@@ -73,15 +88,16 @@ public class SetSuppliedSidesEffect : GameEventEffect
                 targetSides[i] = sc.NationSides[targetSides[i].id];
             targetSides.RemoveAll(e => e == null);
         }
-        // after a load the supply sources carry the sides again (saved with the anchors): an active effect keeps track of them
-        if (active && regionSelection != null && targetSides != null)
+        // after a load the supply sources carry the sides again (saved with the anchors): an active effect keeps track of those it added
+        if (active && regionSelection != null && targetSides != null && pSavedAddedSides != null)
         {
             pAddedSides = new Dictionary<RegionAnchorSupply, List<NationSide>>();
             foreach (Region region in regionSelection.regions(DomainType.All))
             {
                 RegionAnchorSupply source = region?.supplySource;
-                if (source != null)
-                    pAddedSides[source] = targetSides.FindAll(s => source.isAllowed(s));
+                List<System.Guid> added = ParserUtil.GetGuidList(pSavedAddedSides, region?.id.ToString());
+                if (source != null && added != null)
+                    pAddedSides[source] = targetSides.FindAll(s => source.isAllowed(s) && added.Contains(s.id));
             }
         }
     }

@@ -38,7 +38,8 @@ public class StartTests : GameTest
 	public void J01_TheUsersDebugParamsAreReadAtTheStart()
 	{
 		Directory.CreateDirectory(userDir);
-		File.WriteAllText(Path.Combine(userDir, "debugParams.json"), "{\"debugParams\": {\"pelvabexDebugMode\": true, \"noRailroad\": true, \"Supply\": false}}");
+		// saved as UTF-8 with a byte-order mark, as Windows editors do
+		File.WriteAllText(Path.Combine(userDir, "debugParams.json"), "{\"debugParams\": {\"pelvabexDebugMode\": true, \"noRailroad\": true, \"Supply\": false}}", System.Text.Encoding.UTF8);
 		try
 		{
 			Assert.True(boot());

@@ -74,6 +74,7 @@ public class GameEventActivator : MonoSingleton<GameEventActivator>
 
 		applyingSingleEffect = true;
 		currentEffect = effect;
+		currentEventPlayer = GM.players.with(effect.evt?.Side);
 		onSingleEffectAppliedCallback = callback;
 		ApplyCurrentEffect();
 	}

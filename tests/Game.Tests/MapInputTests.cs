@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,6 +10,33 @@ public class MapInputTests : GameTest
 	void reach(GamePhaseType type)
 	{
 		Assert.True(startNewGame());
+		Assert.True(answerUntil(() => GM.phases.currentPhaseType == type));
+		EngineLoop.RunFrames(10);
+	}
+
+	/// <summary>As reach, on a copy of the shipped scenario that names a blockade icon (the shipped one names none, so it can show none).</summary>
+	void reachWithBlockadeIcon(GamePhaseType type)
+	{
+		string dir = Path.Combine(userDir, "Scenario");
+		foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		string file = Path.Combine(dir, "scenario.json");
+		File.WriteAllText(file, File.ReadAllText(file).Replace("\"activateBlocusRule\": true,", "\"activateBlocusRule\": true, \"blockadeIcon\": \"Blockade.png\","));
+		Directory.CreateDirectory(Path.Combine(dir, "Images", "Scenario"));
+		File.Copy(Path.Combine(dir, "Images", "Units", "SK_Unit.png"), Path.Combine(dir, "Images", "Scenario", "Blockade.png"));
+		// as startNewGame, from that folder
+		Assert.True(boot());
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(dir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		GM.sc.Current = scenario;
+		GM.sc.updateLocalization();
+		GM.sc.loadNewPlayersSides(true);
+		GM.sc.initCurrentPlayer();
+		live<LoadingScreen>().launchGame(scenario);
+		Assert.True(EngineLoop.RunUntil(() => live<GameSceneManager>() != null, 600));
 		Assert.True(answerUntil(() => GM.phases.currentPhaseType == type));
 		EngineLoop.RunFrames(10);
 	}
@@ -50,9 +78,19 @@ public class MapInputTests : GameTest
 		InfoWindow info = GSM.hud.infoWindow;
 		act("click Highcrag Right");
 		Assert.Equal(L.str("SK_Region_Highcrag"), info.inspector.title.title.text);
+		// Westmark's resources are Red's conquest and Blue's loss: the window shows the human's side, Blue, and its loss
+		InfoWindowResources resources = info.inspector.resources;
+		NationSide blue = region("Westmark").nationSide, red = region("Redfield").nationSide;
+		act("click SK_Region_Westmark Right");
+		Assert.Equal(L.str("SK_Region_Westmark"), info.inspector.title.title.text);
+		Assert.Equal(new[] { "-2", "0", "+1" }, new[] { resources.vpValue.text, resources.treasuryValue.text, resources.tensionIndexValue.text });
+		Assert.Equal(blue.sideColor, resources.background.color);
 		Structure fort = region("Westmark").structure;
 		act("click " + fort.name + " Right");
 		Assert.Equal(L.str(fort.name), info.inspector.title.title.text);
+		// its fort's only Red's conquest (3 VP)
+		Assert.Equal(new[] { "+3", "0", "0" }, new[] { resources.vpValue.text, resources.treasuryValue.text, resources.tensionIndexValue.text });
+		Assert.Equal(red.sideColor, resources.background.color);
 	}
 
 	[Fact]
@@ -68,6 +106,19 @@ public class MapInputTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => live<GUIStructureInfos>() != null, 100));
 		EngineLoop.RunFrames(5);
 		Assert.Equal(L.str(fort.name), live<GUIStructureInfos>().title.text);
+	}
+
+	[Fact]
+	public void J28_TheDetailsWindowOfABlockadedStructureShowsTheBlockadeIcon()
+	{
+		reachWithBlockadeIcon(GamePhaseType.LandMovement);
+		Region westmark = region("Westmark");
+		PhaseSiege.SetBlockade(westmark, true);		// as the siege rules mark a port whose sea an enemy fleet holds: blockaded, not besieged
+		act("click " + westmark.structure.name);
+		Assert.True(EngineLoop.RunUntil(() => live<GUIStructureInfos>() != null, 100));
+		EngineLoop.RunFrames(5);
+		Assert.True(live<GUIStructureInfos>().blockade.gameObject.activeSelf);
+		Assert.False(live<GUIStructureInfos>().siege.gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -56,21 +56,9 @@ public class AIPhaseTests : GameTest
 	[Fact]
 	public void J79_TheComputerChoosesWhereAReinforcementArrives()
 	{
-		start("Red", () =>
-		{
-			// The shipped scenario with Red's reinforcement arriving in a region of Red's choice (Redfield or Ironhold).
-			string dir = Path.Combine(userDir, "Scenario");
-			foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			string phases = Path.Combine(dir, "phases.json");
-			File.WriteAllText(phases, File.ReadAllText(phases).Replace("\"destinationType\": \"OnSpecifiedRegion\", \"destinationRegion\": \"00000000-0000-0000-0006-000000000005\"",
-				"\"destinationType\": \"OnUserChoosenRegion\", \"regionChoiceType\": \"PlayerChoice\", \"destinationRegions\": [\"00000000-0000-0000-0006-000000000005\", \"00000000-0000-0000-0006-000000000004\"]"));
-			return dir;
-		});
+		// The shipped scenario with Red's reinforcement arriving in a region of Red's choice (Redfield or Ironhold).
+		start("Red", () => scenarioCopy(("phases.json", "\"destinationType\": \"OnSpecifiedRegion\", \"destinationRegion\": \"00000000-0000-0000-0006-000000000005\"",
+			"\"destinationType\": \"OnUserChoosenRegion\", \"regionChoiceType\": \"PlayerChoice\", \"destinationRegions\": [\"00000000-0000-0000-0006-000000000005\", \"00000000-0000-0000-0006-000000000004\"]")));
 		Unit guard = unit("RedGuard");
 		Assert.True(answerUntil(() => GM.currentPlayer.name == "SK_Player_Red" && GM.phases.currentIsAfter(GamePhaseType.Reinforcements), 200));
 		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);	// PhaseReinforcementAI chose its region: no click

@@ -32,16 +32,36 @@ public abstract class GameTest : IDisposable
 	/// does once a scenario is chosen, load it by its path, set up its sides, then launch it through the loading screen;
 	/// returns when the game scene is up.
 	/// </summary>
-	protected bool startNewGame()
+	protected bool startNewGame(Func<string> copy = null)
 	{
 		Assert.True(boot());
-		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
+		string dir = copy?.Invoke();	// after the start, which sets the data paths
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(dir ?? scenarioDir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
 		GM.sc.Current = scenario;
 		GM.sc.updateLocalization();
 		GM.sc.loadNewPlayersSides(true);
 		GM.sc.initCurrentPlayer();
 		live<LoadingScreen>().launchGame(scenario);
 		return EngineLoop.RunUntil(() => live<GameSceneManager>() != null, 600);
+	}
+
+	/// <summary>A copy of the shipped scenario in the user folder, each (file, text, replacement) edit made in it; its folder.</summary>
+	protected string scenarioCopy(params (string file, string text, string replacement)[] edits)
+	{
+		string dir = Path.Combine(userDir, "Scenario");
+		foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		foreach (var edit in edits)
+		{
+			string file = Path.Combine(dir, edit.file);
+			Assert.Contains(edit.text, File.ReadAllText(file));
+			File.WriteAllText(file, File.ReadAllText(file).Replace(edit.text, edit.replacement));
+		}
+		return dir;
 	}
 
 	/// <summary>The phase screen that is up, or null.</summary>

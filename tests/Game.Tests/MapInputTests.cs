@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,36 +6,9 @@ using Xunit;
 public class MapInputTests : GameTest
 {
 	/// <summary>A new game of the shipped scenario run by typed clicks to the given phase (as MovementTests.reach).</summary>
-	void reach(GamePhaseType type)
+	void reach(GamePhaseType type, System.Func<string> copy = null)
 	{
-		Assert.True(startNewGame());
-		Assert.True(answerUntil(() => GM.phases.currentPhaseType == type));
-		EngineLoop.RunFrames(10);
-	}
-
-	/// <summary>As reach, on a copy of the shipped scenario that names a blockade icon (the shipped one names none, so it can show none).</summary>
-	void reachWithBlockadeIcon(GamePhaseType type)
-	{
-		string dir = Path.Combine(userDir, "Scenario");
-		foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		string file = Path.Combine(dir, "scenario.json");
-		File.WriteAllText(file, File.ReadAllText(file).Replace("\"activateBlocusRule\": true,", "\"activateBlocusRule\": true, \"blockadeIcon\": \"Blockade.png\","));
-		Directory.CreateDirectory(Path.Combine(dir, "Images", "Scenario"));
-		File.Copy(Path.Combine(dir, "Images", "Units", "SK_Unit.png"), Path.Combine(dir, "Images", "Scenario", "Blockade.png"));
-		// as startNewGame, from that folder
-		Assert.True(boot());
-		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(dir, PathGameData.ScenarioDataFileName), false, out ScenarioModel scenario));
-		GM.sc.Current = scenario;
-		GM.sc.updateLocalization();
-		GM.sc.loadNewPlayersSides(true);
-		GM.sc.initCurrentPlayer();
-		live<LoadingScreen>().launchGame(scenario);
-		Assert.True(EngineLoop.RunUntil(() => live<GameSceneManager>() != null, 600));
+		Assert.True(startNewGame(copy));
 		Assert.True(answerUntil(() => GM.phases.currentPhaseType == type));
 		EngineLoop.RunFrames(10);
 	}
@@ -111,7 +83,8 @@ public class MapInputTests : GameTest
 	[Fact]
 	public void J28_TheDetailsWindowOfABlockadedStructureShowsTheBlockadeIcon()
 	{
-		reachWithBlockadeIcon(GamePhaseType.LandMovement);
+		// a copy of the shipped scenario that names a blockade icon (the shipped one names none, so it can show none)
+		reach(GamePhaseType.LandMovement, () => scenarioCopy(("scenario.json", "\"activateBlocusRule\": true,", "\"activateBlocusRule\": true, \"blockadeIcon\": \"../Units/SK_Unit.png\",")));
 		Region westmark = region("Westmark");
 		PhaseSiege.SetBlockade(westmark, true);		// as the siege rules mark a port whose sea an enemy fleet holds: blockaded, not besieged
 		act("click " + westmark.structure.name);

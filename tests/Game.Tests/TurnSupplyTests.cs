@@ -7,9 +7,9 @@ using Xunit;
 /// <summary>The turn's supply of units: aircraft back to base, reinforcements, a unit bought and delivered.</summary>
 public class TurnSupplyTests : GameTest
 {
-	void startHotSeat()
+	void startHotSeat(Func<string> copy = null)
 	{
-		Assert.True(startNewGame());
+		Assert.True(startNewGame(copy));
 		foreach (Player p in GM.players.players) p.playerType = PlayerType.Human;
 		EngineLoop.RunFrames(10);
 	}
@@ -84,6 +84,20 @@ public class TurnSupplyTests : GameTest
 		act("GUIPhaseReinforcements.showReinforcementsDetails 0");
 		answer();
 		Assert.Equal(GamePhaseType.Income, GM.phases.currentPhaseType);
+	}
+
+	[Fact]
+	public void J42_AReinforcementScheduledToArriveReducedArrivesAltered()
+	{
+		// The shipped scenario with RedGuard a unit of 4 steps, its reinforcement arriving reduced ("initiallyReduced").
+		startHotSeat(() => scenarioCopy(("units.json", "\"SK_Unit_RedGuard_Short\", \"nationId\": \"00000000-0000-0000-0002-000000000002\", \"stamp\": \"SK_Unit.png\", \"category\": \"Combat\", \"infantry\": true, \"steps\": 2, \"stepsCurrent\": 2",
+				"\"SK_Unit_RedGuard_Short\", \"nationId\": \"00000000-0000-0000-0002-000000000002\", \"stamp\": \"SK_Unit.png\", \"category\": \"Combat\", \"infantry\": true, \"steps\": 4, \"stepsCurrent\": 4"),
+			("phases.json", "\"units\": [\"00000000-0000-0000-000a-00000000000d\"]", "\"units\": [\"00000000-0000-0000-000a-00000000000d\"], \"initiallyReduced\": true")));
+		Unit guard = unit("RedGuard");
+		Assert.Equal(4, guard.StepsMax);
+		Assert.True(answerUntil(() => screen is GUIPhaseReinforcements, 120));
+		Assert.Equal(UnitStatusType.On_Map, guard.PoolStatus);
+		Assert.True(guard.IsAltered);
 	}
 
 	[Fact]

@@ -71,12 +71,12 @@ public class RevealHiddenUnitsEffect : GameEventEffect
                     if (ustack != null && !evt.Side.owns(ustack))
                     {
                         ustack.setHidden(false);
+                        resTen.AddRange(sc.updateBattleStatus(r, false));
+                        if (r.isInBattle)
+                        {
+                            regionsInBattle.Add(r);
+                        }
                     }
-                }
-                resTen.AddRange(sc.updateBattleStatus(r, false));
-                if (r.isInBattle)
-                {
-                    regionsInBattle.Add(r);
                 }
             }
         }

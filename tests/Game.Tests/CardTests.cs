@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -123,6 +124,29 @@ public class CardTests : GameTest
 	}
 
 	[Fact]
+	public void J66_AHumansCardWithADiceTestShowsTheDiceWindowBeforeItsEffect()
+	{
+		startAndCollect();
+		Assert.True(GM.cards.fromDictionary(section("J66roll", blueId), false));
+		GM.cards.updateIdModels(GM.sc, false);
+		Card omen = GM.sc.Cards[new Guid("00000000-0000-0000-000c-00000000e602")];
+		Player blue = GM.sc.Players.current;
+		blue.cardsInHand.addCard(omen);
+		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { omen }), false);
+		Assert.True(omen.UpdatePlayableState(GM.sc), omen.ReasonNotPlayable);
+		int treasury = blue.treasury;
+		act("GUICards.OnPlayerHandEvent PLAYED T_Omen");
+		Assert.True(EngineLoop.RunUntil(() => live<GUIDiceWindow>() != null, 60));
+		Assert.Equal(treasury, blue.treasury);	// the effect waits for the test
+		act("GUIDiceWindow.launchDice");
+		EngineLoop.RunFrames(60);
+		act("GUIDiceWindow.onClose");	// its done button
+		EngineLoop.RunFrames(60);
+		Assert.Null(live<GUIDiceWindow>());
+		Assert.Equal(treasury + 2, blue.treasury);	// passed (any roll from 0 to 99)
+	}
+
+	[Fact]
 	public void J66_WhenTheComputerChoosesItsCardsAIAnswers()
 	{
 		startAndCollect();
@@ -161,6 +185,41 @@ public class CardTests : GameTest
 	}
 
 	[Fact]
+	public void J70_ASuppliedSidesEffectEndingAfterALoadRemovesOnlyTheSideItAdded()
+	{
+		startAndCollect();
+		Assert.True(fire("J70load")["T_Supply"].IsActive);	// Blue added at Red's Redfield source, for this game turn
+		act("HUD.onOptionButton");
+		act("InGameMenu.onSaveGameMenu");
+		live<MenuSaveLoadGame>().inputField.text = "Supply";
+		Assert.True(act("MenuSaveLoadGame.onSave"));
+		// Loaded with the scenario as the event's file adds it (the save holds the event's state, the scenario its definition).
+		string dir = Path.Combine(userDir, "Scenario");
+		foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		string eventsFile = Path.Combine(dir, PathGameData.EventsDataFileName);
+		JsonNode events = JsonNode.Parse(File.ReadAllText(eventsFile));
+		events["events"].AsArray().Add(JsonNode.Parse(File.ReadAllText(dataFile()))["J70load"]["events"][0].DeepClone());
+		File.WriteAllText(eventsFile, events.ToJsonString());
+		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(PathGameData.PathToSaveDir("Supply", GM.currentScenario.match), PathGameData.ScenarioDataFileName), true, out ScenarioModel save));
+		save.baseDirPath = dir;
+		GlobalManager.Instance.launchSavedGame(save);
+		Assert.True(EngineLoop.RunUntil(() => live<GameSceneManager>() != null && GM.currentPhase != null, 600));
+		EngineLoop.RunFrames(10);
+		RegionAnchorSupply source = GM.sc.Regions["SK_Region_Redfield"].supplySource;
+		Assert.True(source.isAllowed(side(blueId)) && source.isAllowed(side(redId)));
+		// the game turn played on to its end: the effect ends, Red keeps its own source
+		Assert.True(answerUntil(() => GM.sc.CurrentTurn == 2 && GM.sc.Phases.currentIsAfter(GamePhaseType.DrawCard), 200));
+		Assert.False(GM.sc.Events[new Guid("00000000-0000-0000-00e0-000000007002")].IsActive);
+		Assert.False(source.isAllowed(side(blueId)));
+		Assert.True(source.isAllowed(side(redId)));
+	}
+
+	[Fact]
 	public void J74_SkipPhaseVictoryConditionAndDurationEffects()
 	{
 		startAndCollect();
@@ -192,6 +251,11 @@ public class CardTests : GameTest
 		Assert.True(fire("J69")["T_Moves"].MainEffects.All(e => e.applied));
 		Assert.NotEmpty(unit("SK_Unit_BlueFoot1").GetModifiers().withEffect(ModificatorEffectType.GenericMoveModifier).ToList());
 		Assert.NotEmpty(unit("SK_Unit_RedFoot1").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
+		// units listed with a domain or a role: only those of that domain or role are locked
+		Assert.NotEmpty(unit("SK_Unit_RedBombers").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
+		Assert.Empty(unit("SK_Unit_RedFoot2").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
+		Assert.NotEmpty(unit("SK_Unit_BlueFleet").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
+		Assert.Empty(unit("SK_Unit_BlueFighters").GetModifiers().withEffect(ModificatorEffectType.LockMoveModifier).ToList());
 	}
 
 	[Fact]

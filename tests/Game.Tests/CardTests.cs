@@ -194,17 +194,8 @@ public class CardTests : GameTest
 		live<MenuSaveLoadGame>().inputField.text = "Supply";
 		Assert.True(act("MenuSaveLoadGame.onSave"));
 		// Loaded with the scenario as the event's file adds it (the save holds the event's state, the scenario its definition).
-		string dir = Path.Combine(userDir, "Scenario");
-		foreach (string f in Directory.GetFiles(scenarioDir, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(dir, Path.GetRelativePath(scenarioDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		string eventsFile = Path.Combine(dir, PathGameData.EventsDataFileName);
-		JsonNode events = JsonNode.Parse(File.ReadAllText(eventsFile));
-		events["events"].AsArray().Add(JsonNode.Parse(File.ReadAllText(dataFile()))["J70load"]["events"][0].DeepClone());
-		File.WriteAllText(eventsFile, events.ToJsonString());
+		string supply = JsonNode.Parse(File.ReadAllText(dataFile()))["J70load"]["events"][0].ToJsonString();
+		string dir = scenarioCopy((PathGameData.EventsDataFileName, "\"events\": [", "\"events\": [" + supply + ","));
 		Assert.True(ScenarioController.loadScenarioFile(Path.Combine(PathGameData.PathToSaveDir("Supply", GM.currentScenario.match), PathGameData.ScenarioDataFileName), true, out ScenarioModel save));
 		save.baseDirPath = dir;
 		GlobalManager.Instance.launchSavedGame(save);

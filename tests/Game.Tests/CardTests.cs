@@ -100,24 +100,37 @@ public class CardTests : GameTest
 		Assert.Equal(redId, ironhold.nationSide.id.ToString());
 	}
 
+	/// <summary>The section's card, put in the hand of the human (Blue) and played from it: returns it once the dice window is up.</summary>
+	Card playToTheDiceWindow(string sectionName, string cardId, string cardName)
+	{
+		Assert.True(GM.cards.fromDictionary(section(sectionName, blueId), false));
+		GM.cards.updateIdModels(GM.sc, false);
+		Card card = GM.sc.Cards[new Guid(cardId)];
+		GM.sc.Players.current.cardsInHand.addCard(card);
+		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { card }), false);
+		Assert.True(card.UpdatePlayableState(GM.sc), card.ReasonNotPlayable);
+		act("GUICards.OnPlayerHandEvent PLAYED " + cardName);
+		Assert.True(EngineLoop.RunUntil(() => live<GUIDiceWindow>() != null, 60));
+		return card;
+	}
+
+	/// <summary>Rolls the dice window's dice, then closes it with its done button.</summary>
+	void rollAndClose()
+	{
+		act("GUIDiceWindow.launchDice");
+		EngineLoop.RunFrames(60);
+		act("GUIDiceWindow.onClose");
+		EngineLoop.RunFrames(60);
+	}
+
 	[Fact]
 	public void J66_TheHumanRollsTheDiceOfARandomIncomeCard()
 	{
 		startAndCollect();
-		Assert.True(GM.cards.fromDictionary(section("J66dice", blueId), false));
-		GM.cards.updateIdModels(GM.sc, false);
-		Card fortune = GM.sc.Cards[new Guid("00000000-0000-0000-000c-00000000e601")];
 		Player blue = GM.sc.Players.current;
-		blue.cardsInHand.addCard(fortune);
-		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { fortune }), false);
-		Assert.True(fortune.UpdatePlayableState(GM.sc), fortune.ReasonNotPlayable);
 		int treasury = blue.treasury;
-		act("GUICards.OnPlayerHandEvent PLAYED T_Fortune");
-		Assert.True(EngineLoop.RunUntil(() => live<GUIDiceWindow>() != null, 60));
-		act("GUIDiceWindow.launchDice");
-		EngineLoop.RunFrames(60);
-		act("GUIDiceWindow.onClose");	// its done button
-		EngineLoop.RunFrames(60);
+		Card fortune = playToTheDiceWindow("J66dice", "00000000-0000-0000-000c-00000000e601", "T_Fortune");
+		rollAndClose();
 		Assert.InRange(blue.treasury - treasury, 1, 6);
 		Assert.Null(live<GUIDiceWindow>());
 		Assert.False(blue.cardsInHand.contains(fortune));
@@ -127,21 +140,11 @@ public class CardTests : GameTest
 	public void J66_AHumansCardWithADiceTestShowsTheDiceWindowBeforeItsEffect()
 	{
 		startAndCollect();
-		Assert.True(GM.cards.fromDictionary(section("J66roll", blueId), false));
-		GM.cards.updateIdModels(GM.sc, false);
-		Card omen = GM.sc.Cards[new Guid("00000000-0000-0000-000c-00000000e602")];
 		Player blue = GM.sc.Players.current;
-		blue.cardsInHand.addCard(omen);
-		live<GUICards>().addCardsToHand(live<GUICards>().playerHand, new CardDeck(new List<Card> { omen }), false);
-		Assert.True(omen.UpdatePlayableState(GM.sc), omen.ReasonNotPlayable);
 		int treasury = blue.treasury;
-		act("GUICards.OnPlayerHandEvent PLAYED T_Omen");
-		Assert.True(EngineLoop.RunUntil(() => live<GUIDiceWindow>() != null, 60));
+		playToTheDiceWindow("J66roll", "00000000-0000-0000-000c-00000000e602", "T_Omen");
 		Assert.Equal(treasury, blue.treasury);	// the effect waits for the test
-		act("GUIDiceWindow.launchDice");
-		EngineLoop.RunFrames(60);
-		act("GUIDiceWindow.onClose");	// its done button
-		EngineLoop.RunFrames(60);
+		rollAndClose();
 		Assert.Null(live<GUIDiceWindow>());
 		Assert.Equal(treasury + 2, blue.treasury);	// passed (any roll from 0 to 99)
 	}
